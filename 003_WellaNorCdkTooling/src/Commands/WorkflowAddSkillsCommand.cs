@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using WellaNor.Cdk.Tooling.Repositories;
+using WellaNor.Common.Parsing;
+using WellaNor.Repository.RepositoryModel;
+using Microsoft.Practices.Unity;
+using WellaNor.Tools.Common;
+
+namespace WellaNor.Cdk.Tooling.Commands
+{
+    /// <summary>
+    /// Sub-command that attaches skills to a workflow. The name and the skill list are both
+    /// required arguments.
+    /// </summary>
+    public class WorkflowAddSkillsCommand
+    {
+        // Members
+        private IUnityContainer container;
+
+        #region Constructor
+
+        public WorkflowAddSkillsCommand(IUnityContainer container)
+        {
+            if (container == null)
+            {
+                throw new ArgumentNullException("container");
+            }
+
+            this.container = container;
+        }
+
+        #endregion
+
+        public CommandLineSubCommand CommandDefinition
+        {
+            get
+            {
+                return new CommandLineSubCommand()
+                {
+                    IndexName = "Workflow-Add-Skills",
+                    HelpMessage = ApplicationResources.Command_Help_WorkflowAddSkills,
+                    ExecuteCommand = Execute,
+                    CommandLineArguments =
+                    {
+                        Arguments.Name(ApplicationResources.Argument_Help_WorkflowCommands_Name, true, true),
+                        Arguments.Skills(ApplicationResources.Argument_Help_WorkflowAddSkills_Skills, true, true),
+                        Arguments.RepositoryRootUri(),
+                        Arguments.Verbose()
+                    }
+                };
+            }
+        }
+
+        /// <summary>
+        /// Exceptions are written as warnings, in full when verbose and as a message otherwise. The
+        /// return value is 0 on both paths.
+        /// </summary>
+        private int Execute(CommandLineParser parser)
+        {
+            try
+            {
+                // Parse arguments                
+                string workflowName = parser.GetArgument(Arguments.NameIndex);
+                string skillsRawString = parser.GetArgument(Arguments.SkillsIndex);
+                string repositoryLocation = parser.GetArgument(Arguments.RepositoryRootUriIndex);
+
+                // Parse skill names provided as a comma-separated string
+                var skills = !String.IsNullOrEmpty(skillsRawString) ?
+                                  from s in skillsRawString.Split(',') select s.Trim() : 
+                                  null;
+                
+                // skills is a lazy query, so the split and trim run only when the helper
+                // enumerates it. "a, b" yields "a" and "b", and an empty or missing string yields
+                // null.
+                IUnitOfWorkFactory uowFactory = new UnitOfWorkFactory(container);
+                
+                // All version of the workflow are updated
+                using (IUnitOfWork<RepositoryModelEntities> uow = uowFactory.CreateUnitOfWork<RepositoryModelEntities>(repositoryLocation))
+                {
+                    // The helper call is not run here; it is queued on the unit of work and handed
+                    // to Commit.
+                    uow.ManagedActions.Enqueue(() => WorkflowHelpers.AddWorkflowSkills(workflowName, skills, repositoryLocation));
+                    uow.Commit();
+                }
+            }
+            catch (Exception exception)
+            {
+                if (parser.IsArgumentSet(Arguments.VerboseIndex))
+                {
+                    parser.WriteWarning(exception);
+                }
+                else
+                {
+                    parser.WriteWarning(exception.Message);
+                }   
+			}
+
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace WellaNor.Setup.Logger
+{
+    /// <summary>
+    /// Each member's name is written as text into the log line.
+    /// </summary>
+    public enum CONFIG_OUTPUT_TYPE
+    {
+      Info,Warning,Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace WellaNor.Vrm.Agent.Common.Model
+{
+    public enum ActiveDirectoryObjectType
+    {
+        user,
+        group,
+        unknown
+    }
+}

@@ -1,0 +1,8 @@
+namespace WellaNor.Vrm.Agent.Common.Model
+{
+    public enum AgentServiceStatus
+    {
+        Started,
+        Stopped
+    }
+}

@@ -1,0 +1,30 @@
+namespace WellaNor.Vrm.Agent.Common.Model
+{
+    public enum DiskDriveLetter
+    {
+        C,
+        D,
+        E,
+        F,
+        G,
+        H,
+        I,
+        J,
+        K,
+        L,
+        M,
+        N,
+        O,
+        P,
+        Q,
+        R,
+        S,
+        T,
+        U,
+        V,
+        X,
+        Y,
+        Z,
+        NotSet
+    }
+}

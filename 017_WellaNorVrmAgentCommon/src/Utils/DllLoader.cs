@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using WellaNor.Repository.Tracking;
+
+
+namespace WellaNor.Vrm.Agent.Common.Utils
+{
+    public static class DllLoader
+    {
+        /// <summary>
+        /// Load an assembly discovering it by name and interface
+        /// </summary>
+        /// <typeparam name="TInterfaceType"></typeparam>
+        /// <param name="TypeName">Output the type representing the interface</param>
+        /// <returns></returns>
+        public static Type GetTypeFromDll<TInterfaceType>(string TypeName, string SearchString)
+        {
+            // Search in the currently loaded assemblies
+            Type LLibType = Type.GetType(TypeName);
+            if (LLibType == null)
+            {
+                AppDomain CurrentDomain = AppDomain.CurrentDomain;
+                string FolderPath = CurrentDomain.BaseDirectory;
+                string[] AssemblyList = Directory.GetFiles(FolderPath, SearchString);
+                
+                foreach(String AssemblyFileItem in AssemblyList)
+                {
+                    try
+                    {
+                        Assembly asm = Assembly.LoadFile(AssemblyFileItem);
+                        foreach (Type T in asm.GetTypes())
+                        {
+                            // A substring match, so the first type whose full name contains
+                            // TypeName and implements the interface wins.
+                            if (T.FullName.Contains(TypeName))
+                            {
+                                var interfaces = T.GetInterfaces();
+                                if (interfaces.Contains(typeof(TInterfaceType)))
+                                {
+                                    LLibType = T;
+                                    return LLibType;
+                                }
+                            }
+                        }
+                        
+                    }
+                    catch(BadImageFormatException)
+                    {
+                        Logs.WriteInfo(string.Format("Skipping invalid assembly {0}", AssemblyFileItem));
+                    }
+                }
+            }
+
+            return LLibType;
+        }
+    }
+}

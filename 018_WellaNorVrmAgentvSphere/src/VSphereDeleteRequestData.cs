@@ -1,0 +1,16 @@
+using System;
+using WellaNor.CloudOS.Common;
+
+namespace WellaNor.Vrm.Agent.vSphere
+{
+    /// <summary>
+    /// Delete request data for one vSphere virtual machine; it adds nothing beyond the machine.
+    /// </summary>
+    [Serializable]
+    class VSphereDeleteRequestData : HypervisorDeleteRequestData<VSphereVirtualMachine>
+    {
+        public VSphereDeleteRequestData(VSphereVirtualMachine machine) : base(machine)
+        {
+        }
+    }
+}

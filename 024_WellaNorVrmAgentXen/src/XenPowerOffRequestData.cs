@@ -1,0 +1,9 @@
+namespace WellaNor.Vrm.Agent.Xen
+{
+    public class XenPowerOffRequestData : HypervisorPowerOffRequestData<XenVirtualMachine>
+    {
+        public XenPowerOffRequestData(XenVirtualMachine machine) : base(machine)
+        {
+        }
+    }
+}

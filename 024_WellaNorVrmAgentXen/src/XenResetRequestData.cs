@@ -1,0 +1,9 @@
+namespace WellaNor.Vrm.Agent.Xen
+{
+    public class XenResetRequestData : HypervisorResetRequestData<XenVirtualMachine>
+    {
+        public XenResetRequestData(XenVirtualMachine machine) : base(machine)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace WellaNor.Common.ActiveDirectory
+{
+    public enum ActiveDirectoryTypes
+    {
+        ComputerAccount,
+        User,
+        Group,
+        UserOrGroup,
+        OrganizationalUnit,
+        UserEmail
+    }
+}

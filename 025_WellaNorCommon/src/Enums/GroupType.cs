@@ -1,0 +1,8 @@
+namespace WellaNor.Common.Enums
+{
+    public enum GroupType : byte
+    {
+        Provisioning,
+        Approval
+    }
+}

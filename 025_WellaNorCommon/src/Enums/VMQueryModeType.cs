@@ -1,0 +1,11 @@
+namespace WellaNor.Common.Enums
+{
+    public enum VMQueryModeType
+    {
+        UserMachines,
+        GroupMachines,
+        EnterpriseAdminMachines,
+        SupportMachines,
+        SupportGroupMachines
+    }
+}

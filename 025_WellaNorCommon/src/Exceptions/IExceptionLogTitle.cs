@@ -1,0 +1,7 @@
+namespace WellaNor.Common.Exceptions
+{
+    public interface IExceptionLogTitle
+    {
+        string LogTitle { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace WellaNor.Common.Tasks
+{
+    public interface ITaskService
+    {
+        void Start();
+        void Stop();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading;
+
+namespace WellaNor.Common.Tasks
+{
+    public interface IThreadPool
+    {
+        void QueueUserWorkItem(WaitCallback callback);
+    }
+}

@@ -1,0 +1,12 @@
+using WellaNor.Repository;
+
+namespace WellaNor.Vrm.Agent
+{
+    /// <summary>
+    /// Only one technology is defined at present, so zero means NetApp.
+    /// </summary>
+    public enum FileLevelCloningTechnology
+    {
+        NetApp
+    }
+}

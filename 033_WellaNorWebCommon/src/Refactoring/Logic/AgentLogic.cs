@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using WellaNor.ManagementModel;
+using Microsoft.Practices.ServiceLocation;
+using WellaNor.Repository;
+using System.Linq.Expressions;
+using WellaNor.UcsModel.Client;
+using WellaNor.Web.Common.Refactoring.Repositories;
+using WellaNor.Web.Common.Refactoring.Models;
+
+namespace WellaNor.Web.Common.Refactoring.Logic
+{
+    /// <summary>
+    /// Read-only logic for agents: only GetAll and GetById have bodies, and the three write members
+    /// throw NotImplementedException for every input.
+    /// </summary>
+    public class AgentLogic : IBaseLogic<AgentViewModel, AgentInputModel>
+    {
+        private readonly IUnitOfWorkFactory unitOfWorkFactory;
+
+        public AgentLogic(IUnitOfWorkFactory unitOfWorkFactory)
+        {
+            this.unitOfWorkFactory = unitOfWorkFactory;
+        }
+
+        #region IBaseLogic<AgentViewModel, AgentInputModel> Members
+
+        /// <summary>
+        /// The tasks argument is never read. The projection is built over the repository query
+        /// while the unit of work is still open, so the view models are created whenever the caller
+        /// enumerates the result.
+        /// </summary>
+        public IEnumerable<AgentViewModel> GetAll(params string[] tasks)
+        {
+            using (var uow = unitOfWorkFactory.CreateUnitOfWork())
+            {
+                var agentRepository = uow.GetRepository<Agent>();
+
+                return agentRepository
+                    .GetAll()
+                    .Select(agent => new AgentViewModel(agent));
+            }
+        }
+
+        public AgentViewModel GetById(object id)
+        {
+            using (var uow = unitOfWorkFactory.CreateUnitOfWork())
+            {
+                var agentRepository = uow.GetRepository<Agent>();
+
+                // Whatever GetById returns is passed straight into the view model constructor;
+                // this method adds no check for an unknown id.
+                var agent = agentRepository.GetById(id);
+                
+                var agentVM = new AgentViewModel(agent);
+                return agentVM;
+            }
+        }
+
+        public void Create(AgentInputModel item)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void Update(AgentInputModel item)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void Delete(AgentInputModel item)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,30 @@
+using System.Management.Automation;
+
+
+namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
+{
+    /// <summary>
+    /// Utility class to handle PowerShell Command
+    /// </summary>
+    public static class PowerShellHelper
+    {
+        /// <summary>
+        /// Method to execute a shell tool by starting a new instance
+        /// </summary>
+        /// <param name="command">command to be executed</param>
+        public static void ExecuteCommand(string command)
+        {
+            // Each call gets a fresh runspace, so no state carries between commands.
+            using (PowerShell PowerShellInstance = PowerShell.Create())
+            {
+                // Null or empty commands are skipped; script errors land in the error stream, not
+                // thrown here.
+                if (command != null && command.Length > 0)
+                {
+                    PowerShellInstance.AddScript(command);
+                    PowerShellInstance.Invoke();
+                }
+            }
+        }
+    }
+}
