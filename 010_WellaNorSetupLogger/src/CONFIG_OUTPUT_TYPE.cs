@@ -5,6 +5,6 @@ namespace WellaNor.Setup.Logger
     /// </summary>
     public enum CONFIG_OUTPUT_TYPE
     {
-      Info,Warning,Error
+      INFO,WARNING,ERROR,INFORMATION
     }
 }

@@ -65,7 +65,7 @@ namespace WellaNor.Setup.Logger
         }
         else
         {
-          // The enum name comes first, so an error entry starts "Error : <timestamp> :".
+          // The enum name comes first, so an error entry starts "ERROR : <timestamp> :".
           displayMessage.Append(string.Format(CultureInfo.CurrentCulture, "{0} : {1} :",outputType.ToString(),
                                               DateTime.Now.ToString(ConfigurationLoggerResource.ResourceManager.GetString("ConfigurationToolApplicationWizardVcacLogEntryTemplate"),
                                                                 CultureInfo.CurrentCulture)
