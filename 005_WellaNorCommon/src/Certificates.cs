@@ -14,6 +14,7 @@ namespace WellaNor.Common
 {
     using Org.BouncyCastle.Crypto;
     using Org.BouncyCastle.Security;
+    using X509KeyUsageFlags = CERTENROLLLib.X509KeyUsageFlags;
 
     /// <summary>
     /// Class that holds helper static methods for working with certificates.

@@ -48,6 +48,27 @@ namespace EvteTo.RaldaVik.Management.Commands.AddInViews
         /// <summary>
         /// Primary machine needs revert command error code.
         /// </summary>
-        PrimaryMachineNeedsRevert = 8
+        PrimaryMachineNeedsRevert = 8,
+
+        /// <summary>
+        /// Names the add-in commands use for a general failure; each is the General code.
+        /// </summary>
+        Error = General,
+        GeneralError = General,
+        GeneralException = General,
+        GenericError = General,
+        UnknownError = General,
+        UnexpectedError = General,
+        UnhandledException = General,
+        UnrecoverableCommandException = General,
+        ExecutionFailed = General,
+        OperationFailed = General,
+        CommanCompletedWithErrorsErrorCode = General,
+
+        /// <summary>
+        /// Names the add-in commands use for MachineNeedsRestart and PrimaryMachineNeedsRevert.
+        /// </summary>
+        MachineNeedsReboot = MachineNeedsRestart,
+        PrimaryNodeNeedsRevert = PrimaryMachineNeedsRevert
     }
 }

@@ -68,6 +68,15 @@ namespace EvteTo.RaldaVik.Management.Commands.AddInViews
         public IList<ICommandError> Errors { get; private set; }
 
         /// <summary>
+        /// Gets the binary outputs. The result contract carries outputs only, so these are the
+        /// same list as <see cref="Outputs"/>.
+        /// </summary>
+        public IList<ICommandParameter> BinaryOutputs
+        {
+            get { return this.Outputs; }
+        }
+
+        /// <summary>
         /// Adds a command output.
         /// </summary>
         /// <param name="key">The key.</param>

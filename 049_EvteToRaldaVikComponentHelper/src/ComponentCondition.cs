@@ -23,6 +23,36 @@ namespace EvteTo.RaldaVik.ComponentHelper
         /// <summary>
         /// The processing has completed successfully
         /// </summary>
-        Completed = 3
+        Completed = 3,
+
+        /// <summary>
+        /// The component is disabled
+        /// </summary>
+        Disabled = 4,
+
+        /// <summary>
+        /// The component is not present on the machine
+        /// </summary>
+        NotPresent = 5,
+
+        /// <summary>
+        /// Same as None: the component is in its normal condition
+        /// </summary>
+        Normal = None,
+
+        /// <summary>
+        /// Same as None: the component is in its normal condition
+        /// </summary>
+        Ok = None,
+
+        /// <summary>
+        /// Same as Processing: the component is being installed
+        /// </summary>
+        Installing = Processing,
+
+        /// <summary>
+        /// Same as Completed: the component has been installed
+        /// </summary>
+        Installed = Completed
     }
 }

@@ -66,7 +66,7 @@ namespace EvteTo.RaldaVik.ComponentHelper
         /// <summary>
         /// An agent (any of the agent types)
         /// </summary>
-        Agent = TestAgent | XenAgent | HyperVAgent | VdiPowerShellAgent | EpiPowerShellAgent | WMIAgent | vSphereAgent, 
+        Agent = TestAgent | XenAgent | HyperVAgent | VdiPowerShellAgent | EpiPowerShellAgent | WMIAgent | vSphereAgent | WapAgent | WebAgent, 
 
         /// <summary>
         /// RaldaVik Database
@@ -113,6 +113,117 @@ namespace EvteTo.RaldaVik.ComponentHelper
         /// LogInsight Updater
         /// </summary>
         [ThirdPartyComponent]
-        LogInsightUpdater = 0x20000
+        LogInsightUpdater = 0x20000,
+
+        /// <summary>
+        /// WAP agent
+        /// </summary>
+        WapAgent = 0x40000,
+
+        /// <summary>
+        /// Web agent
+        /// </summary>
+        WebAgent = 0x80000,
+
+        /// <summary>
+        /// Proxy agent
+        /// </summary>
+        Proxy = 0x100000,
+
+        /// <summary>
+        /// vCloud
+        /// </summary>
+        VCloud = 0x200000,
+
+        /// <summary>
+        /// vCAC server
+        /// </summary>
+        VCac = 0x400000,
+
+        /// <summary>
+        /// Physical machines
+        /// </summary>
+        Physical = 0x800000,
+
+        /// <summary>
+        /// All agents
+        /// </summary>
+        AllAgents = 0x1000000,
+
+        /// <summary>
+        /// SQL Server
+        /// </summary>
+        SqlServer = 0x2000000,
+
+        /// <summary>
+        /// vCenter Server
+        /// </summary>
+        VCenterServer = 0x4000000,
+
+        /// <summary>
+        /// VDI web site
+        /// </summary>
+        VdiSite = 0x8000000,
+
+        /// <summary>
+        /// Embedded database version
+        /// </summary>
+        EmbeddedDatabaseVersion = 0x10000000,
+
+        /// <summary>
+        /// Windows Installer
+        /// </summary>
+        WindowsInstaller = 0x20000000,
+
+        /// <summary>
+        /// The database server
+        /// </summary>
+        DatabaseServer = 0x40000000,
+
+        // Other names the callers use for the members above. They come after the members they
+        // stand for, so the first declared name of a value is the member's own name.
+        DistributedExecutionManager = Dem,
+        Dems = Dem,
+        DistributedExecutionManagerOrchestrator = DemOrchestrator,
+        Orchestrator = DemOrchestrator,
+        DistributedExecutionManagerWorker = DemWorker,
+        Worker = DemWorker,
+        Agents = Agent,
+        HyperV = HyperVAgent,
+        Hyperv = HyperVAgent,
+        Xen = XenAgent,
+        XenServer = XenAgent,
+        Vdi = VdiPowerShellAgent,
+        VdiAgent = VdiPowerShellAgent,
+        EpiAgent = EpiPowerShellAgent,
+        WmiAgent = WMIAgent,
+        VSphereAgent = vSphereAgent,
+        VSphere = vSphereAgent,
+        VSphereProxyAgent = vSphereAgent,
+        VCenter = vSphereAgent,
+        MSSQLServer = Database,
+        WebSite = Website,
+        AdminWebApp = Website,
+        WebCafe = Website,
+        ManagerServerXAML = Website,
+        ModelData = ModelManagerData,
+        ManagementModelData = ModelManagerData,
+        ModelWeb = ModelManagerWeb,
+        ManagementModelWebService = ModelManagerWeb,
+        ManagementService = ModelManagerWeb,
+        Repository = ModelManagerWeb,
+        REPO = ModelManagerWeb,
+        ManagerServerRepository = ModelManagerWeb,
+        Manager = ManagerService,
+        MgmtService = ManagerService,
+        ManagerServerManager = ManagerService,
+        Management = ManagementAgent,
+        Wapi = WAPI,
+        WebPortalApi = WAPI,
+        ManagerWebServices = WAPI,
+        ManagerServerTransport = WAPI,
+        VCloudApi = VCloud,
+        VcacServer = VCac,
+        Any = AllAgents
     }
 }

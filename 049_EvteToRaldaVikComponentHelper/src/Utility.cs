@@ -427,7 +427,32 @@ namespace EvteTo.RaldaVik.ComponentHelper
                 installedComponents = InitializeThirdPartyComponent(componentType);
             }
 
+            // The condition a component was left in is stored under its registry key; a missing
+            // value means the normal condition.
+            if (installedComponents != null)
+            {
+                foreach (ComponentInfo component in installedComponents.Where(component => component.RegistryKey != null))
+                {
+                    component.Condition = ReadComponentCondition(component.RegistryKey);
+                }
+            }
+
             return installedComponents;
+        }
+
+        /// <summary>
+        /// Reads the condition stored under a component's registry key.
+        /// </summary>
+        /// <param name="registryKey">Registry key path of the component</param>
+        /// <returns>The stored condition, or None when there is none</returns>
+        private static ComponentCondition ReadComponentCondition(string registryKey)
+        {
+            using (RegistryKey componentKey = Registry.LocalMachine.OpenSubKey(registryKey))
+            {
+                ComponentCondition condition;
+                string value = componentKey == null ? null : componentKey.GetValue(Utilities.Constants.ComponentConditionRegKey) as string;
+                return Enum.TryParse(value, out condition) ? condition : ComponentCondition.None;
+            }
         }
 
         /// <summary>
@@ -471,7 +496,7 @@ namespace EvteTo.RaldaVik.ComponentHelper
             }
             else
             {
-                displayName = componentType.ToString();
+                displayName = componentType.GetDeclaredName();
             }
 
             // Registry key names are full, such as "HKEY_LOCAL_MACHINE\SOFTWARE\...". Stripping

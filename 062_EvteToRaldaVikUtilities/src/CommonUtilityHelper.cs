@@ -1161,9 +1161,15 @@ namespace EvteTo.RaldaVik.Utilities
 
             try
             {
-                executionOutput.AppendLine(Strings.ChangingManagerServiceStartupTypeMessage.FormatString(startMode));
+                ServiceStartMode currentMode;
+                using (var service = new ServiceController("EvteTo vCloud Automation Center Service"))
+                {
+                    currentMode = service.StartType;
+                }
+
+                executionOutput.AppendLine(Strings.ChangingManagerServiceStartupTypeMessage.FormatString(currentMode, startMode));
                 ServiceHelper.ChangeServiceStartupType("EvteTo vCloud Automation Center Service", startMode);
-                executionOutput.AppendLine(Strings.ManagerServiceStartupTypeChangedMessage.FormatString(startMode));
+                executionOutput.AppendLine(Strings.ManagerServiceStartupTypeChangedMessage.FormatString(currentMode, startMode));
             }
             catch (Exception exception)
             {

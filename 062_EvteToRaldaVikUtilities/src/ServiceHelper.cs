@@ -101,7 +101,7 @@ namespace EvteTo.RaldaVik.Utilities
                         int errorCode = Marshal.GetLastWin32Error();
                         Win32Exception win32Exception = new Win32Exception(errorCode);
 
-                        throw new InvalidOperationException(Strings.FailedToChangeServiceTypeMessage.FormatString(win32Exception.Message));
+                        throw new InvalidOperationException(Strings.FailedToChangeServiceTypeMessage.FormatString(serviceController.DisplayName, mode, win32Exception.Message));
                     }
 
                     NativeMethods.CloseServiceHandle(serviceHandle);
@@ -433,7 +433,7 @@ namespace EvteTo.RaldaVik.Utilities
             ServiceHelper.StartWindowsService(serviceName);
             // Success is logged even when the service was missing or disabled and nothing was
             // started.
-            logger.Call(Strings.WindowsServiceStartSuccessfully.FormatString(serviceName));
+            logger.Call(Strings.WindowsServiceStartSuccessfully.FormatString(serviceName, Environment.MachineName));
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace EvteTo.RaldaVik.Utilities
             {
                 // Any failure here, including the 180 s wait timeout, goes to the catch below.
                 ServiceHelper.StopWindowsService(serviceName);
-                logger.Call(Strings.WindowsServiceStoppedSuccessfully.FormatString(serviceName));
+                logger.Call(Strings.WindowsServiceStoppedSuccessfully.FormatString(serviceName, Environment.MachineName));
             }
             catch (Exception exception)
             {

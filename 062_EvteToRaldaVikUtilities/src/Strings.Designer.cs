@@ -165,7 +165,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The given argument must be {0}..
+        ///   Looks up a localized string similar to The given argument &apos;{0}&apos; for &apos;{1}&apos; must be {2}..
         /// </summary>
         public static string InvalidArgumentEnumValue {
             get {
@@ -183,7 +183,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The value of the parameter must be {0}..
+        ///   Looks up a localized string similar to The value &apos;{0}&apos; of the {1} parameter must be {2}..
         /// </summary>
         public static string InvalidEnumValue {
             get {

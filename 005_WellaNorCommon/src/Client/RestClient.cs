@@ -15,7 +15,7 @@ namespace WellaNor.Common.Client
   using System.IO;
   using System.Diagnostics;
   using System.Globalization;
-  using WellaNor.Common.Attributes;
+  using DistributedTracing = WellaNor.Common.Tracking.DistributedTracing;
   using System.Diagnostics.CodeAnalysis;
   using WellaNor.Common.Utils;
   

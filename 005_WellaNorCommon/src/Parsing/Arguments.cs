@@ -1,4 +1,3 @@
-using WellaNor.Common.Language;
 using System.Diagnostics.CodeAnalysis;
 
 namespace WellaNor.Common.Parsing

@@ -91,6 +91,19 @@ namespace WellaNor.Common.Utils
         }
 
         /// <summary>
+        /// Encrypt the given <paramref name="value"/> using the provided <paramref name="key"/> and <paramref name="initVector"/>,
+        /// without the initialization vector in the result; <see cref="Decrypt(string, byte[], byte[])"/> reads it back.
+        /// </summary>
+        /// <param name="value">The value to be encrypted</param>
+        /// <param name="key">The byte[] key to use while encrypting</param>
+        /// <param name="initVector">The initialization vector to use while encrypting</param>
+        /// <returns>A cipher text that is the encrypted version of <paramref name="value"/></returns>
+        public static string Encrypt(string value, byte[] key, byte[] initVector)
+        {
+            return Encrypt(value, key, initVector, false);
+        }
+
+        /// <summary>
         /// Encrypt the given <paramref name="value"/> using the provided <paramref name="key"/> and <paramref name="initVector"/>.
         /// </summary>
         /// <param name="value">The value to be encrypted</param>

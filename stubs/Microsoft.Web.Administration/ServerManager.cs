@@ -1,0 +1,475 @@
+// Stand-in for Microsoft.Web.Administration (the IIS 7+ management API). There is no IIS on this
+// machine, so a ServerManager starts with no sites and no application pools. What callers add lives
+// in that instance only; CommitChanges writes nothing, as there is no applicationHost.config here.
+namespace Microsoft.Web.Administration
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Net;
+
+    public enum ObjectState { Starting = 0, Started = 1, Stopping = 2, Stopped = 3, Unknown = 4 }
+
+    public enum OverrideMode { Unknown = 0, Inherit = 1, Allow = 2, Deny = 3 }
+
+    public enum ManagedPipelineMode { Integrated = 0, Classic = 1 }
+
+    public enum ProcessModelIdentityType { LocalSystem = 0, LocalService = 1, NetworkService = 2, SpecificUser = 3, ApplicationPoolIdentity = 4 }
+
+    public class ServerManagerException : Exception
+    {
+        public ServerManagerException() { }
+
+        public ServerManagerException(string message) : base(message) { }
+
+        public ServerManagerException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    public sealed class ServerManager : IDisposable
+    {
+        private readonly Configuration applicationHost = new Configuration();
+        private readonly Dictionary<string, Configuration> webConfigurations = new Dictionary<string, Configuration>(StringComparer.OrdinalIgnoreCase);
+
+        public ServerManager()
+        {
+            this.Sites = new SiteCollection();
+            this.ApplicationPools = new ApplicationPoolCollection();
+        }
+
+        public SiteCollection Sites { get; private set; }
+
+        public ApplicationPoolCollection ApplicationPools { get; private set; }
+
+        public static ServerManager OpenRemote(string serverName)
+        {
+            if (string.IsNullOrEmpty(serverName))
+            {
+                throw new ArgumentNullException("serverName");
+            }
+
+            return new ServerManager();
+        }
+
+        public Configuration GetApplicationHostConfiguration()
+        {
+            return this.applicationHost;
+        }
+
+        public Configuration GetWebConfiguration(string siteName)
+        {
+            if (this.Sites[siteName] == null)
+            {
+                throw new System.IO.FileNotFoundException(siteName);
+            }
+
+            Configuration configuration;
+            if (!this.webConfigurations.TryGetValue(siteName, out configuration))
+            {
+                configuration = new Configuration();
+                this.webConfigurations[siteName] = configuration;
+            }
+
+            return configuration;
+        }
+
+        public void CommitChanges()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public abstract class ConfigurationElementCollectionBase<T> : IEnumerable<T>
+    {
+        private readonly List<T> items = new List<T>();
+
+        public int Count
+        {
+            get { return this.items.Count; }
+        }
+
+        public T this[int index]
+        {
+            get { return this.items[index]; }
+        }
+
+        public int IndexOf(T element)
+        {
+            return this.items.IndexOf(element);
+        }
+
+        public void RemoveAt(int index)
+        {
+            this.items.RemoveAt(index);
+        }
+
+        public void Remove(T element)
+        {
+            this.items.Remove(element);
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return this.items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+
+        protected T AddItem(T element)
+        {
+            this.items.Add(element);
+            return element;
+        }
+    }
+
+    public sealed class SiteCollection : ConfigurationElementCollectionBase<Site>
+    {
+        public Site this[string name]
+        {
+            get { return this.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase)); }
+        }
+    }
+
+    public sealed class Site
+    {
+        public Site()
+        {
+            this.Bindings = new BindingCollection();
+            this.Applications = new ApplicationCollection();
+            this.State = ObjectState.Stopped;
+        }
+
+        public string Name { get; set; }
+
+        public ObjectState State { get; private set; }
+
+        public BindingCollection Bindings { get; private set; }
+
+        public ApplicationCollection Applications { get; private set; }
+
+        public SiteLogFile LogFile { get; set; }
+
+        public ObjectState Start()
+        {
+            return this.State = ObjectState.Started;
+        }
+
+        public ObjectState Stop()
+        {
+            return this.State = ObjectState.Stopped;
+        }
+    }
+
+    public sealed class SiteLogFile
+    {
+        public string Directory { get; set; }
+    }
+
+    public sealed class BindingCollection : ConfigurationElementCollectionBase<Binding>
+    {
+        public Binding Add(string bindingInformation, byte[] certificateHash, string certificateStoreName)
+        {
+            return this.AddItem(new Binding
+            {
+                BindingInformation = bindingInformation,
+                Protocol = "https",
+                CertificateHash = certificateHash,
+                CertificateStoreName = certificateStoreName
+            });
+        }
+    }
+
+    public sealed class Binding
+    {
+        public string BindingInformation { get; set; }
+
+        public string Protocol { get; set; }
+
+        public byte[] CertificateHash { get; set; }
+
+        public string CertificateStoreName { get; set; }
+
+        /// <summary>Parsed from "address:port:host"; "*" is any address. Null when it does not parse.</summary>
+        public IPEndPoint EndPoint
+        {
+            get
+            {
+                var parts = (this.BindingInformation ?? string.Empty).Split(':');
+                int port;
+                IPAddress address;
+                if (parts.Length < 2 || !int.TryParse(parts[parts.Length - 2], out port))
+                {
+                    return null;
+                }
+
+                var host = string.Join(":", parts, 0, parts.Length - 2);
+                if (host == "*" || host.Length == 0)
+                {
+                    address = IPAddress.Any;
+                }
+                else if (!IPAddress.TryParse(host.Trim('[', ']'), out address))
+                {
+                    return null;
+                }
+
+                return new IPEndPoint(address, port);
+            }
+        }
+    }
+
+    public sealed class ApplicationCollection : ConfigurationElementCollectionBase<Application>
+    {
+        public Application this[string path]
+        {
+            get { return this.FirstOrDefault(a => string.Equals(a.Path, path, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        public Application Add(string path, string physicalPath)
+        {
+            var application = new Application { Path = path };
+            application.VirtualDirectories.Add("/", physicalPath);
+            return this.AddItem(application);
+        }
+    }
+
+    public sealed class Application
+    {
+        public Application()
+        {
+            this.VirtualDirectories = new VirtualDirectoryCollection();
+        }
+
+        public string Path { get; set; }
+
+        public string ApplicationPoolName { get; set; }
+
+        public VirtualDirectoryCollection VirtualDirectories { get; private set; }
+    }
+
+    public sealed class VirtualDirectoryCollection : ConfigurationElementCollectionBase<VirtualDirectory>
+    {
+        public VirtualDirectory this[string path]
+        {
+            get { return this.FirstOrDefault(v => string.Equals(v.Path, path, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        public VirtualDirectory Add(string path, string physicalPath)
+        {
+            return this.AddItem(new VirtualDirectory { Path = path, PhysicalPath = physicalPath });
+        }
+    }
+
+    public sealed class VirtualDirectory
+    {
+        public string Path { get; set; }
+
+        public string PhysicalPath { get; set; }
+    }
+
+    public sealed class ApplicationPoolCollection : ConfigurationElementCollectionBase<ApplicationPool>
+    {
+        public ApplicationPool this[string name]
+        {
+            get { return this.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        public ApplicationPool Add(string name)
+        {
+            return this.AddItem(new ApplicationPool { Name = name });
+        }
+    }
+
+    public sealed class ApplicationPool
+    {
+        public ApplicationPool()
+        {
+            this.ProcessModel = new ApplicationPoolProcessModel();
+            this.WorkerProcesses = new WorkerProcessCollection();
+            this.State = ObjectState.Stopped;
+        }
+
+        public string Name { get; set; }
+
+        public ObjectState State { get; private set; }
+
+        public string ManagedRuntimeVersion { get; set; }
+
+        public ManagedPipelineMode ManagedPipelineMode { get; set; }
+
+        public bool AutoStart { get; set; }
+
+        public ApplicationPoolProcessModel ProcessModel { get; private set; }
+
+        public WorkerProcessCollection WorkerProcesses { get; private set; }
+    }
+
+    public sealed class ApplicationPoolProcessModel
+    {
+        public ProcessModelIdentityType IdentityType { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
+    }
+
+    public sealed class WorkerProcessCollection : ConfigurationElementCollectionBase<WorkerProcess>
+    {
+    }
+
+    public sealed class WorkerProcess
+    {
+        public int ProcessId { get; set; }
+    }
+
+    /// <summary>A configuration file: its sections, by path and location.</summary>
+    public sealed class Configuration
+    {
+        private readonly Dictionary<string, ConfigurationSection> sections = new Dictionary<string, ConfigurationSection>(StringComparer.OrdinalIgnoreCase);
+
+        public ConfigurationSection GetSection(string sectionPath)
+        {
+            return this.GetSection(sectionPath, string.Empty);
+        }
+
+        public ConfigurationSection GetSection(string sectionPath, string locationPath)
+        {
+            if (string.IsNullOrEmpty(sectionPath))
+            {
+                throw new ArgumentNullException("sectionPath");
+            }
+
+            ConfigurationSection section;
+            var key = locationPath + "|" + sectionPath;
+            if (!this.sections.TryGetValue(key, out section))
+            {
+                section = new ConfigurationSection(sectionPath.Substring(sectionPath.LastIndexOf('/') + 1));
+                this.sections[key] = section;
+            }
+
+            return section;
+        }
+    }
+
+    public sealed class ConfigurationElementSchema
+    {
+        public string Name { get; set; }
+    }
+
+    public sealed class ConfigurationAttribute
+    {
+        public string Name { get; set; }
+
+        public object Value { get; set; }
+    }
+
+    /// <summary>An element holds the attributes, child elements and collections that were set on it.</summary>
+    public class ConfigurationElement
+    {
+        private readonly Dictionary<string, ConfigurationAttribute> attributes = new Dictionary<string, ConfigurationAttribute>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, ConfigurationElement> children = new Dictionary<string, ConfigurationElement>(StringComparer.OrdinalIgnoreCase);
+
+        public ConfigurationElement(string elementName)
+        {
+            this.Schema = new ConfigurationElementSchema { Name = elementName };
+        }
+
+        public ConfigurationElementSchema Schema { get; private set; }
+
+        public object this[string attributeName]
+        {
+            get { return this.GetAttributeValue(attributeName); }
+            set { this.SetAttributeValue(attributeName, value); }
+        }
+
+        public ConfigurationAttribute GetAttribute(string attributeName)
+        {
+            ConfigurationAttribute attribute;
+            if (!this.attributes.TryGetValue(attributeName, out attribute))
+            {
+                attribute = new ConfigurationAttribute { Name = attributeName };
+                this.attributes[attributeName] = attribute;
+            }
+
+            return attribute;
+        }
+
+        public object GetAttributeValue(string attributeName)
+        {
+            ConfigurationAttribute attribute;
+            return this.attributes.TryGetValue(attributeName, out attribute) ? attribute.Value : null;
+        }
+
+        public void SetAttributeValue(string attributeName, object value)
+        {
+            this.GetAttribute(attributeName).Value = value;
+        }
+
+        public ConfigurationElement GetChildElement(string elementName)
+        {
+            return this.GetChild(elementName, () => new ConfigurationElement(elementName));
+        }
+
+        public ConfigurationElementCollection GetCollection(string collectionName)
+        {
+            return (ConfigurationElementCollection)this.GetChild(collectionName, () => new ConfigurationElementCollection(collectionName));
+        }
+
+        private ConfigurationElement GetChild(string name, Func<ConfigurationElement> create)
+        {
+            ConfigurationElement child;
+            if (!this.children.TryGetValue(name, out child))
+            {
+                child = create();
+                this.children[name] = child;
+            }
+
+            return child;
+        }
+    }
+
+    public sealed class ConfigurationSection : ConfigurationElement
+    {
+        public ConfigurationSection(string sectionName) : base(sectionName)
+        {
+            this.OverrideModeEffective = OverrideMode.Inherit;
+        }
+
+        public OverrideMode OverrideModeEffective { get; private set; }
+    }
+
+    public sealed class ConfigurationElementCollection : ConfigurationElement, IEnumerable<ConfigurationElement>
+    {
+        private readonly List<ConfigurationElement> elements = new List<ConfigurationElement>();
+
+        public ConfigurationElementCollection(string collectionName) : base(collectionName)
+        {
+        }
+
+        public ConfigurationElement CreateElement(string elementTagName)
+        {
+            return new ConfigurationElement(elementTagName);
+        }
+
+        public ConfigurationElement Add(ConfigurationElement element)
+        {
+            this.elements.Add(element);
+            return element;
+        }
+
+        public IEnumerator<ConfigurationElement> GetEnumerator()
+        {
+            return this.elements.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using EvteTo.RaldaVik.ComponentHelper;
+using Xunit;
+
+public class ComponentTests
+{
+    private class Measured : ComponentInfo
+    {
+        public Measured(ComponentInfo component)
+            : base(component)
+        {
+        }
+    }
+
+    [Fact]
+    public void ThirdPartyComponentsAreToldApart()
+    {
+        Assert.True(ComponentTypes.LogInsight.IsThirdPartyComponent());
+        Assert.True(ComponentTypes.LogInsightUpdater.IsThirdPartyComponent());
+        Assert.False(ComponentTypes.ManagerService.IsThirdPartyComponent());
+        Assert.False((ComponentTypes.LogInsight | ComponentTypes.WAPI).IsThirdPartyComponent());
+
+        var agent = new LogInsightComponent();
+        Assert.True(agent.IsThirdPartyComponent());
+        Assert.Equal("LogInsightAgentService", agent.ServiceName);
+        Assert.False(new ComponentInfo("WAPI", ComponentTypes.WAPI, null, null, null).IsThirdPartyComponent());
+    }
+
+    [Fact]
+    public void ConditionChangesAndTravelsWithCopies()
+    {
+        var component = new ComponentInfo("ManagerService", ComponentTypes.ManagerService, new Version(7, 0), @"C:\vcac", @"SOFTWARE\x");
+        Assert.Equal(ComponentCondition.Normal, component.Condition);
+
+        Assert.True(component.ChangeCondition(ComponentCondition.Installing));
+        var copy = new Measured(component);
+
+        Assert.Equal(ComponentCondition.Installing, copy.Condition);
+        Assert.Equal("ManagerService", copy.Name);
+        Assert.Equal(ComponentTypes.MgmtService, copy.ComponentType);
+        Assert.Equal(@"SOFTWARE\x", copy.RegistryKey);
+    }
+
+    [Fact]
+    public void RootInstallPathIsTwoLevelsAboveTheBinary()
+    {
+        var sep = Path.DirectorySeparatorChar;
+        var binary = string.Join(sep.ToString(), "C:", "Apps", "Agents", "Hv", "agent.exe");
+
+        Assert.Equal(string.Join(sep.ToString(), "C:", "Apps", "Agents"), Utility.GetRootInstallPath(binary));
+        Assert.Equal("Hv" + sep + "agent.exe", Utility.GetRootInstallPath("Hv" + sep + "agent.exe"));
+    }
+
+    [Fact]
+    public void ProductInstancesResolveToTheirInstallerProductCodes()
+    {
+        Assert.Equal("BFEF7961-D090-401E-B123-10D426AAD99E", Utility.GetProductInstance("DemInstanceId01"));
+        Assert.Equal("64945B12-84BB-40BB-9864-20C45A4F73D0", Utility.GetProductInstance("VrmAgentInstanceId25"));
+        Assert.Null(Utility.GetProductInstance("VrmAgentInstanceId26"));
+    }
+}
