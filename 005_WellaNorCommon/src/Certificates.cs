@@ -414,7 +414,7 @@ namespace WellaNor.Common
         /// <param name="input">The string to sign.</param>
         /// <returns>A byte array of the signature.</returns>
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "The buffer is disposed with the writer.")]
-        public static byte[] SignString(X509Certificate2 cert, string input)
+        public static byte[] SignString(this X509Certificate2 cert, string input)
         {
             var signer = SignerUtilities.GetSigner("SHA512withRSA");
             AsymmetricCipherKeyPair pair = DotNetUtilities.GetKeyPair(cert.PrivateKey);

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using WellaNor.Common.Tracking;
+using EvteTo.Cafe.ComponentRegistryTypes;
 
 namespace EvteTo.Cafe
 {

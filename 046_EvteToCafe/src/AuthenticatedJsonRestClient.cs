@@ -120,8 +120,8 @@ namespace EvteTo.Cafe
         /// Initializes the derived client using the Endpoint, SecurityContext and TrustedCertificatePredicate
         /// provided in the constructor
         /// </summary>
-        /// <param name="endpoint">The destination endpoint for the client</param>
-        public virtual void Initialize(Endpoint endpoint)
+        /// <param name="endpoint">The destination endpoint for the client (none for the component registry's own clients)</param>
+        public virtual void Initialize(Endpoint endpoint = null)
         {
             // Each call adds one more Accept entry to the shared default headers, so calling
             // Initialize twice leaves a duplicate.

@@ -99,7 +99,7 @@ namespace EvteTo.Cafe
         {
             AuthenticationHeaderValue authHeader = null;
             // Any authorization type other than OAuth2 takes the SAML path, and that path throws
-            // unless the type is Saml2.
+            // unless the type is SAML.
             if (token.AuthorizationType == AuthorizationType.OAuth2)
             {
                 authHeader = BuildOAuth2AuthorizationHeader(token);
@@ -414,8 +414,8 @@ namespace EvteTo.Cafe
         [SuppressMessage("Microsoft.Design", "CA1054:UriParametersShouldNotBeStrings", MessageId = "2#", Justification = "We'll leave this as a plain URI to match the signature of the HttpRequestMessage constructor")]
         private static AuthenticationHeaderValue BuildSamlAuthorizationHeader(string method, Uri requestUri, string rawUrl, byte[] bodyData, SecurityContext samlToken)
         {
-            // Types other than Saml2 and OAuth2 reach this point and are rejected here.
-            if (samlToken.AuthorizationType != AuthorizationType.Saml2)
+            // Types other than SAML and OAuth2 reach this point and are rejected here.
+            if (samlToken.AuthorizationType != AuthorizationType.SAML)
             {
                 throw new InvalidOperationException("Token type not valid for current SSO provider");
             }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Http;
 using WellaNor.Common.Tracking;
+using EvteTo.Cafe.ComponentRegistryTypes;
 
 namespace EvteTo.Cafe
 {

@@ -6,7 +6,6 @@ namespace EvteTo.Cafe
     using System.Net.Http;
     using System.Threading.Tasks;
 
-    using EvteTo.Security;
     using EvteTo.Cafe.ConsoleProxyTypes;
     /// <summary>
     /// Console Proxy Client.

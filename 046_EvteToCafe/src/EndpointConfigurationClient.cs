@@ -4,7 +4,6 @@ namespace EvteTo.Cafe
     using System.Diagnostics.CodeAnalysis;
     using System.Net.Http;
     using System.Threading.Tasks;
-    using EvteTo.Security;
 
     using EvteTo.Cafe.EndpointConfigurationTypes;
     /// <summary>

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using WellaNor.Common.Tracking;
+using DistributedTracing = WellaNor.Common.Tracking.DistributedTracing;
 using EvteTo.Cafe.EventBrokerTypes;
 
 namespace EvteTo.Cafe

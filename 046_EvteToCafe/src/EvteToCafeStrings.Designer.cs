@@ -102,7 +102,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No events to set to the subscription, {id}.
+        ///   Looks up a localized string similar to No events to set to the subscription, {0}.
         /// </summary>
         internal static string EventBrokerNoEventsReturnedForSubscription {
             get {

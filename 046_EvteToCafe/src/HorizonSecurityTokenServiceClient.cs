@@ -49,6 +49,8 @@ namespace EvteTo.Cafe
 
         public ComponentRegistryTypes.Endpoint Endpoint { get; set; }
 
+        public UserAccess UserAccess { get; private set; }
+
         public Uri Uri 
         { 
             get 

@@ -9,6 +9,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using EvteTo.Cafe.ErrorTypes;
 using EvteTo.Cafe.GenericRestClient;
 using WellaNor.Common.Client;
 using WellaNor.Common.Tracking;

@@ -1,6 +1,5 @@
 using WellaNor.Common;
 using WellaNor.Common.Client;
-using WellaNor.Common.Extensions;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net;

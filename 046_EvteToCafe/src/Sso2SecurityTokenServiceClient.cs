@@ -411,7 +411,7 @@ namespace EvteTo.Cafe
                         var isDelegatable = IsDelegatable(responseXml);
                         var expiration = GetExpiration(responseXml);
 
-                        return new SecurityContext(tenant, assertionNode.OuterXml, certificate, isDelegatable: isDelegatable, anonymous: false, expiration: expiration);
+                        return new SecurityContext(tenant, assertionNode.OuterXml, certificate, delegable: isDelegatable, renewable: false, expiration: expiration);
                     }
                 }
 
@@ -462,7 +462,7 @@ namespace EvteTo.Cafe
                         var isDelegatable = IsDelegatable(responseXml);
                         var expiration = GetExpiration(responseXml);
 
-                        return new SecurityContext(tenant, assertionNode.OuterXml, certificate, isDelegatable: isDelegatable, anonymous: false, expiration: expiration);
+                        return new SecurityContext(tenant, assertionNode.OuterXml, certificate, delegable: isDelegatable, renewable: false, expiration: expiration);
                     }
                 }
 
@@ -512,7 +512,7 @@ namespace EvteTo.Cafe
                         var isDelegatable = IsDelegatable(responseXml);
                         var expiration = GetExpiration(responseXml);
 
-                        return new SecurityContext(tenant, assertionNode.OuterXml, certificate, isDelegatable: isDelegatable, anonymous: false, expiration: expiration);
+                        return new SecurityContext(tenant, assertionNode.OuterXml, certificate, delegable: isDelegatable, renewable: false, expiration: expiration);
                     }
                 }
 

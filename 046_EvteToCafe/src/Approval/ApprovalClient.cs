@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
+using EvteTo.Cafe.ComponentRegistryTypes;
 
 namespace EvteTo.Cafe.Approval
 {

@@ -44,5 +44,23 @@ namespace EvteTo.Cafe.ManagementEndpointTypes
         /// </summary>
         [Description("FAILED")]
         Failed,
+
+        /// <summary>
+        /// The command waits for the node's agent to take it: the same state as Queued.
+        /// </summary>
+        [Description("QUEUED")]
+        PendingAgent = Queued,
+
+        /// <summary>
+        /// The agent is running the command: the same state as Processing.
+        /// </summary>
+        [Description("PROCESSING")]
+        Running = Processing,
+
+        /// <summary>
+        /// The agent finished the command successfully: the same state as Completed.
+        /// </summary>
+        [Description("COMPLETED")]
+        Finished = Completed,
     }
 }

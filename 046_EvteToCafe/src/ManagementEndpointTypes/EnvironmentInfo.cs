@@ -162,7 +162,8 @@ namespace EvteTo.Cafe.ManagementEndpointTypes
         public DriveInfo(string name)
         {
             this.Name = name;
-            if (Path.GetPathRoot(Environment.SystemDirectory).Equals(name, StringComparison.OrdinalIgnoreCase))
+            // Mono gives no system directory (an empty string, which GetPathRoot rejects): no drive is the system drive there.
+            if (!string.IsNullOrEmpty(Environment.SystemDirectory) && Path.GetPathRoot(Environment.SystemDirectory).Equals(name, StringComparison.OrdinalIgnoreCase))
             {
                 this.SystemDrive = true;
             }

@@ -22,5 +22,11 @@ namespace EvteTo.Cafe.ManagementEndpointTypes
         [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Iaa")]
         [Description("RALDAVIK")]
         RaldaVik,
+
+        /// <summary>
+        /// A node that hosts a management endpoint for the agents (reached on port 5480).
+        /// </summary>
+        [Description("MANAGEMENT_AGENT")]
+        ManagementAgent,
     }
 }

@@ -35,7 +35,7 @@ namespace EvteTo.Cafe.Stomp.WebSocket
             ws.EnableAutoSendPing = true;
             
             // Untrusted server certificates are rejected during the TLS handshake.
-            ws.AllowUnstrustedCertificate = false;
+            ws.Security.AllowUnstrustedCertificate = false;
         }
 
         public static WebSocketWrapper Create(Uri uri, AuthenticationHeaderValue header)
