@@ -6,7 +6,6 @@ using System;
 using System.Data.Services.Client;
 using System.Diagnostics.CodeAnalysis;
 using WellaNor.Common.Tracking;
-using Microsoft.Data.OData;
 using EvteTo.Cafe;
 
 namespace WellaNor.Repository
@@ -16,7 +15,7 @@ namespace WellaNor.Repository
     /// messages timestamp, the solution users certificate and a signature of that data.
     ///
     /// To use it require that the solution use "initialize" as opposed to any other method to get a HttpClientContext object. The bearer token is
-    /// added to the HttpContenxt as a SendingRequest2 handler. 
+    /// added to the data service context as a SendingRequest handler. 
     /// </summary>
     [SuppressMessage("Microsoft.Design", "CA1053:StaticHolderTypesShouldNotHaveConstructors")]
     public sealed class SignRepositoryRequestMessageHandler
@@ -40,9 +39,9 @@ namespace WellaNor.Repository
         /// Make sure that repository initializer have been created before calling this method
         /// </summary>
         /// <param name="sender">HttpRequestMessage Sender</param>
-        /// <param name="e">Event data for the SendingRequest2 event.</param>
+        /// <param name="e">Event data for the SendingRequest event.</param>
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
-        public static void OnSendingRequest2AddSSOAuthenticationHeader(object sender, SendingRequest2EventArgs e)
+        public static void OnSendingRequest2AddSSOAuthenticationHeader(object sender, SendingRequestEventArgs e)
         {
             lock (threadLock)
             {
@@ -50,7 +49,7 @@ namespace WellaNor.Repository
                 {
                     // Relative URLs, a null message or a null method leave the request unsigned
                     // and raise no error.
-                    if (e.RequestMessage != null && e.RequestMessage.Url.IsAbsoluteUri && e.RequestMessage.Method != null)
+                    if (e.Request != null && e.Request.RequestUri.IsAbsoluteUri && e.Request.Method != null)
                     {
                         if (ComponentRegistryClientFactory == null)
                             throw new InvalidOperationException("SSO Security Context is not initialized appropriately");
@@ -58,13 +57,13 @@ namespace WellaNor.Repository
                         // Blocks on the asynchronous solution context; the lock is held throughout
                         // the wait.
                         SecurityContext context = ComponentRegistryClientFactory.GetSolutionContext().Result;
-                        var authHeader = AuthorizationHeaderFactory.BuildAuthorizationHeader (  e.RequestMessage.Method, e.RequestMessage.Url,
-                                                                                        e.RequestMessage.Url.AbsoluteUri, null, context);
+                        var authHeader = AuthorizationHeaderFactory.BuildAuthorizationHeader (  e.Request.Method, e.Request.RequestUri,
+                                                                                        e.Request.RequestUri.AbsoluteUri, null, context);
                         if (authHeader != null)
                         {
                             // The header is sent as scheme, then a space, then the parameter; a
                             // null builder result leaves the request unsigned.
-                            e.RequestMessage.SetHeader("Authorization", authHeader.Scheme + " " + authHeader.Parameter);
+                            e.RequestHeaders["Authorization"] = authHeader.Scheme + " " + authHeader.Parameter;
                         }
                     }
                 }

@@ -9,6 +9,8 @@ using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using System.Threading;
 using System.Windows.Media;
+using WellaNor.Repository.Activities.Internal;
+using WellaNor.Repository.Activities.PowerShell;
 using Drawing = System.Drawing;
 
 
