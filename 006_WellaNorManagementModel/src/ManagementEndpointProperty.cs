@@ -9,7 +9,7 @@ namespace WellaNor.ManagementModel
     [DataServiceKey("ManagementEndpointPropertyID")]
     [Serializable]
     [DataContractAttribute(IsReference = true)]
-    public partial class ManagementEndpointProperty : INotifyPropertyChanged
+    public partial class ManagementEndpointProperty : CustomProperty, INotifyPropertyChanged
     {
         #region Primitive Properties
     
@@ -101,7 +101,7 @@ namespace WellaNor.ManagementModel
         /// event.
         /// </summary>
         [DataMemberAttribute()]
-        public global::System.Boolean IsHidden
+        public override global::System.Boolean IsHidden
         {
             get
             {
@@ -119,7 +119,7 @@ namespace WellaNor.ManagementModel
         private global::System.Boolean _IsHidden;
     
         [DataMemberAttribute()]
-        public global::System.Boolean IsRuntime
+        public override global::System.Boolean IsRuntime
         {
             get
             {
@@ -137,7 +137,7 @@ namespace WellaNor.ManagementModel
         private global::System.Boolean _IsRuntime;
     
         [DataMemberAttribute()]
-        public global::System.Boolean IsEncrypted
+        public override global::System.Boolean IsEncrypted
         {
             get
             {

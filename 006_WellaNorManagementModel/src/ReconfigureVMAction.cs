@@ -6,7 +6,7 @@ using System.Xml;
 using WellaNor.Common.Utils;
 using WellaNor.Repository;
 using WellaNor.Repository.Core;
-using WellaNor.Repository.ModelHelpers;
+using WellaNor.Repository.ApiModel;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Repository.Tracking;
 using WellaNor.Repository.TrackingModel;
@@ -924,7 +924,7 @@ namespace WellaNor.ManagementModel
                 operation.VirtualMachine.VirtualMachineID.ToString(),
                 operation.VirtualMachine.VirtualMachineName,
                 operation.VirtualMachine.ToString(),
-                operation.UniqueId,
+                operation.UniqueId.GetValueOrDefault(),
                 properties);
         }
 

@@ -61,7 +61,7 @@ namespace WellaNor.ManagementModel
                     {
                         // The group is loaded so the user log message can name the group that
                         // answered.
-                        dataContext.LoadProperty<ApprovalInstanceItem>(item, i => i.ProvisioningGroup);
+                        dataContext.LoadProperty(item, i => i.ProvisioningGroup);
 
                         // Only a final answer is written to the user log. Approved is logged as
                         // Information and Rejected as Error.
@@ -92,7 +92,7 @@ namespace WellaNor.ManagementModel
                                 groupName,
                                 comments);
 
-                            WriteToUserLog(dataContext, instance, item.ApprovalState == Constants.BpmApprovalItemState.Approved ? UserLogSeverity.Information : UserLogSeverity.Error, userLogMessage);
+                            WriteToUserLog(dataContext, instance, item.ApprovalState == Constants.BpmApprovalItemState.Approved ? UserLogSeverity.Info : UserLogSeverity.Error, userLogMessage);
                         }
                     }
                 }
@@ -269,7 +269,7 @@ namespace WellaNor.ManagementModel
                 instance.StateOperation.VirtualMachine.VirtualMachineName,
                 isApproved ? "Approved" : "Rejected");
 
-            WriteToUserLog(dataContext, instance, isApproved ? UserLogSeverity.Information : UserLogSeverity.Error, userLogMessage);
+            WriteToUserLog(dataContext, instance, isApproved ? UserLogSeverity.Info : UserLogSeverity.Error, userLogMessage);
 
             if (sendEmail)
             {

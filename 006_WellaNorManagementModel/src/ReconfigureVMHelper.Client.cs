@@ -188,7 +188,7 @@ namespace WellaNor.ManagementModel
       {
          try
          {
-            CoreEmailHelper.SendEmailUsingTemplate(userName, emailCode, args);
+            CoreEmailHelper.SendEmailUsingTemplate(userName, null, emailCode, args);
          }
          catch (FormatException ex)
          {

@@ -968,7 +968,7 @@ namespace WellaNor.ManagementModel
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [global::System.Serializable()]
-    public class VirtualMachineProperty : global::System.ComponentModel.INotifyPropertyChanged
+    public class VirtualMachineProperty : CustomProperty, global::System.ComponentModel.INotifyPropertyChanged
     {
         #region Primitive Properties
         
@@ -999,7 +999,7 @@ namespace WellaNor.ManagementModel
         /// There are no comments for Property PropertyName in the schema.
         /// </summary>
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyName
+        public override string PropertyName
         {
             get
             {
@@ -1022,7 +1022,7 @@ namespace WellaNor.ManagementModel
         /// There are no comments for Property PropertyValue in the schema.
         /// </summary>
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyValue
+        public override string PropertyValue
         {
             get
             {
@@ -1043,7 +1043,7 @@ namespace WellaNor.ManagementModel
         /// There are no comments for Property IsHidden in the schema.
         /// </summary>
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsHidden
+        public override bool IsHidden
         {
             get
             {
@@ -1064,7 +1064,7 @@ namespace WellaNor.ManagementModel
         /// There are no comments for Property IsRuntime in the schema.
         /// </summary>
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsRuntime
+        public override bool IsRuntime
         {
             get
             {
@@ -1085,7 +1085,7 @@ namespace WellaNor.ManagementModel
         /// There are no comments for Property IsEncrypted in the schema.
         /// </summary>
         [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsEncrypted
+        public override bool IsEncrypted
         {
             get
             {

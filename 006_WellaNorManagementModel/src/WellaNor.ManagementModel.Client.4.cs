@@ -7,7 +7,7 @@ namespace WellaNor.ManagementModel {
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     [System.SerializableAttribute()]
-    public class GlobalProfileProperty : System.ComponentModel.INotifyPropertyChanged {
+    public class GlobalProfileProperty : CustomProperty, System.ComponentModel.INotifyPropertyChanged {
         
         private int _Id;
         
@@ -35,7 +35,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyName {
+        public override string PropertyName {
             get {
                 return this._PropertyName;
             }
@@ -48,7 +48,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyValue {
+        public override string PropertyValue {
             get {
                 return this._PropertyValue;
             }
@@ -61,7 +61,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsHidden {
+        public override bool IsHidden {
             get {
                 return this._IsHidden;
             }
@@ -74,7 +74,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsRuntime {
+        public override bool IsRuntime {
             get {
                 return this._IsRuntime;
             }
@@ -87,7 +87,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsEncrypted {
+        public override bool IsEncrypted {
             get {
                 return this._IsEncrypted;
             }
@@ -118,7 +118,7 @@ namespace WellaNor.ManagementModel {
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     [System.SerializableAttribute()]
-    public class HostProperty : System.ComponentModel.INotifyPropertyChanged {
+    public class HostProperty : CustomProperty, System.ComponentModel.INotifyPropertyChanged {
         
         private int _Id;
         
@@ -146,7 +146,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyName {
+        public override string PropertyName {
             get {
                 return this._PropertyName;
             }
@@ -159,7 +159,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyValue {
+        public override string PropertyValue {
             get {
                 return this._PropertyValue;
             }
@@ -172,7 +172,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsHidden {
+        public override bool IsHidden {
             get {
                 return this._IsHidden;
             }
@@ -185,7 +185,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsRuntime {
+        public override bool IsRuntime {
             get {
                 return this._IsRuntime;
             }
@@ -198,7 +198,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsEncrypted {
+        public override bool IsEncrypted {
             get {
                 return this._IsEncrypted;
             }
@@ -229,7 +229,7 @@ namespace WellaNor.ManagementModel {
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     [System.SerializableAttribute()]
-    public class HostReservationProperty : System.ComponentModel.INotifyPropertyChanged {
+    public class HostReservationProperty : CustomProperty, System.ComponentModel.INotifyPropertyChanged {
         
         private int _Id;
         
@@ -257,7 +257,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyName {
+        public override string PropertyName {
             get {
                 return this._PropertyName;
             }
@@ -270,7 +270,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyValue {
+        public override string PropertyValue {
             get {
                 return this._PropertyValue;
             }
@@ -283,7 +283,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsHidden {
+        public override bool IsHidden {
             get {
                 return this._IsHidden;
             }
@@ -296,7 +296,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsRuntime {
+        public override bool IsRuntime {
             get {
                 return this._IsRuntime;
             }
@@ -309,7 +309,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsEncrypted {
+        public override bool IsEncrypted {
             get {
                 return this._IsEncrypted;
             }
@@ -340,7 +340,7 @@ namespace WellaNor.ManagementModel {
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     [System.SerializableAttribute()]
-    public class ProvisioningGroupProperty : System.ComponentModel.INotifyPropertyChanged {
+    public class ProvisioningGroupProperty : CustomProperty, System.ComponentModel.INotifyPropertyChanged {
         
         private int _Id;
         
@@ -368,7 +368,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyName {
+        public override string PropertyName {
             get {
                 return this._PropertyName;
             }
@@ -381,7 +381,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyValue {
+        public override string PropertyValue {
             get {
                 return this._PropertyValue;
             }
@@ -394,7 +394,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsHidden {
+        public override bool IsHidden {
             get {
                 return this._IsHidden;
             }
@@ -407,7 +407,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsRuntime {
+        public override bool IsRuntime {
             get {
                 return this._IsRuntime;
             }
@@ -420,7 +420,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsEncrypted {
+        public override bool IsEncrypted {
             get {
                 return this._IsEncrypted;
             }
@@ -562,7 +562,7 @@ namespace WellaNor.ManagementModel {
     [System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     [System.SerializableAttribute()]
-    public class VirtualMachineTemplateProperty : System.ComponentModel.INotifyPropertyChanged {
+    public class VirtualMachineTemplateProperty : CustomProperty, System.ComponentModel.INotifyPropertyChanged {
         
         private int _Id;
         
@@ -590,7 +590,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyName {
+        public override string PropertyName {
             get {
                 return this._PropertyName;
             }
@@ -603,7 +603,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public string PropertyValue {
+        public override string PropertyValue {
             get {
                 return this._PropertyValue;
             }
@@ -616,7 +616,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsHidden {
+        public override bool IsHidden {
             get {
                 return this._IsHidden;
             }
@@ -629,7 +629,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsRuntime {
+        public override bool IsRuntime {
             get {
                 return this._IsRuntime;
             }
@@ -642,7 +642,7 @@ namespace WellaNor.ManagementModel {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
-        public bool IsEncrypted {
+        public override bool IsEncrypted {
             get {
                 return this._IsEncrypted;
             }

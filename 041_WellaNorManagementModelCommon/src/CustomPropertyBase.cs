@@ -240,10 +240,8 @@ namespace WellaNor.ManagementModel.Common
                     // The check is case-sensitive against "True", so "true" reads as false.
                     return (TValue)(object)(propVal == TrueString);
                 case "DATETIME":
-                    // Must match the format used in SerializeValue. The separators in this pattern
-                    // follow the current culture because no provider is given, while writing uses
-                    // the invariant culture.
-                    return (TValue)(object)DateTime.ParseExact(propVal, "dd/MM/yyyy HH:mm:ss.fff", null);
+                    // Must match the format and culture used in SerializeValue.
+                    return (TValue)(object)DateTime.ParseExact(propVal, "dd/MM/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
                 default:
                     return DeserializeValue<TValue>(propVal);
             }

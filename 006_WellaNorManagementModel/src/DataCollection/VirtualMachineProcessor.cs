@@ -1,6 +1,4 @@
-using WellaNor.ManagementModel.Common.Serialization;
 using WellaNor.ManagementModel.Common.Shim;
-using WellaNor.ManagementModel.Common.Validation;
 using WellaNor.Repository.Tracking;
 using System;
 using System.Collections.Generic;
@@ -758,7 +756,7 @@ namespace WellaNor.ManagementModel.DataCollection
     /// </summary>
     private static bool DoPropertyReconcilation(VirtualMachine machine)
     {
-      return machine != null && (machine.IsComponent || machine.MachineType != VirtualMachineType.ScvmmTemplate) && machine.IsManaged;
+      return machine != null && (machine.IsComponent || machine.MachineType != (byte)VirtualMachineType.ScvmmTemplate) && machine.IsManaged;
     }
     #endregion 
   }

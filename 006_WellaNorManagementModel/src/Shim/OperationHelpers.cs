@@ -227,7 +227,7 @@ namespace WellaNor.ManagementModel.Shim
                 // A template that fails the license check is reported as a workstation or server
                 // licensing error depending on its blueprint type; the lookup assumes the template
                 // id exists in the model.
-                if(template.BlueprintTypeT == WorkflowEntityType.WindowsWorkstation)
+                if(template.BlueprintTypeT == BlueprintTypeT.GeneralWorkstation)
                 {
                     throw new ArgumentException(ManagementStrings.WorkstationNotLicensed);
                 }

@@ -1,7 +1,6 @@
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Security;
-using WellaNor.Common.Interfaces;
 using WellaNor.ManagementModel.Common.AllocationPolicyService;
 using WellaNor.Repository;
 
