@@ -5,7 +5,6 @@ namespace WellaNor.AmazonWSModel
     using System.ComponentModel;
     using System.Data.Services.Client;
     using System.Runtime.Serialization;
-    using WellaNor.ManagementModel.Client;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]

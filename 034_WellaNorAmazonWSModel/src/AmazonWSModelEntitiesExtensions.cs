@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
+using WellaNor.Common.Enums;
 using WellaNor.ManagementModel;
 using WellaNor.Repository;
 using WellaNor.Repository.Tracking;

@@ -1,4 +1,3 @@
-using WellaNor.Repository.Client;
 
 namespace WellaNor.AmazonWSModel {
     /// <summary>

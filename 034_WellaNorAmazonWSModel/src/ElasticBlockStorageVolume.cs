@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data.Services.Common;
 using System.CodeDom.Compiler;
 using System.Runtime.Serialization;
-using WellaNor.ManagementModel.UnitOfWork.Client;
 
 namespace WellaNor.AmazonWSModel
 {

@@ -4,7 +4,6 @@ using System.Data.Services.Common;
 using System.Collections.ObjectModel;
 using System.CodeDom.Compiler;
 using System.Runtime.Serialization;
-using WellaNor.ManagementModel.UnitOfWork.Client;
 
 namespace WellaNor.AmazonWSModel
 {

@@ -163,6 +163,7 @@ namespace WellaNor.Repository.StandIn
                 case "round": return Math.Round(Convert.ToDecimal(v[0], CultureInfo.InvariantCulture));
                 case "floor": return Math.Floor(Convert.ToDecimal(v[0], CultureInfo.InvariantCulture));
                 case "ceiling": return Math.Ceiling(Convert.ToDecimal(v[0], CultureInfo.InvariantCulture));
+                case "cast": return v[0];
                 default: throw new NotSupportedException("Function not supported by the stand-in: " + name);
             }
         }
