@@ -116,7 +116,7 @@ namespace WellaNor.Repository.Runtime
             }
         }
 
-        TrustedCertificatePredicate ICafeServiceClientFactoryFactory.TrustedCertificatePredicate
+        EvteTo.Cafe.TrustedCertificatePredicate ICafeServiceClientFactoryFactory.TrustedCertificatePredicate
         {
             get
             {

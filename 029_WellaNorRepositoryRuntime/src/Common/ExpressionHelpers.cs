@@ -108,7 +108,7 @@ namespace WellaNor.Repository.Runtime.Common
         /// Each scope's filters are ANDed together and the scopes are ORed, so a record passes if
         /// any one scope allows it. When no scope has filters, everything passes.
         /// </summary>
-        public static Expression<Func<TEntity, bool>> GenerateEntityFilterExpressions<TEntity>(IEnumerable<Tuple<EntityPermission, string, string, string>> permissionScopes, string userName)
+        public static Expression<Func<TEntity, bool>> GenerateEntityFilterExpressions<TEntity>(this IEnumerable<Tuple<EntityPermission, string, string, string>> permissionScopes, string userName)
             where TEntity : class
         {
             if (permissionScopes == null)
@@ -176,7 +176,7 @@ namespace WellaNor.Repository.Runtime.Common
         /// Every event filter must match (AND). With an empty filter list the body is null and
         /// Expression.Lambda throws.
         /// </summary>
-        public static Expression<Func<TEntity, bool>> GenerateCombinedEntityEventFilterExpression<TEntity>(IEnumerable<EntityEventFilter> entityFilters, DbDataRecord originalValues)
+        public static Expression<Func<TEntity, bool>> GenerateCombinedEntityEventFilterExpression<TEntity>(this IEnumerable<EntityEventFilter> entityFilters, DbDataRecord originalValues)
         {
             if (entityFilters == null)
             {

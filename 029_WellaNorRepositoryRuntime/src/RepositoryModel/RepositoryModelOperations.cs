@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
 using System.Data.Objects;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

@@ -9,9 +9,7 @@ using System.Web;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using Microsoft.CSharp.RuntimeBinder;
-using WellaNor.Common.Interfaces;
 using System.Security.Principal;
-using WellaNor.Common.Contracts;
 using System.Data.Services;
 
 namespace WellaNor.Repository.Runtime.SecurityModel

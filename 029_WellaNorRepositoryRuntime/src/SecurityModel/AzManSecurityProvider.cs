@@ -627,7 +627,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                     IAzRole roleAssignmentDefinition = scopeDefinition.OpenRole(roleAssignment.Name, Type.Missing);
                     // Members are removed one by one before the role itself is deleted. The role
                     // is submitted first, and then the scope is submitted after DeleteRole.
-                    foreach (var roleMember in roleAssignmentDefinition.Members)
+                    foreach (string roleMember in (object[])roleAssignmentDefinition.Members)
                     {
                         roleAssignmentDefinition.DeleteMember(roleMember);
                     }

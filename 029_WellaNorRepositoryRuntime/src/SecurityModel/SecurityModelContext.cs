@@ -6,7 +6,6 @@ namespace WellaNor.Repository.Runtime.SecurityModel
     using System.Data.Services;
     using System.Linq.Expressions;
     using System.Linq;
-    using WellaNor.Diagnostics;
 
     /// <summary>
     /// Provided to enable testing of my code

@@ -39,6 +39,7 @@ namespace WellaNor.Repository.Runtime.ServiceModel.Data
     using EvteTo.Cafe;
     using EvteTo.Cafe.EventBrokerTypes;
 
+    using EntityState = System.Data.EntityState;
     using IsolationLevel = System.Transactions.IsolationLevel;
 
     /// <summary>
@@ -560,7 +561,7 @@ namespace WellaNor.Repository.Runtime.ServiceModel.Data
                     // failure there arrives as TargetInvocationException and is unwrapped below.
                     dataSource = (TModel)Activator.CreateInstance(type, sqlConnection);
                     var dbContext = dataSource as DbContext;
-                    ObjectContext innerObjectContext = ((IObjectContextAdapter)dbContext).ObjectContext;
+                    var innerObjectContext = ((IObjectContextAdapter)dbContext).ObjectContext;
 
                     // A non-positive timeout, including the -1 from a missing or bad setting,
                     // keeps the default command timeout.
@@ -1123,13 +1124,13 @@ namespace WellaNor.Repository.Runtime.ServiceModel.Data
             switch (state)
             {
                 case EntityState.Added:
-                    return EventBrokerExtension.EntityOperation.INSERT;
+                    return EventBrokerExtension.EntityOperation.Create;
                 case EntityState.Modified:
-                    return EventBrokerExtension.EntityOperation.UPDATE;
+                    return EventBrokerExtension.EntityOperation.Update;
                 case EntityState.Deleted:
-                    return EventBrokerExtension.EntityOperation.DELETE;
+                    return EventBrokerExtension.EntityOperation.Delete;
                 default:
-                    return EventBrokerExtension.EntityOperation.UNKNOWN;
+                    return EventBrokerExtension.EntityOperation.None;
             }
         }
 
