@@ -631,7 +631,7 @@ namespace WellaNor.AppServiceModel
                         AppServiceStrings.AddingComponentFromExistingMachine,
                         masterMachine.VirtualMachineName,
                         newComponentMachine.VirtualMachineName);
-                LogUserLogsHelpers.WriteToUserLog(dataContext, masterMachine.Owner.UserName, masterMachine.HostReservation.ProvisioningGroup, UserLogSeverity.Information, strLog);
+                LogUserLogsHelpers.WriteToUserLog(dataContext, masterMachine.Owner.UserName, masterMachine.HostReservation.ProvisioningGroup, UserLogSeverity.Info, strLog);
 
                 AppServiceComponent newComponent = new AppServiceComponent()
                 {

@@ -90,8 +90,7 @@ namespace WellaNor.Licensing.Model.Client
         {
           switch (ex.FailureReason)
           {
-            case XmlLicenseFailureReason.FileCorrupted:
-            case XmlLicenseFailureReason.SchemaMismatch:
+            case XmlLicenseFailureReason.InvalidLicenseXml:
               throw new InvalidLicenseException(LicenseFailureReason.InvalidLicenseFile, path, ex.Message);
             case XmlLicenseFailureReason.InvalidSignature:
               throw new InvalidLicenseException(LicenseFailureReason.InvalidSignature);

@@ -91,7 +91,7 @@ namespace WellaNor.Licensing.Model.Client
                 // processors give 4 + 1 + 1 = 6.
                 foreach (Host host in managedHosts)
                 {
-                    if (host.MachineType == (int)MachineTypeT.VirtualMachine)
+                    if (host.MachineType == (int)MachineTypeT.Virtual)
                     {
                         if (host.HostProcessors != null && host.HostProcessors.Value > 0)
                         {
@@ -591,7 +591,7 @@ namespace WellaNor.Licensing.Model.Client
                     return 0;
                 }
 
-                return GetAverageMachinesCount(this.VirtualDesktopsTimeSpan.Value, MachineTypeT.VirtualMachine, BlueprintTypeT.VDI);
+                return GetAverageMachinesCount(this.VirtualDesktopsTimeSpan.Value, MachineTypeT.Virtual, BlueprintTypeT.GeneralWorkstation);
             }
         }
 
@@ -607,7 +607,7 @@ namespace WellaNor.Licensing.Model.Client
                     return 0;
                 }
 
-                return GetAverageMachinesCount(this.VirtualServersTimeSpan.Value, MachineTypeT.VirtualMachine, BlueprintTypeT.Servers);
+                return GetAverageMachinesCount(this.VirtualServersTimeSpan.Value, MachineTypeT.Virtual, BlueprintTypeT.GeneralServer);
             }
         }
 
@@ -623,7 +623,7 @@ namespace WellaNor.Licensing.Model.Client
                     return 0;
                 }
 
-                return GetAverageMachinesCount(this.PhysicalMachinesTimeSpan.Value, MachineTypeT.PhysicalMachine, null);
+                return GetAverageMachinesCount(this.PhysicalMachinesTimeSpan.Value, MachineTypeT.Physical, null);
             }
         }
 
@@ -642,7 +642,7 @@ namespace WellaNor.Licensing.Model.Client
                     return 0;
                 }
 
-                return GetAverageMachinesCount(CloudMachinesTimeSpan.Value, MachineTypeT.CloudMachine, null);
+                return GetAverageMachinesCount(CloudMachinesTimeSpan.Value, MachineTypeT.Cloud, null);
             }
         }
 
@@ -661,7 +661,7 @@ namespace WellaNor.Licensing.Model.Client
                     return 0;
                 }
 
-                return GetAverageMachinesCount(this.ServerMachinesTimeSpan.Value, null, BlueprintTypeT.Composite, BlueprintTypeT.Servers);
+                return GetAverageMachinesCount(this.ServerMachinesTimeSpan.Value, null, BlueprintTypeT.Container, BlueprintTypeT.GeneralServer);
             }
         }
 
@@ -680,7 +680,7 @@ namespace WellaNor.Licensing.Model.Client
                     return 0;
                 }
 
-                return GetAverageMachinesCount(this.WorkstationMachinesTimeSpan.Value, null, BlueprintTypeT.VDI);
+                return GetAverageMachinesCount(this.WorkstationMachinesTimeSpan.Value, null, BlueprintTypeT.GeneralWorkstation);
             }
         }
 
@@ -971,10 +971,10 @@ namespace WellaNor.Licensing.Model.Client
         /// Gets the average machines count.
         /// </summary>
         /// <param name="span">The span.</param>
-        /// <param name="machineType">Machine type variable of either (MachineTypeT.VirtualMachine, MachineTypeT.PhysicalMachine or MachineTypeT.CloudMachine. Can pass null for this variable since not all license types count machines)</param>
-        /// <param name="bluePrintType">Blue print type variable of either (BlueprintTypeT.VDI or BlueprintTypeT.Servers). Can pass null for this variable since not all license types count machines)</param>
+        /// <param name="machineType">Machine type variable of either (MachineTypeT.Virtual, MachineTypeT.Physical or MachineTypeT.Cloud. Can pass null for this variable since not all license types count machines)</param>
+        /// <param name="bluePrintType">Blue print type variable of either (BlueprintTypeT.GeneralWorkstation or BlueprintTypeT.GeneralServer). Can pass null for this variable since not all license types count machines)</param>
         /// <param name="additionalBluePrintType">Blue print type variable that is persistent in used for Server machine usage only. This is to catch the machines that are
-        /// either BlueprintTypeT.Composite or BlueprintTypeT.Servers.</param>
+        /// either BlueprintTypeT.Container or BlueprintTypeT.GeneralServer.</param>
         /// <returns>The average count.</returns>
         private static int GetAverageMachinesCount(TimeSpan span, MachineTypeT? machineType, BlueprintTypeT? bluePrintType, BlueprintTypeT? additionalBluePrintType)
         {
@@ -1193,7 +1193,7 @@ namespace WellaNor.Licensing.Model.Client
             {
                 // Cloud machines in the group's own list are skipped, but hosts taken from other
                 // groups below are added whatever their machine type.
-                if (groupHost.MachineType != (int)MachineTypeT.CloudMachine)
+                if (groupHost.MachineType != (int)MachineTypeT.Cloud)
                 {
                     hostsToCheck[groupHost.HostID] = groupHost;
                 }

@@ -48,6 +48,24 @@ namespace WellaNor.Licensing.Model.Client
         /// Sets the ExternalCloudManager flag bit.
         /// </summary>
         [StringValue("ExternalCloudManager")]
-        ExternalCloudManager = 32
+        ExternalCloudManager = 32,
+
+        /// <summary>
+        /// Sets the RealIntegration (physical machines) flag bit.
+        /// </summary>
+        [StringValue("RealIntegration")]
+        RealIntegration = 64,
+
+        /// <summary>
+        /// Sets the CloudIntegration flag bit.
+        /// </summary>
+        [StringValue("CloudIntegration")]
+        CloudIntegration = 128,
+
+        /// <summary>
+        /// Sets the DeveloperEdition flag bit.
+        /// </summary>
+        [StringValue("DeveloperEdition")]
+        DeveloperEdition = 256
     }
 }

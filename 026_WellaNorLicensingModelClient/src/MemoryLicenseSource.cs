@@ -102,7 +102,7 @@ namespace WellaNor.Licensing.Model.Client
             {
                 switch (ex.FailureReason)
                 {
-                    case XmlLicenseFailureReason.InvalidLicenseFile:
+                    case XmlLicenseFailureReason.InvalidLicenseXml:
                         {                            
                             // Reset error message to something more human readable.
                             throw new InvalidLicenseException(LicenseFailureReason.InvalidLicenseFile, string.Empty, ex.Message);
