@@ -99,6 +99,7 @@ namespace WellaNor.ManagementModel
       Physical = 1,
       Cloud = 2,
       AppService = 3,
+      MultiMachine = AppService,
       vApp = 4
    }
 

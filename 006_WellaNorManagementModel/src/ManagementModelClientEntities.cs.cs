@@ -23,6 +23,10 @@ namespace WellaNor.ManagementModel
     [DataServiceKey("VirtualMachineID")]
     public class VirtualMachine : INotifyPropertyChanged
     {
+        public System.Guid VirtualMachineTemplateID { get; set; }
+        public string BlueprintName { get; set; }
+        public string ComponentName { get; set; }
+
         // Hidden VM properties that control workflows
         public const string HiddenProperty_ReservationPolicyID = "__reservationPolicyID";
         public const string HiddenProperty_Reason = "__request_reason";

@@ -16,6 +16,8 @@ namespace WellaNor.ManagementModel
     [DataContract(IsReference=true)]
     public class StaticIPv4NetworkProfile : INotifyPropertyChanged
     {
+        public byte ProfileType { get; set; }
+
         private Guid _ID;
 
         private string _StaticIPv4NetworkProfileName;

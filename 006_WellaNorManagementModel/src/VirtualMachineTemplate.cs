@@ -6,6 +6,10 @@ namespace WellaNor.ManagementModel
     [System.CodeDom.Compiler.GeneratedCodeAttribute("WellaNor.Common.Entities.Client", "5.2.0.0")]
     public class VirtualMachineTemplate : object, System.ComponentModel.INotifyPropertyChanged
     {
+        public ProvisioningGroup ProvisioningGroup { get; set; }
+        public string TenantID { get; set; }
+        public bool IsHidden { get; set; }
+
         
         private System.Collections.ObjectModel.Collection<VirtualMachineTemplate> _VirtualMachineTemplates1 = new System.Collections.ObjectModel.Collection<VirtualMachineTemplate>();
 
@@ -967,7 +971,7 @@ namespace WellaNor.ManagementModel
 
         public const string KvmIsoPropertyName = "__kvm_iso";
 
-        internal MachineTypeT MachineTypeT
+        public MachineTypeT MachineTypeT
         {
             get
             {

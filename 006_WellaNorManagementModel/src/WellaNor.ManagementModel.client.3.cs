@@ -591,6 +591,8 @@ namespace WellaNor.ManagementModel {
     [global::System.Data.Services.Common.DataServiceKeyAttribute("GroupID")]
     [global::System.Runtime.Serialization.DataContractAttribute(IsReference=true)]
     public class ProvisioningGroup : global::System.ComponentModel.INotifyPropertyChanged {
+        public string TenantID { get; set; }
+
         /// <summary>
         /// These identifiers are shared by every instance. They are static readonly rather than
         /// const, so assemblies that use them read the value at run time instead of copying it in

@@ -303,12 +303,12 @@ namespace WellaNor.Tools.Common
             {
                 // Code First will include Metadata as an embedded resource
                 // Use EF connection
-                connectionString = ConnectionFactory.GetEntityFrameworkConnectionString(entityContainer.Name, server, catalog, userName, password);
+                connectionString = ConnectionFactory.GetEntityFrameworkConnectionString(entityContainer.Name, ConnectionFactory.GetAdoConnectionString(server, catalog, false, userName, password));
             }
             else
             {
                 // Use SqlClient connection
-                connectionString = ConnectionFactory.GetAdoConnectionString(server, catalog, userName, password);
+                connectionString = ConnectionFactory.GetAdoConnectionString(server, catalog, false, userName, password);
             }
 
             var model = ModelHelpers.AddRepositoryModel(

@@ -17,5 +17,6 @@ namespace EvteTo.Cafe
         /// Specifies that any cached data or values should be discarded.
         /// </summary>
         BypassCache = 1,
+        SkipXsdLoading = 2,
     }
 }

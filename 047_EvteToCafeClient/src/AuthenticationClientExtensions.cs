@@ -6,9 +6,7 @@ namespace EvteTo.Cafe.Client
     using System.Linq;
     using System.Threading.Tasks;
 
-    using WellaNor.CodeExecution;
-    using WellaNor.Common.Interface;
-    using WellaNor.Repository.CafeClientAbstractFactory;
+    using static WellaNor.Repository.CafeClientAbstractFactory;
     using WellaNor.Repository.Runtime;
     using WellaNor.ManagementModel;
 

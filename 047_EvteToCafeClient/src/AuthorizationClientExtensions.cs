@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using EvteTo.Cafe.Authorization;
 using WellaNor.Repository.Core;
 using WellaNor.Repository;
-using WellaNor.Repository.CafeClientAbstractFactory;
+using static WellaNor.Repository.CafeClientAbstractFactory;
 
 namespace EvteTo.Cafe.Client
 {

@@ -120,7 +120,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} virtual machines in the {2} blueprints are upgraded successfully..
+        ///   Looks up a localized string similar to {0} virtual machines are upgraded successfully..
         /// </summary>
         internal static string RaldavikMachinesFixed {
             get {
@@ -144,8 +144,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} of {1} source groups transformed to security groups.
-        ///        Groups Created: {2}.
+        ///   Looks up a localized string similar to Tenant {0}: groups created from source subtenants: {1}.
         /// </summary>
         internal static string MsgGroupsCreated {
             get {
@@ -154,8 +153,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} source subtenants have been newly created in cafe platform..
-        ///        Subtenants Created: {2}.
+        ///   Looks up a localized string similar to Tenant {0}: subtenants newly created in cafe platform: {1}.
         /// </summary>
         internal static string MsgSubtenantsCreated {
             get {
@@ -164,8 +162,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} source subtenants have been updated in cafe platform..
-        ///        Subtenants Updated: {2}.
+        ///   Looks up a localized string similar to Tenant {0}: subtenants updated in cafe platform: {1}.
         /// </summary>
         internal static string MsgSubtenantsUpdated {
             get {
@@ -228,7 +225,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} reservation policies have been synced to CAFE..
+        ///   Looks up a localized string similar to Reservation policy sync failed: {0}.
         /// </summary>
         internal static string ReservationPolicySyncFailed {
             get {
@@ -246,7 +243,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} reservations have been synced to Cafe..
+        ///   Looks up a localized string similar to Reservation sync failed: {0}.
         /// </summary>
         internal static string ReservationSyncFailed {
             get {
@@ -264,7 +261,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} reservations are still out of sync after upgrade..
+        ///   Looks up a localized string similar to Reservations are still out of sync after upgrade..
         /// </summary>
         internal static string ReservationSyncValidationFailed {
             get {
@@ -345,7 +342,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Virtual machine {0} in blueprint {1} has an non-exixting virtual machine name {2} as reference..
+        ///   Looks up a localized string similar to Virtual machine {0} is not found..
         /// </summary>
         internal static string UpdateRaldaVikMachineRecord_MachineNotFound {
             get {
@@ -426,7 +423,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} blueprints are out of commission after upgrade..
+        ///   Looks up a localized string similar to Blueprint {0} is out of commission after upgrade..
         /// </summary>
         internal static string UpgradeBlueprintValidationFailed {
             get {
@@ -471,7 +468,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The Machine {0} is no longer available in Cafe.  The machine cannot be deleted, because it is referenced by a Network {1} and {2} machines..
+        ///   Looks up a localized string similar to Blueprint {0} ({1}) has private networks; they will have to be converted manually..
         /// </summary>
         internal static string UpgradeMachineBlueprintsPrivateNetworksWarning {
             get {
@@ -489,7 +486,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} out of {1} property definitions have been updated in cafe platform..
+        ///   Looks up a localized string similar to Property definition {0} has not been updated in cafe platform..
         /// </summary>
         internal static string UpgradePropertyDefinitionFailed {
             get {

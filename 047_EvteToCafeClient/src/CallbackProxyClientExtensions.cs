@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using EvteTo.Cafe.CallbackProxyTypes;
 using EvteTo.Cafe.ServiceCatalogTypes;
 using WellaNor.Repository;
-using WellaNor.Repository.CafeClientAbstractFactory;
+using static WellaNor.Repository.CafeClientAbstractFactory;
 using WellaNor.Repository.Core;
 
 namespace EvteTo.Cafe.Client
@@ -19,7 +19,7 @@ namespace EvteTo.Cafe.Client
             var providerId = GetProviderId();
 
             // The two trailing nulls leave the remaining completion arguments empty.
-            await proxyClient.CompleteRequest(providerId, requestId.ToString(), callbackServiceId, RequestCompletionState.FAILED, message, null, null);
+            await proxyClient.CompleteRequest(providerId, requestId.ToString(), callbackServiceId, RequestCompletionState.Failed, message, null, null);
         }
 
         public static CafeMachineBlueprintData CafeBlueprintRequest(this CallbackProxyClient proxyClient, Guid machineId)

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using WellaNor.ManagementModel;
 using WellaNor.Repository;
-using WellaNor.Repository.CafeClientAbstractFactory;
+using static WellaNor.Repository.CafeClientAbstractFactory;
 using EvteTo.Cafe.EndpointConfigurationTypes;
 
 namespace EvteTo.Cafe.Client

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using WellaNor.ManagementModel;
 using WellaNor.Repository;
-using WellaNor.Repository.CafeClientAbstractFactory;
+using static WellaNor.Repository.CafeClientAbstractFactory;
 using EvteTo.Cafe.EndpointConfigurationTypes;
 
 namespace EvteTo.Cafe.Client

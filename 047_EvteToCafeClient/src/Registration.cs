@@ -7,7 +7,6 @@ using WellaNor.Common.Utils;
 using WellaNor.Repository;
 using WellaNor.Repository.Core;
 using System.IO;
-using WellaNor.Repository.Instrumentation;
 using System.Net.Http;
 using System.Net.Security;
 using System.Reflection;
@@ -54,7 +53,7 @@ namespace EvteTo.Cafe.Client
          X509Certificate2 secret = RegisterSolutionUserBase.GenerateSecret(username);
          SecurityContext securityContext = stsClient.RequestBearerToken(regData.TenantId, adminUserName, adminPassword);
 
-         var callback = new TrustedCertificatePredicate(serverCert => serverCert.CertificateMatchesHashList(clientFactory.TrustedRemoteCertificateHashes));
+         var callback = new TrustedCertificatePredicate(serverCert => Certificates.CertificateMatchesHashList(serverCert, clientFactory.TrustedRemoteCertificateHashes));
          var userData = registration.FormatPassedUserSecret(secret);
 
          System.Guid id;
@@ -137,7 +136,7 @@ namespace EvteTo.Cafe.Client
       {
          using (var client = CafeClientAbstractFactory.ClientFactory.CreateAsync<AuthenticationClient>().Result)
          {
-            var commonName = ((X509Certificate)client.SecurityToken.Certificate).GetCertificateCommonName();
+            var commonName = Certificates.GetCertificateCommonName((X509Certificate)client.SecurityToken.Certificate);
             var newCert = Certificates.CreateSelfSignedCertificate(commonName, duration);
 
             RegisterSolutionUserBase registration;
@@ -413,7 +412,7 @@ namespace EvteTo.Cafe.Client
       public static void RegisterNode(string managementEndpointAddress, string userName, string password, string nodeId, string hostName, ICollection<byte[]> approvedThumbprints)
       {
          var endpointUri = ConstructManagementEndpointUri(managementEndpointAddress);
-         var callback = new TrustedCertificatePredicate(serverCert => serverCert.CertificateMatchesHashList(approvedThumbprints));
+         var callback = new TrustedCertificatePredicate(serverCert => Certificates.CertificateMatchesHashList(serverCert, approvedThumbprints));
          using (var client = new ManagementEndpointClient(endpointUri, userName, password, callback))
          {
             RegisterNode(client, nodeId, hostName, true);
@@ -558,7 +557,7 @@ namespace EvteTo.Cafe.Client
          var nodeInfo = new NodeInfo();
          nodeInfo.Id = nodeId;
          nodeInfo.HostName = hostName;
-         nodeInfo.NodeType = NodeType.VraManagementAgent;
+         nodeInfo.NodeType = NodeType.ManagementAgent;
          nodeInfo.CertificatePublicKey = Convert.ToBase64String(certificate.Export(X509ContentType.Cert));
 
          if (userNameAuth)

@@ -10,6 +10,7 @@ namespace EvteTo.Cafe.Client {
     using WellaNor.Repository.Core;
     using WellaNor.Repository.Tracking;
     using EvteTo.Cafe.ServiceCatalogTypes;
+    using EvteTo.Cafe.ClientExtensions;
 
     /// <summary>
     /// Extensions for CatalogClient

@@ -14,14 +14,10 @@ namespace EvteTo.Cafe.Client
     using EvteTo.Cafe.AuthenticationTypes;
     using EvteTo.Cafe.EventBrokerTypes;
 
-    using WellaNor.AmazonWSModel.Client;
     using WellaNor.ManagementModel;
-    using WellaNor.ManagementModel.Client;
-    using WellaNor.OpenstackModel.Client;
     using WellaNor.Repository;
     using WellaNor.Repository.Tracking;
     using WellaNor.VCNSModel;
-    using WellaNor.VCNSModel.Client;
 
     /// <summary>
     /// The synchronization operations between the legacy Raldavik database and the CAFE product database.
@@ -466,7 +462,7 @@ namespace EvteTo.Cafe.Client
         /// <param name="group">The provisioning group for which to build the extension data.</param>
         /// <returns>A Literal map with the extension data collected from the group.</returns>
         [SuppressMessage("Microsoft.Globalization", "CA1308:NormalizeStringsToUppercase", Justification = "CAFE json parser requires the boolean values to be lowercase.")]
-        public static LiteralMap BuildExtensionDataFromGroup(ProvisioningGroup group)
+        public static LiteralMap BuildExtensionDataFromGroup(this ProvisioningGroup group)
         {
             // The machine prefix is sent as the prefix's Guid text, not its name, and is null when
             // the group has none. ExtractPrefix reads it back by parsing that Guid.
@@ -752,7 +748,7 @@ namespace EvteTo.Cafe.Client
                     var provisioningGroupProperty = ExtractProvisioningGroupProperty(entry);
 
                     context.AddToProvisioningGroupProperties(provisioningGroupProperty);
-                    context.AttachIfNeeded(Entities.ProvisioningGroupProperties, provisioningGroupProperty);
+                    context.AttachIfNeeded(ManagementModelEntities.ProvisioningGroupPropertiesEntitySetName, provisioningGroupProperty);
                     provisioningGroupProperty.ProvisioningGroup = provisioningGroup;
                     // Both the navigation property and the context link are set. The link is what
                     // gets written by SaveChanges.
@@ -857,7 +853,7 @@ namespace EvteTo.Cafe.Client
 
                     if (extractedPrefix != null)
                     {
-                        context.AttachIfNeeded(Entities.HostNamePrefixes, extractedPrefix);
+                        context.AttachIfNeeded(ManagementModelEntities.HostNamePrefixesEntitySetName, extractedPrefix);
                         // This sets a link on the group as a side effect, even when the caller
                         // only wanted to read the prefix.
                         context.SetLink(provisioningGroup, group => group.HostNamePrefix, extractedPrefix);

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using EvteTo.Cafe.Authorization.ServiceCatalog;
 using EvteTo.Cafe.BlueprintDocumentTypes;
 using EvteTo.Cafe.Client.Util;
 using WellaNor.Common.Entity;
