@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using System.Runtime.Serialization;
-using WellaNor.Repository;
+using WellaNor.Common.Utils;
 
 namespace WellaNor.VMPS.Model
 {
@@ -68,7 +68,7 @@ namespace WellaNor.VMPS.Model
 			}
 
 			// The stored password passes through Unscramble before NetworkCredential receives it.
-			String maybeUnscrambledPwd = ScramblerHelpersClient.Unscramble(this.Credential.Password);
+			String maybeUnscrambledPwd = ScramblerHelpers.Unscramble(this.Credential.Password);
 			NetworkCredential retVal = new NetworkCredential(this.Credential.UserName, maybeUnscrambledPwd);
 
 			// Domain is set only when it is non-empty, leaving the NetworkCredential default

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using WellaNor.Repository; 
 using WellaNor.Common;
 using System.Collections.Generic;
 

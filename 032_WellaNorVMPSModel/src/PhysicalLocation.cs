@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using WellaNor.Repository;
 using System.Collections.Generic;
 
 namespace WellaNor.VMPS.Model {

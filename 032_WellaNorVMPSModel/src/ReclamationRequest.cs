@@ -12,7 +12,7 @@ namespace WellaNor.VMPS.Model
         public ReclamationRequest()
         {
             // Every request built through this constructor starts as a reclaim request.
-            this.Type = RequestType.Reclaim;
+            this.Type = RequestType.Reclamation;
         }
 
         /// <summary>

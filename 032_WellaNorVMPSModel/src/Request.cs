@@ -216,7 +216,7 @@ namespace WellaNor.VMPS.Model
         /// </summary>
         public LeaseExtension()
         {
-            Type = RequestType.LeaseExtension;
+            Type = RequestType.ExtendLease;
         }
     }
 

@@ -10,6 +10,8 @@ namespace WellaNor.Common.Enums
         [EnumMember]
         NoAudit = 99,
         [EnumMember]
+        SPECIFIC = 200,
+        [EnumMember]
         Created = 0,
         [EnumMember]
         Resubmitted = 1,
