@@ -924,7 +924,7 @@ namespace WellaNor.ManagementModel
                 operation.VirtualMachine.VirtualMachineID.ToString(),
                 operation.VirtualMachine.VirtualMachineName,
                 operation.VirtualMachine.ToString(),
-                operation.UniqueId.GetValueOrDefault(),
+                operation.UniqueId,
                 properties);
         }
 

@@ -971,7 +971,7 @@ namespace WellaNor.ManagementModel
 
         public const string KvmIsoPropertyName = "__kvm_iso";
 
-        public MachineTypeT MachineTypeT
+        internal MachineTypeT MachineTypeT
         {
             get
             {

@@ -18,6 +18,11 @@ namespace WellaNor.Repository
             // A client entity class carries only the members its callers use, so properties the
             // service sends beyond those are skipped rather than failing the read.
             this.IgnoreMissingProperties = true;
+
+            // Invokes (DataServiceContextExtensions.ExecuteInvoke) take the context's timeout, in
+            // seconds, as their request timeout, so it starts at the HTTP default of 100 seconds
+            // rather than 0, which would time out at once.
+            this.Timeout = 100;
         }
 
         /// <summary>
@@ -55,22 +60,22 @@ namespace WellaNor.Repository
             return property == null ? null : ((RepositoryServiceQuery)property.GetValue(this, null)).EntitySetName;
         }
 
-        public void SetLink<TSource, TTarget>(TSource source, Expression<Func<TSource, TTarget>> sourceProperty, object target)
+        public void SetLink<TSource>(TSource source, Expression<Func<TSource, object>> sourceProperty, object target)
         {
             this.SetLink(source, GetPropertyName(sourceProperty), target);
         }
 
-        public void AddLink<TSource, TTarget>(TSource source, Expression<Func<TSource, TTarget>> sourceProperty, object target)
+        public void AddLink<TSource>(TSource source, Expression<Func<TSource, object>> sourceProperty, object target)
         {
             this.AddLink(source, GetPropertyName(sourceProperty), target);
         }
 
-        public void DeleteLink<TSource, TTarget>(TSource source, Expression<Func<TSource, TTarget>> sourceProperty, object target)
+        public void DeleteLink<TSource>(TSource source, Expression<Func<TSource, object>> sourceProperty, object target)
         {
             this.DeleteLink(source, GetPropertyName(sourceProperty), target);
         }
 
-        public QueryOperationResponse LoadProperty<TSource, TTarget>(TSource entity, Expression<Func<TSource, TTarget>> property)
+        public QueryOperationResponse LoadProperty<TSource>(TSource entity, Expression<Func<TSource, object>> property)
         {
             return this.LoadProperty(entity, GetPropertyName(property));
         }

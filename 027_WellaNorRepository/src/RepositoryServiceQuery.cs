@@ -83,6 +83,15 @@ namespace WellaNor.Repository
             return new RepositoryServiceQuery<T>(this.Context, this.EntitySetName, this.query.IncludeTotalCount());
         }
 
+        /// <summary>
+        /// The first element that satisfies the predicate, or the default. The predicate is sent as the
+        /// query's filter, since the data service client takes no predicate on FirstOrDefault itself.
+        /// </summary>
+        public T FirstOrDefault(Expression<Func<T, bool>> predicate)
+        {
+            return this.query.Where(predicate).FirstOrDefault();
+        }
+
         public IEnumerable<T> Execute()
         {
             return this.query.Execute();

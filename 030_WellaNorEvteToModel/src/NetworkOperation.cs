@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using WellaNor.ManagementModel;
+using WellaNor.ManagementModel.Common.Enums;
 using WellaNor.EvteToModel.Common;
 using System.Globalization;
 
@@ -183,7 +184,7 @@ namespace WellaNor.EvteToModel
                                 int addIndex = GetNetworkIndexOnCurrentRequest(VirtualMachine.VirtualMachineProperties, n.RequestedNetworkName);
                                 AddOrUpdateNetwork(n, addIndex);
                                 break;
-                            case ReconfigureDeviceOperation.Modify:
+                            case ReconfigureDeviceOperation.Update:
                                 AddOrUpdateNetwork(n, currentIndex);
                                 break;
                         }

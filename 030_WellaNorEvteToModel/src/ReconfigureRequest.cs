@@ -65,7 +65,7 @@ namespace WellaNor.EvteToModel
             {
                 switch ((ReconfigureDeviceOperation)request.Operation)
                 {
-                    case ReconfigureDeviceOperation.Remove:
+                    case ReconfigureDeviceOperation.Delete:
                     {
                         delta -= request.OriginalDiskSize;
                         break;

@@ -104,7 +104,7 @@ namespace WellaNor.EvteToModel
 
                 // DiskSize carries the total capacity of every listed disk, not the change: disks
                 // of 40 and 60 GB send 100.
-                long sizeDifference = this.storageRequests.Sum(r => r.UsedCapacityInGB);
+                long sizeDifference = (long)this.storageRequests.Sum(r => r.UsedCapacityInGB);
                 var allocationRequest = new AllocateRequest()
                                             {
                                                 CpuCount = ReconfigureRequest.RequestedCPU,
@@ -181,7 +181,7 @@ namespace WellaNor.EvteToModel
             // BuildStorageListFromProperties uses each disk number as a list position.
             CollapseDiskIndexes();
             BuildStorageListFromProperties();
-            long sizeDifference = this.storageRequests.Sum(r => r.UsedCapacityInGB);
+            long sizeDifference = (long)this.storageRequests.Sum(r => r.UsedCapacityInGB);
             var allocationRequest = new AllocateRequest()
                                         {
                                             CpuCount = success ? ReconfigureRequest.RequestedCPU : ReconfigureRequest.InitialCPU,

@@ -27,7 +27,7 @@ namespace WellaNor.Repository.Tracking
         /// A failed write is logged and not thrown, so the audited action itself goes on.
         /// </summary>
         public static void WriteAction(int actionId, string message, string userName, string entityInstanceId, string entityInstanceName, string entityName,
-            Guid groupId, IEnumerable<AuditLogItemProperty> properties)
+            Guid? groupId, IEnumerable<AuditLogItemProperty> properties)
         {
             try
             {

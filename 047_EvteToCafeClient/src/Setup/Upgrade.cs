@@ -1026,7 +1026,7 @@ namespace EvteTo.Cafe.Client.Setup
             }
 
             // Delete MultiMachine details for this template.
-            if (template.MachineTypeT == MachineTypeT.MultiMachine || template.InterfaceTypeId == "vCloud")
+            if ((MachineTypeT)template.MachineType == MachineTypeT.MultiMachine || template.InterfaceTypeId == "vCloud")
             {
                 DeleteMultiMachineEntities(managementContext, template);
             }
@@ -1037,12 +1037,12 @@ namespace EvteTo.Cafe.Client.Setup
 
             // The cloud and VCNS cleanup reads fields of the in-memory template after its row was
             // deleted.
-            if (template.MachineTypeT == MachineTypeT.Cloud)
+            if ((MachineTypeT)template.MachineType == MachineTypeT.Cloud)
             {
                 DeleteCloud(template);
             }
 
-            if (template.MachineTypeT == MachineTypeT.MultiMachine)
+            if ((MachineTypeT)template.MachineType == MachineTypeT.MultiMachine)
             {
                 DeleteVcns(managementContext, template);
             }
