@@ -215,7 +215,7 @@ namespace EvteTo.RaldaVik.Component.Metrics
                   component.ProcessId = WindowsServiceHelper.GetServiceProcessId(CommandConstants.DemServiceNameTemplate.FormatString(CommandConstants.DemRoleWorker, component.Name));
                   break;
 
-               case ComponentTypes.Agent:
+               case ComponentTypes.ManagementAgent:
                   component.ProcessId = WindowsServiceHelper.GetServiceProcessId("EvteTo vCloud Automation Center Management Agent");
                   break;
 
@@ -224,7 +224,7 @@ namespace EvteTo.RaldaVik.Component.Metrics
                   break;
 
                case ComponentTypes.Website:
-                  component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "Repository");
+                  component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "vcac");
                   break;
 
                case ComponentTypes.ManagerWebServices:
@@ -232,7 +232,7 @@ namespace EvteTo.RaldaVik.Component.Metrics
                   break;
 
                case ComponentTypes.Repository:
-                  component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "vcac");
+                  component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "Repository");
                   break;
 
                case ComponentTypes.Proxy:

@@ -48,14 +48,14 @@ namespace EvteTo.RaldaVik.Installation.Common
                 string serviceSectionDestinationPath = Path.Combine(Embed.VcacAssemblyTempFolder, assemblyName);
                 // Both assemblies are copied to the temp folder before the config file is opened,
                 // and an existing copy is always overwritten.
-                FileOperationsHelper.CopyFile(serviceSectionSourcePath, serviceSectionDestinationPath, overwritefile: true, message: out message);
+                FileOperationsHelper.CopyFile(serviceSectionSourcePath, serviceSectionDestinationPath, overwrite: true, errorMessage: out message);
 
                 // copy the common agent section assembly
                 serviceSectionSourcePath = Path.Combine(Path.GetDirectoryName(agentExePath), string.Format(CultureInfo.InvariantCulture, AgentConfigurationHelper.AgentSectionCommonAssemblyName));
                 // The common assembly is copied as well as the type-specific one whenever the
                 // agent type is known.
                 serviceSectionDestinationPath = Path.Combine(Embed.VcacAssemblyTempFolder, AgentConfigurationHelper.AgentSectionCommonAssemblyName);
-                FileOperationsHelper.CopyFile(serviceSectionSourcePath, serviceSectionDestinationPath, overwritefile: true, message: out message);
+                FileOperationsHelper.CopyFile(serviceSectionSourcePath, serviceSectionDestinationPath, overwrite: true, errorMessage: out message);
             }
             //open the agent config file
             this.config = ConfigurationManager.OpenExeConfiguration(agentExePath);

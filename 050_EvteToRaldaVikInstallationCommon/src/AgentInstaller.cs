@@ -122,10 +122,10 @@ namespace EvteTo.RaldaVik.Installation.Common
 
             // Execute installer
             CommandLineInstallerBaseClass command = new CommandLineInstallerBaseClass(
-                isMutextInstall: false,
-                shortCmdName: parameters.AgentType,
-                cmdTemplateFile: templateFileName,
-                cmdCommentFile: commentFileName);
+                simulateInstall: false,
+                name: parameters.AgentType,
+                templateFileName: templateFileName,
+                commentFileName: commentFileName);
 
             command.Add(dict);
 

@@ -49,7 +49,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // Reported for every agent upgrade regardless of the user checks.
             if (CommonUtilityHelper.CheckIfRebootIsPending()) 
             {
-                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.PendingReboot, CommonStrings.RebootIsPendingMessage));
+                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.RebootPending, CommonStrings.RebootIsPendingMessage));
             }
         }
     }

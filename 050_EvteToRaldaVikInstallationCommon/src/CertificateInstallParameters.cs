@@ -174,12 +174,12 @@ namespace EvteTo.RaldaVik.Installation.Common
                     else
                     {
                         // A null certificate means the data held no usable PEM certificate.
-                        this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.InvalidCertificateFormat, CommonStrings.NoValidCertificateDataFoundMessage));
+                        this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.CertificateIsUnreadable, CommonStrings.NoValidCertificateDataFoundMessage));
                     }
                 }
                 catch (InvalidOperationException exception)
                 {
-                    this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.InvalidCertificateFormat, exception.Message, exception.ToString()));
+                    this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.CertificateIsUnreadable, exception.Message, exception.ToString()));
                 }
             }
         }

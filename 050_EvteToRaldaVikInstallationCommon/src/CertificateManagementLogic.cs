@@ -13,7 +13,6 @@ namespace EvteTo.RaldaVik.Installation.Common
     using System.Security.Cryptography.X509Certificates;
     using System.Xml.XPath;
 
-    using EvteTo.RaldaVik.Installation.Common.CommandLineInstallers;
     using EvteTo.RaldaVik.Utilities;
 
     public static class CertificateManagementLogic

@@ -8,7 +8,6 @@ namespace EvteTo.RaldaVik.Installation.Common
     using System.Text;
     using EvteTo.RaldaVik.Utilities;
     using System.Security.Cryptography;
-    using EvteTo.RaldaVik.CertificateHelper;
 
     /// <summary>
     /// Contains helper methods for certificate validation
@@ -45,15 +44,15 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // A certificate whose end date is before its start date is rejected first,
                     // before any comparison against the current time.
-                    return new ValidationResult(ValidationStatusCode.InvalidCertificateValidityPeriod, CommonStrings.CertificatePeriodInvalidMessage);
+                    return new ValidationResult(ValidationStatusCode.CertificatePeriodInvalid, CommonStrings.CertificatePeriodInvalidMessage);
                 }
                 else if (certificate.NotBefore > DateTime.Now)
                 {
-                    return new ValidationResult(ValidationStatusCode.InvalidCertificateNotBeforeDate, CommonStrings.CertificateNotYetValidMessage);
+                    return new ValidationResult(ValidationStatusCode.CertificateNotYetValid, CommonStrings.CertificateNotYetValidMessage);
                 }
                 else if (certificate.NotAfter < DateTime.Now)
                 {
-                    return new ValidationResult(ValidationStatusCode.InvalidCertificateNotAfterDate, CommonStrings.CertificateExpiredMessage);
+                    return new ValidationResult(ValidationStatusCode.CertificateExpired, CommonStrings.CertificateExpiredMessage);
                 }
             }
 
@@ -86,7 +85,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     {
                         // The failure message embeds the chain build errors so the user sees why
                         // the build failed.
-                        return new ValidationResult(ValidationStatusCode.CertificateChainValidationFailed, CommonStrings.CertificateChainErrorsMessage.FormatString(chain.BuildChainErrorsMessage()));
+                        return new ValidationResult(ValidationStatusCode.CertificateChainErrors, CommonStrings.CertificateChainErrorsMessage.FormatString(chain.BuildChainErrorsMessage()));
                     }
                 }
                 catch (ArgumentException argEx)
@@ -127,7 +126,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // This catch must come before the CryptographicException catch, because it is
                     // a subclass of that type.
-                    return new ValidationResult(ValidationStatusCode.CertificateKeyMismatch, CommonStrings.CertificateKeysMismatchMessage);
+                    return new ValidationResult(ValidationStatusCode.CertificateKeysMismatch, CommonStrings.CertificateKeysMismatchMessage);
                 }
                 catch (CryptographicException cryptoEx)
                 {
@@ -162,7 +161,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             {
                 // The status code and message name SHA-512 specifically, for any algorithm that is
                 // not supported.
-                return new ValidationResult(ValidationStatusCode.CertificateUsesSha512, CommonStrings.CertificateSha512NotSupported);
+                return new ValidationResult(ValidationStatusCode.CertificateSignatureAlgorithmNotSupported, CommonStrings.CertificateSha512NotSupported);
             }
         }
 
@@ -194,15 +193,15 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (CryptographicException cex)
             {
-                return new ValidationResult(ValidationStatusCode.Unknown, cex.Message, cex.ToString());
+                return new ValidationResult(ValidationStatusCode.ErrorLoadingCertificate, cex.Message, cex.ToString());
             }
             catch (System.Security.SecurityException sex)
             {
-                return new ValidationResult(ValidationStatusCode.Unknown, sex.Message, sex.ToString());
+                return new ValidationResult(ValidationStatusCode.ErrorLoadingCertificate, sex.Message, sex.ToString());
             }
             catch (ArgumentException argEx)
             {
-                return new ValidationResult(ValidationStatusCode.Unknown, argEx.Message, argEx.ToString());
+                return new ValidationResult(ValidationStatusCode.ErrorLoadingCertificate, argEx.Message, argEx.ToString());
             }
         }
 
@@ -235,7 +234,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (Exception ex)
             {
-                return new ValidationResult(ValidationStatusCode.Unknown, ex.Message, ex.ToString());
+                return new ValidationResult(ValidationStatusCode.ValidationExecutionFailed, ex.Message, ex.ToString());
             }
         }
 

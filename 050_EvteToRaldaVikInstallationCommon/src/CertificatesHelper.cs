@@ -217,7 +217,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         /// </summary>
         /// <param name="chain">The chain which failed with validation errors</param>
         /// <returns>The chain error message</returns>
-        public static string BuildChainErrorsMessage(X509Chain chain)
+        public static string BuildChainErrorsMessage(this X509Chain chain)
         {
             // Each chain status gives one line, and the lines are joined with the platform
             // newline.
@@ -421,7 +421,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         /// </summary>
         /// <param name="certificates">The certificates.</param>
         /// <returns>X509 certificate chain object.</returns>
-        public static X509Chain ConstructChain(IList<Org.BouncyCastle.X509.X509Certificate> certificates)
+        public static X509Chain ConstructChain(this IList<Org.BouncyCastle.X509.X509Certificate> certificates)
         {
             // Each certificate must be signed by the one after it, otherwise a FormatException is
             // thrown before any chain object is created.
@@ -452,7 +452,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         /// <param name="password">The password.</param>
         /// <returns>Private key as an RSACryptoServiceProvider object.</returns>
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "The object has to be returned and cannot be disposed otherwise a Safe-handle-has-been-closed exception is being thrown.")]
-        public static RSACryptoServiceProvider DecodePemPrivateKey(string privateKeyInput, string password)
+        public static RSACryptoServiceProvider DecodePemPrivateKey(this string privateKeyInput, string password)
         {
             RSACryptoServiceProvider privateKey = null;
             if (string.IsNullOrEmpty(privateKeyInput))
@@ -484,11 +484,11 @@ namespace EvteTo.RaldaVik.Installation.Common
 
                         if (privateCrtKeyParameters != null)
                         {
-                            rsa = (RSACryptoServiceProvider)EvteTo.BouncyCastle.Utilities.DotNetUtilities.ToRSA(privateCrtKeyParameters);
+                            rsa = (RSACryptoServiceProvider)DotNetUtilities.ToRSA(privateCrtKeyParameters);
                         }
                         else
                         {
-                            rsa = (RSACryptoServiceProvider)EvteTo.BouncyCastle.Utilities.DotNetUtilities.ToRSA(privateKeyParameters);
+                            rsa = (RSACryptoServiceProvider)DotNetUtilities.ToRSA(privateKeyParameters);
                         }
                     }
                     else
@@ -496,7 +496,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // A PEM object that is not a key pair must be RSA CRT private key
                         // parameters. Any other type throws InvalidCastException, which none of
                         // the catch blocks below handle.
-                        rsa = (RSACryptoServiceProvider)EvteTo.BouncyCastle.Utilities.DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)pemObject);
+                        rsa = (RSACryptoServiceProvider)DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)pemObject);
                     }
 
                     // The private parameters are copied out and imported into a new provider, so

@@ -62,6 +62,10 @@ namespace EvteTo.RaldaVik.Installation.Common
         public const string RepositoryConnectionStringLocation = @"configuration/connectionStrings/add[@name='vcac-repository']";
         public const string ManagerServiceEndpointLocation = @"configuration/system.serviceModel/client/endpoint[@contract='Provision']";
         public const string EndpointAddressAttributeName = "address";
+        public const string AppSettingsLocation = "configuration/appSettings";
+        public const string InstanceNameAppSetting = "add[@key='InstanceName']";
+        public const string RepositoryAddressAppSetting = "add[@key='" + RepositoryBaseUriSettingName + "']";
+        public const string AppSettingValueAttributeName = "value";
         public const string VcacWebsiteVirtualDirectory = "vcac";
         public const string RepositoryWebsiteVirtualDirectory = "Repository";
 
@@ -84,6 +88,14 @@ namespace EvteTo.RaldaVik.Installation.Common
         public const string LogMessageTimestampFormat = "[UTC:{0} Local:{1}]";
         public const string LogEntryFormat = "{0} : {1}{2}";
         public const string LogInsightAgentSetupFileName = "EvteTo-Log-Insight-Agent.msi";
+
+        // Keys of the installer command-line templates
+        public const string InstallerConfigMasterFolder = CommandVariables.InstallFolder;
+        public const string InstallerConfigLogFolder = CommandVariables.LogFolder;
+        public const string InstallerConfigLogName = CommandVariables.LogFileName;
+        public const string InstallerConfigServerHost = "SERVER_HOST";
+        public const string InstallerConfigServerProtocol = "SERVER_PROTOCOL";
+        public const string InstallerConfigServerPort = "SERVER_PORT";
         public const string LogInsightAgentSyslogProtocol = "syslog";
         public const string LogInsightAgentCfapiProtocol = "cfapi";
         public const string LogInsightAgentDefaultPort = "9000";

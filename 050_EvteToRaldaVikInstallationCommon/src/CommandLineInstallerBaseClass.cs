@@ -15,7 +15,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 {
     /// <summary>
     /// Runs one setup program built from an embedded template. The template's first line is the
-    /// program path and the remaining lines are its arguments, with {NAME} placeholders filled from
+    /// program path and the remaining lines are its arguments, with {{NAME}} placeholders filled from
     /// Parameters.
     /// </summary>
     public class CommandLineInstallerBaseClass
@@ -39,7 +39,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         }
 
         /// <summary>
-        /// A null feature list leaves INSTALL_FEATURES unset, so any {INSTALL_FEATURES} placeholder
+        /// A null feature list leaves INSTALL_FEATURES unset, so any {{INSTALL_FEATURES}} placeholder
         /// stays in the command as literal text.
         /// </summary>
         public CommandLineInstallerBaseClass(bool simulateInstall, string name, string templateFileName, string commentFileName, string installFeatureList)
@@ -139,7 +139,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         }
 
         /// <summary>
-        /// Each {KEY} is replaced with its value, and embedded quotes are doubled so a value stays
+        /// Each {{KEY}} is replaced with its value, and embedded quotes are doubled so a value stays
         /// inside a quoted argument. For example, a"b becomes a""b. Placeholders with no matching
         /// key are left untouched.
         /// </summary>
@@ -156,8 +156,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                     replacementValue = parameter.Value.Replace("\"", "\"\"");
                 }
 
-                // The format string yields the key wrapped in single braces. For example, the key
-                // TEMP_FOLDER yields {TEMP_FOLDER}.
+                // The format string yields the key wrapped in double braces. For example, the key
+                // TEMP_FOLDER yields {{TEMP_FOLDER}}.
                 template = template.Replace("{{{{{0}}}}}".FormatString(parameter.Key), replacementValue);
             }
 
@@ -273,7 +273,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // The hidden text runs from PASSWORD=" up to the next whitespace. Only the display
             // copy, the debugger message and the replay script are masked; the real command keeps
             // the password.
-            commandForDisplay = Strings.SearchAndReplace("PASSWORD=\\\"\\S+", commandForDisplay, "PASSWORD= ****** ", System.Text.RegularExpressions.RegexOptions.Singleline);
+            commandForDisplay = System.Text.RegularExpressions.Regex.Replace(commandForDisplay, "PASSWORD=\\\"\\S+", "PASSWORD= ****** ", System.Text.RegularExpressions.RegexOptions.Singleline);
 
             if (this.NotifyUserEvent != null)
             {
@@ -402,6 +402,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             switch (name)
             {
                 case "INSTALL_FOLDER":
+                case "VCAC_FEATURES_CLI_CUSTOM_INSTALLDIR":
                     this.InstallerFolder = value;
                     break;
                 case "INSTALL_LOCATION":

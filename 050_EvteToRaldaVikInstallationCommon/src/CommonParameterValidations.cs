@@ -100,7 +100,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // characters.
             if (name.Length > maxLength)
             {
-                return new ValidationResult(ValidationStatusCode.ParametersValidationFailed, CommonStrings.NameTooLongMessage.FormatString(name, maxLength));
+                return new ValidationResult(ValidationStatusCode.InvalidName, CommonStrings.NameTooLongMessage.FormatString(name, maxLength));
             }
 
             if (invalidNameCharactersRegex.IsMatch(name))
@@ -121,7 +121,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     invalidSymbols += string.IsNullOrEmpty(invalidSymbols) ? matchedChar : ", " + matchedChar;
                 }
 
-                return new ValidationResult(ValidationStatusCode.ParametersValidationFailed, CommonStrings.NameContainsInvalidSymbolsMessage.FormatString(name, invalidSymbols));
+                return new ValidationResult(ValidationStatusCode.InvalidName, CommonStrings.NameContainsInvalidSymbolsMessage.FormatString(name, invalidSymbols));
             }
 
             return ValidationResult.Success;
@@ -137,7 +137,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // A null name throws here, and a name made only of whitespace counts as empty.
             if (string.IsNullOrEmpty(name.Trim()))
             {
-                return new ValidationResult(ValidationStatusCode.DatabaseNameIsInvalid, CommonStrings.DatabaseNameEmptyMessage);
+                return new ValidationResult(ValidationStatusCode.DatabaseNameInvalid, CommonStrings.DatabaseNameEmptyMessage);
             }
 
             try
@@ -162,11 +162,11 @@ namespace EvteTo.RaldaVik.Installation.Common
                     return ValidationResult.Success;
                 }
 
-                return new ValidationResult(ValidationStatusCode.DatabaseNameIsInvalid, invalidMessage);
+                return new ValidationResult(ValidationStatusCode.DatabaseNameInvalid, invalidMessage);
             }
             catch (EncoderFallbackException)
             {
-                return new ValidationResult(ValidationStatusCode.DatabaseNameIsInvalid, CommonStrings.DatabaseNameContainsInvalidSymbolsMessage.FormatString(name));
+                return new ValidationResult(ValidationStatusCode.DatabaseNameInvalid, CommonStrings.DatabaseNameContainsInvalidSymbolsMessage.FormatString(name));
             }
         }
 
@@ -223,7 +223,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             if (InstallationHelper.IsComponentDeployed(componentsSubpath))
             {
-                return new ValidationResult(ValidationStatusCode.ServerComponentAlreadyInstalled, CommonStrings.ComponentAlreadyInstalled);
+                return new ValidationResult(ValidationStatusCode.ComponentAlreadyInstalled, CommonStrings.ComponentAlreadyInstalled);
             }
 
             return ValidationResult.Success;
@@ -240,7 +240,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             // The domain part of the user name becomes the credential's domain. The credential is
             // registered only for this address and Negotiate authentication.
-            return new CredentialCache { { new Uri(address), CommandConstants.AuthenticationTypeNegotiate, new NetworkCredential(userName.ParseDomainUser(), password, userName.ParseDomainName()) } };
+            return new CredentialCache { { new Uri(address), CommandConstants.AuthenticationTypeNegotiate, new NetworkCredential(SyntaxHelper.ParseDomainUser(userName), password, SyntaxHelper.ParseDomainName(userName)) } };
         }
 
         /// <summary>

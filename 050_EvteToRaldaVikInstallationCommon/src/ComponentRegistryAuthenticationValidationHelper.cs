@@ -5,7 +5,9 @@ namespace EvteTo.RaldaVik.Installation.Common
     using System.Security.Cryptography.X509Certificates;
     using System.Threading.Tasks;
     using EvteTo.Cafe;
+    using EvteTo.Cafe.Client;
     using EvteTo.RaldaVik.Utilities;
+    using TrustedCertificatePredicate = EvteTo.Cafe.TrustedCertificatePredicate;
 
     /// <summary>
     /// Validation helper for connecting to Authentication Service package (PSC SSO).
@@ -38,7 +40,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 // null or the rights check said no, so the message blames missing admin rights in
                 // both cases.
                 return new ValidationResult(
-                ValidationStatusCode.ComponentRegistryAdministratorRightsMissing,
+                ValidationStatusCode.MissingComponentRegistryUserRights,
                 CommonStrings.ComponentRegistryAuthenticationNoAdminRights.FormatString(userName));
             }
         }
@@ -71,7 +73,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 // The registry client accepts a server certificate only if it matches one of the
                 // hashes derived from the registration data.
                 TrustedCertificatePredicate acceptCertificate = serverCert =>
-                serverCert.CertificateMatchesHashList(registration.TrustedRemoteCertificateHashes);
+                Certificates.CertificateMatchesHashList(serverCert, registration.TrustedRemoteCertificateHashes);
 
                 // The client is disposed once the single admin-rights check completes.
                 using (ComponentRegistryClient sdk = new ComponentRegistryClient(registrationData.ComponentRegistryUrl, context, acceptCertificate))

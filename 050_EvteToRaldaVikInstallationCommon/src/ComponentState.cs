@@ -10,6 +10,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         Started,
         Active,
         Passive,
-        Stopped
+        Stopped,
+        NotInstalled
     }
 }

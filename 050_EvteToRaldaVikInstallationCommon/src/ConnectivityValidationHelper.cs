@@ -50,7 +50,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // could not resolve host name
                     return new ValidationResult(
-                        ValidationStatusCode.CommandServerAddressUnresolvable,
+                        ValidationStatusCode.HostNotFound,
                         errorAddress + CommonStrings.HostNotFoundMessage.FormatString(hostName),
                         ex.ToString());
                 }
@@ -58,7 +58,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // ArgumentOutOfRange on Dns.GetHostEntry is thrown only if the hostname length is larger than 255 characters
                     return new ValidationResult(
-                        ValidationStatusCode.InvalidCommandServerAddress,
+                        ValidationStatusCode.InvalidHostName,
                         errorAddress + CommonStrings.InvalidHostNameTooLongMessage.FormatString(hostName),
                         ex.ToString());
                 }
@@ -66,7 +66,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // ArgumentException on Dns.GetHostEntry is thrown when hostname is empty string
                     return new ValidationResult(
-                        ValidationStatusCode.InvalidCommandServerAddress,
+                        ValidationStatusCode.InvalidHostName,
                         errorAddress + CommonStrings.InvalidHostNameMessage.FormatString(hostName),
                         ex.ToString());
                 }
@@ -74,7 +74,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             else
             {
                 return new ValidationResult(
-                    ValidationStatusCode.InvalidCommandServerAddress,
+                    ValidationStatusCode.InvalidHostName,
                     errorAddress + CommonStrings.InvalidHostNameMessage.FormatString(hostName));
             }
         }
@@ -130,14 +130,14 @@ namespace EvteTo.RaldaVik.Installation.Common
             {
                 var errorMessage = CommonStrings.TrustVerificationFailedWithReasonMessage.FormatString(address, ex.Message);
                 return new ValidationResult(
-                    ValidationStatusCode.UnableToGetCertificateThumbprint,
+                    ValidationStatusCode.TrustVerificationFailed,
                     errorMessage,
                     ex.ToString());
             }
             catch (ArgumentNullException ex)
             {
                 return new ValidationResult(
-                    ValidationStatusCode.UnableToGetCertificateThumbprint,
+                    ValidationStatusCode.TrustVerificationFailed,
                     ex.Message,
                     ex.ToString());
             }
@@ -190,7 +190,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                 // returning false only makes the request fail; the catch block
                                 // below reads it.
                                 sslValidation = new ValidationResult(
-                                    ValidationStatusCode.UnableToGetCertificateThumbprint,
+                                    ValidationStatusCode.TrustVerificationFailed,
                                     validationMessage);
                                 return false;
                             }
@@ -211,7 +211,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                 // trailing one before the text is embedded in the outer message.
                                 validationMessage = validationMessage.TrimEnd(Environment.NewLine.ToCharArray());
                                 sslValidation = new ValidationResult(
-                                    ValidationStatusCode.UnableToGetCertificateThumbprint,
+                                    ValidationStatusCode.TrustVerificationFailed,
                                     CommonStrings.TrustVerificationFailedWithReasonMessage.FormatString(address, validationMessage));
                                 return false;
                             }
@@ -260,7 +260,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 var innerMostException = SyntaxHelper.GetInnermostException(ex);
                 validationMessage = CommonStrings.TrustVerificationFailedWithReasonMessage.FormatString(address, innerMostException.Message);
                 return new ValidationResult(
-                    ValidationStatusCode.UnableToGetCertificateThumbprint,
+                    ValidationStatusCode.TrustVerificationFailed,
                     validationMessage,
                     ex.ToString());
             }
@@ -316,7 +316,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 using (var httpClient = new HttpClient(handler))
                 {
                     var status = default(HttpStatusCode);
-                    var statusCode = ValidationStatusCode.UnableToGetCertificateThumbprint;
+                    var statusCode = ValidationStatusCode.TrustVerificationFailed;
                     var message = string.Empty;
                     HttpResponseMessage response;
                     // Without this timeout an unreachable host would block installation for
@@ -349,7 +349,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             {
                                 // A 401 still means TLS succeeded, so the result reports bad
                                 // credentials instead of a trust problem.
-                                statusCode = ValidationStatusCode.InvalidCredentialsForPlugins;
+                                statusCode = ValidationStatusCode.TrustVerificationFailedUnauthorized;
                                 message = CommonStrings.TrustVerificationFailedWithReasonMessage.FormatString(
                                     address, 
                                     CommonStrings.InvalidCredentialsMessage);
@@ -357,7 +357,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             }
                         case HttpStatusCode.NotFound:
                             {
-                                statusCode = ValidationStatusCode.ResourceNotFound;
+                                statusCode = ValidationStatusCode.TrustVerificationFailedNotFound;
                                 message = CommonStrings.TrustVerificationFailedWithReasonMessage.FormatString(
                                     address, 
                                     CommonStrings.CallFailedWithStatusCodeMessage.FormatString(
@@ -366,7 +366,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                         (int)status));
                                 break;
                             }
-                        // Other statuses keep the default UnableToGetCertificateThumbprint status
+                        // Other statuses keep the default TrustVerificationFailed status
                         // code and only change the message.
                         default:
                             {
@@ -391,7 +391,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 // HttpClient throws InvalidOperationException for cases such as a relative request
                 // URI; it is reported with its own message.
                 return new ValidationResult(
-                    ValidationStatusCode.UnableToGetCertificateThumbprint,
+                    ValidationStatusCode.TrustVerificationFailed,
                     ex.Message,
                     ex.ToString());
             }

@@ -5,7 +5,6 @@ namespace EvteTo.RaldaVik.Installation.Common
     using System.Reflection;
     using System.Security.Cryptography.X509Certificates;
     using System.ServiceProcess;
-    using EvteTo.RaldaVik.Installation.Common.CommandLineInstallers;
     using EvteTo.RaldaVik.Utilities;
 
     /// <summary>

@@ -103,7 +103,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                 }
                                 else
                                 {
-                                    ValidationResult DatabaseExistsWhenTryingInstallation = new ValidationResult(Utilities.ValidationStatusCode.DatabaseExistsWhenTryingInstallation, CommonStrings.DatabaseAlreadyExistsMessage.FormatString(this.DatabaseName));
+                                    ValidationResult DatabaseExistsWhenTryingInstallation = new ValidationResult(Utilities.ValidationStatusCode.DatabaseAlreadyExists, CommonStrings.DatabaseAlreadyExistsMessage.FormatString(this.DatabaseName));
                                     this.ValidationOutput.Add(DatabaseExistsWhenTryingInstallation);
                                 }
                             }
@@ -160,7 +160,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (Exception ex)
             {
-                ValidationResult connectionString = new ValidationResult(Utilities.ValidationStatusCode.FailedToCreateSqlConnectionString, ex.Message, ex.ToString());
+                ValidationResult connectionString = new ValidationResult(Utilities.ValidationStatusCode.FailedToGetConnectionString, ex.Message, ex.ToString());
                 this.ValidationOutput.Add(connectionString);
                 throw new ValidationException(this.ValidationOutput);
             }

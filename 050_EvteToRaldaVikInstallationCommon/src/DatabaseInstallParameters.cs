@@ -53,7 +53,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // Captured once, so each existence check that needs a SQL connection can be
                     // skipped when the local connection has already failed.
-                    bool localConnectionFailed = this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.LocalConnectionValidationFailed);
+                    bool localConnectionFailed = this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.FailedToTestDatabaseConnection);
 
                     ValidationResult dataPathValidation = ParameterValidationHelper.VerifyRequiredParameter(
                         this.GetMemberName(x => x.DataPath),
@@ -107,8 +107,8 @@ namespace EvteTo.RaldaVik.Installation.Common
             {
                 // A connection counts as possible only when a connection string exists and no
                 // local connection failure has been recorded.
-                bool canConnect = !string.IsNullOrEmpty(this.ConnectionString) && !this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.LocalConnectionValidationFailed);
-                bool canRetrieveEntries = !this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.RemoteConnectionValidationFailed);
+                bool canConnect = !string.IsNullOrEmpty(this.ConnectionString) && !this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.FailedToTestDatabaseConnection);
+                bool canRetrieveEntries = !this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.FailedToTestTcpDatabaseConnection);
 
                 // Validate only if we were able to connect to the database
                 if (canConnect)

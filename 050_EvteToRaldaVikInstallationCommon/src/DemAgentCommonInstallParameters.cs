@@ -187,10 +187,9 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     remoteTest = ConnectivityValidationHelper.VerifyConnectionIsTrusted(endpoint);
 
-                    // Only the two certificate-trust codes are retried; success or any other
+                    // Only a failed trust verification is retried; success or any other
                     // failure ends the loop at once.
-                    if (remoteTest.StatusCode != ValidationStatusCode.ConnectionToServerCanNotBeMadeSecurely &&
-                        remoteTest.StatusCode != ValidationStatusCode.ConnectionToServerMadeWithoutSecurityChecks)
+                    if (remoteTest.StatusCode != ValidationStatusCode.TrustVerificationFailed)
                     {
                         break;
                     }

@@ -89,13 +89,13 @@ namespace EvteTo.RaldaVik.Installation.Common
         private void InitializeDemDataFromConfigFile()
         {
             // Apply potential changes done by config tool
-            string instanceName = ConfigurationFileSettingsHelper.GetNodeAttributeValue(ConfigurationFile, Constants.ConfigAppSettingsInstanceName, Constants.ConfigValueXpath, Constants.ConfigValueName);
+            string instanceName = ConfigurationFileSettingsHelper.GetNodeAttributeValue(ConfigurationFile, CommandConstants.AppSettingsLocation, CommandConstants.InstanceNameAppSetting, CommandConstants.AppSettingValueAttributeName);
             Name = !string.IsNullOrEmpty(instanceName) ? instanceName : Name;
 
-            string repositoryAddress = ConfigurationFileSettingsHelper.GetNodeAttributeValue(ConfigurationFile, Constants.ConfigAppSettingRepositoryName, Constants.ConfigValueXpath, Constants.ConfigValueName);
+            string repositoryAddress = ConfigurationFileSettingsHelper.GetNodeAttributeValue(ConfigurationFile, CommandConstants.AppSettingsLocation, CommandConstants.RepositoryAddressAppSetting, CommandConstants.AppSettingValueAttributeName);
             RepositoryServiceHost = !string.IsNullOrEmpty(repositoryAddress) ? InstallationHelper.ParseServerFromUrl(repositoryAddress) : RepositoryServiceHost;
 
-            string managerServiceAddress = ConfigurationFileSettingsHelper.GetNodeAttributeValue(ConfigurationFile, Constants.ConfigServiceModelClientEndpoint, Constants.ConfigEndpointAddress);
+            string managerServiceAddress = ConfigurationFileSettingsHelper.GetNodeAttributeValue(ConfigurationFile, CommandConstants.ManagerServiceEndpointLocation, CommandConstants.EndpointAddressAttributeName);
             ManagerServiceHost = !string.IsNullOrEmpty(managerServiceAddress) ? InstallationHelper.ParseServerFromUrl(managerServiceAddress) : ManagerServiceHost;
         }
     }

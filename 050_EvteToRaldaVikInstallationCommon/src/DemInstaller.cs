@@ -99,10 +99,10 @@ namespace EvteTo.RaldaVik.Installation.Common
             var commentFileName = orchestratorRole ? "vCAC-Deo-Setup.Comment.txt" : "vCAC-Dem-Setup.Comment.txt";
 
             CommandLineInstallerBaseClass command = new CommandLineInstallerBaseClass(
-                isMutextInstall: false,
-                shortCmdName: shortName,
-                cmdTemplateFile: templateFileName,
-                cmdCommentFile: commentFileName);
+                simulateInstall: false,
+                name: shortName,
+                templateFileName: templateFileName,
+                commentFileName: commentFileName);
 
             command.Add(dict);
 

@@ -112,7 +112,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // The reboot check runs for every upgrade, whether or not optional values were given.
             if (CommonUtilityHelper.CheckIfRebootIsPending()) 
             {
-                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.PendingReboot, CommonStrings.RebootIsPendingMessage));
+                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.RebootPending, CommonStrings.RebootIsPendingMessage));
             }
         }
     }

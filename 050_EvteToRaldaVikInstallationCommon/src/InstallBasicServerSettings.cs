@@ -90,6 +90,8 @@ namespace EvteTo.RaldaVik.Installation.Common
         /// <returns>True if successful.</returns>
         public override bool ChangeCondition(ComponentCondition state)
         {
+            base.ChangeCondition(state);
+
             // Ok is stored by removing the value, so an absent ComponentCondition value means Ok;
             // other states are written as their enum names.
             if (state == ComponentCondition.Ok)

@@ -75,7 +75,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 if (validateInstallerFolder.IsSuccessful && !Directory.Exists(installerDrive))
                 {
                     ValidationResult validateInstallerDriveExistenceResult =
-                        new ValidationResult(ValidationStatusCode.InvalidParameter,
+                        new ValidationResult(ValidationStatusCode.PathDoesNotExist,
                             CommonStrings.InstallerFolderDriveDoesNotExistMessage.FormatString(this.InstallerFolder));
                     this.ValidationOutput.Add(validateInstallerDriveExistenceResult);
                 }
@@ -96,7 +96,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 if (validateInstallDestination.IsSuccessful && !Directory.Exists(driveName))
                 {
                     ValidationResult validateInstallDestinationResult =
-                        new ValidationResult(ValidationStatusCode.InvalidParameter, CommonStrings.InstallDestinationDriveDoesNotExistMessage.FormatString(driveName));
+                        new ValidationResult(ValidationStatusCode.PathDoesNotExist, CommonStrings.InstallDestinationDriveDoesNotExistMessage.FormatString(driveName));
                     this.ValidationOutput.Add(validateInstallDestinationResult);
                 }
 

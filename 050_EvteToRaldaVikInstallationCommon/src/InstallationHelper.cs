@@ -52,6 +52,8 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         private const string RootPathRegistryValueName = "InstallRootPath";
 
+        public const string LogFolderPathPropertyName = CommandVariables.LogFolder;
+
         /// <summary>
         /// Returns "host" when the machine has no domain and the host plus domain through the
         /// template otherwise, for example "srv01" and "corp.local".
@@ -476,7 +478,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             return null;
         }
 
-        public static T ConvertFromDBValue<T>(object value)
+        public static T ConvertFromDBValue<T>(this object value)
         {
             // Treats both null and DBNull as absent and returns default(T); any other value must
             // already be T or the cast throws.
@@ -537,7 +539,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             string filteredExecStatus = executeStatus.ToString();
                             // Masks the value after -cp or -sp options, for example -sp "secret"
                             // becomes -sp "******", before the text is stored in the result.
-                            filteredExecStatus = Strings.SearchAndReplace(@"-([c,s])p\s*"".*?""", filteredExecStatus, @"-$1p ""******""",
+                            filteredExecStatus = Regex.Replace(filteredExecStatus, @"-([c,s])p\s*"".*?""", @"-$1p ""******""",
                                                                           RegexOptions.Singleline);
 
                             result.ExecuteStatusInfo = filteredExecStatus;

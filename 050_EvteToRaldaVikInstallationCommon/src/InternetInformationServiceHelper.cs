@@ -17,7 +17,7 @@ namespace EvteTo.RaldaVik.Installation.Common
     public static class InternetInformationServiceHelper
     {
         /// <summary>
-        /// Stop runs before Start, so StopAndStart restarts the site; a name matched
+        /// Stop runs before Start, so Restart stops and then starts the site; a name matched
         /// case-insensitively with no site found throws instead of doing nothing.
         /// </summary>
         public static void IisResetSite(RestartOption option, string siteName, NotifyUserEventHandler notifyUserEvent)
@@ -28,13 +28,13 @@ namespace EvteTo.RaldaVik.Installation.Common
 
                 if (site != null)
                 {
-                    if (option == RestartOption.Stop || option == RestartOption.StopAndStart)
+                    if (option == RestartOption.Stop || option == RestartOption.Restart)
                     {
                         notifyUserEvent.Call(CommonStrings.IISWebsiteResetOperation.FormatString(RestartOption.Stop.ToString(), siteName));
                         site.Stop();
                     }
 
-                    if (option == RestartOption.Start || option == RestartOption.StopAndStart)
+                    if (option == RestartOption.Start || option == RestartOption.Restart)
                     {
                         notifyUserEvent.Call(CommonStrings.IISWebsiteResetOperation.FormatString(RestartOption.Start.ToString(), siteName));
                         site.Start();

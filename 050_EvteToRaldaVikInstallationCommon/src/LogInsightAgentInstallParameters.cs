@@ -75,7 +75,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // server protocol must be cfapi or syslog - default is cfapi
             if (!string.Equals("syslog", this.ServerProtocol, StringComparison.Ordinal) && !string.Equals("cfapi", this.ServerProtocol, StringComparison.Ordinal))
             {
-                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.ParameterValueNotSupported, CommonStrings.LogInsightProtocolParameterInvalidMessage.FormatString(this.ServerProtocol, "SERVER_PROTOCOL")));
+                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.InvalidParameterFormat, CommonStrings.LogInsightProtocolParameterInvalidMessage.FormatString(this.ServerProtocol, "SERVER_PROTOCOL")));
             }
 
             // verify user credentials
@@ -93,7 +93,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     if (policyUserRightsValidation.IsSuccessful)
                     {
                         this.ValidationOutput.Add(new ValidationResult(
-                            ValidationStatusCode.UserLogOnMethodDenied,
+                            ValidationStatusCode.MissingPolicyRights,
                             CommonStrings.ServiceLogOnRightDeniedMessage.FormatString(this.ServiceUserName)));
                     }
                 }

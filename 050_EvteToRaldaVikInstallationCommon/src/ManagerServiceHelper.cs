@@ -147,7 +147,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             try
             {
-                if (operation == RestartOption.Stop || operation == RestartOption.StopAndStart)
+                if (operation == RestartOption.Stop || operation == RestartOption.Restart)
                 {
                     if (this.IsActive())
                     {
@@ -187,7 +187,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     }
                 }
 
-                if (operation == RestartOption.Start || operation == RestartOption.StopAndStart)
+                if (operation == RestartOption.Start || operation == RestartOption.Restart)
                 {
                     NotifyUser(CommonStrings.StartingManagerService);
                     this.managerServiceController.Start();

@@ -45,7 +45,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         protected override void ExecuteValidation()
         {
             // Base validation runs first because the logon-right checks below skip themselves once
-            // it has recorded InitialVerificationFailed.
+            // a service user check has recorded DomainUserValidationFailed.
             base.ExecuteValidation();
 
             // Verify server components not already installed
@@ -58,7 +58,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             this.VerifyServiceUser(false);
 
             // Verify whether the user does not have DenyServiceLogOnRight
-            if (!this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.InitialVerificationFailed))
+            if (!this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.DomainUserValidationFailed))
             {
                 // A successful result here means the user holds the deny right, which is a failure
                 // for this install, so the usual sense of the result is turned around.
@@ -71,7 +71,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     // Both messages are joined with a single space: the general denial text naming
                     // the user, then the text specific to the Manager Service.
                     this.ValidationOutput.Add(new ValidationResult(
-                        ValidationStatusCode.ValidationFailed,
+                        ValidationStatusCode.MissingPolicyRights,
                         "{0} {1}".FormatString(
                             CommonStrings.ServiceLogOnRightDeniedMessage.FormatString(this.ServiceUser),
                             CommonStrings.ManagerServiceServiceLogOnRightDeniedMessage)));
@@ -94,7 +94,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 this.ValidationOutput.Add(ParameterValidationHelper.VerifyRequiredParameter(
                     this.GetMemberName(x => x.ManagerServiceCertificate),
                     this.ManagerServiceCertificate,
-                    disableValidation: false));
+                    allowEmptyValue: false));
 
                 // Repository certificate could be invalid if RaldaVikWebAddress is empty
                 if (!string.IsNullOrEmpty(this.RaldaVikWebAddress))

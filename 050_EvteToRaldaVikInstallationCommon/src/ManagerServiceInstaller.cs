@@ -109,10 +109,10 @@ namespace EvteTo.RaldaVik.Installation.Common
                             InstallationHelper.GetConfigToolDestinationPath(parameters.InstallationPath)).Dictionary();
 
             CommandLineInstallerBaseClass command = new CommandLineInstallerBaseClass(
-                isMutextInstall: false,
-                shortCmdName: "vCAC-Server-Custom-ManagerService-ConfigTool",
-                cmdTemplateFile: "vCAC-Server-Custom-ManagerService-ConfigTool.Template.txt",
-                cmdCommentFile: "vCAC-Server-Custom-ManagerService-ConfigTool.Comment.txt");
+                simulateInstall: false,
+                name: "vCAC-Server-Custom-ManagerService-ConfigTool",
+                templateFileName: "vCAC-Server-Custom-ManagerService-ConfigTool.Template.txt",
+                commentFileName: "vCAC-Server-Custom-ManagerService-ConfigTool.Comment.txt");
 
             command.Add(dict);
 

@@ -1,4 +1,3 @@
-using WellaNor.Core.Common;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using System.Data.SqlClient;
 using System.Management.Automation;
@@ -7,7 +6,6 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.ServiceProcess;
 using EvteTo.Cafe;
-using EvteTo.RaldaVik.CertificateHelper;
 using EvteTo.RaldaVik.Utilities;
 using Win32Exception = System.ComponentModel.Win32Exception ;
 

@@ -106,7 +106,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
             if (CommonUtilityHelper.CheckIfRebootIsPending())
             {
-                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.PendingReboot, CommonStrings.RebootIsPendingMessage));
+                this.ValidationOutput.Add(new ValidationResult(ValidationStatusCode.RebootPending, CommonStrings.RebootIsPendingMessage));
             }
         }
     }

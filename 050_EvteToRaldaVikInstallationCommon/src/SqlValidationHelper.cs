@@ -95,7 +95,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.DatabaseConnectionFailure,
+                var validationResult = new ValidationResult(ValidationStatusCode.FailedToTestDatabaseConnection,
                     CommonStrings.DatabaseConnectionFailedMessage.FormatString(ex.Message), ex.ToString());
                 return validationResult;
             }
@@ -119,7 +119,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.DatabaseTcpConnectionFailure,
+                var validationResult = new ValidationResult(ValidationStatusCode.FailedToTestTcpDatabaseConnection,
                     CommonStrings.DatabaseTcpConnectionFailedMessage.FormatString(ex.Message), ex.ToString());
                 return validationResult;
             }
@@ -149,7 +149,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             return ValidationResult.Success;
                         }
 
-                        var invalidDatabaseValidation = new ValidationResult(ValidationStatusCode.DatabaseNotFoundPresent,
+                        var invalidDatabaseValidation = new ValidationResult(ValidationStatusCode.DatabaseDoesNotExist,
                                                                                 CommonStrings.SelectedDatabaseDoesNotExistMessage.FormatString(databaseName));
                         return invalidDatabaseValidation;
                     }
@@ -157,7 +157,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlQueryExecutionError, ex.Message, ex.ToString());
+                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
                 return validationException;
             }
         }
@@ -178,7 +178,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // ConvertFromDBValue produced from a NULL result.
                         if (isSysAdminRole == 0)
                         {
-                            var sysAdminRoleValidationException = new ValidationResult(ValidationStatusCode.UserNotSysAdminRoleMember,
+                            var sysAdminRoleValidationException = new ValidationResult(ValidationStatusCode.DatabaseUserNotSystemAdministrator,
                                 CommonStrings.DatabaseUserNotSystemAdministratorMemberMessage);
                             return sysAdminRoleValidationException;
                         }
@@ -190,7 +190,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlQueryExecutionError, ex.Message, ex.ToString());
+                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
                 return validationException;
             }
         }
@@ -218,7 +218,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             return ValidationResult.Success;
                         }
 
-                        var validationResult = new ValidationResult(ValidationStatusCode.SnapshotIsolationOff,
+                        var validationResult = new ValidationResult(ValidationStatusCode.DatabaseSnapshotIsolationOff,
                                                                                CommonStrings.DatabaseSnapshotIsolationOffMessage);
                         return validationResult;
                     }
@@ -226,7 +226,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlQueryExecutionError, ex.Message, ex.ToString());
+                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
                 return validationException;
             }
         }
@@ -253,7 +253,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // login the connection string authenticates as.
                         if (isDbOwner == 0)
                         {
-                            var dbOwnerValidationException = new ValidationResult(ValidationStatusCode.UserNotDbOwner,
+                            var dbOwnerValidationException = new ValidationResult(ValidationStatusCode.SqlUserNotDbOwner,
                                 CommonStrings.ServiceUserIsNotDatabaseOwner.FormatString(userName, databaseName));
                             return dbOwnerValidationException;
                         }
@@ -265,7 +265,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlQueryExecutionError, ex.Message, ex.ToString());
+                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
                 return validationException;
             }
         }
@@ -298,7 +298,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                 }
                                 catch (SqlException exception)
                                 {
-                                    return new ValidationResult(ValidationStatusCode.MsdtcNotInstalledForAnonymousConnections,
+                                    return new ValidationResult(ValidationStatusCode.DistributedTransactionCoordinatorNotRunning,
                                         CommonStrings.MSDTCNotRunningMessage.FormatString(exception.Message));
                                 }
                             }
@@ -328,14 +328,14 @@ namespace EvteTo.RaldaVik.Installation.Common
                                     catch (TransactionManagerCommunicationException e)
                                     {
                                         var innerMessages = string.Join(" Details: ", e.ListInnerMessages());
-                                        return new ValidationResult(ValidationStatusCode.MsdtcSettingsCloned,
+                                        return new ValidationResult(ValidationStatusCode.DistributedTransactionCoordinatorIncorrectSettings,
                                                                     CommonStrings.LocalOrRemoteMSDTCIncorrectSettings.FormatString(
                                                                         CommonStrings.MSDTCClonedMessage, innerMessages));
                                     }
                                     catch (TransactionException e)
                                     {
                                         var innerMessages = string.Join(" Details: ", e.ListInnerMessages());
-                                        return new ValidationResult(ValidationStatusCode.MsdtcSettingsInvalid,
+                                        return new ValidationResult(ValidationStatusCode.RemoteDistributedTransactionCoordinatorIncorrectSettings,
                                                                     CommonStrings.RemoteMSDTCIncorrectSettings.FormatString(
                                                                         CommonStrings.MSDTCClonedMessage, innerMessages));
                                     }
@@ -354,7 +354,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlQueryExecutionError, ex.Message, ex.ToString());
+                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
                 return validationException;
             }
         }

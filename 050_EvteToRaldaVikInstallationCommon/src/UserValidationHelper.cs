@@ -51,7 +51,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     }
                     else
                     {
-                        return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailed,
+                        return new ValidationResult(ValidationStatusCode.DomainUserValidationFailed,
                             CommonStrings.ServiceUserValidationFailedMessage.FormatString(win32Exception.Message), win32Exception.ToString());
                     }
                 }
@@ -61,28 +61,28 @@ namespace EvteTo.RaldaVik.Installation.Common
                     // failed for that reason alone.
                     if(domainName.Length > MaxDomainNameLength)
                     {
-                        return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailed,
+                        return new ValidationResult(ValidationStatusCode.DomainUserValidationFailed,
                             CommonStrings.ServiceUserNotFoundOrTooLongMessage.FormatString(serviceUser, domainName, win32Exception.Message), win32Exception.ToString());
                     }
                     else
                     {
-                        return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailed,
+                        return new ValidationResult(ValidationStatusCode.DomainUserValidationFailed,
                             CommonStrings.ServiceUserNotFoundMessage.FormatString(serviceUser, domainName, win32Exception.Message), win32Exception.ToString());
                     }
                 }
             }
             catch (ValidationException)
             {
-                return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailed, CommonStrings.DomainUserIsInvalid.FormatString(serviceDomainUserName));
+                return new ValidationResult(ValidationStatusCode.DomainUserValidationFailed, CommonStrings.DomainUserIsInvalid.FormatString(serviceDomainUserName));
             }
             catch (System.Security.SecurityException sex)
             {
-                return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailedInvalidOperation,
+                return new ValidationResult(ValidationStatusCode.ValidationExecutionFailed,
                     CommonStrings.ServiceUserValidationFailedMessage.FormatString(sex.Message), sex.ToString());
             }
             catch (InvalidOperationException iox)
             {
-                return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailedInvalidOperation,
+                return new ValidationResult(ValidationStatusCode.ValidationExecutionFailed,
                     CommonStrings.ServiceUserValidationFailedMessage.FormatString(iox.Message), iox.ToString());
             }
         }
@@ -104,11 +104,11 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (System.Security.SecurityException secx)
             {
-                return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailedInvalidOperation, secx.Message, secx.ToString());
+                return new ValidationResult(ValidationStatusCode.ValidationExecutionFailed, secx.Message, secx.ToString());
             }
             catch (InvalidOperationException iox)
             {
-                return new ValidationResult(ValidationStatusCode.ServiceUserValidationFailedInvalidOperation, iox.Message, iox.ToString());
+                return new ValidationResult(ValidationStatusCode.ValidationExecutionFailed, iox.Message, iox.ToString());
             }
         }
 
@@ -134,22 +134,22 @@ namespace EvteTo.RaldaVik.Installation.Common
                         message = CommonStrings.BatchLogOnRightMissingMessage.FormatString(domainUser);
                     }
 
-                    return new ValidationResult(ValidationStatusCode.UserPolicyRightIsMissing, message);
+                    return new ValidationResult(ValidationStatusCode.MissingPolicyRights, message);
                 }
             }
             catch (Win32Exception win32x)
             {
-                return new ValidationResult(ValidationStatusCode.VerifyUserPolicyRightsWin32Exception,
+                return new ValidationResult(ValidationStatusCode.VerifyUserPolicyRightsFailed,
                     CommonStrings.VerifyUserPolicyRightsFailedMessage.FormatString(checkedPolicy, win32x.Message), win32x.ToString());
             }
             catch (ArgumentException arx)
             {
-                return new ValidationResult(ValidationStatusCode.VerifyUserPolicyRightsWin32Exception,
+                return new ValidationResult(ValidationStatusCode.VerifyUserPolicyRightsFailed,
                     CommonStrings.VerifyUserPolicyRightsFailedMessage.FormatString(checkedPolicy, arx.Message), arx.ToString());
             }
             catch (UnauthorizedAccessException uax)
             {
-                return new ValidationResult(ValidationStatusCode.VerifyUserPolicyRightsWin32Exception,
+                return new ValidationResult(ValidationStatusCode.VerifyUserPolicyRightsFailed,
                     CommonStrings.VerifyUserPolicyRightsFailedMessage.FormatString(checkedPolicy, uax.Message), uax.ToString());
             }
         }
@@ -171,7 +171,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             if (personalFolderName.Equals(CommandConstants.TemporaryUserProfileFolder) ||
                 personalFolderName.StartsWith(CommandConstants.TemporaryUserProfileFolder + ".", StringComparison.OrdinalIgnoreCase))
             {
-                return new ValidationResult(ValidationStatusCode.UserProfileNotPermanent, CommonStrings.UserProfileIsTemporaryMessage);
+                return new ValidationResult(ValidationStatusCode.UserProfileIsTemporary, CommonStrings.UserProfileIsTemporaryMessage);
             }
             else
             {
@@ -197,12 +197,12 @@ namespace EvteTo.RaldaVik.Installation.Common
                         message = message.AppendStrings(" ", additionalMessage);
                     }
                     
-                    return new ValidationResult(ValidationStatusCode.UserIsNotAnAdministrator, message);
+                    return new ValidationResult(ValidationStatusCode.UserNotAdministrator, message);
                 }
             }
             catch(Exception ex)
             {
-                return new ValidationResult(ValidationStatusCode.UserIsNotAnAdministrator, ex.Message, ex.ToString());
+                return new ValidationResult(ValidationStatusCode.UserNotAdministrator, ex.Message, ex.ToString());
             }
         }
 
@@ -252,8 +252,8 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         private static void ParseDomainAndUser(string serviceDomainUserName, out string serviceUser, out string domain)
         {
-            serviceUser = serviceDomainUserName.ParseDomainUser();
-            domain = serviceDomainUserName.ParseDomainName();
+            serviceUser = SyntaxHelper.ParseDomainUser(serviceDomainUserName);
+            domain = SyntaxHelper.ParseDomainName(serviceDomainUserName);
             if (string.IsNullOrEmpty(serviceUser) || string.IsNullOrEmpty(domain) || domain.Equals("."))
             {
                 throw new ValidationException();

@@ -56,7 +56,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         protected override void ExecuteValidation()
         {
             // Base validation runs first because the logon-right check below depends on whether it
-            // recorded InitialVerificationFailed.
+            // recorded DomainUserValidationFailed for the service user.
             base.ExecuteValidation();
 
             // Verify server components not already installed
@@ -69,7 +69,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             this.VerifyServiceUser(true);
 
             // Verify whether the user does not have DenyBatchLogOnRight
-            if (!this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.InitialVerificationFailed))
+            if (!this.ValidationOutput.ContainsStatusCode(ValidationStatusCode.DomainUserValidationFailed))
             {
                 // A successful result means the user holds the deny batch logon right, which makes
                 // this a failure.
@@ -80,7 +80,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 if (denyBatchLogonRightStatus.IsSuccessful)
                 {
                     this.ValidationOutput.Add(new ValidationResult(
-                        ValidationStatusCode.ValidationFailed,
+                        ValidationStatusCode.MissingPolicyRights,
                         CommonStrings.BatchLogOnRightDeniedMessage.FormatString(this.ServiceUser)));
                 }
                 else
@@ -100,7 +100,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 this.ValidationOutput.Add(ParameterValidationHelper.VerifyRequiredParameter(
                     this.GetMemberName(x => x.WebCertificate),
                     this.WebCertificate,
-                    disableValidation: false));
+                    allowEmptyValue: false));
 
                 // Each required-parameter result is kept in a variable as well as added, because
                 // the remote checks below run only when all four have passed.
@@ -133,7 +133,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 {
                     // The same base URI serves both the trust check and the credential check, and
                     // both pin the expected certificate by thumbprint.
-                    Uri baseUri = CommandConstants.HttpsApacheHostWithPort.FormatString(this.VraAddress).GetValidUri();
+                    Uri baseUri = SyntaxHelper.GetValidUri(CommandConstants.HttpsApacheHostWithPort.FormatString(this.VraAddress));
 
                     // Verify repository certificate
                     this.ValidationOutput.Add(

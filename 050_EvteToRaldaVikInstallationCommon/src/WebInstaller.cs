@@ -7,7 +7,6 @@ namespace EvteTo.RaldaVik.Installation.Common
     using System.Security.Cryptography.X509Certificates;
     using System.Net.Http;
     using System.ServiceProcess;
-    using EvteTo.RaldaVik.Installation.Common.CommandLineInstallers;
     using EvteTo.RaldaVik.Utilities;
     using System.Diagnostics.CodeAnalysis;
     using System.Globalization;

@@ -199,7 +199,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                     }
 
                     // The service user can't be validated if SQL Scripting user is not a member of the sysadmin group or the credentials are invalid
-                    if (!string.IsNullOrEmpty(this.ConnectionString) && !this.ValidationOutput.ContainsStatusCode(Utilities.ValidationStatusCode.NotSysAdminSqlUser))
+                    if (!string.IsNullOrEmpty(this.ConnectionString) && !this.ValidationOutput.ContainsStatusCode(Utilities.ValidationStatusCode.DatabaseUserNotSystemAdministrator))
                     {
                         var databaseAccessValidation = UserValidationHelper.VerifyServiceUserHasDatabaseAccess(this.ConnectionString, userLogonToken);
                         this.ValidationOutput.Add(databaseAccessValidation);

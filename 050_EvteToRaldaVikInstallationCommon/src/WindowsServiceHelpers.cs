@@ -59,10 +59,10 @@ namespace EvteTo.RaldaVik.Installation.Common
                 DateTime startTime;
 
                 // When only a stop is asked for and the service is not active, nothing is done.
-                if (operation == RestartOption.StopService || operation == RestartOption.StopAndStartService)
+                if (operation == RestartOption.Stop || operation == RestartOption.Restart)
                 {
                     // An inactive service makes the method return early, which skips the start
-                    // step even for StopAndStartService.
+                    // step even for Restart.
                     if (IsActive())
                     {
                         startTime = DateTime.Now.AddSeconds(StartStopWaitTimeout);
@@ -104,7 +104,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
                 }
 
-                if (operation == RestartOption.StartService || operation == RestartOption.StopAndStartService)
+                if (operation == RestartOption.Start || operation == RestartOption.Restart)
                 {
                     NotifyUser(CommonStrings.ServiceOperationFailed.FormatString(this.serviceName));
                     this.serviceController.Start();

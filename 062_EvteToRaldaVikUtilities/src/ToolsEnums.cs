@@ -123,6 +123,8 @@ namespace EvteTo.RaldaVik.Utilities
         /// </summary>
         RemoteDistributedTransactionCoordinatorIncorrectSettings = 10032,
         DistributedTransactionCoordinatorIncorrectSettings = 10033,
+        [System.ComponentModel.Description("Database already contains Model Manager Data.")]
+        ModelManagerDataDeployedInDatabase = 10034,
 
         [System.ComponentModel.Description("Website does not exist.")]
         WebsiteDoesNotExist = 10040, 
