@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WellaNor.Generic.Data.Schemas;
 
 
 namespace WellaNor.Vrm.Agent.Common.Model

@@ -140,8 +140,8 @@ namespace WellaNor.Vrm.Agent.Common.Utils
             foreach(GuestDisk Disk in Disks)
             {
                 Logs.WriteInfo(string.Format("[Disk Letter Assignment] Disk[{0}] Letter[{1}]", Disk.ID, Disk.DriveLetter));
-                // If this is not 0 (no assignment) then write scripting for the drive assignment
-                if (Disk.DriveLetter != DiskDriveLetter.NO)
+                // If this is not NotSet (no assignment) then write scripting for the drive assignment
+                if (Disk.DriveLetter != DiskDriveLetter.NotSet)
                 {
                     DiskPartScript.WriteLine(string.Format("Select Disk {0}", Disk.ID));
                     DiskPartScript.WriteLine("Select Part 1");
@@ -190,7 +190,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
 
                 if (UsedLettersDict.ContainsKey(gd.DriveLetter))
                 {
-                    if (UsedLettersDict[gd.DriveLetter] == GuestDriveType.Unknown ||
+                    if (UsedLettersDict[gd.DriveLetter] == GuestDriveType.Unknwown ||
                         UsedLettersDict[gd.DriveLetter] == GuestDriveType.RemovableDisk)
                     {
                         Logs.WriteInfo(string.Format("Duplicate Drive Letter Detected Letter=[{0}] Type=[{1}]", gd.DriveLetter, UsedLettersDict[gd.DriveLetter]));

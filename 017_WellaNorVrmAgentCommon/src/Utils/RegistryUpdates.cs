@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Win32;
-using WellaNor.Common.Api;
 using WellaNor.Common.WorkItems;
 
 using WellaNor.Repository.Tracking;

@@ -10,5 +10,7 @@ namespace WellaNor.Generic.Messaging.Model
         public string ParentIdentity { get; set; }
         public bool IsCluster { get; set; }
         public Guid? ManagementEndpointId { get; set; }
+        public string ExternalReferenceId { get; set; }
+        public string DatacenterExternalReferenceId { get; set; }
     }
 }
