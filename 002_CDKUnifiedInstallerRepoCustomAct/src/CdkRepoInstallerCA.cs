@@ -14,7 +14,6 @@ using Microsoft.Deployment.WindowsInstaller;
 using WellaNor.Common.Utils;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Repository.SecurityModel;
-using Installer.Common.CustomAction;
 
 namespace CDK.UnifiedInstaller.RepoCustomAction
 {
