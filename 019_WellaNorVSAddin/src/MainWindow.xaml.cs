@@ -17,7 +17,7 @@ namespace WellaNor.VS.Addin
 
     using EnvDTE80;
 
-    public partial class MainWindow : Window
+    public partial class MainWindow : System.Windows.Window
     {
         // value to be used with Path.Combine(Environment.GetEnvironmentVariable("ExtensibilityToolsInstallPath"), "Addin");
         private const string EnvironmentVariable = "ExtensibilityToolsInstallPath";
@@ -49,22 +49,22 @@ namespace WellaNor.VS.Addin
 
         private string ExternalXmlFile
         {
-            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Resources.ExternalWfTemplate)); }
+            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Addin.Resources.ExternalWfTemplate)); }
         }
 
         private string EventXmlFile
         {
-            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Resources.EventXmlTemplate)); }
+            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Addin.Resources.EventXmlTemplate)); }
         }
 
         private string OperationXmlFile
         {
-            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Resources.OperationXmlTemplate)); }
+            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Addin.Resources.OperationXmlTemplate)); }
         }
 
         private string ScheduleXmlFile
         {
-            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Resources.ScheduleXmlTemplate)); }
+            get { return File.ReadAllText(string.Format("{0}\\{1}", this.TemplateDirectory, Addin.Resources.ScheduleXmlTemplate)); }
         }
 
         private Project GetActiveProject
@@ -163,7 +163,7 @@ namespace WellaNor.VS.Addin
 
         private static string NamespaceIfEmptyValue
         {
-            get { return Resources.DefaultNamespace; }
+            get { return Addin.Resources.DefaultNamespace; }
         }
 
         public MainWindow(DTE2 applicationObject)
@@ -359,7 +359,7 @@ namespace WellaNor.VS.Addin
 
                 // WorkflowName drops the XAML suffix and is used for the class name and the
                 // readme. The XML generators below receive the raw text box value instead.
-                WorkflowName = txtWorkflowName.Text.Replace(Resources.XamlSuffix, string.Empty);
+                WorkflowName = txtWorkflowName.Text.Replace(Addin.Resources.XamlSuffix, string.Empty);
                 AddNewWorkflow();
                 if (chkXml.IsChecked.Value)
                 {
@@ -435,7 +435,7 @@ namespace WellaNor.VS.Addin
                 tabXml.Visibility = Visibility.Visible;
 
                 txtWorkflowName.Background = System.Windows.Media.Brushes.White;
-                TabWorkflowText.Text = Resources.TabWorkflow;
+                TabWorkflowText.Text = Addin.Resources.TabWorkflow;
                 imgWflowDown.Visibility = Visibility.Visible;
                 imgWflowRight.Visibility = Visibility.Hidden;
             }
@@ -445,7 +445,7 @@ namespace WellaNor.VS.Addin
                 btnAdd.Visibility = Visibility.Hidden;
                 imgWflowDown.Visibility = Visibility.Hidden;
                 imgWflowRight.Visibility = Visibility.Visible;
-                TabWorkflowText.Text = Resources.TabCreateWorkflow;
+                TabWorkflowText.Text = Addin.Resources.TabCreateWorkflow;
             }
         }
 
@@ -454,10 +454,10 @@ namespace WellaNor.VS.Addin
             // Only the top folder is searched. Names are kept without extension, so "Foo.xaml"
             // lists as "Foo", and AddNewWorkflow appends the suffix again when copying.
             // Directory.GetFiles returns an empty array rather than null when nothing matches.
-            string[] templates = Directory.GetFiles(this.TemplateDirectory, string.Format("*{0}", Resources.XamlSuffix), SearchOption.TopDirectoryOnly);
+            string[] templates = Directory.GetFiles(this.TemplateDirectory, string.Format("*{0}", Addin.Resources.XamlSuffix), SearchOption.TopDirectoryOnly);
             if (templates == null || templates.Length == 0)
             {
-                throw new ApplicationException(string.Format(Resources.NoTemplatesFound, this.TemplateDirectory));
+                throw new ApplicationException(string.Format(Addin.Resources.NoTemplatesFound, this.TemplateDirectory));
             }
 
             var list = new List<string>();
@@ -627,14 +627,14 @@ namespace WellaNor.VS.Addin
 
                     if (this.IsScheduledWorkflow)
                     {
-                        lblPlaceHolder1.Text = Resources.Schedule;
+                        lblPlaceHolder1.Text = Addin.Resources.Schedule;
                         // The default schedule is ten minutes, which is "00:10:00" in TimeSpan
                         // text form.
                         txtPlaceHolder1.Text = TimeSpan.FromMinutes(10).ToString();
                     }
                     else
                     {
-                        lblPlaceHolder1.Text = Resources.EventName;
+                        lblPlaceHolder1.Text = Addin.Resources.EventName;
                         txtPlaceHolder1.Text = TimeSpan.FromMinutes(10).ToString();
                         // For event workflows this call copies the workflow name back over the
                         // interval just written, so the field shows the event name.
@@ -660,64 +660,64 @@ namespace WellaNor.VS.Addin
             // "A,B". If no state is selected, an empty string replaces the placeholder.
             string customStates = stateBuilder.ToString().TrimEnd(new[] { ',' });
 
-            externalXml = externalXml.Replace(Resources.XmlWorkflowName, workflowname);
-            externalXml = externalXml.Replace(Resources.XmlMachineState, customStates);
-            externalXml = externalXml.Replace(Resources.DefaultCustomProperty, customProperty);
+            externalXml = externalXml.Replace(Addin.Resources.XmlWorkflowName, workflowname);
+            externalXml = externalXml.Replace(Addin.Resources.XmlMachineState, customStates);
+            externalXml = externalXml.Replace(Addin.Resources.DefaultCustomProperty, customProperty);
 
             // Generated files are named prefix + workflow name + ".xml" and written to TEMP first.
             // An earlier file of the same name there is overwritten.
-            string updatedXmlFile = string.Format("{0}{1}.xml", Resources.XmlStateChangePrefix, workflowname);
+            string updatedXmlFile = string.Format("{0}{1}.xml", Addin.Resources.XmlStateChangePrefix, workflowname);
             string destinationPath = string.Format("{0}\\{1}", TempPath, updatedXmlFile);
 
             SaveNewFile(externalXml, destinationPath);
 
             this.applicationObject.ItemOperations.AddExistingItem(destinationPath);
-            readMeBuilder.AppendFormat(Resources.GeneratedExternalXml, updatedXmlFile);
+            readMeBuilder.AppendFormat(Addin.Resources.GeneratedExternalXml, updatedXmlFile);
             readMeBuilder.AppendLine();
         }
 
         private void AddEventXml(string workflowName, string eventName)
         {
             string eventXml = EventXmlFile;
-            eventXml = eventXml.Replace(Resources.XmlWorkflowName, workflowName);
-            eventXml = eventXml.Replace(Resources.XmlStateChangeEventName, eventName);
+            eventXml = eventXml.Replace(Addin.Resources.XmlWorkflowName, workflowName);
+            eventXml = eventXml.Replace(Addin.Resources.XmlStateChangeEventName, eventName);
 
-            string updatedXmlFile = string.Format("{0}{1}.xml", Resources.XmlEventPrefix, workflowName);
+            string updatedXmlFile = string.Format("{0}{1}.xml", Addin.Resources.XmlEventPrefix, workflowName);
             string destinationPath = string.Format("{0}\\{1}", TempPath, updatedXmlFile);
 
             SaveNewFile(eventXml, destinationPath);
             this.applicationObject.ItemOperations.AddExistingItem(destinationPath);
-            readMeBuilder.AppendFormat(Resources.GeneratedEventXml, updatedXmlFile);
+            readMeBuilder.AppendFormat(Addin.Resources.GeneratedEventXml, updatedXmlFile);
             readMeBuilder.AppendLine();
         }
 
         private void AddOperationXml(string workflowName, string eventName)
         {
             string operationXml = OperationXmlFile;
-            operationXml = operationXml.Replace(Resources.XmlWorkflowName, workflowName);
-            operationXml = operationXml.Replace(Resources.XmlStateChangeEventName, eventName);
+            operationXml = operationXml.Replace(Addin.Resources.XmlWorkflowName, workflowName);
+            operationXml = operationXml.Replace(Addin.Resources.XmlStateChangeEventName, eventName);
 
-            string updatedXmlFile = string.Format("{0}{1}.xml", Resources.XmlOperationPrefix, workflowName);
+            string updatedXmlFile = string.Format("{0}{1}.xml", Addin.Resources.XmlOperationPrefix, workflowName);
             string destinationPath = string.Format("{0}\\{1}", TempPath, updatedXmlFile);
 
             SaveNewFile(operationXml, destinationPath);
             this.applicationObject.ItemOperations.AddExistingItem(destinationPath);
-            readMeBuilder.AppendFormat(Resources.GeneratedOperationXml, updatedXmlFile);
+            readMeBuilder.AppendFormat(Addin.Resources.GeneratedOperationXml, updatedXmlFile);
             readMeBuilder.AppendLine();
         }
 
         private void AddScheduleEventXml(string workflowName, string recurringSchedule)
         {
             string scheduleEventXml = ScheduleXmlFile;
-            scheduleEventXml = scheduleEventXml.Replace(Resources.XmlWorkflowName, workflowName);
-            scheduleEventXml = scheduleEventXml.Replace(Resources.XmlInterval, recurringSchedule);
+            scheduleEventXml = scheduleEventXml.Replace(Addin.Resources.XmlWorkflowName, workflowName);
+            scheduleEventXml = scheduleEventXml.Replace(Addin.Resources.XmlInterval, recurringSchedule);
 
-            string updatedXmlFile = string.Format("{0}{1}.xml", Resources.XmlSchedulePrefix, workflowName);
+            string updatedXmlFile = string.Format("{0}{1}.xml", Addin.Resources.XmlSchedulePrefix, workflowName);
             string destinationPath = string.Format("{0}\\{1}", TempPath, updatedXmlFile);
 
             SaveNewFile(scheduleEventXml, destinationPath);
             this.applicationObject.ItemOperations.AddExistingItem(destinationPath);
-            readMeBuilder.AppendFormat(Resources.GeneratedScheduleXml, updatedXmlFile);
+            readMeBuilder.AppendFormat(Addin.Resources.GeneratedScheduleXml, updatedXmlFile);
             readMeBuilder.AppendLine();
         }
 
@@ -725,7 +725,7 @@ namespace WellaNor.VS.Addin
         {
             // AddNewItem opens the new text file, and the next line relies on it then being the
             // active document.
-            ProjectItem item = this.applicationObject.ItemOperations.AddNewItem(Resources.VSNewTextFile, ReadmeFile);
+            ProjectItem item = this.applicationObject.ItemOperations.AddNewItem(Addin.Resources.VSNewTextFile, ReadmeFile);
 
             TextDocument doc = null;
             EditPoint ep = null;
@@ -735,35 +735,35 @@ namespace WellaNor.VS.Addin
             // Each Insert moves the edit point past the inserted text, so the readme sections
             // appear in the order written here.
             ep = doc.StartPoint.CreateEditPoint();
-            ep.Insert(Resources.FormatBegin);
+            ep.Insert(Addin.Resources.FormatBegin);
             ep.Insert(Environment.NewLine);
-            ep.Insert(string.Format(Resources.WorkflowInstall, string.Format("{0}{1}", this.txtWorkflowName.Text, Resources.XamlSuffix), this.WorkflowName));
+            ep.Insert(string.Format(Addin.Resources.WorkflowInstall, string.Format("{0}{1}", this.txtWorkflowName.Text, Addin.Resources.XamlSuffix), this.WorkflowName));
             ep.Insert(readMeBuilder.ToString());
-            ep.Insert(Resources.FormatEnd);
+            ep.Insert(Addin.Resources.FormatEnd);
             item.Save(string.Empty);
 
             // The readme holds only the lines gathered in readMeBuilder by the XML generators run
             // before this call.
-            MessageBox.Show(string.Format(Resources.Deployment, ReadmeFile));
+            MessageBox.Show(string.Format(Addin.Resources.Deployment, ReadmeFile));
         }
 
         private bool ValidateForm()
         {
             if (GetActiveProject == null)
             {
-                MessageBox.Show(Resources.NoActiveProject);
+                MessageBox.Show(Addin.Resources.NoActiveProject);
                 return false;
             }
 
             if (string.IsNullOrEmpty(this.txtWorkflowName.Text))
             {
-                MessageBox.Show(Resources.MissingWorkflowName);
+                MessageBox.Show(Addin.Resources.MissingWorkflowName);
                 return false;
             }
 
             if (string.IsNullOrEmpty(txtScript.Text) && IsScriptWorkflow)
             {
-                MessageBox.Show(Resources.MissingScriptName);
+                MessageBox.Show(Addin.Resources.MissingScriptName);
                 return false;
             }
 
@@ -774,14 +774,14 @@ namespace WellaNor.VS.Addin
                 // that XML uses it. For example, "00:10:00" parses as ten minutes.
                 if (chkXml.IsChecked.Value && !TimeSpan.TryParse(this.txtPlaceHolder1.Text, out ts))
                 {
-                    MessageBox.Show(Resources.IncorrectTimeSpanFormat);
+                    MessageBox.Show(Addin.Resources.IncorrectTimeSpanFormat);
                     return false;
                 }
             }
 
             if (this.IsStateWorkflow && string.IsNullOrWhiteSpace(this.txtCustomProperty.Text))
             {
-                MessageBox.Show(Resources.PropertyNameIsRequired);
+                MessageBox.Show(Addin.Resources.PropertyNameIsRequired);
                 return false;
             }
 
@@ -789,7 +789,7 @@ namespace WellaNor.VS.Addin
             // WorkflowTxtChange, so it is normally filled even when the event panel is hidden.
             if (string.IsNullOrWhiteSpace(this.txtPlaceHolder1.Text))
             {
-                MessageBox.Show(Resources.EventNameIsRequired);
+                MessageBox.Show(Addin.Resources.EventNameIsRequired);
                 return false;
             }
 
@@ -798,10 +798,10 @@ namespace WellaNor.VS.Addin
 
         private void AddNewWorkflow()
         {
-            string destinationPath = string.Format(@"{0}\{1}{2}", TempPath, WorkflowName, Resources.XamlSuffix);
+            string destinationPath = string.Format(@"{0}\{1}{2}", TempPath, WorkflowName, Addin.Resources.XamlSuffix);
 
             CustomListItem selectedTemplate = (CustomListItem)this.listWorkflowTemplates.SelectedItem;
-            File.Copy(string.Format("{0}\\{1}{2}", this.TemplateDirectory, selectedTemplate.Name, Resources.XamlSuffix), destinationPath, true);
+            File.Copy(string.Format("{0}\\{1}{2}", this.TemplateDirectory, selectedTemplate.Name, Addin.Resources.XamlSuffix), destinationPath, true);
             this.ReplaceWorkflowData(destinationPath);
             try
             {
@@ -834,12 +834,12 @@ namespace WellaNor.VS.Addin
                 data = reader.ReadToEnd();
             }
 
-            data = data.Replace(Resources.WorkflowNameReplace, WorkflowName);
+            data = data.Replace(Addin.Resources.WorkflowNameReplace, WorkflowName);
 
             // The script token is replaced only for script or PowerShell templates.
             if (IsScriptWorkflow)
             {
-                data = data.Replace(Resources.PowershellScript, txtScript.Text);
+                data = data.Replace(Addin.Resources.PowershellScript, txtScript.Text);
             }
 
             SaveNewFile(data, file);

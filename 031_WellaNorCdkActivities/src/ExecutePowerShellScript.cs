@@ -89,12 +89,12 @@ namespace WellaNor.Cdk.Activities
                     Activities = 
                     {
                         // create management model context that will be used to call methods on the management model
-                        new CreateRepositoryServiceContext<ManagementModelEntities> { Result = c => mgmtContext.Get(c) },
+                        new CreateRepositoryServiceContext<ManagementModelEntities> { Result = new OutArgument<ManagementModelEntities>(c => mgmtContext.Get(c)) },
 
                         new GetScriptFromName {
-                        ScriptName = c => ScriptName.Get(c),
-                        ScriptVersion = c => ScriptVersion.Get(c),
-                        ScriptContent = c => scriptContent.Get(c),
+                        ScriptName = new InArgument<string>(c => ScriptName.Get(c)),
+                        ScriptVersion = new InArgument<string>(c => ScriptVersion.Get(c)),
+                        ScriptContent = new OutArgument<string>(c => scriptContent.Get(c)),
                         },
 
                         new GetPowerShellArguments {
@@ -107,14 +107,14 @@ namespace WellaNor.Cdk.Activities
 
                         new InvokePowerShell {
                             IsScript = true,
-                            Arguments = c=> arguments.Get(c),
-                            CommandText = c => scriptContent.Get(c),
-                            PSModules = c => PSModules.Get(c),
+                            Arguments = new InArgument<IEnumerable<string>>(c=> arguments.Get(c)),
+                            CommandText = new InArgument<string>(c => scriptContent.Get(c)),
+                            PSModules = new InArgument<IEnumerable<string>>(c => PSModules.Get(c)),
                             PowerShellVariables = {
                                 { "MgmtContext", new InOutArgument<ManagementModelEntities>(c => mgmtContext.Get(c)) },
                                 { "Properties", new InArgument<Dictionary<string,string>>(c => properties.Get(c)) } },
-                            Output = c => Output.Get(c),
-                            Errors = c => errors.Get(c)
+                            Output = new OutArgument<Collection<PSObject>>(c => Output.Get(c)),
+                            Errors = new OutArgument<Collection<ErrorRecord>>(c => errors.Get(c))
                         },
 
                         new If

@@ -2,8 +2,6 @@
 
 using System.Activities;
 using System.Drawing;
-using WellaNor.ManagementApi.Activity;
-using WellaNor.ManagementApi.Client;
 using WellaNor.ManagementModel;
 using WellaNor.Repository;
 using EvteTo.Cafe.Client;

@@ -5,7 +5,6 @@ using System.Activities;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using WellaNor.ManagementApi.Activity;
 using WellaNor.ManagementModel;
 using WellaNor.Repository;
 using WellaNor.Repository.Core;
@@ -55,8 +54,8 @@ namespace EvteTo.Cafe.Activities
             {
                 var outputMessage = string.Format(CultureInfo.CurrentCulture,
                                                   CafeStrings.RequestFailedBulk,
-                                                  numberOfMachinesProvisioned,
-                                                  failureMessage);
+                                                  failureMessage,
+                                                  numberOfMachinesProvisioned);
 
                 // SingleOrDefault gives null when the property is absent and throws if the request
                 // holds it more than once.

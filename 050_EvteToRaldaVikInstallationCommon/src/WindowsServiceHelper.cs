@@ -166,6 +166,8 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public static int GetServiceProcessId(string serviceName)
         {
+            try
+            {
             using (ManagementObjectSearcher searcher = 
                 new ManagementObjectSearcher(CimV2Namespace, SelectServiceProcessIdQuery.FormatString(EscapeWqlValue(serviceName))))
             {
@@ -175,6 +177,11 @@ namespace EvteTo.RaldaVik.Installation.Common
                     // int.
                     return (int)(uint)process[ProcessIdField];
                 }
+            }
+            }
+            catch (NotImplementedException)
+            {
+                // No WMI behind System.Management (Mono): no service is found.
             }
 
             // Returns 0 when no service matches; a stopped service also reports process id 0.

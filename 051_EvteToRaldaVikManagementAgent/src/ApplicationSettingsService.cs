@@ -12,6 +12,7 @@ namespace EvteTo.RaldaVik.Management.Agent
     using EvteTo.RaldaVik.Management.Agent.Configuration;
     using EvteTo.Cafe;
     using EvteTo.Cafe.ManagementEndpointTypes;
+    using ComponentInfo = EvteTo.RaldaVik.ComponentHelper.ComponentInfo;
 
     /// <summary>
     /// Provides access to the management agent persisted settings.
@@ -427,7 +428,16 @@ namespace EvteTo.RaldaVik.Management.Agent
             
             using (var searcher = new ManagementObjectSearcher(queryText))
             {
-                var collection = searcher.Get();
+                ManagementObjectCollection collection;
+                try
+                {
+                    collection = searcher.Get();
+                }
+                catch (NotImplementedException)
+                {
+                    // A platform without WMI (Mono) answers no row.
+                    return null;
+                }
 
                 // If the query returns more than one row, the last row wins; if it returns none,
                 // the method returns null.

@@ -181,6 +181,7 @@ namespace EvteTo.RaldaVik.Management.Agent
                         {
                             command.Status = CommandStatus.Failed;
                             command.ResultMessage = ManagementAgentResources.CommandFrameworkUpradeVersionCheckFailedMessage.FormatString(
+                                                                          ManagementAgentResources.ApplicationName,
                                                                           tcaVersion,
                                                                           targetVersion);
                         }
@@ -254,8 +255,8 @@ namespace EvteTo.RaldaVik.Management.Agent
             if (command == null)
             {
                 commandCloned.Status = CommandStatus.Rejected;
-                commandCloned.ResultMessage = ManagementAgentResources.CommandFrameworkUnsupportedCommandMessage;
-                commandCloned.ResultDescription = string.Format(CultureInfo.InvariantCulture, ManagementAgentResources.CommandFrameworkUnsupportedCommandDescription, commandCloned.CommandType);
+                commandCloned.ResultMessage = ManagementAgentResources.CommandFrameworkUnsupportedCommandMessage.FormatString(commandCloned.CommandType);
+                commandCloned.ResultDescription = string.Format(CultureInfo.InvariantCulture, ManagementAgentResources.CommandFrameworkUnsupportedCommandDescription, commandCloned.Id, commandCloned.CommandType);
                 this.settings.ClearCurrentCommandConfiguration();
 
                 return commandCloned;
@@ -301,7 +302,7 @@ namespace EvteTo.RaldaVik.Management.Agent
 
             try
             {
-                var context = new ExecutionContext(this.settings.AgentIdentifier, this.settings.AgentCertificate.Thumbprint, this.settings.AgentInformation.InstallDirectory, this.settings.AlternativeEndpoint == null ? null : new ManagementEndpoint { Address = this.settings.AlternativeEndpoint.Item1.ToString(), Thumbprint = this.settings.AlternativeEndpoint.Item2 }, this.settings.ManagementEndpoints.Select(e => new ManagementEndpoint { Address = e.Item1.ToString(), Thumbprint = e.Item2 }).ToList());
+                var context = new ExecutionContext(this.settings.AgentIdentifier, this.settings.AgentCertificate.Thumbprint, this.settings.AgentInformation.InstallDirectory, this.settings.AlternativeEndpoint == null ? default(ManagementEndpoint) : new ManagementEndpoint { Address = this.settings.AlternativeEndpoint.Item1.ToString(), Thumbprint = this.settings.AlternativeEndpoint.Item2 }, this.settings.ManagementEndpoints.Select(e => new ManagementEndpoint { Address = e.Item1.ToString(), Thumbprint = e.Item2 }).ToList());
 
                 // if command type supports callback then subscribe to the callback.
                 commandWithCallback = command as ICommandCallback;

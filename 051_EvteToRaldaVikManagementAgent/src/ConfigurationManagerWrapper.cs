@@ -22,6 +22,13 @@ namespace EvteTo.RaldaVik.Management.Agent
         private static object lockObject = new object();
 
         /// <summary>
+        /// The configuration each section handed out by GetSection belongs to (the section's
+        /// CurrentConfiguration, a member Mono's System.Configuration lacks).
+        /// </summary>
+        private static System.Runtime.CompilerServices.ConditionalWeakTable<ConfigurationSection, System.Configuration.Configuration> sectionConfigurations =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ConfigurationSection, System.Configuration.Configuration>();
+
+        /// <summary>
         /// Logging Service
         /// </summary>
         private ILoggingService loggingService = new LoggingService();
@@ -46,7 +53,8 @@ namespace EvteTo.RaldaVik.Management.Agent
                 try
                 {
                     // Open the configuration file
-                    Configuration configuration = configSection.CurrentConfiguration;
+                    System.Configuration.Configuration configuration;
+                    sectionConfigurations.TryGetValue(configSection, out configuration);
                     // A section built with new has no CurrentConfiguration, so it is attached to a
                     // freshly opened exe configuration. Add throws if a section of that name is
                     // already present, which leads to the restore below.
@@ -87,7 +95,7 @@ namespace EvteTo.RaldaVik.Management.Agent
         {
             lock (lockObject)
             {
-                Configuration configuration;
+                System.Configuration.Configuration configuration;
                 try
                 {
                     configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -113,6 +121,8 @@ namespace EvteTo.RaldaVik.Management.Agent
                 }
 
                 ConfigurationManager.RefreshSection(section.SectionInformation.Name);
+                sectionConfigurations.Remove(section);
+                sectionConfigurations.Add(section, configuration);
                 return section;
             }
         }
@@ -127,7 +137,7 @@ namespace EvteTo.RaldaVik.Management.Agent
             {
                 try
                 {
-                    Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                    System.Configuration.Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                     // This appends ".bak" to the full path, so "Agent.exe.config" becomes
                     // "Agent.exe.config.bak" in the same folder.
                     string backupFilePath = string.Format(

@@ -1,4 +1,6 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using EvteTo.Cafe;
 
 namespace EvteTo.RaldaVik.Management.Agent

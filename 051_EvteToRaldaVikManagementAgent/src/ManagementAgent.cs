@@ -8,10 +8,8 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
 using EvteTo.Cafe.ManagementEndpointTypes;
-using EvteTo.RaldaVik.Logging.Service;
 using EvteTo.RaldaVik.Management.Agent.Configuration;
 using EvteTo.RaldaVik.Management.Commands.HostViews;
-using EvteTo.RaldaVik.Management.Service;
 using EvteTo.RaldaVik.Utilities;
 using WellaNor.Common.Utils;
 
@@ -338,6 +336,7 @@ namespace EvteTo.RaldaVik.Management.Agent
             try
             {
                 loggingService.WriteTraceFormatted(ManagementAgentResources.TaskHasStarted, Task.CurrentId, ManagementAgentResources.TaskProcessNextCommand);
+                var elapsed = System.Diagnostics.Stopwatch.StartNew();
 
                 try
                 {
@@ -366,7 +365,7 @@ namespace EvteTo.RaldaVik.Management.Agent
                 await ExecutePeriodicAction(
                     async () =>
                     {
-                        loggingService.WriteTraceFormatted(ManagementAgentResources.TaskIsExecuting, ManagementAgentResources.TaskProcessNextCommand);
+                        loggingService.WriteTraceFormatted(ManagementAgentResources.TaskIsExecuting, ManagementAgentResources.TaskProcessNextCommand, elapsed.ElapsedMilliseconds);
 
                         var cmdInfo = await managementEndpointService.RetrieveNextPendingCommandAsync(settingsService.AgentIdentifier, token).ConfigureAwait(false);
                         // A null result means no command is pending and the cycle ends.
@@ -436,11 +435,12 @@ namespace EvteTo.RaldaVik.Management.Agent
             try
             {
                 loggingService.WriteTraceFormatted(ManagementAgentResources.TaskHasStarted, Task.CurrentId, ManagementAgentResources.TaskPing);
+                var elapsed = System.Diagnostics.Stopwatch.StartNew();
 
                 await ExecutePeriodicAction(
                     async () =>
                     {
-                        loggingService.WriteTraceFormatted(ManagementAgentResources.TaskIsExecuting, ManagementAgentResources.TaskPing);
+                        loggingService.WriteTraceFormatted(ManagementAgentResources.TaskIsExecuting, ManagementAgentResources.TaskPing, elapsed.ElapsedMilliseconds);
 
                         var result = await managementEndpointService.PingAsync(settingsService.AgentIdentifier, token).ConfigureAwait(false);
                         if (result != null)
@@ -477,11 +477,12 @@ namespace EvteTo.RaldaVik.Management.Agent
             try
             {
                 loggingService.WriteTraceFormatted(ManagementAgentResources.TaskHasStarted, Task.CurrentId, ManagementAgentResources.TaskUpdateManagementEndpointList);
+                var elapsed = System.Diagnostics.Stopwatch.StartNew();
 
                 await ExecutePeriodicAction(
                     async () =>
                     {
-                        loggingService.WriteTraceFormatted(ManagementAgentResources.TaskIsExecuting, ManagementAgentResources.TaskUpdateManagementEndpointList);
+                        loggingService.WriteTraceFormatted(ManagementAgentResources.TaskIsExecuting, ManagementAgentResources.TaskUpdateManagementEndpointList, elapsed.ElapsedMilliseconds);
 
                         var endpoints = await managementEndpointService.RetrieveManagementEndpointsListAsync(token).ConfigureAwait(false);
                         // An empty list never replaces the stored endpoints, so the agent always

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.ServiceProcess;
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace EvteTo.RaldaVik.Management.Agent
 {

@@ -4,8 +4,10 @@ using System.Linq;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Security.Cryptography.X509Certificates;
 using WellaNor.Common;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using EvteTo.Cafe;
+using TrustedCertificatePredicate = EvteTo.Cafe.TrustedCertificatePredicate;
 
 namespace EvteTo.RaldaVik.Management.Agent
 {

@@ -364,7 +364,7 @@ namespace EvteTo.RaldaVik.Management.Agent
         private ComponentInfo ConvertComponentInfo(EvteTo.RaldaVik.ComponentHelper.ComponentInfo installedComponent)
         {
             ComponentInfo componentInfo = new ComponentInfo();
-            componentInfo.ComponentType = installedComponent.ComponentType.ToString();
+            componentInfo.ComponentType = installedComponent.ComponentType.GetDeclaredName();
             componentInfo.Name = installedComponent.Name;
             // A missing version is reported as "N/A" rather than as null.
             componentInfo.Version = (installedComponent.Version != null) ? installedComponent.Version.ToString() : NotAvailable;
@@ -450,7 +450,7 @@ namespace EvteTo.RaldaVik.Management.Agent
             // service is running, the config file exists, failover mode is on, and
             // FailoverNodeState parses as a ComponentState (case is ignored).
             ComponentState state = InstallationHelper.GetServiceComponentState("EvteTo vCloud Automation Center Service");
-            if (state.Equals(ComponentState.Running))
+            if (state.Equals(ComponentState.Started))
             {
                 string managerServiceConfigPath = Path.Combine(componentInfo.InstallDirectory, "ManagerService.exe.config");
                 if (File.Exists(managerServiceConfigPath))

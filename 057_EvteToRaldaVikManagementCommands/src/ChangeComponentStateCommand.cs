@@ -12,6 +12,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation
     using Microsoft.Web.Administration;
     using Utilities;
     using EvteTo.RaldaVik.Installation.Common;
+    using RestartOption = EvteTo.RaldaVik.Utilities.RestartOption;
 
     /// <summary>
     /// Implementation of the Powershell ICommand interface "change-component-state".

@@ -11,7 +11,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation
         /// migration sequence to run.
         /// </summary>
         public MigrateNodeCommand()
-            : base("migrate-node", MigrationSequence.MigrateNode)
+            : base("migrate-node", MigrationSequence.Migrate)
         {
         }
     }

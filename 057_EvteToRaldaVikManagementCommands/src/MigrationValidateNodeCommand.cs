@@ -13,7 +13,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation
         /// <summary>
         /// The name must match the AddIn name so the right metadata is loaded.
         /// </summary>
-        public MigrationValidateNodeCommand() : base("migration-validate-node", MigrationSequence.ValidateNode)
+        public MigrationValidateNodeCommand() : base("migration-validate-node", MigrationSequence.Validate)
         {
         }
     }

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using EvteTo.Appliance.StandIn;
+using EvteTo.RaldaVik.Management.Agent;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+using Unity;
+using WellaNor.Common;
+using Xunit;
+
+namespace EvteTo.RaldaVik.Management.Agent.Tests
+{
+    /// <summary>
+    /// The agent as its service starts it (ManagementAgent from its Unity container), against the appliance
+    /// stand-in behind TLS, running the add-ins laid out beside the agent by its build.
+    /// </summary>
+    public class ManagementAgentTests : IClassFixture<ManagementAgentTests.RunningAgent>
+    {
+        private readonly RunningAgent agent;
+
+        public ManagementAgentTests(RunningAgent agent)
+        {
+            this.agent = agent;
+        }
+
+        [Fact]
+        public void QueuedCommandIsRunThroughThePipelineAndReportedFinished()
+        {
+            var id = agent.Appliance.QueueCommand(agent.Id, "run-validations",
+                new Dictionary<string, string> { ["ValidationsList"] = "RaldaVikWebAddress", ["RaldaVikWebAddress"] = "localhost" });
+
+            var report = agent.WaitForFinalReport(id);
+
+            Assert.Equal("COMPLETED", (string)report["cmdStatus"]);
+            Assert.Contains("Command executed successfully", (string)report["resultMsg"]);
+            Assert.Equal("PROCESSING", (string)agent.Appliance.GetCommandUpdates(id).First()["cmdStatus"]);
+        }
+
+        [Fact]
+        public void CommandFailingOnItsInputIsReportedFailedWithItsError()
+        {
+            var id = agent.Appliance.QueueCommand(agent.Id, "run-validations",
+                new Dictionary<string, string> { ["ValidationsList"] = "NoSuchValidation" });
+
+            var report = agent.WaitForFinalReport(id);
+
+            Assert.Equal("FAILED", (string)report["cmdStatus"]);
+            Assert.Contains("NoSuchValidation", report["errors"].ToString());
+        }
+
+        [Fact]
+        public void UnknownCommandIsReportedAsAnError()
+        {
+            var id = agent.Appliance.QueueCommand(agent.Id, "no-such-command");
+
+            var report = agent.WaitForFinalReport(id);
+
+            Assert.Equal("REJECTED", (string)report["cmdStatus"]);
+            Assert.Contains("no-such-command", (string)report["resultMsg"]);
+        }
+
+        [Fact]
+        public void PingCarriesTheMachineMetrics()
+        {
+            var ping = agent.WaitFor(() => agent.Appliance.GetPings(agent.Id).FirstOrDefault());
+
+            Assert.True((long)ping["memory"]["total"] > 0);
+            Assert.True((long)ping["memory"]["free"] > 0);
+            Assert.NotNull(ping["processor"]["cpuPercentage"]);
+            Assert.Contains(ping["drives"], drive => (long)drive["size"] > 0);
+            Assert.Equal(5000L, (long)ping["managementAgentPollingInterval"]);
+        }
+
+        /// <summary>
+        /// The installed agent: its certificate in the machine store, its install key in the registry (Mono's,
+        /// kept in a temporary folder), its configuration pointing at the stand-in, and the agent started.
+        /// </summary>
+        public sealed class RunningAgent : IDisposable
+        {
+            private const string InstallKey = @"SOFTWARE\Wow6432Node\EvteTo, Inc.\EvteTo vCloud Automation Center Management Agent";
+            private readonly string registry = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "h051-registry-" + Guid.NewGuid().ToString("N"));
+            private readonly X509Certificate2 agentCertificate;
+            private readonly X509Certificate2 applianceCertificate;
+            private readonly TlsFront front;
+            private readonly ManagementAgent managementAgent;
+
+            public RunningAgent()
+            {
+                Id = Guid.NewGuid().ToString();
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+                using (var key = Registry.LocalMachine.CreateSubKey(InstallKey))
+                {
+                    key.SetValue("InstallRootPath", AppDomain.CurrentDomain.BaseDirectory);
+                }
+
+                agentCertificate = CreateAgentCertificate("EvteTo Management Agent " + Id);
+                applianceCertificate = Certificates.CreateSelfSignedCertificate("Appliance " + Id, TimeSpan.FromDays(1));
+                Certificates.RemoveCertificate(applianceCertificate, StoreName.My, StoreLocation.LocalMachine);
+
+                // Mono's WebRequestHandler never calls the agent's own certificate check (its per-handler
+                // callback), so the stand-in's certificate is trusted process-wide, by the thumbprint configured.
+                ServicePointManager.ServerCertificateValidationCallback =
+                    (sender, certificate, chain, errors) => certificate.GetCertHashString() == applianceCertificate.Thumbprint;
+
+                Appliance = new ApplianceStandIn();
+                Appliance.Start();
+                front = new TlsFront(applianceCertificate, Appliance.BaseAddress);
+
+                // The agent's configuration as its installation writes it: its id and the appliance's address and
+                // certificate thumbprint (also as alternativeEndpoint: Mono writes an absent one back empty).
+                var file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                var config = XDocument.Load(file);
+                var endpoint = new object[] { new XAttribute("address", front.BaseAddress), new XAttribute("thumbprint", applianceCertificate.Thumbprint) };
+                config.Root.Element("agentConfiguration").ReplaceWith(new XElement("agentConfiguration",
+                    new XAttribute("id", Id), new XAttribute("pollingInterval", "00:00:05"),
+                    new XElement("managementEndpoints", new XElement("endpoint", endpoint)),
+                    new XElement("alternativeEndpoint", endpoint)));
+                config.Save(file);
+
+                managementAgent = ContainerManager.Container.Resolve<ManagementAgent>();
+                Assert.True(managementAgent.Start());
+            }
+
+            public string Id { get; }
+
+            public ApplianceStandIn Appliance { get; }
+
+            /// <summary>The last report of a command once it is no longer running.</summary>
+            public JObject WaitForFinalReport(Guid commandId)
+            {
+                return WaitFor(() => Appliance.GetCommandUpdates(commandId).LastOrDefault(u => (string)u["cmdStatus"] != "PROCESSING"));
+            }
+
+            public T WaitFor<T>(Func<T> probe) where T : class
+            {
+                for (var deadline = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < deadline; Thread.Sleep(200))
+                {
+                    var value = probe();
+                    if (value != null)
+                    {
+                        return value;
+                    }
+                }
+
+                throw new TimeoutException("The agent did not report in time.");
+            }
+
+            public void Dispose()
+            {
+                managementAgent.Stop();
+                front.Dispose();
+                Appliance.Dispose();
+                ServicePointManager.ServerCertificateValidationCallback = null;
+                Certificates.RemoveCertificate(agentCertificate, StoreName.My, StoreLocation.LocalMachine);
+                using (var key = new RSACryptoServiceProvider(MonoKeyContainer(agentCertificate)))
+                {
+                    key.PersistKeyInCsp = false;
+                    key.Clear();
+                }
+
+                System.IO.Directory.Delete(registry, true);
+            }
+
+            /// <summary>
+            /// The agent's certificate, made as its installation makes it (it lands in LocalMachine\My). Mono's
+            /// store keeps no private key with a certificate it is given, so the key is put where Mono's store
+            /// looks for it (a machine key container named by the certificate's hash).
+            /// </summary>
+            private static X509Certificate2 CreateAgentCertificate(string subject)
+            {
+                var certificate = Certificates.CreateSelfSignedCertificate(subject, TimeSpan.FromDays(1));
+                using (var key = new RSACryptoServiceProvider(MonoKeyContainer(certificate)))
+                {
+                    key.PersistKeyInCsp = true;
+                    key.ImportParameters(((RSA)certificate.PrivateKey).ExportParameters(true));
+                }
+
+                return certificate;
+            }
+
+            private static CspParameters MonoKeyContainer(X509Certificate2 certificate)
+            {
+                var toBeSigned = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.RawData).GetTbsCertificate();
+                using (var sha512 = SHA512.Create())
+                {
+                    return new CspParameters
+                    {
+                        KeyContainerName = BitConverter.ToString(sha512.ComputeHash(toBeSigned)).Replace("-", string.Empty),
+                        Flags = CspProviderFlags.UseMachineKeyStore,
+                    };
+                }
+            }
+        }
+
+        /// <summary>The appliance's https face: TLS with its certificate, passed on to the stand-in.</summary>
+        private sealed class TlsFront : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public TlsFront(X509Certificate2 certificate, Uri target)
+            {
+                listener.Start();
+                BaseAddress = new Uri("https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        TcpClient client;
+                        try { client = await listener.AcceptTcpClientAsync(); }
+                        catch (Exception) { return; }
+                        var forwarding = Task.Run(async () =>
+                        {
+                            using (client)
+                            using (var tls = new SslStream(client.GetStream()))
+                            using (var backend = new TcpClient())
+                            {
+                                await tls.AuthenticateAsServerAsync(certificate, false, SslProtocols.Tls12, false);
+                                await backend.ConnectAsync(IPAddress.Loopback, target.Port);
+                                var plain = backend.GetStream();
+                                await Task.WhenAny(tls.CopyToAsync(plain), plain.CopyToAsync(tls));
+                            }
+                        });
+                    }
+                });
+            }
+
+            public Uri BaseAddress { get; }
+
+            public void Dispose()
+            {
+                listener.Stop();
+            }
+        }
+    }
+}
