@@ -12,7 +12,7 @@ namespace WellaNor.Common
         /// <param name="sender">The object reporting the event.</param>
         /// <param name="eventArgs">The event's information.</param>
         public static void FireEvent<T>(
-            EventHandler<T> eventHandler,
+            this EventHandler<T> eventHandler,
             object sender,
             T eventArgs)
             where T : EventArgs

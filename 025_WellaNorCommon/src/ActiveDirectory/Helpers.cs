@@ -4,7 +4,8 @@ using System.DirectoryServices.ActiveDirectory;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
+using WellaNor.Common.BaseModel;
 
 namespace WellaNor.Common.ActiveDirectory
 {

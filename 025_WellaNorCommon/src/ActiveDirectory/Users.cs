@@ -5,6 +5,7 @@ using System.Security.Principal;
 using System.Text;
 using ActiveDir = System.DirectoryServices.ActiveDirectory;
 using WellaNor.Common.ActiveDirectory.AdObjects;
+using WellaNor.Common.BaseModel;
 
 namespace WellaNor.Common.ActiveDirectory
 {

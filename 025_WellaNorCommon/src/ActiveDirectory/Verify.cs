@@ -2,7 +2,7 @@ using System;
 using System.DirectoryServices;
 using System.DirectoryServices.ActiveDirectory;
 using System.Text;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
 
 namespace WellaNor.Common.ActiveDirectory
 {

@@ -1,5 +1,5 @@
 using System;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
 
 namespace WellaNor.Common.Exceptions
 {

@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Threading;
 using System.Transactions;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
 
 namespace WellaNor.Common.Exceptions
 {

@@ -1,7 +1,7 @@
 using System;
 using WellaNor.Common.BaseModel;
 using WellaNor.Common.Logging;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
 
 namespace WellaNor.Common.Exceptions
 {

@@ -23,13 +23,13 @@ namespace WellaNor.Common.Tasks
         static Queue<MyAsyncResult> _queuedNextSteps;
         public static readonly IEnumerable<IAsyncResult> DoNothing = new IAsyncResult[0];
 
-        public static void ExecuteAsynchronously(IThreadPool threadPool, IEnumerable<IAsyncResult> asynchronousCode)
+        public static void ExecuteAsynchronously(this IThreadPool threadPool, IEnumerable<IAsyncResult> asynchronousCode)
         {
             // Fire-and-forget; EndExecute runs on completion so the result is collected.
             BeginExecute(threadPool, asynchronousCode, asyncResult => EndExecute(asyncResult), null);
         }
 
-        public static IAsyncResult BeginExecute(IThreadPool threadPool, IEnumerable<IAsyncResult> asynchronousCode, AsyncCallback asyncCallback, object asyncState)
+        public static IAsyncResult BeginExecute(this IThreadPool threadPool, IEnumerable<IAsyncResult> asynchronousCode, AsyncCallback asyncCallback, object asyncState)
         {
             var asyncResult = new MyAsyncResult(threadPool, asynchronousCode.GetEnumerator(), null, asyncCallback, asyncState);
             // The first MoveNext runs on a pool thread, not the caller's.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
 
 namespace WellaNor.Common.Tasks
 {

@@ -336,10 +336,10 @@ namespace WellaNor.Common.Tasks
 		/// </summary>
 		public void EndWaitForConnection(IAsyncResult asyncResult, out ITaskDispatcherClient remoteTaskDispatcher, out Guid remoteAgentId)
 		{
+			((WaitForConnectionAsyncResult) asyncResult).WaitForResultAndCheckForException();
+
 			lock (_lock)
 			{
-				((WaitForConnectionAsyncResult) asyncResult).WaitForResultAndCheckForException();
-
 				remoteTaskDispatcher = _remoteTaskDispatcher;
 				remoteAgentId = _remoteAgentId;
 			}

@@ -9,7 +9,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.IO.Compression;
 using WellaNor.Common;
 using WellaNor.Common.Exceptions;
-using WellaNor.Common.Data;
 
 namespace WellaNor.Common.Tasks
 {

@@ -51,6 +51,7 @@ namespace WellaNor.Common.Tasks
                     return; // Loop already running
 
                 // Start a new background loop.
+                _isLoopRunning = true;
                 Asynchronous.ExecuteAsynchronously(_threadPool, GetTasks());
             }
         }
@@ -59,6 +60,9 @@ namespace WellaNor.Common.Tasks
         private IEnumerable<IAsyncResult> GetTasks()
         {
             IAsyncResult asr;
+            bool loopRunning = true;
+            try
+            {
             for (; ; )
             {
                 // Each pass starts an asynchronous fetch and yields it, so the loop resumes only
@@ -79,20 +83,26 @@ namespace WellaNor.Common.Tasks
                         });
                 }
 
-                bool loopRunning;
-
                 lock (SyncRoot)
                 {
                     loopRunning = Started;
                     // The flag is cleared in the same lock that reads Started, so a later
                     // StartImpl sees the loop as stopped only once it has really exited.
-                    _isLoopRunning = !loopRunning;
+                    _isLoopRunning = loopRunning;
                 }
 
                 if (loopRunning)
                     continue;
 
                 break; // No longer running
+            }
+            }
+            finally
+            {
+                // A fetch that throws ends the loop as well, and must not keep a later Start out.
+                if (loopRunning)
+                    lock (SyncRoot)
+                        _isLoopRunning = false;
             }
 }
 

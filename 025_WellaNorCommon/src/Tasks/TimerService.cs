@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
-using WellaNor.Repository.Tracking;
+using WellaNor.Common.Tracking;
 
 namespace WellaNor.Common.Tasks
 {

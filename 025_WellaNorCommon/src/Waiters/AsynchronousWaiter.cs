@@ -112,6 +112,7 @@ namespace WellaNor.Common.Waiters
                         // Wait condition still exists.
                         // We should wait some more...
                         Restart();
+                        return;
                     }
                     else
                     {
@@ -137,8 +138,7 @@ namespace WellaNor.Common.Waiters
                 Callbacks.OnWaitError(Context, e);
             }
 
-            // Context and callbacks are released after every tick, even when the timer was just
-            // rearmed, so the next tick runs with default values.
+            // Context and callbacks are released once the wait has finished.
             Context = default(T);
             Callbacks = null;
         }
@@ -176,7 +176,9 @@ namespace WellaNor.Common.Waiters
             _timeoutTime = DateTime.Now.Add(timeout);
             // Create timer, set it to fire once almost immediately
             // Fires timer, starts at 1 milliseconds, never repeats
-            _timer = new Timer(LocalTimerCallback, null, 1, Timeout.Infinite);
+            // The timer is armed only once stored, since the first tick rearms it through _timer.
+            _timer = new Timer(LocalTimerCallback, null, Timeout.Infinite, Timeout.Infinite);
+            _timer.Change(1, Timeout.Infinite);
         }
 
         private bool IsTimeout()

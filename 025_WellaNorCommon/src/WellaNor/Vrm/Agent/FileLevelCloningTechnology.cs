@@ -1,4 +1,3 @@
-using WellaNor.Repository;
 
 namespace WellaNor.Vrm.Agent
 {
