@@ -385,7 +385,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}.{1}:Z{2}]Valid:{3}]Thumprint:{4}]Issuer:{5}]Subject:{6}]rootcertificate:{7}].
+        ///   Looks up a localized string similar to Subject: {0} Thumbprint: {1}.
         /// </summary>
         internal static string CertificateInformationRecord {
             get {
@@ -644,7 +644,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot set the argument &quot;{0}&quot; to &quot;{1}&quot;..
+        ///   Looks up a localized string similar to Cannot set the argument to &quot;{0}&quot;..
         /// </summary>
         internal static string DatabaseSyncArgumentError {
             get {

@@ -8,7 +8,6 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using System.Net;
     using System.Reflection;
     using WellaNor.Common.Parsing;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the RetrieveServerCertificates Routine. Used to retrieve server certificates from different endpoints.

@@ -4,7 +4,6 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using System.Diagnostics.CodeAnalysis;
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the DeleteOldServices Routine. Used to remove old services from the Component Registry.

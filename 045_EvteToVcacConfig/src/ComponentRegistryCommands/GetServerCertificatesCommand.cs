@@ -9,7 +9,6 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the RetrieveServerCertificates Routine. Used to retrieve server certificates from different endpoints.
@@ -32,7 +31,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                     CommandLineArguments =
                     {
                         LocalArguments.ComponentRegistryUrl(),
-                        Arguments.FileName(ConfigStrings.ArgFileNameHelpMessage, argumentRequired: false),
+                        Arguments.FileName(ConfigStrings.ArgFileNameHelpMessage, required: false),
                         Arguments.Verbose()
                     }
                 };

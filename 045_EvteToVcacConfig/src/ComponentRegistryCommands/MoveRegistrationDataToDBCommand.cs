@@ -5,7 +5,6 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the MoveRegistrationDataToDB method. Used to get the registration information from a file and store it in a database.

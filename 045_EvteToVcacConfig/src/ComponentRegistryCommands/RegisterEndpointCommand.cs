@@ -7,7 +7,6 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using WellaNor.Common;
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the RegisterEndpoints Routine. Used to register endpoints with the Component Registry.
@@ -98,7 +97,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                         throw new ArgumentOutOfRangeException(
                             "--endpoint", 
                             endpointSpecifier,
-                            ConfigStrings.EndpointSpecifierInvalid);
+                            string.Format(System.Globalization.CultureInfo.InvariantCulture, ConfigStrings.EndpointSpecifierInvalid, endpointSpecifier));
                     }
                 }
                 

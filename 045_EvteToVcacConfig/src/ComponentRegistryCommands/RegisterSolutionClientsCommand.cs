@@ -7,11 +7,9 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using System.Web.Http;
     using WellaNor.Common;
     using WellaNor.Common.Client;
-    using WellaNor.Common.Diagnostics;
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the RegisterSolutionUser Routine. Used to manage server certificates.
@@ -115,7 +113,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                         X509Certificate2 existingCertificate = Certificates.GetValidOrRemoveInvalidSolutionClientCertificate();
                         if (null == existingCertificate)
                         {
-                            Registration.RegisterSolutionUser(regData, userName, password, registerOnlyOne);
+                            Registration.RegisterSolutionUser(regData, userName, password, registerOnlyOne, true);
                             firstRegister = false;
                         }
                         else

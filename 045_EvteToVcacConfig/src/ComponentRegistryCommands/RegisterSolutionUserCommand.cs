@@ -38,8 +38,8 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                                LocalArguments.AllowMultipleInstances(),
                                Arguments.FileName(
                                    ConfigStrings.ArgFileNameHelpMessage,
-                                   requireValue: true,
-                                   requireArgument: true),
+                                   takesValue: true,
+                                   required: true),
                                Arguments.Verbose(),
                            }
                        };
@@ -105,7 +105,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                             adminUserName,
                             adminPassword,
                             allowMultipleInstances,
-                            isProvider: false);
+                            solutionClientsCreation: false);
 
                         unregistered = false;
                     }

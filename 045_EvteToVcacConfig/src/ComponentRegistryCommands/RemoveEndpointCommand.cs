@@ -5,7 +5,6 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
     using System.Linq;
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the RemoveEndpoints Routine. Used to remove endpoint registration from Component registry
@@ -63,7 +62,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                         throw new ArgumentOutOfRangeException(
                             "--endpoint", 
                             endpointSpecifier,
-                            ConfigStrings.EndpointSpecifierInvalid);
+                            string.Format(System.Globalization.CultureInfo.InvariantCulture, ConfigStrings.EndpointSpecifierInvalid, endpointSpecifier));
                     }
                 }
 

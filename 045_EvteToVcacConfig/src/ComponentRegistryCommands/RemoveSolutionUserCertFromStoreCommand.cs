@@ -23,7 +23,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                     ExecuteCommand = Execute,
                     CommandLineArguments =
                     {
-                        Arguments.FileName(ConfigStrings.ArgFileNameHelpMessage, requireValue: true, requireArgument: true),
+                        Arguments.FileName(ConfigStrings.ArgFileNameHelpMessage, takesValue: true, required: true),
                         Arguments.Verbose(),
                     }
                 };

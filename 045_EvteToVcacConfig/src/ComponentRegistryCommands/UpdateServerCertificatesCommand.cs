@@ -23,16 +23,16 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
             {
                 CommandLineArgument sqlDatabaseArg = Arguments.SqlDatabase(
                     ConfigStrings.ArgSqlDatbaseParameterHelpMessage,
-                    requireValue: true,
-                    requireArgument: true);
+                    takesValue: true,
+                    required: true);
                 CommandLineArgument sqlServerArg = Arguments.SqlServer(
                     ConfigStrings.ArgSqlServerParameterHelpMessage,
-                    requireValue: true,
-                    requireArgument: true);
+                    takesValue: true,
+                    required: true);
                 CommandLineArgument sqlEncryptArg = Arguments.SqlDatabaseEncryptConnection(
                     ConfigStrings.ArgSqlDatabaseEncryptConnectionParameterHelpMessage,
-                    requireValue: false,
-                    requireArgument: false);
+                    takesValue: false,
+                    required: false);
                 CommandLineArgument sqlUserArg = Arguments.SqlUserName();
                 CommandLineArgument sqlPasswordArg = Arguments.SqlPassword();
 

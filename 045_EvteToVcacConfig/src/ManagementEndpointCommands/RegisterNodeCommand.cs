@@ -7,7 +7,6 @@ namespace EvteTo.VcacConfig.ManagementEndpointCommands
     using System.Runtime.Remoting.Metadata.W3cXsd2001;
     using WellaNor.Common.Parsing;
     using EvteTo.Cafe.Client;
-    using EvteTo.VcacConfig.Diagnostics;
 
     /// <summary>
     /// Wrapper for the RegisterNode Routine. Used to register nodes with the front-end.

@@ -56,14 +56,14 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
             // GUIDs and the start page is a non-negative integer.
             if (!ValidateArguments(parser))
             {
-                return (int)CommandLineParser.CommandLineErrorCode.GeneralError;
+                return (int)CommandLineErrorCode.GeneralError;
             }
 
-            string[] syncType = parser.GetArgumentList(LocalArguments.DatabaseSyncTypeIndex, ',');
+            string[] syncType = parser.GetArgumentList(LocalArguments.DatabaseSyncTypeIndex, new[] { ',' });
             string startPage = parser.GetArgument(LocalArguments.DatabaseSyncStartPageIndex);
             string pageSize = parser.GetArgument(LocalArguments.DatabaseSyncPageSizeIndex);
             string timeout = parser.GetArgument(LocalArguments.DatabaseSyncTimeoutIndex);
-            string[] providedIds = parser.GetArgumentList(LocalArguments.DatabaseSyncIdIndex, ',');
+            string[] providedIds = parser.GetArgumentList(LocalArguments.DatabaseSyncIdIndex, new[] { ',' });
             string dataSource = parser.GetArgument(LocalArguments.DatabaseSyncSourceIndex);
             // Only "Cafe" (any case) selects the web API path; a missing source or "RaldaVik" leaves
             // it false.
@@ -108,7 +108,7 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
                     // harmless when the step above was skipped.
                     if (!continueOnError && !result)
                     {
-                        return (int)CommandLineParser.CommandLineErrorCode.GeneralError;
+                        return (int)CommandLineErrorCode.GeneralError;
                     }
 
                     if (syncType.Contains("ReservationPolicy"))
@@ -122,7 +122,7 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
 
                     if (!continueOnError && !result)
                     {
-                        return (int)CommandLineParser.CommandLineErrorCode.GeneralError;
+                        return (int)CommandLineErrorCode.GeneralError;
                     }
 
                     // Contains on the split array matches whole entries, so "ReservationPolicy"
@@ -142,7 +142,7 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
                     // not used on this path.
                     finalResult = Synchronization.SynchronizeDatabases(consoleLogger, isWebApi, continueOnError, numPageSize, numTimeout, verbose);
                 }
-                return finalResult ? (int)CommandLineParser.CommandLineErrorCode.Ok : (int)CommandLineParser.CommandLineErrorCode.GeneralError;
+                return finalResult ? (int)CommandLineErrorCode.Ok : (int)CommandLineErrorCode.GeneralError;
             }
             catch (Exception e)
             {
@@ -154,7 +154,7 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
                 {
                     Console.WriteLine(e.Message);
                 }              
-                return (int)CommandLineParser.CommandLineErrorCode.GeneralError;
+                return (int)CommandLineErrorCode.GeneralError;
             }
         }
         /// <summary>
@@ -163,7 +163,7 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
         /// </summary>
         private static bool ValidateArguments(CommandLineParser parser)
         {
-            string[] syncType = parser.GetArgumentList(LocalArguments.DatabaseSyncTypeIndex, ',');
+            string[] syncType = parser.GetArgumentList(LocalArguments.DatabaseSyncTypeIndex, new[] { ',' });
             if(parser.IsArgumentSet(LocalArguments.DatabaseSyncTypeIndex))
             {
                 foreach (string p in syncType)
@@ -181,7 +181,7 @@ namespace EvteTo.VcacConfig.SynchronizationCommands
             {
                 // Rules for IDs: no start page, exactly one type, and that type must be
                 // Reservation or ReservationPolicy.
-                string[] providedIds = parser.GetArgumentList(LocalArguments.DatabaseSyncIdIndex, ',');
+                string[] providedIds = parser.GetArgumentList(LocalArguments.DatabaseSyncIdIndex, new[] { ',' });
                 
                 if (parser.IsArgumentSet(LocalArguments.DatabaseSyncStartPageIndex))
                 {

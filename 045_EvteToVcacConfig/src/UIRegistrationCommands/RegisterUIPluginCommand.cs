@@ -55,10 +55,10 @@ namespace EvteTo.VcacConfig.UIRegistrationCommands
                     Console.WriteLine(e.Message);
                 }
 
-                return (int)CommandLineParser.CommandLineErrorCode.GeneralError;
+                return (int)CommandLineErrorCode.GeneralError;
             }
 
-            return (int)CommandLineParser.CommandLineErrorCode.Ok;
+            return (int)CommandLineErrorCode.Ok;
         }
     }
 }
