@@ -2,13 +2,13 @@ using System;
 using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Cdk.Tooling.Services;
 using WellaNor.Repository.RepositoryModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling {
     public class Bootstrapper {
-        private Microsoft.Practices.Unity.IUnityContainer container;
+        private Unity.IUnityContainer container;
 
-        public Bootstrapper(Microsoft.Practices.Unity.IUnityContainer container) {
+        public Bootstrapper(Unity.IUnityContainer container) {
             if (null == container)
                 throw new ArgumentNullException("container");
 

@@ -5,7 +5,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Common.Utils;
     using WellaNor.Repository.RepositoryModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command that installs a workflow assembly file into the repository.
@@ -35,7 +35,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                     ExecuteCommand = Execute,
                     CommandLineArguments = 
                     {
-                        Arguments.FileName(ApplicationResources.Argument_Help_AssemblyInstall_FileName, isUserInput: true, isRequired: true),
+                        Arguments.FileName(ApplicationResources.Argument_Help_AssemblyInstall_FileName, required: true),
                         Arguments.RepositoryRootUri(),
                         Arguments.Verbose()
                     }

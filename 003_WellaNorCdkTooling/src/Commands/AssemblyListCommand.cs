@@ -6,7 +6,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Common.Utils;
     using WellaNor.Repository.RepositoryModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command that lists the file names of the assemblies installed in the repository.

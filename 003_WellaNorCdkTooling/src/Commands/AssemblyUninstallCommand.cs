@@ -6,7 +6,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Common.Utils;
     using WellaNor.Repository.RepositoryModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command that uninstalls a workflow assembly, refusing any name in the preinstalled list.
@@ -36,7 +36,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                     ExecuteCommand = Execute,
                     CommandLineArguments = 
                     {
-                        Arguments.FileName(ApplicationResources.Argument_Help_AssemblyUninstall_FileName, isUserInput: true, isRequired: true),
+                        Arguments.FileName(ApplicationResources.Argument_Help_AssemblyUninstall_FileName, required: true),
                         Arguments.RepositoryRootUri(),
                         Arguments.Verbose()
                     }

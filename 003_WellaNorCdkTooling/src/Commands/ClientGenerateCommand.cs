@@ -6,7 +6,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Tools.Common;
     using WellaNor.Common.Parsing;
     using WellaNor.Repository.RepositoryModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command that generates data-service client code from an .edmx file or from a database
@@ -32,44 +32,37 @@ namespace WellaNor.Cdk.Tooling.Commands
             {
                 CommandLineArgument file = Arguments.FileName(
                     ApplicationResources.Argument_Help_ClientGenerate_FileName,
-                    isUserInput: true,
-                    isRequired: true);
+                    required: true);
 
                 CommandLineArgument securityConfig = Arguments.SecurityConfigFile(
                     ApplicationResources.Argument_Help_Common_SecurityConfig,
-                    isUserInput: false,
-                    isRequired: true);
+                    required: true);
 
                 CommandLineArgument server = Arguments.SqlServer(
                     ApplicationResources.Argument_Help_Common_SqlServer,
-                    isUserInput: false,
-                    isRequired: true);
+                    required: true);
 
                 CommandLineArgument database = Arguments.SqlDatabase(
                     ApplicationResources.Argument_Help_Common_SqlDatabase,
-                    isUserInput: false,
-                    isRequired: true);
+                    required: true);
                 // The database argument is tied to the server argument through DependsOn, since a
                 // catalog is meaningless without its server.
                 database.DependsOn.Add(server);
 
                 CommandLineArgument username = Arguments.User(
                     String.Format(CultureInfo.CurrentCulture, ApplicationResources.Argument_Help_Common_User, "Default Sql User"), 
-                    isUserInput: false, 
-                    isRequired: true);
+                    required: true);
 
                 CommandLineArgument password = Arguments.Password(
                     String.Format(CultureInfo.CurrentCulture, ApplicationResources.Argument_Help_Common_Password, "Default Sql Password"), 
-                    isUserInput: false, 
-                    isRequired: true);
+                    required: true);
                 // User and password depend on each other both ways, so neither is accepted alone.
                 password.DependsOn.Add(username);
                 username.DependsOn.Add(password);
 
                 CommandLineArgument output = Arguments.OutputFile(
                     ApplicationResources.Argument_Help_ClientGenerate_Output,
-                    isUserInput: true,
-                    isRequired: true);
+                    required: true);
 
                 return new CommandLineSubCommand()
                 {
@@ -82,6 +75,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                         database,
                         username,
                         password,
+                        Arguments.RepositoryRootUri(),
                         Arguments.Verbose()
                     },
                     IndexName = "Client-Generate",
@@ -105,8 +99,6 @@ namespace WellaNor.Cdk.Tooling.Commands
                 string catalog = parser.GetArgument(Arguments.SqlDatabaseIndex);
                 string username = parser.GetArgument(Arguments.UserIndex);
                 string password = parser.GetArgument(Arguments.PasswordIndex);
-                // RepositoryRootUri is read although this command does not declare it among its
-                // arguments.
                 string uri = parser.GetArgument(Arguments.RepositoryRootUriIndex);
 
                 // A missing input file is rejected before any repository work is started.

@@ -3,7 +3,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Common.Utils;
     using WellaNor.Repository.RepositoryModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Linq;
 
@@ -35,8 +35,8 @@ namespace WellaNor.Cdk.Tooling.Commands
                     ExecuteCommand = Execute,
                     CommandLineArguments = 
                     {
-                        Arguments.Name(ApplicationResources.Argument_Help_AgentCommands_Name, isUserInput: true, isRequired: true),
-                        Arguments.Skills(Tooling.ApplicationResources.Argument_Help_AgentRemoveSkills_Skills, isUserInput: true, isRequired: true),
+                        Arguments.Name(ApplicationResources.Argument_Help_AgentCommands_Name, required: true),
+                        Arguments.Skills(Tooling.ApplicationResources.Argument_Help_AgentRemoveSkills_Skills, required: true),
                         Arguments.RepositoryRootUri(),
                         Arguments.Verbose()
                     }

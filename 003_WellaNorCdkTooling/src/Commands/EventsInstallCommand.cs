@@ -7,7 +7,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.Repository.RepositoryModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Globalization;
 
     /// <summary>

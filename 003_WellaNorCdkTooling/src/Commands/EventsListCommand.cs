@@ -10,7 +10,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.Common.Utils;
     using WellaNor.Repository.RepositoryModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command "Events-List": prints one table row per entity event definition, ordered by

@@ -7,9 +7,8 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.ManagementModel;
     using WellaNor.Repository.RepositoryModel;
-    using WellaNor.Repository.Service.ExecutionService;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command "File-Export": writes a stored file, selected by name and an optional version,

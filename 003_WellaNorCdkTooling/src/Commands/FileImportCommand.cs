@@ -7,9 +7,8 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.ManagementModel;
     using WellaNor.Repository.RepositoryModel;
-    using WellaNor.Repository.Service.ExecutionService;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command "File-Import": uploads a local file under a stored name, with an optional

@@ -9,7 +9,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.Common.Utils;
     using WellaNor.ManagementModel;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command "File-List": prints every stored file with its revision, version and creation

@@ -7,7 +7,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.ManagementModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command "File-Remove-All": deletes a stored file by name, optionally limited to one

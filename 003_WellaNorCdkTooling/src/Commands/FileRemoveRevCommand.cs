@@ -8,7 +8,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.ManagementModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sub-command "File-Remove-Rev": deletes one revision of a stored file, optionally within one

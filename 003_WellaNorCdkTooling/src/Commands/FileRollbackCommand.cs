@@ -4,7 +4,7 @@ using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Common.Parsing;
 using WellaNor.ManagementModel;
 using WellaNor.Tools.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling.Commands
 {

@@ -4,7 +4,7 @@ using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Common.Parsing;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Tools.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling.Commands
 {

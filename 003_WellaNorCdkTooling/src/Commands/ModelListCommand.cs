@@ -4,10 +4,12 @@ using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Common.Parsing;
 using WellaNor.Common.Utils;
 using WellaNor.Repository.RepositoryModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling.Commands
 {
+  using Model = WellaNor.Repository.RepositoryModel.Model;
+
   /// <summary>
   /// Command that prints installed model names as a table; it reads only and never commits.
   /// </summary>

@@ -4,7 +4,7 @@ using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Common.Parsing;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Tools.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling.Commands
 {
@@ -53,8 +53,8 @@ namespace WellaNor.Cdk.Tooling.Commands
     {
       // Exact string match on the assembly file name, so case and path form must agree with the
       // stored value.
-      var installedModel = ModelHelpers.GetModels(uri).FirstOrDefault(m =>
-                          m.ClrType.Assembly.FileName == modelFileName);
+      var installedModel = ModelHelpers.GetModels(uri).Where(m =>
+                          m.ClrType.Assembly.FileName == modelFileName).FirstOrDefault();
 
       if (installedModel
         != null

@@ -9,7 +9,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Utils;
     using WellaNor.ManagementModel;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     
     /// <summary>
     /// Encapsulate the Operation-List command.

@@ -8,7 +8,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Repository.RepositoryModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Encapsulate the Package-Export command
@@ -48,7 +48,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                                ExecuteCommand = Execute,
                                CommandLineArguments =
                    {
-                                       Arguments.FileName(ApplicationResources.Argument_Help_PackageExport_FileName, required: true, querySqlFlag: true),
+                                       Arguments.FileName(ApplicationResources.Argument_Help_PackageExport_FileName, required: true),
                        Arguments.OutputFile(ApplicationResources.Argument_Help_PackageExport_Output, false, true),
                        Arguments.RepositoryRootUri(), 
                        Arguments.Verbose()

@@ -8,7 +8,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Repository.RepositoryModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Encapsulate the Packag-Import Command
@@ -41,13 +41,13 @@ namespace WellaNor.Cdk.Tooling.Commands
         {
             get
             {
-                CommandLineArgument sqlServerArg = Arguments.SqlServer(ApplicationResources.Argument_Help_Common_SqlServer, required: true, querySqlFlag: true);
-                CommandLineArgument sqlDatabaseArg = Arguments.SqlDatabase(ApplicationResources.Argument_Help_Common_SqlDatabase, required: true, querySqlFlag: true);
+                CommandLineArgument sqlServerArg = Arguments.SqlServer(ApplicationResources.Argument_Help_Common_SqlServer, required: true);
+                CommandLineArgument sqlDatabaseArg = Arguments.SqlDatabase(ApplicationResources.Argument_Help_Common_SqlDatabase, required: true);
                 // The database argument is only accepted together with a server, so a database
                 // alone fails argument parsing.
                 sqlDatabaseArg.DependsOn.Add(sqlServerArg);
-                CommandLineArgument userArg = Arguments.User(string.Format(CultureInfo.CurrentCulture, ApplicationResources.Argument_Help_Common_User, "Default Sql User"), querySqlFlag: true);
-                CommandLineArgument passwordArg = Arguments.Password(string.Format(CultureInfo.CurrentCulture, ApplicationResources.Argument_Help_Common_Password, "Default Sql Password"), querySqlFlag: true);
+                CommandLineArgument userArg = Arguments.User(string.Format(CultureInfo.CurrentCulture, ApplicationResources.Argument_Help_Common_User, "Default Sql User"));
+                CommandLineArgument passwordArg = Arguments.Password(string.Format(CultureInfo.CurrentCulture, ApplicationResources.Argument_Help_Common_Password, "Default Sql Password"));
                 // User and password depend on each other, so supplying only one of them is
                 // rejected; the configured defaults then apply to both or neither.
                 userArg.DependsOn.Add(passwordArg);
@@ -60,7 +60,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                     ExecuteCommand = Execute,
                     CommandLineArguments =
                     {
-                            Arguments.FileName(ApplicationResources.Argument_Help_PackageImport_FileName, required: true, querySqlFlag: true),
+                            Arguments.FileName(ApplicationResources.Argument_Help_PackageImport_FileName, required: true),
                             sqlServerArg,
                             sqlDatabaseArg,
                             userArg,

@@ -8,7 +8,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Repository.RepositoryModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Encapsulate the Schedule-Install command.
@@ -48,7 +48,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                         ExecuteCommand = Execute,
                         CommandLineArguments =
                             { 
-                                Arguments.ScheduleConfigFile(ApplicationResources.Argument_Help_ScheduleInstall_ScheduleConfigFile, required: true, querySqlFlag: true),
+                                Arguments.ScheduleConfigFile(ApplicationResources.Argument_Help_ScheduleInstall_ScheduleConfigFile, required: true),
                                 Arguments.RepositoryRootUri(), 
                                 Arguments.Verbose()
                             }

@@ -10,7 +10,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Utils;
     using WellaNor.Repository.RepositoryModel;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Encapsulate the Schedule-List command.

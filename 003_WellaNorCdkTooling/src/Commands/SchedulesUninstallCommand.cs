@@ -7,7 +7,7 @@ namespace WellaNor.Cdk.Tooling.Commands
     using WellaNor.Common.Parsing;
     using WellaNor.Repository.RepositoryModel;
     using WellaNor.Tools.Common;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Encapsulate the Schedule-Uninstall command
@@ -47,7 +47,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                         ExecuteCommand = Execute,
                         CommandLineArguments =
                             { 
-                                Arguments.Schedule(ApplicationResources.Argument_Help_ScheduleUninstall_Schedule, required: true, querySqlFlag: true),
+                                Arguments.Schedule(ApplicationResources.Argument_Help_ScheduleUninstall_Schedule, required: true),
                                 Arguments.RepositoryRootUri(), 
                                 Arguments.Verbose()
                             }

@@ -45,7 +45,7 @@ namespace WellaNor.Cdk.Tooling.Commands
                         ExecuteCommand = Execute,
                         CommandLineArguments =
                        {
-                           Arguments.Name(ApplicationResources.Argument_Help_SkillCommands_Name, required: true, querySqlFlag: true), 
+                           Arguments.Name(ApplicationResources.Argument_Help_SkillCommands_Name, required: true), 
                            Arguments.RepositoryRootUri(),
                            Arguments.Verbose()
                        }

@@ -3,7 +3,7 @@ using System.Linq;
 using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Common.Parsing;
 using WellaNor.Repository.RepositoryModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using WellaNor.Tools.Common;
 
 namespace WellaNor.Cdk.Tooling.Commands

@@ -5,7 +5,7 @@ using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Common.Parsing;
 using WellaNor.Common.Utils;
 using WellaNor.Repository.RepositoryModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling.Commands
 {

@@ -6,7 +6,7 @@ namespace WellaNor.Cdk.Tooling.Commands
 	using WellaNor.Common.Parsing;
 	using WellaNor.Repository.RepositoryModel;
 	using WellaNor.Tools.Common;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using Repositories;
 
 	/// <summary>

@@ -4,6 +4,8 @@ using WellaNor.Repository.RepositoryModel;
 
 namespace WellaNor.Cdk.Tooling.Repositories
 {
+    using Model = WellaNor.Repository.RepositoryModel.Model;
+
     /// <summary>
     /// Repository for models; it shares the repository model context with the assembly and event
     /// definition repositories built on it.

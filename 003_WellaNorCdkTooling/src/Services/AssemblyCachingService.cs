@@ -13,7 +13,7 @@ namespace WellaNor.Cdk.Tooling.Services
 	using WellaNor.Cdk.Tooling.Repositories;
 	using WellaNor.Repository.RepositoryModel;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	#endregion
 

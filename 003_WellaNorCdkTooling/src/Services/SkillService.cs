@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Services.Client;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Cdk.Tooling.Model;
@@ -52,7 +52,7 @@ namespace WellaNor.Cdk.Tooling.Services
             }
 
             // Check for name conflict
-            if (SkillNameInUse(skillName))
+            if (SkillNameInUse(skillName, httpRepositoryRoot))
             {
                 // skill conflict
                 throw new InvalidOperationException(String.Format(CultureInfo.CurrentUICulture,
@@ -278,12 +278,12 @@ namespace WellaNor.Cdk.Tooling.Services
         /// </summary>
         /// <param name="skillName">Name of the skill.</param>
         /// <returns>true if skill name is in use, false otherwise</returns>
-        private bool SkillNameInUse(string skillName)
+        private bool SkillNameInUse(string skillName, string httpRepositoryRoot)
         {
             bool skillFound = false;
             
-            // This lookup always uses the unit of work without a repository root argument.
-            using (IUnitOfWork<RepositoryModelEntities> unitOfWork = new UnitOfWorkFactory(container).CreateUnitOfWork<RepositoryModelEntities>())
+            // The lookup asks the same repository the skill is created in.
+            using (IUnitOfWork<RepositoryModelEntities> unitOfWork = new UnitOfWorkFactory(container).CreateUnitOfWork<RepositoryModelEntities>(httpRepositoryRoot))
             {
                 IRepository<Skill> skillRepository = unitOfWork.GetRepository<Skill>();
                 // True once any skill has this exact name.

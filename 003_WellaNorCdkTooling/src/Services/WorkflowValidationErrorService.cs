@@ -3,7 +3,6 @@ namespace WellaNor.Cdk.Tooling.Services
     using System;
     using System.Activities.Presentation.Validation;
     using System.Collections.Generic;
-    using WellaNor.Cdk.Tooling.Contracts;
     using WellaNor.Cdk.Tooling.ViewModel;
 
     /// <summary>

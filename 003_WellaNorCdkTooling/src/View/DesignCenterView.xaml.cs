@@ -5,9 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
-using WellaNor.Cdk.Tooling.Properties;
-using WellaNor.Cdk.Tooling.Util;
-using WellaNor.Cdk.Tooling.View.Doc;
 using WellaNor.Cdk.Tooling.ViewModel;
 
 namespace WellaNor.Cdk.Tooling.View {

@@ -14,6 +14,10 @@ namespace WellaNor.Cdk.Tooling.View {
             this.DataContext = new SplashScreenViewModel();
         }
 
+        private Storyboard board {
+            get { return (Storyboard)Resources["board"]; }
+        }
+
         public void Progress(double value) {
             progressBar.Value = value;
         }

@@ -43,6 +43,13 @@ namespace WellaNor.Cdk.Tooling.View
             // The view model owns the commands; the window only registers them so routed commands
             // from the grid reach it.
             this.CommandBindings.AddRange(viewModel.Commands);
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Result")
+                {
+                    this.DialogResult = viewModel.Result;
+                }
+            };
         }
 
         /// <summary>

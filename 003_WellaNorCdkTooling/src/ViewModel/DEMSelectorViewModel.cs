@@ -9,8 +9,7 @@ namespace WellaNor.Cdk.Tooling.ViewModel
     using WellaNor.Cdk.Tooling.Model;
     using WellaNor.Cdk.Tooling.Repositories;
     using WellaNor.Repository.RepositoryModel;
-    using WellaNor.Tools.Common.ExpressionHelpers;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     public class DEMSelectorViewModel : ViewModelBase
     {

@@ -18,10 +18,10 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using DevExpress.Xpf.Core;
 using WellaNor.Cdk.Tooling.Model;
-using WellaNor.Cdk.Tooling.Repository.DTO;
 using WellaNor.Cdk.Tooling.Services;
 using WellaNor.Cdk.Tooling.View;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using Microsoft.Win32;
 
 namespace WellaNor.Cdk.Tooling.ViewModel

@@ -9,7 +9,7 @@ using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Cdk.Tooling.Model;
 using WellaNor.Repository;
 using WellaNor.Repository.RepositoryModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace WellaNor.Cdk.Tooling.ViewModel
 {

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using WellaNor.Cdk.Tooling.Model;
 using WellaNor.Repository.RepositoryModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using WellaNor.Cdk.Tooling.Repositories;
 using WellaNor.Repository;
 using WellaNor.Cdk.Tooling.Services;

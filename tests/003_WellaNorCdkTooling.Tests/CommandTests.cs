@@ -1,0 +1,307 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using WellaNor.Repository.RepositoryModel;
+using WellaNor.Repository.SecurityModel;
+using WellaNor.Repository.StandIn;
+using Xunit;
+using File = System.IO.File;
+using ManagementModelEntities = WellaNor.ManagementModel.ManagementModelEntities;
+
+namespace WellaNor.Cdk.Tooling.Tests
+{
+    using Model = WellaNor.Repository.RepositoryModel.Model;
+
+    /// <summary>
+    /// One test per command group, each run as "Cloudutil.exe &lt;Command&gt; … --repository &lt;stand-in&gt;".
+    /// </summary>
+    public class CommandTests
+    {
+        private const string HelloXaml = "<Activity x:Class=\"Hello\" xmlns=\"http://schemas.microsoft.com/netfx/2009/xaml/activities\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"><Sequence><WriteLine Text=\"Hello\" /></Sequence></Activity>";
+
+        private const string Csdl = "<Schema Namespace=\"LibraryModel\" xmlns=\"http://schemas.microsoft.com/ado/2008/09/edm\"><EntityContainer Name=\"LibraryContext\"><EntitySet Name=\"Books\" EntityType=\"LibraryModel.Book\" /></EntityContainer><EntityType Name=\"Book\"><Key><PropertyRef Name=\"Id\" /></Key><Property Name=\"Id\" Type=\"Int32\" Nullable=\"false\" /><Property Name=\"Title\" Type=\"String\" /></EntityType></Schema>";
+
+        private static string SecurityConfig(string model, string entity)
+        {
+            return "<securityConfig application=\"" + model + "\" model=\"" + model + "\" xmlns=\"http://www.wellanor.com/schemas/2009/SecurityConfig/\">"
+                + "<tasks><task name=\"Read " + entity + "\"><permission type=\"Read\" entity=\"" + entity + "\" /></task></tasks>"
+                + "<roles><role name=\"Readers\"><task>Read " + entity + "</task></role></roles></securityConfig>";
+        }
+
+        [Fact]
+        public void DemCommandsListAgentsAndLinkSkills()
+        {
+            var context = Tool.Context<RepositoryModelEntities>();
+            context.AddToDEMs(new DEM { FriendlyName = "Worker-A", InstanceName = "Worker-A" });
+            context.SaveChanges();
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Skill-Install", "-n", "Dem-Skill"));
+
+            Assert.Equal(0, Tool.Run(out output, "DEM-Add-Skills", "-n", "Worker-A", "-s", "Dem-Skill"));
+            var skill = Tool.Context<RepositoryModelEntities>().Skills.Expand(s => s.DEMs).Where(s => s.Name == "Dem-Skill").ToList().Single();
+            Assert.Equal("Worker-A", skill.DEMs.Single().InstanceName);
+
+            Assert.Equal(0, Tool.Run(out output, "DEM-List"));
+            Assert.Matches(@"Worker-A\s+Worker", output);
+        }
+
+        [Fact]
+        public void AssemblyCommandsInstallListAndUninstall()
+        {
+            var file = typeof(RepositoryStandIn).Assembly.Location;
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Assembly-Install", "-f", file));
+            Assert.Equal(1, Tool.Run(out output, "Assembly-Install", "-f", file));
+            Assert.Equal(0, Tool.Run(out output, "Assembly-List"));
+            Assert.Contains("RepositoryStandIn.exe", output);
+            Assert.NotNull(Tool.Context<RepositoryModelEntities>().RepositoryAssemblies.Where(a => a.FileName == "RepositoryStandIn.exe").ToList().Single().Content);
+
+            // A core assembly is refused before the repository is asked.
+            Assert.Equal(1, Tool.Run(out output, "Assembly-Uninstall", "-f", "WellaNor.Cdk.Activities.dll"));
+            Assert.Equal(0, Tool.Run(out output, "Assembly-Uninstall", "-f", "RepositoryStandIn.exe"));
+            Tool.Run(out output, "Assembly-List");
+            Assert.DoesNotContain("RepositoryStandIn.exe", output);
+        }
+
+        [Fact]
+        public void ClientGenerateWritesTheClientOfAnEdmx()
+        {
+            var directory = Tool.WorkDirectory();
+            var edmx = Path.Combine(directory, "Library.edmx");
+            File.WriteAllText(edmx, "<edmx:Edmx Version=\"2.0\" xmlns:edmx=\"http://schemas.microsoft.com/ado/2008/10/edmx\"><edmx:Runtime><edmx:ConceptualModels>" + Csdl + "</edmx:ConceptualModels></edmx:Runtime></edmx:Edmx>");
+            var security = Path.Combine(directory, "Security.xml");
+            File.WriteAllText(security, SecurityConfig("Library", "Book"));
+            var client = Path.Combine(directory, "LibraryClient.cs");
+
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Client-Generate", "-f", edmx, "-c", security, "-o", client, "-s", "sqlhost", "-d", "library", "-u", "sa", "-p", "pw"));
+            Assert.Contains("public class Book", File.ReadAllText(client));
+        }
+
+        [Fact]
+        public void EventsCommandsInstallListAndUninstall()
+        {
+            SeedModel("Shop", "Order", "Shop.Model.dll");
+            var directory = Tool.WorkDirectory();
+            var xaml = Path.Combine(directory, "OrderFlow.xaml");
+            File.WriteAllText(xaml, HelloXaml);
+            var events = Path.Combine(directory, "events.xml");
+            File.WriteAllText(events, "<eventConfig xmlns=\"http://www.wellanor.com/schemas/2009/EventConfig/\"><entityEvent workflow=\"OrderFlow\" model=\"Shop\" entity=\"Order\" create=\"true\" update=\"false\" delete=\"false\" /></eventConfig>");
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", xaml, "-n", "OrderFlow", "--Force"));
+
+            Assert.Equal(0, Tool.Run(out output, "Events-Install", "-c", events));
+            Tool.Run(out output, "Events-List");
+            Assert.Matches(@"OrderFlow\s+Order\s+Is Created", output);
+
+            Assert.Equal(0, Tool.Run(out output, "Events-Uninstall", "-n", "OrderFlow"));
+            Tool.Run(out output, "Events-List");
+            Assert.DoesNotContain("OrderFlow", output);
+        }
+
+        [Fact]
+        public void FileCommandsKeepRevisionsExportAndRemove()
+        {
+            var directory = Tool.WorkDirectory();
+            var first = Path.Combine(directory, "first.txt");
+            var second = Path.Combine(directory, "second.txt");
+            var exported = Path.Combine(directory, "exported.txt");
+            File.WriteAllText(first, "first");
+            File.WriteAllText(second, "second");
+            string output;
+
+            Assert.Equal(0, Tool.Run(out output, "File-Import", "-f", first, "-n", "Notes", "-d", "release notes"));
+            Assert.Equal(0, Tool.Run(out output, "File-Update", "-f", second, "-n", "Notes"));
+            Assert.Equal(0, Tool.Run(out output, "File-Export", "-n", "Notes", "-o", exported));
+            Assert.Equal("second", File.ReadAllText(exported));
+
+            Assert.Equal(0, Tool.Run(out output, "File-Rollback", "-n", "Notes", "-r", "1"));
+            Assert.Equal(0, Tool.Run(out output, "File-Export", "-n", "Notes", "-o", exported));
+            Assert.Equal("first", File.ReadAllText(exported));
+
+            Assert.Equal(0, Tool.Run(out output, "File-Remove-Rev", "-n", "Notes", "-r", "2"));
+            Tool.Run(out output, "File-List");
+            Assert.Equal(2, output.Split('\n').Count(line => line.StartsWith("Notes")));
+
+            Assert.Equal(0, Tool.Run(out output, "File-Remove-All", "-n", "Notes"));
+            Tool.Run(out output, "File-List");
+            Assert.DoesNotContain("Notes", output);
+        }
+
+        [Fact]
+        public void ModelCommandsListAndUninstall()
+        {
+            SeedModel("Library", "Book", "Library.Model.dll");
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Model-List"));
+            Assert.Contains("Library", output);
+
+            Assert.Equal(0, Tool.Run(out output, "Model-Uninstall", "-f", "Library.Model.dll"));
+            var metaModel = Tool.Context<RepositoryModelEntities>();
+            Assert.Empty(metaModel.RepositoryAssemblies.Where(a => a.FileName == "Library.Model.dll").ToList());
+            Assert.Empty(metaModel.RepositoryEntities.Where(e => e.Name == "Book").ToList());
+        }
+
+        [Fact]
+        public void ModelConfigImportSendsTheSecurityConfig()
+        {
+            SeedModel("Catalog", "Item", "Catalog.Model.dll");
+            var directory = Tool.WorkDirectory();
+            var security = Path.Combine(directory, "CatalogSecurityConfig.xml");
+            File.WriteAllText(security, SecurityConfig("Catalog", "Item"));
+            string output;
+
+            Assert.Equal(0, Tool.Run(out output, "Model-Config-Import", "-c", security));
+            Assert.Contains("Read Item", Tool.Context<SecurityModelContext>().TaskDefinitions.ToList().Select(t => t.Name));
+
+            // A core model is refused.
+            Assert.Equal(1, Tool.Run(out output, "Model-Config-Export", "-n", "ManagementModel", "-o", Path.Combine(directory, "exported.xml")));
+            Assert.False(File.Exists(Path.Combine(directory, "exported.xml")));
+        }
+
+        [Fact]
+        public void OperationCommandsCreateListAndDelete()
+        {
+            var directory = Tool.WorkDirectory();
+            var definition = Path.Combine(directory, "operation.xml");
+            File.WriteAllText(definition, "<customOperations xmlns=\"http://www.wellanor.com/schemas/2009/CustomOperationConfig/\"><operation name=\"Reboot\" displayName=\"Reboot machine\" menuOrderIndex=\"1\" uriTemplate=\"~/Reboot/{0}\"><authorizedTasks><task>Operator</task></authorizedTasks></operation></customOperations>");
+            string output;
+
+            Assert.Equal(0, Tool.Run(out output, "Operation-Create", "-c", definition));
+            Tool.Run(out output, "Operation-List");
+            Assert.Contains("Reboot", output);
+            Assert.Equal("[Operator]", Tool.Context<ManagementModelEntities>().MachineOperations.Where(o => o.Name == "Reboot").ToList().Single().TaskName);
+
+            Assert.Equal(0, Tool.Run(out output, "Operation-Delete", "-n", "Reboot", "--Force"));
+            Tool.Run(out output, "Operation-List");
+            Assert.DoesNotContain("Reboot", output);
+        }
+
+        [Fact]
+        public void PackageExportWritesAssembliesWorkflowsAndFiles()
+        {
+            var directory = Tool.WorkDirectory();
+            var assembly = typeof(CommandTests).Assembly.Location;
+            var xaml = Path.Combine(directory, "PackFlow.xaml");
+            File.WriteAllText(xaml, HelloXaml);
+            var notes = Path.Combine(directory, "notes.txt");
+            File.WriteAllText(notes, "notes");
+            var definition = Path.Combine(directory, "package.xml");
+            File.WriteAllText(definition, "<packageExport name=\"Pack\" xmlns=\"http://www.wellanor.com/schemas/2009/PackageExportConfig/\"><packagedAssemblies><assembly>" + Path.GetFileName(assembly) + "</assembly></packagedAssemblies>"
+                + "<packagedWorkflows includeSkills=\"true\" includeEvents=\"true\" includeSchedules=\"true\"><workflow>PackFlow</workflow></packagedWorkflows><packagedFiles><file>PackNotes</file></packagedFiles></packageExport>");
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Assembly-Install", "-f", assembly));
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", xaml, "-n", "PackFlow", "--Force"));
+            Assert.Equal(0, Tool.Run(out output, "File-Import", "-f", notes, "-n", "PackNotes"));
+
+            Assert.Equal(0, Tool.Run(out output, "Package-Export", "-f", definition, "-o", directory));
+            using (var package = new ZipArchive(File.OpenRead(Path.Combine(directory, "Pack.model"))))
+            {
+                Assert.Equal(
+                    new[] { Path.GetFileName(assembly), "Pack-ImportConfig.xml", "PackFlow.xaml", "PackNotes" },
+                    package.Entries.Select(e => e.FullName).OrderBy(n => n, System.StringComparer.Ordinal).ToArray());
+            }
+        }
+
+        [Fact]
+        public void ScheduleCommandsInstallListAndUninstall()
+        {
+            var directory = Tool.WorkDirectory();
+            var xaml = Path.Combine(directory, "Nightly.xaml");
+            File.WriteAllText(xaml, HelloXaml);
+            var schedule = Path.Combine(directory, "schedule.xml");
+            File.WriteAllText(schedule, "<scheduleConfig xmlns=\"http://www.wellanor.com/schemas/2009/ScheduleConfig/\"><scheduleWorkflow workflow=\"Nightly\"><dailySchedule timeOfDay=\"02:00:00\" /></scheduleWorkflow></scheduleConfig>");
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", xaml, "-n", "Nightly", "--Force"));
+
+            Assert.Equal(0, Tool.Run(out output, "Schedule-Install", "-c", schedule));
+            Tool.Run(out output, "Schedule-List");
+            Assert.Matches(@"Nightly\s+Daily", output);
+
+            Assert.Equal(0, Tool.Run(out output, "Schedule-Uninstall", "-s", "Nightly"));
+            Tool.Run(out output, "Schedule-List");
+            Assert.DoesNotContain("Nightly", output);
+        }
+
+        [Fact]
+        public void SkillCommandsCreateListAndDelete()
+        {
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Skill-Install", "-n", "Linux"));
+            Assert.Equal(1, Tool.Run(out output, "Skill-Install", "-n", "Linux"));
+            Tool.Run(out output, "Skill-List");
+            Assert.Contains("Linux", output);
+
+            Assert.Equal(0, Tool.Run(out output, "Skill-Uninstall", "-n", "Linux"));
+            Tool.Run(out output, "Skill-List");
+            Assert.DoesNotContain("Linux", output);
+        }
+
+        [Fact]
+        public void WorkflowCommandsInstallLinkSkillsAndUninstall()
+        {
+            var directory = Tool.WorkDirectory();
+            var xaml = Path.Combine(directory, "Greeter.xaml");
+            File.WriteAllText(xaml, HelloXaml);
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Skill-Install", "-n", "Greeting"));
+            Assert.Equal(0, Tool.Run(out output, "Skill-Install", "-n", "Welcoming"));
+
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", xaml, "-n", "Greeter", "-s", "Greeting", "--Force"));
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Add-Skills", "-n", "Greeter", "-s", "Welcoming"));
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Remove-Skills", "-n", "Greeter", "-s", "Greeting"));
+            Tool.Run(out output, "Workflow-List");
+            Assert.Matches(@"Greeter\s+0\s+Welcoming\s", output);
+            Assert.Equal(HelloXaml, Tool.Context<RepositoryModelEntities>().WorkflowDefinitions.Where(w => w.Name == "Greeter").ToList().Single().XamlDefinition);
+
+            // A core workflow is refused.
+            Assert.Equal(1, Tool.Run(out output, "Workflow-Uninstall", "-n", "VMPSMasterWorkflow32"));
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Uninstall", "-n", "Greeter"));
+            Tool.Run(out output, "Workflow-List");
+            Assert.DoesNotContain("Greeter", output);
+        }
+
+        [Fact]
+        public void UnlicensedInstallIsRefusedTheDesignCenter()
+        {
+            // No licence key is stored in the configured repository: the install is unlicensed,
+            // and the design center (started without arguments) is refused before any window.
+            string output;
+            Assert.Equal(1, Tool.RunExactly(out output));
+            Assert.Equal("Feature Published is not licensed. Your license may have expired.", output.Trim());
+        }
+
+        [Fact]
+        public void ParseErrorsEndTheRunWithExitCodeOne()
+        {
+            string output;
+            Assert.Equal(1, Tool.RunExactly(out output, "Skill-Frobnicate"));
+            Assert.Contains("Unknown command", output);
+
+            Assert.Equal(1, Tool.Run(out output, "Skill-Install"));
+            Assert.Contains("The required argument 'Name' is missing.", output);
+        }
+
+        private static void SeedModel(string name, string entityName, string assemblyFile)
+        {
+            var context = Tool.Context<RepositoryModelEntities>();
+            var assembly = new RepositoryAssembly { FileName = assemblyFile, FullyQualifiedName = name + ".Model", Content = new byte[] { 1 } };
+            var clrType = new ClrType { TypeName = name + "Model." + name + "Context", Namespace = name + "Model" };
+            var model = new Model { Name = name, AuthorizationStore = name };
+            var entity = new RepositoryEntity { Name = entityName, EntitySetName = entityName + "s", Namespace = name + "Model" };
+            context.AddToRepositoryAssemblies(assembly);
+            context.AddToClrTypes(clrType);
+            context.AddToModels(model);
+            context.AddToRepositoryEntities(entity);
+            context.SetLink(clrType, c => c.Assembly, assembly);
+            context.SetLink(model, m => m.ClrType, clrType);
+            context.AddLink(model, m => m.Entities, entity);
+            context.SetLink(entity, e => e.Model, model);
+            context.SaveChanges();
+
+            var security = Tool.Context<SecurityModelContext>();
+            security.AddToApplications(new Application { Name = name });
+            security.SaveChanges();
+        }
+    }
+}
