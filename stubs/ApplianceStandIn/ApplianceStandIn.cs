@@ -59,6 +59,7 @@ namespace EvteTo.Appliance.StandIn
         private readonly List<RecordedRequest> requests = new List<RecordedRequest>();
         private readonly int requestedPort;
         private HttpListener listener;
+        private TcpListener tlsListener;
 
         public ApplianceStandIn() : this(0) { }
 
@@ -68,20 +69,25 @@ namespace EvteTo.Appliance.StandIn
         /// <summary>http://127.0.0.1:port/ once started: the management endpoint address to configure.</summary>
         public Uri BaseAddress { get; private set; }
 
+        /// <summary>https://127.0.0.1:port/ once <see cref="StartTls"/> ran: the agent only takes https endpoints.</summary>
+        public Uri TlsAddress { get; private set; }
+
         /// <summary>When set, one line per request.</summary>
         public TextWriter Log { get; set; }
 
-        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--queue nodeId commandJson]...</summary>
+        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...</summary>
         public static int Main(string[] args)
         {
             int port = 0;
+            X509Certificate2 tlsCertificate = null;
             var queued = new List<Tuple<string, string>>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--queue" && i + 2 < args.Length) { queued.Add(Tuple.Create(args[i + 1], args[i + 2])); i += 2; }
+                else if (args[i] == "--tls" && i + 2 < args.Length) { tlsCertificate = new X509Certificate2(args[i + 1], args[i + 2]); i += 2; }
                 else if (args[i] != "-v" && !int.TryParse(args[i], out port))
                 {
-                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--queue nodeId commandJson]...");
+                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...");
                     return 2;
                 }
             }
@@ -92,6 +98,10 @@ namespace EvteTo.Appliance.StandIn
             }
             server.Start();
             Console.WriteLine(server.BaseAddress);
+            if (tlsCertificate != null)
+            {
+                Console.WriteLine(server.StartTls(tlsCertificate) + " (thumbprint " + tlsCertificate.Thumbprint + ")");
+            }
             Console.WriteLine("Queue: POST " + server.BaseAddress + "admin/nodes/{nodeId}/commands (Ctrl+C stops)");
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
@@ -130,11 +140,46 @@ namespace EvteTo.Appliance.StandIn
             new Thread(Serve) { IsBackground = true, Name = "ApplianceStandIn" }.Start();
         }
 
+        /// <summary>
+        /// The https face the agent needs: TLS with the given certificate on another loopback port, each connection
+        /// passed on to the plain http listener. Returns <see cref="TlsAddress"/>.
+        /// </summary>
+        public Uri StartTls(X509Certificate2 certificate)
+        {
+            tlsListener = new TcpListener(IPAddress.Loopback, 0);
+            tlsListener.Start();
+            TlsAddress = new Uri("https://127.0.0.1:" + ((IPEndPoint)tlsListener.LocalEndpoint).Port + "/");
+            var accepting = tlsListener;
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try { client = await accepting.AcceptTcpClientAsync(); }
+                    catch (Exception) { return; }
+                    var forwarding = System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        using (client)
+                        using (var tls = new System.Net.Security.SslStream(client.GetStream()))
+                        using (var backend = new TcpClient())
+                        {
+                            await tls.AuthenticateAsServerAsync(certificate, false, System.Security.Authentication.SslProtocols.Tls12, false);
+                            await backend.ConnectAsync(IPAddress.Loopback, BaseAddress.Port);
+                            var plain = backend.GetStream();
+                            await System.Threading.Tasks.Task.WhenAny(tls.CopyToAsync(plain), plain.CopyToAsync(tls));
+                        }
+                    });
+                }
+            });
+            return TlsAddress;
+        }
+
         public void Stop()
         {
             var current = listener;
             listener = null;
             if (current != null) current.Close();
+            if (tlsListener != null) { tlsListener.Stop(); tlsListener = null; }
         }
 
         public void Dispose() { Stop(); }

@@ -91,7 +91,6 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
             private readonly string registry = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "h051-registry-" + Guid.NewGuid().ToString("N"));
             private readonly X509Certificate2 agentCertificate;
             private readonly X509Certificate2 applianceCertificate;
-            private readonly TlsFront front;
             private readonly ManagementAgent managementAgent;
 
             public RunningAgent()
@@ -114,13 +113,13 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
 
                 Appliance = new ApplianceStandIn();
                 Appliance.Start();
-                front = new TlsFront(applianceCertificate, Appliance.BaseAddress);
+                var address = Appliance.StartTls(applianceCertificate);
 
                 // The agent's configuration as its installation writes it: its id and the appliance's address and
                 // certificate thumbprint (also as alternativeEndpoint: Mono writes an absent one back empty).
                 var file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                 var config = XDocument.Load(file);
-                var endpoint = new object[] { new XAttribute("address", front.BaseAddress), new XAttribute("thumbprint", applianceCertificate.Thumbprint) };
+                var endpoint = new object[] { new XAttribute("address", address), new XAttribute("thumbprint", applianceCertificate.Thumbprint) };
                 config.Root.Element("agentConfiguration").ReplaceWith(new XElement("agentConfiguration",
                     new XAttribute("id", Id), new XAttribute("pollingInterval", "00:00:05"),
                     new XElement("managementEndpoints", new XElement("endpoint", endpoint)),
@@ -158,7 +157,6 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
             public void Dispose()
             {
                 managementAgent.Stop();
-                front.Dispose();
                 Appliance.Dispose();
                 ServicePointManager.ServerCertificateValidationCallback = null;
                 Certificates.RemoveCertificate(agentCertificate, StoreName.My, StoreLocation.LocalMachine);
@@ -199,46 +197,6 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
                         Flags = CspProviderFlags.UseMachineKeyStore,
                     };
                 }
-            }
-        }
-
-        /// <summary>The appliance's https face: TLS with its certificate, passed on to the stand-in.</summary>
-        private sealed class TlsFront : IDisposable
-        {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-
-            public TlsFront(X509Certificate2 certificate, Uri target)
-            {
-                listener.Start();
-                BaseAddress = new Uri("https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
-                Task.Run(async () =>
-                {
-                    while (true)
-                    {
-                        TcpClient client;
-                        try { client = await listener.AcceptTcpClientAsync(); }
-                        catch (Exception) { return; }
-                        var forwarding = Task.Run(async () =>
-                        {
-                            using (client)
-                            using (var tls = new SslStream(client.GetStream()))
-                            using (var backend = new TcpClient())
-                            {
-                                await tls.AuthenticateAsServerAsync(certificate, false, SslProtocols.Tls12, false);
-                                await backend.ConnectAsync(IPAddress.Loopback, target.Port);
-                                var plain = backend.GetStream();
-                                await Task.WhenAny(tls.CopyToAsync(plain), plain.CopyToAsync(tls));
-                            }
-                        });
-                    }
-                });
-            }
-
-            public Uri BaseAddress { get; }
-
-            public void Dispose()
-            {
-                listener.Stop();
             }
         }
     }
