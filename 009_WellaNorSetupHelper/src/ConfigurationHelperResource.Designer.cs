@@ -144,6 +144,14 @@ namespace WellaNor.Setup.Helper
             }
         }
 
+        internal static string ConfigurationToolApplicationCompleteGrantingRsaAccessText
+        {
+            get
+            {
+                return ResourceManager.GetString("ConfigurationToolApplicationCompleteGrantingRsaAccessText", resourceCulture);
+            }
+        }
+
         internal static string ConfigurationToolApplicationCompleteManagerServiceConfigFileUpdateText
         {
             get
@@ -440,6 +448,14 @@ namespace WellaNor.Setup.Helper
             get
             {
                 return ResourceManager.GetString("ConfigurationToolApplicationFailedGrantingIISAccessText", resourceCulture);
+            }
+        }
+
+        internal static string ConfigurationToolApplicationFailedGrantingRsaAccessText
+        {
+            get
+            {
+                return ResourceManager.GetString("ConfigurationToolApplicationFailedGrantingRsaAccessText", resourceCulture);
             }
         }
 
@@ -968,6 +984,14 @@ namespace WellaNor.Setup.Helper
             get
             {
                 return ResourceManager.GetString("ConfigurationToolApplicationStartedGrantingIISAccessText", resourceCulture);
+            }
+        }
+
+        internal static string ConfigurationToolApplicationStartedGrantingRsaAccessText
+        {
+            get
+            {
+                return ResourceManager.GetString("ConfigurationToolApplicationStartedGrantingRsaAccessText", resourceCulture);
             }
         }
 

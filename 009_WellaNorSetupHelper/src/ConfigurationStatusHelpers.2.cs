@@ -7,7 +7,8 @@ namespace WellaNor.Setup.Helper
         Website = 2,
         ReportWebsite = 3,
         ModelManagerWeb = 4,
-        ModelManagerData = 5
+        ModelManagerData = 5,
+        Invalid = -1
     }
 
     /// <summary>
@@ -146,32 +147,32 @@ namespace WellaNor.Setup.Helper
 
     public enum SELFSERVICE_FEATURE
     {
-        SelfServicePortal = 0
+        SelfService = 0
     }
 
     public enum SELFSERVICE_PROPERTY
     {
-        DATABASE_INSTANCE = 0,
-        WINDOWS_AUTHEN_DATABASE_INSTALL_FLAG = 1,
-        DATABASE_NAME = 2,
-        DATABASE_INSTALL_SQL_USER = 3,
-        DATABASE_INSTALL_SQL_USER_PASSWORD = 4,
+        DatabaseInfoInstance = 0,
+        DatabaseInfoUseIntegratedSecurity = 1,
+        DatabaseInfoDatabaseName = 2,
+        DatabaseInfoUserName = 3,
+        DatabaseInfoPassword = 4,
 
-        SERVICE_USER = 5,
-        SERVICE_USER_PASSWORD = 6,
+        ServiceUserName = 5,
+        ServiceUserPassword = 6,
 
-        WEBSITE_NAME = 7,
-        WEBSITE_LOG_PATH = 8,
-        WEBSITE_SELFSERVICE_APP_NAME = 9,
-        WEBSITE_SELFSERVICE_APP_POOL_NAME = 10,
+        WebsiteName = 7,
+        SelfServiceLogDirectory = 8,
+        WebsiteAppName = 9,
+        WebsiteAppPoolName = 10,
 
-        CERTIFICATE = 11,
-        SUPPRESS_CERTIFICATE_MISMATCH_FLAG = 12,
-        HTTPS_PORT = 13,
+        CertificateFriendlyName = 11,
+        SuppressCertificateMismatch = 12,
+        HttpsPort = 13,
 
-        MODEL_MANAGER_WEB_HOSTNAME = 14,
-        MODEL_MANAGER_ADMIN_USER = 15,
-        MODEL_MANAGER_ADMIN_USER_PASSWORD = 16
+        VcacHostName = 14,
+        UserHostAdminName = 15,
+        UserHostAdminPassword = 16
     }
 
     /// <summary>

@@ -2536,7 +2536,7 @@ namespace WellaNor.Setup.Helper
             int configuredSetting = 0;
 
             // Need to get the selected IIS site from the vCAC registry
-            if (CommonUtilities.GetRegistryValue<int>(RegistryHive.LocalMachine, Path.Combine(installRootKeyValue, Enum.GetName(typeof(SELFSERVICE_FEATURE), SELFSERVICE_FEATURE.SelfServicePortal)), "ConfiguredStatus", RegistryValueKind.DWord, out configuredSetting))
+            if (CommonUtilities.GetRegistryValue<int>(RegistryHive.LocalMachine, Path.Combine(installRootKeyValue, Enum.GetName(typeof(SELFSERVICE_FEATURE), SELFSERVICE_FEATURE.SelfService)), "ConfiguredStatus", RegistryValueKind.DWord, out configuredSetting))
             {
                 if (configuredSetting != 1)
                 {
@@ -2550,7 +2550,7 @@ namespace WellaNor.Setup.Helper
                 return false;
             }
 
-            if (CommonUtilities.GetRegistryValue<string>(RegistryHive.LocalMachine, Path.Combine(installRootKeyValue, Enum.GetName(typeof(SELFSERVICE_FEATURE), SELFSERVICE_FEATURE.SelfServicePortal)), "WebsiteName", RegistryValueKind.String, out selectedWebsite))
+            if (CommonUtilities.GetRegistryValue<string>(RegistryHive.LocalMachine, Path.Combine(installRootKeyValue, Enum.GetName(typeof(SELFSERVICE_FEATURE), SELFSERVICE_FEATURE.SelfService)), "WebsiteName", RegistryValueKind.String, out selectedWebsite))
             {
                 if (string.IsNullOrEmpty(selectedWebsite))
                 {
@@ -2565,8 +2565,8 @@ namespace WellaNor.Setup.Helper
             }
 
             // Remove both website virtual application and app pool
-            string appName = SelfServiceConfigurationProperties.GetInstallPropertyValue(SELFSERVICE_PROPERTY.WEBSITE_SELFSERVICE_APP_NAME);
-            string poolName = SelfServiceConfigurationProperties.GetInstallPropertyValue(SELFSERVICE_PROPERTY.WEBSITE_SELFSERVICE_APP_POOL_NAME);
+            string appName = SelfServiceConfigurationProperties.GetInstallPropertyValue(SELFSERVICE_PROPERTY.WebsiteAppName);
+            string poolName = SelfServiceConfigurationProperties.GetInstallPropertyValue(SELFSERVICE_PROPERTY.WebsiteAppPoolName);
 
             // App before pool, in the same order as the other removals.
             if (!RemoveVirtualApplication(selectedWebsite, appName, out configMessage))

@@ -11,8 +11,6 @@ using System.Globalization;
 using System.Configuration;
 using Microsoft.Win32;
 using WellaNor.Common.Utils;
-using WellaNor.Core.Common.Exceptions;
-using WellaNor.Core.Common.Exceptions.ServiceContracts;
 using WellaNor.Repository;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Setup.Exceptions;

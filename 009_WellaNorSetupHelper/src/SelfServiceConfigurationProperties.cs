@@ -157,8 +157,8 @@ namespace WellaNor.Setup.Helper
             foreach (SELFSERVICE_FEATURE enumValue in ((IEnumerable<SELFSERVICE_FEATURE>)(Enum.GetValues(typeof(SELFSERVICE_FEATURE)))).ToList())
             {   
                 // The registry path is the app setting joined with the enum member name. For
-                // example, a setting of "Software\Root" and the member SelfServicePortal give
-                // "Software\Root\SelfServicePortal", read from HKLM. A missing setting makes
+                // example, a setting of "Software\Root" and the member SelfService give
+                // "Software\Root\SelfService", read from HKLM. A missing setting makes
                 // Path.Combine throw ArgumentNullException. A feature counts as configured only
                 // when ConfiguredStatus reads as a DWORD equal to exactly 1. A missing value, or
                 // any other number, leaves it out.
@@ -348,7 +348,7 @@ namespace WellaNor.Setup.Helper
             //Building Entry Main XML configuration root node based on Feature-Type
             switch (feature)
             {
-                case SELFSERVICE_FEATURE.SelfServicePortal:
+                case SELFSERVICE_FEATURE.SelfService:
                     featureMainRootList.Add("vCACProperties/website");
                     break;
                 default:

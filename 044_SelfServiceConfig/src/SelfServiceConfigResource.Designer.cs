@@ -514,7 +514,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;!-- {0} Configuration. {1}.
+        ///   Looks up a localized string similar to &lt;!-- {0} Configuration..
         /// </summary>
         internal static string ConfigurationToolApplicationLoggingHeaderTemplate {
             get {

@@ -7,7 +7,7 @@ namespace SelfServiceConfig.CommandLine
     /// base type. Main rejects S and R together, uses P only with S (falling back to the configured
     /// default file when empty), and requires F whenever R is set.
     /// </summary>
-    public class SelfServiceCommandLineInfo : CommandLineInfo
+    public partial class SelfServiceCommandLineInfo : CommandLineInfo
     {
         /// <summary>
         /// Configure Self Service Web Portal.

@@ -7,7 +7,7 @@ namespace SelfServiceConfig.CommandLine
     /// <summary>
     /// This class extends the CommandLineInfo base class for all the supported options.
     /// </summary>
-    public class SelfServiceCommandLineInfo : WellaNor.Setup.Base.CommandLine.CommandLineInfo
+    public partial class SelfServiceCommandLineInfo : WellaNor.Setup.Base.CommandLine.CommandLineInfo
     {
         /// <summary>
         /// Prints the full usage text to the console in a fixed order: the required silent option,
