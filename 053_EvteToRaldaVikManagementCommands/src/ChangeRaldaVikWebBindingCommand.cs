@@ -1,4 +1,5 @@
 using System;
+using System.AddIn;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -53,13 +54,13 @@ namespace EvteTo.RaldaVik.Management.Commands.CertificateManagement
                 // A null collection and an empty collection are both treated as "not found".
                 if (certificates == null || certificates.Count == 0)
                 {
-                    validationErrors.Add(new ValidationResult(ValidationStatusCode.GeneralParameterValidationFailure,
+                    validationErrors.Add(new ValidationResult(ValidationStatusCode.ValidationExecutionFailed,
                     string.Format(global::System.Globalization.CultureInfo.InvariantCulture,
                     CertificateManagementStrings.CertificateNotFound, thumbprint)));
                 }
                 else if (certificates.Count > 1)
                 {
-                    validationErrors.Add(new ValidationResult(ValidationStatusCode.GeneralParameterValidationFailure,
+                    validationErrors.Add(new ValidationResult(ValidationStatusCode.ValidationExecutionFailed,
                         string.Format(global::System.Globalization.CultureInfo.InvariantCulture,
                         CertificateManagementStrings.MultipleCertificatesMatchThumbprint, thumbprint)));
                 }

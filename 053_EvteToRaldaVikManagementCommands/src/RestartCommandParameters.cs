@@ -1,6 +1,7 @@
 using System;
 
 using EvteTo.RaldaVik.Utilities;
+using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 using EvteTo.RaldaVik.Installation.Common;
 
 namespace EvteTo.RaldaVik.Management.Commands.CertificateManagement

@@ -1,4 +1,5 @@
 using System;
+using System.AddIn;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Text;
 using EvteTo.RaldaVik.Management.Commands.AddInViews;
 using EvteTo.RaldaVik.Installation.Common;
 using EvteTo.RaldaVik.Utilities;
+using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 
 namespace EvteTo.RaldaVik.Management.Commands.CertificateManagement
 {

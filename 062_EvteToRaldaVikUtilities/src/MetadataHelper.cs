@@ -15,14 +15,24 @@ namespace EvteTo.RaldaVik.Utilities
     public static class MetadataHelper
     {
         /// <summary>
-        /// Gets the metadata of a command from the metadata file beside this assembly.
+        /// Gets the metadata of a command from the metadata file beside this assembly or, where this assembly is
+        /// the host's own copy, from the first metadata file under the host's add-in folder that describes it.
         /// </summary>
         /// <param name="commandName">The command name.</param>
-        /// <returns>The command metadata, or null when the file does not describe the command.</returns>
+        /// <returns>The command metadata, or null when no file describes the command.</returns>
         public static CommandMetadata GetCommandMetadata(string commandName)
         {
             string directory = Path.GetDirectoryName(typeof(MetadataHelper).Assembly.Location);
-            return GetCommandMetadata(commandName, Path.Combine(directory, Constants.CommandsMetadataFileName));
+            string ownFile = Path.Combine(directory, Constants.CommandsMetadataFileName);
+            string addIns = Path.Combine(directory, "Management.Commands.AddIns");
+            if (File.Exists(ownFile) || !Directory.Exists(addIns))
+            {
+                return GetCommandMetadata(commandName, ownFile);
+            }
+
+            return Directory.GetFiles(addIns, Constants.CommandsMetadataFileName, SearchOption.AllDirectories)
+                .Select(file => GetCommandMetadata(commandName, file))
+                .FirstOrDefault(metadata => metadata != null);
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
     using EvteTo.RaldaVik.ComponentHelper;
     using EvteTo.RaldaVik.Installation.Common;
     using EvteTo.RaldaVik.Utilities;
+    using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 
     public static class HotfixServicesHelper
     {

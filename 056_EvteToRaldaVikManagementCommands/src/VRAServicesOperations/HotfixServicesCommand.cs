@@ -6,6 +6,7 @@ using EvteTo.RaldaVik.Management.Commands.AddInViews;
 using EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper;
 using EvteTo.RaldaVik.Utilities;
 using EvteTo.RaldaVik.Installation.Common;
+using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 
 namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.VRAServicesOperations
 {

@@ -12,6 +12,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Hotfix
     using EvteTo.RaldaVik.Management.Commands.HotfixInstall;
     using EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper;
     using EvteTo.RaldaVik.Utilities;
+    using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 
     [AddIn("agent-services-action", Version = "0.0.0.0")]
     public class ProxyAgentsServicesCommand : ICommand
