@@ -277,6 +277,9 @@ namespace WellaNor.Tools.Common
         private static void AddSkills(string instanceName, IEnumerable<string> skills, RepositoryModelEntities dataContext)
         {
             // Skills are expanded so the duplicate check below can see the agent's current links.
+            // The agent is already tracked from the validation query; only OverwriteChanges fills
+            // its Skills from this one.
+            dataContext.MergeOption = System.Data.Services.Client.MergeOption.OverwriteChanges;
             var agent = dataContext.DEMs.Expand(d => d.Skills)
                 .Where(d => d.InstanceName.Equals(instanceName)).FirstOrDefault();
 
@@ -308,6 +311,8 @@ namespace WellaNor.Tools.Common
 
         private static void RemoveSkills(string instanceName, IEnumerable<string> skills, RepositoryModelEntities dataContext)
         {
+            // As in AddSkills: the agent tracked by the validation query gets its Skills only so.
+            dataContext.MergeOption = System.Data.Services.Client.MergeOption.OverwriteChanges;
             var agent = dataContext.DEMs.Expand(d => d.Skills)
                 .Where(d => d.InstanceName.Equals(instanceName)).FirstOrDefault();
             foreach (string skillName in skills)

@@ -262,7 +262,8 @@ namespace WellaNor.Tools.Common
                     dataContext.DeleteObject(entities);
                 }
                 // An application is matched to a model by name. A model without an application is
-                // skipped rather than failing.
+                // skipped rather than failing (Name is the key: the lookup's 404 is no result).
+                securityContext.IgnoreResourceNotFoundException = true;
                 var application = securityContext.Applications.Where(a => a.Name == model.Name).FirstOrDefault();
                 if (application != null)
                 {

@@ -67,6 +67,8 @@ namespace WellaNor.Tools.Common
             SecurityModelContext securityContext =
                 ModelContextFactory.CreateModelContext<SecurityModelContext>(
                 ModelContextFactory.GetModelDataUri("SecurityModel", httpRootRepository));
+            // The application lookup below is by key: one that does not exist yet is a 404.
+            securityContext.IgnoreResourceNotFoundException = true;
 
             RepositoryModelEntities dataContext =
                 ModelContextFactory.CreateModelContext<RepositoryModelEntities>(
@@ -125,16 +127,18 @@ namespace WellaNor.Tools.Common
                 ModelContextFactory.CreateModelContext<SecurityModelContext>(
                 ModelContextFactory.GetModelDataUri("SecurityModel", httpRootRepository));
 
-            var applications = from a in securityContext.Applications.Expand(a => a.TaskDefinitions)
+            // Name is the application's key, so the query is a key lookup: a missing application
+            // is a 404, taken here as no result.
+            securityContext.IgnoreResourceNotFoundException = true;
+            var application = (from a in securityContext.Applications.Expand(a => a.TaskDefinitions)
                                where a.Name == model.AuthorizationStore
-                               select a;
-            // Count and then First send two queries to the service.
-            if (applications.Count() == 0)
+                               select a).FirstOrDefault();
+            if (application == null)
             {
                 throw Diagnostics.ArgumentException(
                     ToolStrings.ApplicationNotFoundForModel, model.Name, model.AuthorizationStore);
             }
-            return applications.First();
+            return application;
         }
 
         /// <summary>

@@ -286,7 +286,7 @@ namespace WellaNor.Tools.Common {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Operation already exists for {0}#{1}..
+        ///   Looks up a localized string similar to Operation already exists for {0}..
         /// </summary>
         internal static string ErrorOperationAlreadyExists {
             get {
@@ -295,7 +295,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Operation does not exist for {0}#{1}..
+        ///   Looks up a localized string similar to Operation does not exist for {0}..
         /// </summary>
         internal static string ErrorOperationDoesNotExist {
             get {
@@ -538,7 +538,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The operation was removed { {0}#{1} }..
+        ///   Looks up a localized string similar to The operation was removed..
         /// </summary>
         internal static string OperationRemoved {
             get {
@@ -700,7 +700,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill already exists for {0}#{1}..
+        ///   Looks up a localized string similar to Skill already exists for {0}..
         /// </summary>
         internal static string SkillExists {
             get {
@@ -817,7 +817,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill not found { {0}#{1} }..
+        ///   Looks up a localized string similar to Skill not found: {0}..
         /// </summary>
         internal static string SkillNotFound {
             get {
@@ -970,7 +970,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Workflow not found { {0}#{1} }..
+        ///   Looks up a localized string similar to Workflow not found: {0}..
         /// </summary>
         internal static string WorkflowNotFound {
             get {

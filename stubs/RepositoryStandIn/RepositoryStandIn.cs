@@ -246,11 +246,10 @@ namespace WellaNor.Repository.StandIn
                 SplitKey(segment, out name, out key);
                 if (!target.Links && target.Entry.Prop(name) != null) { target.Property = name; continue; }
                 var parent = target.Entry;
-                bool? many = model.IsMany(parent, name);
-                target = new Target { Links = target.Links, Parent = parent, Nav = name, Items = parent.Linked(name).ToList() };
+                target = new Target { Links = target.Links, Parent = parent, Nav = name, Items = model.Read(parent, name) };
                 target.Set = target.Items.Select(e => e.Set).FirstOrDefault() ?? model.GetSet(name, false) ?? new SetInfo { Name = name };
                 if (!string.IsNullOrEmpty(key)) Find(model, target, key);
-                else if (many == false) { target.Entry = target.Items.FirstOrDefault(); target.Single = true; }
+                else if (!model.Many(parent, name)) { target.Entry = target.Items.FirstOrDefault(); target.Single = true; }
             }
             return target;
         }
@@ -367,9 +366,8 @@ namespace WellaNor.Repository.StandIn
                 case "DELETE":
                     if (target.Links)
                     {
-                        var list = target.Parent.Linked(target.Nav);
-                        if (target.Entry != null) list.Remove(target.Entry);
-                        else list.Clear();
+                        foreach (var linked in target.Entry != null ? new List<Entry> { target.Entry } : target.Items)
+                            model.Unlink(target.Parent, target.Nav, linked);
                         return new Reply { Status = 204 };
                     }
                     if (!target.Single || target.Entry == null) throw new Fault(405, "DELETE must address a single entry.");
@@ -457,8 +455,8 @@ namespace WellaNor.Repository.StandIn
             {
                 var prop = entry.Prop(name);
                 if (prop != null) return Value(prop);
-                var linked = entry.Linked(name);
-                if (model.IsMany(entry, name) == true) return linked;
+                var linked = model.Read(entry, name);
+                if (model.Many(entry, name)) return linked;
                 return linked.FirstOrDefault();
             }
             var complex = owner as XElement;
@@ -545,16 +543,18 @@ namespace WellaNor.Repository.StandIn
                 new XElement(A + "link", new XAttribute("rel", "edit"), new XAttribute("title", type), new XAttribute("href", entry.Path)));
             if (entry.Media != null)
                 x.Add(new XElement(A + "link", new XAttribute("rel", "edit-media"), new XAttribute("title", type), new XAttribute("href", entry.Path + "/$value")));
-            foreach (var nav in entry.Links.Keys.Union(model.NavsOf(entry)).ToList())
+            var navs = entry.Links.Keys.Union(model.NavsOf(entry));
+            if (expand != null) navs = navs.Union(expand.Keys.Where(n => entry.Prop(n) == null && model.Read(entry, n).Count > 0));
+            foreach (var nav in navs.ToList())
             {
-                bool many = model.IsMany(entry, nav) ?? true;
+                bool many = model.Many(entry, nav);
                 var link = new XElement(A + "link", new XAttribute("rel", Related + nav),
                     new XAttribute("type", "application/atom+xml;type=" + (many ? "feed" : "entry")),
                     new XAttribute("title", nav), new XAttribute("href", entry.Path + "/" + nav));
                 ExpandTree sub;
                 if (expand != null && expand.TryGetValue(nav, out sub))
                 {
-                    var linked = entry.Linked(nav);
+                    var linked = model.Read(entry, nav);
                     if (many)
                         link.Add(new XElement(M + "inline", Feed(model, root, nav, entry.Path + "/" + nav, linked, sub)));
                     else
@@ -870,6 +870,76 @@ namespace WellaNor.Repository.StandIn
                 var list = source.Linked(nav);
                 if (!many) list.Clear();
                 if (!list.Contains(target)) list.Add(target);
+            }
+
+            /// <summary>
+            /// An entry's navigation as read: the links it holds under that name, then the entries that hold a link
+            /// to it under the partner name (a link is stored on the side the client wrote it from; see Inverse),
+            /// and the entries of that navigation that name it by a property, e.g. TaskDefinition.ApplicationName
+            /// for Application('x').TaskDefinitions.
+            /// </summary>
+            public List<Entry> Read(Entry entry, string nav)
+            {
+                var found = Inverse(entry, nav).Select(p => p.Key).ToList();
+                if (entry.Set.Keys != null && entry.Set.Keys.Length == 1)
+                {
+                    string property = Singular(entry.Set.Name) + entry.Set.Keys[0];
+                    object key = Value(entry.Prop(entry.Set.Keys[0]));
+                    found.AddRange(Sets.Values.SelectMany(s => s.Items).Where(e => e.Prop(property) != null && Names(nav, e) > 0 && ODataExpression.Equal(Value(e.Prop(property)), key)));
+                }
+                return entry.Linked(nav).Union(found).ToList();
+            }
+
+            /// <summary>Whether a navigation is a collection: as recorded when it was linked, else as its name reads (plural).</summary>
+            public bool Many(Entry entry, string nav)
+            {
+                return IsMany(entry, nav) ?? Singular(nav) != nav;
+            }
+
+            /// <summary>Removes a link from both views: the one stored under the navigation and the partner link held by the other side.</summary>
+            public void Unlink(Entry entry, string nav, Entry target)
+            {
+                entry.Linked(nav).Remove(target);
+                foreach (var pair in Inverse(entry, nav).Where(p => p.Key == target).ToList()) target.Links[pair.Value].Remove(entry);
+            }
+
+            /// <summary>
+            /// With no metadata, the partner of entry B's navigation X is found from names: entries A whose set or type
+            /// X names (plural or singular, or as its ending, e.g. Components for AppServiceComponents) that link to B.
+            /// Where A's set links to B's set under several names, the partner is the one that names B the same way
+            /// X names A (VirtualMachine with AppServiceComponent; AppServiceVirtualMachine with Components).
+            /// Yields (A, the name of A's link).
+            /// </summary>
+            private IEnumerable<KeyValuePair<Entry, string>> Inverse(Entry entry, string nav)
+            {
+                foreach (var set in Sets.Values)
+                {
+                    var sources = set.Items.Where(e => Names(nav, e) > 0).ToList();
+                    if (sources.Count == 0) continue;
+                    var partners = sources.SelectMany(e => e.Links).Where(l => l.Value.Any(t => t.Set == entry.Set)).Select(l => l.Key).Distinct().ToList();
+                    if (partners.Count > 1) partners = partners.Where(n => Names(n, entry) == Names(nav, sources[0])).ToList();
+                    foreach (var source in sources)
+                        foreach (var name in partners)
+                        {
+                            List<Entry> list;
+                            if (source.Links.TryGetValue(name, out list) && list.Contains(entry)) yield return new KeyValuePair<Entry, string>(source, name);
+                        }
+                }
+            }
+
+            /// <summary>2 where a name is an entry's set or type name (plural or singular), 1 where one ends with the other, else 0.</summary>
+            private static int Names(string name, Entry entry)
+            {
+                var own = new[] { Singular(entry.Set.Name), entry.Type == null ? null : entry.Type.Substring(entry.Type.LastIndexOf('.') + 1) }.Where(n => n != null).ToList();
+                string one = Singular(name);
+                if (own.Any(n => n.Equals(one, IgnoreCase))) return 2;
+                return own.Any(n => n.EndsWith(one, IgnoreCase) || one.EndsWith(n, IgnoreCase)) ? 1 : 0;
+            }
+
+            private static string Singular(string name)
+            {
+                if (name.EndsWith("ies", StringComparison.Ordinal)) return name.Substring(0, name.Length - 3) + "y";
+                return name.EndsWith("s", StringComparison.Ordinal) && !name.EndsWith("ss", StringComparison.Ordinal) ? name.Substring(0, name.Length - 1) : name;
             }
 
             public void Remove(Entry entry)

@@ -1,6 +1,7 @@
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
 using WellaNor.Repository.RepositoryModel;
 using WellaNor.Repository.SecurityModel;
 using WellaNor.Repository.StandIn;
@@ -37,12 +38,15 @@ namespace WellaNor.Cdk.Tooling.Tests
             string output;
             Assert.Equal(0, Tool.Run(out output, "Skill-Install", "-n", "Dem-Skill"));
 
-            Assert.Equal(0, Tool.Run(out output, "DEM-Add-Skills", "-n", "Worker-A", "-s", "Dem-Skill"));
-            var skill = Tool.Context<RepositoryModelEntities>().Skills.Expand(s => s.DEMs).Where(s => s.Name == "Dem-Skill").ToList().Single();
-            Assert.Equal("Worker-A", skill.DEMs.Single().InstanceName);
+            Assert.Equal(0, Tool.Run(out output, "Skill-Install", "-n", "Dem-Other"));
 
+            Assert.Equal(0, Tool.Run(out output, "DEM-Add-Skills", "-n", "Worker-A", "-s", "Dem-Skill,Dem-Other"));
             Assert.Equal(0, Tool.Run(out output, "DEM-List"));
-            Assert.Matches(@"Worker-A\s+Worker", output);
+            Assert.Matches(@"Worker-A\s+Worker\s+Dem-Skill,Dem-Other\s", output);
+
+            Assert.Equal(0, Tool.Run(out output, "DEM-Remove-Skills", "-n", "Worker-A", "-s", "Dem-Skill"));
+            Tool.Run(out output, "DEM-List");
+            Assert.Matches(@"Worker-A\s+Worker\s+Dem-Other\s", output);
         }
 
         [Fact]
@@ -86,13 +90,13 @@ namespace WellaNor.Cdk.Tooling.Tests
             var xaml = Path.Combine(directory, "OrderFlow.xaml");
             File.WriteAllText(xaml, HelloXaml);
             var events = Path.Combine(directory, "events.xml");
-            File.WriteAllText(events, "<eventConfig xmlns=\"http://www.wellanor.com/schemas/2009/EventConfig/\"><entityEvent workflow=\"OrderFlow\" model=\"Shop\" entity=\"Order\" create=\"true\" update=\"false\" delete=\"false\" /></eventConfig>");
+            File.WriteAllText(events, "<eventConfig xmlns=\"http://www.wellanor.com/schemas/2009/EventConfig/\"><entityEvent workflow=\"OrderFlow\" model=\"Shop\" entity=\"Order\" create=\"true\" update=\"false\" delete=\"false\"><entityFilter property=\"Total\" expression=\"GreaterThan\" value=\"100\" /></entityEvent></eventConfig>");
             string output;
             Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", xaml, "-n", "OrderFlow", "--Force"));
 
             Assert.Equal(0, Tool.Run(out output, "Events-Install", "-c", events));
             Tool.Run(out output, "Events-List");
-            Assert.Matches(@"OrderFlow\s+Order\s+Is Created", output);
+            Assert.Matches(@"OrderFlow\s+Order\s+Is Created\s+Total GreaterThan 100", output);
 
             Assert.Equal(0, Tool.Run(out output, "Events-Uninstall", "-n", "OrderFlow"));
             Tool.Run(out output, "Events-List");
@@ -140,19 +144,29 @@ namespace WellaNor.Cdk.Tooling.Tests
             var metaModel = Tool.Context<RepositoryModelEntities>();
             Assert.Empty(metaModel.RepositoryAssemblies.Where(a => a.FileName == "Library.Model.dll").ToList());
             Assert.Empty(metaModel.RepositoryEntities.Where(e => e.Name == "Book").ToList());
+
+            // A model without a security application is uninstalled all the same.
+            SeedModel("Atlas", "Map", "Atlas.Model.dll", false);
+            Assert.Equal(0, Tool.Run(out output, "Model-Uninstall", "-f", "Atlas.Model.dll"));
         }
 
         [Fact]
         public void ModelConfigImportSendsTheSecurityConfig()
         {
-            SeedModel("Catalog", "Item", "Catalog.Model.dll");
+            // No security application yet: the import creates it.
+            SeedModel("Catalog", "Item", "Catalog.Model.dll", false);
             var directory = Tool.WorkDirectory();
             var security = Path.Combine(directory, "CatalogSecurityConfig.xml");
             File.WriteAllText(security, SecurityConfig("Catalog", "Item"));
             string output;
 
             Assert.Equal(0, Tool.Run(out output, "Model-Config-Import", "-c", security));
-            Assert.Contains("Read Item", Tool.Context<SecurityModelContext>().TaskDefinitions.ToList().Select(t => t.Name));
+            Assert.Equal(0, Tool.Run(out output, "Model-Config-Export", "-n", "Catalog", "-o", Path.Combine(directory, "catalog.xml")));
+            XNamespace ns = "http://www.wellanor.com/schemas/2009/SecurityConfig/";
+            var exported = XDocument.Load(Path.Combine(directory, "catalog.xml")).Root;
+            var task = exported.Element(ns + "tasks").Elements(ns + "task").Single(t => (string)t.Attribute("name") == "Read Item");
+            Assert.Equal("Item", (string)task.Element(ns + "permission").Attribute("entity"));
+            Assert.Equal("Read Item", (string)exported.Element(ns + "roles").Element(ns + "role").Element(ns + "task"));
 
             // A core model is refused.
             Assert.Equal(1, Tool.Run(out output, "Model-Config-Export", "-n", "ManagementModel", "-o", Path.Combine(directory, "exported.xml")));
@@ -173,8 +187,11 @@ namespace WellaNor.Cdk.Tooling.Tests
             Assert.Equal("[Operator]", Tool.Context<ManagementModelEntities>().MachineOperations.Where(o => o.Name == "Reboot").ToList().Single().TaskName);
 
             Assert.Equal(0, Tool.Run(out output, "Operation-Delete", "-n", "Reboot", "--Force"));
+            Assert.Contains("The operation was removed.", output);
             Tool.Run(out output, "Operation-List");
             Assert.DoesNotContain("Reboot", output);
+            Assert.Equal(1, Tool.Run(out output, "Operation-Delete", "-n", "Reboot", "--Force"));
+            Assert.Contains("Operation does not exist for Reboot.", output);
         }
 
         [Fact]
@@ -282,7 +299,7 @@ namespace WellaNor.Cdk.Tooling.Tests
             Assert.Contains("The required argument 'Name' is missing.", output);
         }
 
-        private static void SeedModel(string name, string entityName, string assemblyFile)
+        private static void SeedModel(string name, string entityName, string assemblyFile, bool application = true)
         {
             var context = Tool.Context<RepositoryModelEntities>();
             var assembly = new RepositoryAssembly { FileName = assemblyFile, FullyQualifiedName = name + ".Model", Content = new byte[] { 1 } };
@@ -295,10 +312,10 @@ namespace WellaNor.Cdk.Tooling.Tests
             context.AddToRepositoryEntities(entity);
             context.SetLink(clrType, c => c.Assembly, assembly);
             context.SetLink(model, m => m.ClrType, clrType);
-            context.AddLink(model, m => m.Entities, entity);
             context.SetLink(entity, e => e.Model, model);
             context.SaveChanges();
 
+            if (!application) return;
             var security = Tool.Context<SecurityModelContext>();
             security.AddToApplications(new Application { Name = name });
             security.SaveChanges();
