@@ -87,6 +87,11 @@ namespace WellaNor.ManagementModel
       /// Identifies an Endpoint of type Orchestration Queue.
       /// </summary>
       Orchestration,
+
+      /// <summary>
+      /// No endpoint type is known (never stored).
+      /// </summary>
+      None = byte.MaxValue,
    }
 
    /// <summary>

@@ -71,6 +71,20 @@ namespace WellaNor.Repository
         }
 
         /// <summary>
+        /// Creates a context that acts, with the given tasks, for the user of the web request.
+        /// </summary>
+        public static T GetServiceContext<T>(this System.Web.HttpContext httpContext, params string[] tasks) where T : DataServiceContext
+        {
+            if (httpContext == null)
+            {
+                throw new ArgumentNullException("httpContext");
+            }
+
+            var user = httpContext.User;
+            return CreateModelContext<T>(user == null ? string.Empty : user.Identity.Name, tasks);
+        }
+
+        /// <summary>
         /// The data service address of a model under a repository root: root + "Data/" + model + ".svc".
         /// A context class name stands for its model ("ManagementModelEntities" for ManagementModel,
         /// "SecurityModelContext" for SecurityModel, "RepositoryModelEntities" for MetaModel). A null

@@ -673,6 +673,15 @@ namespace WellaNor.ManagementModel.Shim
         public static WorkflowOperation CreateWorkflowOperation(
             ManagementModelEntities context,
             string operationName,
+            IEnumerable<WorkflowOperationArgument> arguments)
+        {
+            // Saved at once, so the caller has the operation's id.
+            return CreateWorkflowOperation(context, operationName, arguments, true);
+        }
+
+        public static WorkflowOperation CreateWorkflowOperation(
+            ManagementModelEntities context,
+            string operationName,
             IEnumerable<WorkflowOperationArgument> arguments,
             bool saveContext)
         {

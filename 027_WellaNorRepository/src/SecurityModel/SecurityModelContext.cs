@@ -160,6 +160,15 @@ namespace WellaNor.Repository.SecurityModel
         }
 
         /// <summary>
+        /// Returns the assignment of the role in the named scope, adding it (named as the role) when
+        /// the scope has none.
+        /// </summary>
+        public RoleAssignment CreateRoleAssignment(string applicationName, string scopeName, string roleName)
+        {
+            return this.CreateRoleAssignment(applicationName, scopeName, roleName, roleName);
+        }
+
+        /// <summary>
         /// Returns the assignment of the role that delegates for the member in the scope, adding it
         /// when the scope has none.
         /// </summary>

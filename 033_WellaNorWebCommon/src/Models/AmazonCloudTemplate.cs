@@ -31,7 +31,7 @@ namespace WellaNor.Web.Common.Models
         {
             // The machine type is always forced to COL, even on a template passed in from
             // elsewhere, and a new empty AmazonTemplate replaces any existing one.
-            this.MachineType = WellaNor.Common.Enums.MachineType.COL;
+            this.MachineType = WellaNor.Common.Enums.MachineType.Cloud;
             this.AmazonTemplate = new AmazonVirtualMachineTemplate();
         }
 

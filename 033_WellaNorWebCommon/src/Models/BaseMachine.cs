@@ -81,7 +81,7 @@ namespace WellaNor.Web.Common.Models
                 }
                 // Virtual machines show the host name; every other machine type shows the endpoint
                 // name instead.
-                return (VirtualMachine.MachineType == (int)WellaNor.Common.Enums.MachineType.VirtualMachine) ? VirtualMachineExt.HostName : VirtualMachineExt.EndpointName;
+                return (VirtualMachine.MachineType == (int)WellaNor.Common.Enums.MachineType.Virtual) ? VirtualMachineExt.HostName : VirtualMachineExt.EndpointName;
             }
         }
 

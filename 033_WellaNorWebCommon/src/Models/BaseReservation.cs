@@ -6,7 +6,6 @@ namespace WellaNor.Web.Common.Models
     using WellaNor.ManagementModel;
     using WellaNor.Common;
     using WellaNor.Common.Enums;
-    using WellaNor.ManagementModel.Exceptions;
 
     /// <summary>
     /// Base Reservation provides base class that wraps the HostReservation class from the management model

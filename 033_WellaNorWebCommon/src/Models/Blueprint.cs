@@ -165,7 +165,7 @@ namespace WellaNor.Web.Common.Models
 			{
 				// Expire days are reported only for virtual machines. Other machine types give
 				// null even when the template has a value.
-				return (this.Template != null && this.TemplateMachineTypeT == MachineTypeT.VirtualMachine) ? (int?)this.Template.ExpireDays : null;
+				return (this.Template != null && this.TemplateMachineTypeT == MachineTypeT.Virtual) ? (int?)this.Template.ExpireDays : null;
 			}
 		}
 

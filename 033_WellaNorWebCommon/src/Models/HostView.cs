@@ -76,18 +76,18 @@ namespace WellaNor.Web.Common.Models
 
         public bool HasResources
         {
-            get { return Host != null && Host.MachineType == (int)WellaNor.Common.MachineTypeT.Vm; }
+            get { return Host != null && Host.MachineType == (int)WellaNor.ManagementModel.MachineTypeT.Virtual; }
         }
 
         public bool HasAgent
         {
             // Hosts managed through an endpoint of type "Scvmm" are treated as having no agent.
-            get { return Host != null && Host.MachineType == (int)WellaNor.Common.MachineTypeT.Vm && (Host.ManagementEndpoint == null || Host.ManagementEndpoint.InterfaceType != "Scvmm"); }
+            get { return Host != null && Host.MachineType == (int)WellaNor.ManagementModel.MachineTypeT.Virtual && (Host.ManagementEndpoint == null || Host.ManagementEndpoint.InterfaceType != "Scvmm"); }
         }
 
         public bool HasCostProfile
         {
-            get { return Host != null && Host.MachineType == (int)WellaNor.Common.MachineTypeT.Vm; }
+            get { return Host != null && Host.MachineType == (int)WellaNor.ManagementModel.MachineTypeT.Virtual; }
         }
 
         public float TotalQuota { get; private set; }

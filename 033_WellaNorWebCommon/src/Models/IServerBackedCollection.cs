@@ -41,7 +41,7 @@ namespace WellaNor.Web.Common.Models
         /// </summary>
         IServerBackedCollection<T> Sort(LambdaExpression propertyExpression, bool isDescending);
         [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures", Justification = "We need to expose a generic function here to allow for easy lambda expressions to be passed in")]
-        IServerBackedCollection<T> Sort<TProperty>(Expression<Func<T, TProperty>> propertyExpression, bool isDescending);
+        IServerBackedCollection<T> Sort<TProperty>(Expression<Func<T, TProperty>> propertyExpression, bool isDescending = false);
         /// <summary>
         /// Sort given as text rather than as an expression.
         /// </summary>

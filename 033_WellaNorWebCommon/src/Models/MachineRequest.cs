@@ -62,7 +62,7 @@ namespace WellaNor.Web.Common.Models
 
         public virtual MachineType MachineType
         {
-            get { return (VirtualMachineTemplate != null) ? (MachineType)VirtualMachineTemplate.MachineType : MachineType.VirtualMachine; }
+            get { return (VirtualMachineTemplate != null) ? (MachineType)VirtualMachineTemplate.MachineType : MachineType.Virtual; }
         }
 
         public virtual string InterfaceTypeId
@@ -314,11 +314,11 @@ namespace WellaNor.Web.Common.Models
             // for these types. For any other type it keeps its previous value.
             switch (MachineType)
             {
-                case MachineType.AmazonEC2:
+                case MachineType.Cloud:
                     IsMultiStorageSupported = true;
                     break;
-                case MachineType.VirtualMachine:
-                case MachineType.ProliantVirtualMachine:
+                case MachineType.Virtual:
+                case (MachineType)VirtualMachineType.DesktopVirtual:
                     if (blueprint != null)
                     {
                         var interfaceTypeId = VirtualMachineTemplate.InterfaceTypeId;

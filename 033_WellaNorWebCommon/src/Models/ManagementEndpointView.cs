@@ -31,5 +31,7 @@ namespace WellaNor.Web.Common.Models
         public string ProxyAddress { get; set; }
 
         public string ProxyPort { get; set; }
+
+        public ConnectionCredential ProxyCredential { get; set; }
     }
 }

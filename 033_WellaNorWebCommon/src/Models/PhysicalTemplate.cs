@@ -1,5 +1,6 @@
 using System.Globalization;
 using WellaNor.UcsModel;
+using VirtualMachineTemplate = WellaNor.ManagementModel.VirtualMachineTemplate;
 using WellaNor.Web.Common.Utilities;
 using WellaNor.ManagementModel;
 

@@ -140,7 +140,7 @@ namespace WellaNor.Web.Common.Models
         }
 
         [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
-        public IServerBackedCollection<T> Sort<TProperty>(Expression<Func<T, TProperty>> propertyExpression, bool isDescending)
+        public IServerBackedCollection<T> Sort<TProperty>(Expression<Func<T, TProperty>> propertyExpression, bool isDescending = false)
         {
             return this.Sort<T, TProperty>(propertyExpression, isDescending);
         }

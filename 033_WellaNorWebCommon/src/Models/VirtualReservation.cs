@@ -2,7 +2,6 @@
 
 using System.Collections.ObjectModel;
 using System.Linq;
-using WellaNor.Common.Helper;
 using WellaNor.ManagementModel;
 
 #endregion

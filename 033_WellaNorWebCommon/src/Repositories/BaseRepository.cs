@@ -87,6 +87,32 @@ namespace WellaNor.Web.Common.Repositories
         }
 
         /// <summary>
+        /// Adds the item to its entity set; it is inserted when the session saves.
+        /// </summary>
+        public virtual void Add(TItem item)
+        {
+            this.Context.AddObject(this.EntitySetName, item);
+        }
+
+        /// <summary>
+        /// Marks the item as changed, attaching it first when the context does not track it.
+        /// </summary>
+        public virtual void Update(TItem item)
+        {
+            this.Context.AttachIfNeeded(this.EntitySetName, item);
+            this.Context.UpdateObject(item);
+        }
+
+        /// <summary>
+        /// Marks the item for deletion, attaching it first when the context does not track it.
+        /// </summary>
+        public virtual void Delete(TItem item)
+        {
+            this.Context.AttachIfNeeded(this.EntitySetName, item);
+            this.Context.DeleteObject(item);
+        }
+
+        /// <summary>
         /// Method for updating source items to point to the target items
         /// </summary>
         /// <typeparam name="T"></typeparam>
@@ -94,7 +120,7 @@ namespace WellaNor.Web.Common.Repositories
         /// <param name="sourceProperty"></param>
         /// <param name="target"></param>
         [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
-        protected void UpdateLink<T>(T source, Expression<Func<T, object>> sourceProperty, object target, string targetEntitySetName, bool isNewLink)
+        protected void UpdateLink<T>(T source, Expression<Func<T, object>> sourceProperty, object target, string targetEntitySetName, bool isNewLink = true)
         {
             if (target != null)
             {
@@ -240,6 +266,20 @@ namespace WellaNor.Web.Common.Repositories
                         }
                     }
                 });
+            }
+        }
+
+        /// <summary>
+        /// Deletes all list items of the source item (the items themselves, not only the links).
+        /// </summary>
+        [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
+        protected void DeleteChildList<TSource>(TSource source, Expression<Func<TSource, object>> sourceListProperty)
+        {
+            var list = this.Context.LoadProperty<TSource>(source, sourceListProperty).Cast<object>().ToList();
+
+            foreach (var listItem in list)
+            {
+                this.Context.DeleteObject(listItem);
             }
         }
 

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using WellaNor.Repository;
 using System.Data.Services.Client;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using System.Web;
 
 namespace WellaNor.Web.Common.Repositories
@@ -84,10 +85,17 @@ namespace WellaNor.Web.Common.Repositories
 		{
 			// Overrides the constructor's session parameter so the resolved repository works on
 			// this session's contexts.
-			return container.Resolve<IRepository<TItem>>(new ParameterOverrides { { "session", this } });
+			return container.Resolve<IRepository<TItem>>(new ParameterOverride("session", this));
 		}
 
 		#endregion
 
+		/// <summary>
+		/// Drops the session's contexts; changes not saved are lost.
+		/// </summary>
+		public void Dispose()
+		{
+			contexts.Clear();
+		}
 	}
 }

@@ -1,12 +1,12 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using WellaNor.Repository;
 
 namespace WellaNor.Web.Common.Repositories
 {
 	public class BusinessSessionFactory : IBusinessSessionFactory
 	{
-		private readonly Microsoft.Practices.Unity.IUnityContainer container;
+		private readonly Unity.IUnityContainer container;
 
 		public BusinessSessionFactory(IUnityContainer container)
 		{

@@ -7,7 +7,7 @@ namespace WellaNor.Web.Common.Repositories
     /// Unit of work: changes made through its contexts and repositories are pending until Save is
     /// called.
     /// </summary>
-    public interface IBusinessSession
+    public interface IBusinessSession : System.IDisposable
     {
         /// <summary>
         /// Provides access to a specific context of entities that support operations

@@ -62,17 +62,17 @@ namespace WellaNor.Web.Common.Repositories {
                         // MachineType.
                         BaseReservation res = null;
                         switch(hr.MachineType) {
-                            case MachineTypeEnum.Virtual:
+                            case (byte)MachineTypeT.Virtual:
                                 res = new VirtualReservation(hr);
                                 break;
-                            case MachineTypeEnum.Physical:
+                            case (byte)MachineTypeT.Physical:
                                 res = new PhysicalReservation(hr);
                                 break;
-                            case MachineTypeEnum.Cloud:
+                            case (byte)MachineTypeT.Cloud:
                                 res = new AmazonCloudReservation(hr);
                                 break;
                             // Prefigured rows are treated as virtual reservations.
-                            case MachineTypeEnum.Prefigured:
+                            case (byte)VirtualMachineType.DesktopVirtual:
                                 res = new VirtualReservation(hr);
                                 break;
                         }
@@ -247,7 +247,7 @@ namespace WellaNor.Web.Common.Repositories {
         public override IServerBackedCollection<AmazonCloudReservation> GetAll() {
 			// Only cloud rows reach the projection, so the cast to AmazonCloudReservation matches
 			// the row kind.
-			return base.GetAll().Filter<HostReservation>(hr => hr.MachineType == MachineTypeEnum.Cloud);
+			return base.GetAll().Filter<HostReservation>(hr => hr.MachineType == (byte)MachineTypeT.Cloud);
 		}
 
 		public override AmazonCloudReservation GetById(object id) {

@@ -18,7 +18,7 @@ namespace WellaNor.Web.Common.Repositories
         {
             // The filter runs on the server, so only reservations whose MachineType is Physical
             // are returned, and GetById inherits this restriction.
-            return base.GetAll().Filter<HostReservation>(hr => (MachineType)hr.MachineType == MachineType.Physical);
+            return base.GetAll().Filter<HostReservation>(hr => hr.MachineType == (byte)MachineTypeT.Physical);
         }
 
         public override PhysicalReservation GetById(object id)

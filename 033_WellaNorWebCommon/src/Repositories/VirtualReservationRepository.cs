@@ -1,7 +1,6 @@
 using WellaNor.Web.Common.Models;
 using WellaNor.ManagementModel;
 using WellaNor.Common;
-using WellaNor.Common.Caching;
 using WellaNor.Repository;
 using System;
 using System.Data.Services.Client;
@@ -10,8 +9,7 @@ using WellaNor.Web.Common.Utilities;
 using WellaNor.ProfileModel;
 using System.Linq.Expressions;
 using WellaNor.UcsModel;
-using WellaNor.ProfileModel.Client;
-using WellaNor.ManagementModel.Client;
+using ManagementEndpoint = WellaNor.ManagementModel.ManagementEndpoint;
 
 
 namespace WellaNor.Web.Common.Repositories
@@ -26,7 +24,7 @@ namespace WellaNor.Web.Common.Repositories
         {
             // All reservation queries from this repository are limited to virtual machine
             // reservations.
-            return base.GetAll().Filter<HostReservation>(hr => hr.MachineType == (int)MachineType.VirtualMachine);
+            return base.GetAll().Filter<HostReservation>(hr => hr.MachineType == (int)MachineTypeT.Virtual);
         }
 
         public override VirtualReservation GetById(object id)

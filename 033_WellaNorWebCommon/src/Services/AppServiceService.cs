@@ -53,7 +53,7 @@ namespace WellaNor.Web.Common.Services
                     .Expand(vm => vm.Components.First().VirtualMachine.VirtualMachineProperties)
                     .Expand(vm => vm.VirtualMachineTemplate.AppServiceTemplate)
                     .Expand(vm => vm.HostReservation.ProvisioningGroup)
-                    .Filter(vm => vm.MachineType == (int)MachineTypes.AppService && vm.VirtualMachineID == appServiceId)
+                    .Filter(vm => vm.MachineType == (int)MachineTypeT.AppService && vm.VirtualMachineID == appServiceId)
                     .FirstOrDefault();
         }
 

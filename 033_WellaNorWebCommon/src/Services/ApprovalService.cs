@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using WellaNor.ManagementModel;
 using WellaNor.Repository.SecurityModel;
-using WellaNor.VMPS.Model;
+using VrmApprovalConfiguration = WellaNor.VMPS.Model.VrmApprovalConfiguration;
 using WellaNor.Web.Common.Models;
 using WellaNor.Web.Common.Repositories;
 using WellaNor.Web.Common.Resources;

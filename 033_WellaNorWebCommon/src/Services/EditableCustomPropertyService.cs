@@ -254,31 +254,31 @@ namespace WellaNor.Web.Common.Services
                 case ControlTypeEnum.CheckBox:
                     property = new BooleanEditableCustomProperty();
                     break;
-                case ControlTypeEnum.DateTime:
+                case ControlTypeEnum.DateTimeEdit:
                     property = CreateDateTimeEditableCustomProperty(definition);
                     break;
-                case ControlTypeEnum.EditableList:
+                case ControlTypeEnum.DropDown:
                     property = CreateListEditableCustomProperty(definition, originalProperties, true);
                     break;
-                case ControlTypeEnum.SingleSelectList:
+                case ControlTypeEnum.DropDownList:
                     property = CreateListEditableCustomProperty(definition, originalProperties, false);
                     break;
-                case ControlTypeEnum.NumericRange:
+                case ControlTypeEnum.Integer:
                     property = CreateIntegerEditableCustomProperty(definition);
                     break;
-                case ControlTypeEnum.TextLabel:
+                case ControlTypeEnum.Label:
                     property = new LabelEditableCustomProperty();
                     break;
                 case ControlTypeEnum.Link:
                     property = new LinkEditableCustomProperty();
                     break;
-                case ControlTypeEnum.TextArea:
+                case ControlTypeEnum.Notes:
                     property = new NotesEditableCustomProperty();
                     break;
                 case ControlTypeEnum.Password:
                     property = new PasswordEditableCustomProperty();
                     break;
-                case ControlTypeEnum.SwitchControl:
+                case ControlTypeEnum.TextBox:
                 // SwitchControl and any unlisted enum value fall back to the plain property type.
                 default:
                     property = new EditableCustomProperty();
@@ -367,7 +367,7 @@ namespace WellaNor.Web.Common.Services
                 {
                     // A malformed value expression is logged and skipped, and the list is built
                     // without ValueExpressionList. Only InvalidOperationException is caught here.
-                    property.ValueExpressionList = ModelSerializer.DeserializeEntityFromString<List<PropertyValue>>(valueExpression);
+                    property.ValueExpressionList = WellaNor.Common.Utils.SerializeUtils.DeserializeEntity<List<PropertyValue>>(valueExpression);
                 }
                 catch (InvalidOperationException ex)
                 {
@@ -377,7 +377,7 @@ namespace WellaNor.Web.Common.Services
 
             // If there is a related property then we need to get its value from originalProperties.
             // If we find one, set its value and save off the related property name
-            string relatedPropertyName = definition.GetAttributeValueByType(PropertyAttributeTypeEnum.RelatedProperty);
+            string relatedPropertyName = definition.GetAttributeValueByType(PropertyAttributeTypeEnum.Relationship);
             if (!string.IsNullOrEmpty(relatedPropertyName))
             {
                 // The filter name is set even when no property with that name exists. In that case

@@ -8,7 +8,6 @@ using WellaNor.Repository.SecurityModel;
 using WellaNor.Web.Common.Models;
 using WellaNor.Web.Common.Repositories;
 using WellaNor.Web.Common.Resources;
-using WellaNor.Web.Common.Extensions;
 
 namespace WellaNor.Web.Common.Services
 {

@@ -109,7 +109,8 @@ namespace WellaNor.Web.Common.Services {
                         ValidationErrors = new[] { ValidationMessages.NameAlreadyInUse }
                     };
                 }
-                if (prefix.MachineNumberLength < prefix.NextMachineNo) {
+                // The next number must fit in the prefix's number of digits (at most 999 for 3).
+                if (prefix.NextMachineNo > Math.Pow(10, prefix.MachineNumberLength) - 1) {
                     throw new ServiceValidationException {
                         ValidationErrors = new[] { ValidationMessages.NextMachineNumberToBig }
                     };

@@ -12,6 +12,7 @@ namespace WellaNor.Web.Common.Services {
     using WellaNor.Web.Common.Models;
     using WellaNor.Web.Common.Repositories;
     using WellaNor.Web.Common.Resources;
+    using File = System.IO.File;
 
     /// <summary>
     /// Service used by the controller to access data, validate business rules, and save data.
@@ -39,7 +40,7 @@ namespace WellaNor.Web.Common.Services {
                     .Expand(h => h.CostProfile)
                     .Expand(h => h.ManagementEndpoint.InterfaceTypeInfo)
                 // filter out management machines and clustered hosts
-                    .Filter(h => h.MachineType != (Byte)MachineTypes.Management && h.ClusterHost == null)
+                    .Filter(h => h.MachineType != (Byte)VrmMachineType.Management && h.ClusterHost == null)
                     .Project(h => new HostView(h));
             }
         }

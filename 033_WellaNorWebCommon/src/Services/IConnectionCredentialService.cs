@@ -10,6 +10,8 @@ namespace WellaNor.Web.Common.Services
         /// <summary>
         /// The credential is addressed by id only.
         /// </summary>
+        WellaNor.ManagementModel.ConnectionCredential GetConnectionCredential(Guid? credentialId);
+
         void DeleteConnectionCredential(Guid credentialId);
     }
 }

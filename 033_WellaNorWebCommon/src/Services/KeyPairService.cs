@@ -32,7 +32,7 @@ namespace WellaNor.Web.Common.Services
         /// </summary>
         public IEnumerable<HostKeyPair> GetAllHostKeyPairs(Guid? hostId)
         {
-            var session = SessionFactory.CreateSession("Manage Hosts");
+            var session = SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Hosts" }));
 
             // Hosts are keyed by HostID so each key pair's region host can be looked up in
             // constant time.
@@ -41,7 +41,7 @@ namespace WellaNor.Web.Common.Services
             List<HostKeyPair> hostKeyPairs = new List<HostKeyPair>();
 
             var keyPairs = session.GetRepository<KeyPair>().GetAll()
-                   .Filter(kp => kp.Region.ProvisioningGroupId == null && kp.VirtualMachineId == null)
+                   .Filter(kp => kp.ProvisioningGroupId == null && kp.VirtualMachineId == null)
                    .Filter(kp => !kp.IsBeingDeleted && !kp.IsDeleted);
                    
                    if(hostId!=null)
@@ -75,7 +75,7 @@ namespace WellaNor.Web.Common.Services
         /// </summary>
         public virtual HostKeyPair GetHostKeyPair(int? keyPairId)
         {
-            var session = SessionFactory.CreateSession("Manage Hosts");
+            var session = SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Hosts" }));
             if (keyPairId != null)
             {
                 var keyPair = session.GetRepository<KeyPair>().GetById(keyPairId);
@@ -232,10 +232,10 @@ namespace WellaNor.Web.Common.Services
         /// </summary>
         private IServerBackedCollection<Host> GetHostsForKeyPair(Guid? hostId)
         {
-            var session = SessionFactory.CreateSession("Manage Hosts");
+            var session = SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Hosts" }));
 
             var hosts = session.GetRepository<Host>().GetAll()
-                                                     .Filter(h => h.MachineType == (Int32)Host.HOST_TYPE_UI.Amazon);
+                                                     .Filter(h => h.MachineType == (Int32)MachineTypeT.Cloud);
        
             if(hostId != null)
             {

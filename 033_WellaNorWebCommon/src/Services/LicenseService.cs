@@ -21,7 +21,7 @@ namespace WellaNor.Web.Common.Services
         {
             // Virtual and other machine types match neither branch and pass without any licence
             // check.
-            if (machineType == MachineType.Real)
+            if (machineType == MachineType.Physical)
             {
                 try
                 {

@@ -1,16 +1,12 @@
 namespace WellaNor.Web.Common.Services
 {
     using WellaNor.AmazonWSModel;
-    using WellaNor.Common.Extensions;
     using WellaNor.Common.Utils;
     using WellaNor.ManagementModel;
     using WellaNor.ManagementModel.Common.Shim;
     using WellaNor.ManagementModel.Shim;
-    using WellaNor.ProfileModel.Client;
     using WellaNor.EvteToModel;
     using WellaNor.EvteToModel.Common;
-    using WellaNor.EvteToModel.Membership;
-    using WellaNor.Web.Common.Extensions;
     using WellaNor.Web.Common.Models;
     using WellaNor.Web.Common.Repositories;
     using WellaNor.Web.Common.Resources;
@@ -25,6 +21,7 @@ namespace WellaNor.Web.Common.Services
     using System.Text;
     using System.Web;
     using StorageVolume = WellaNor.EvteToModel.Common.StorageVolume;
+    using Request = WellaNor.ManagementModel.Request;
 
     /// <summary>
     /// Provides common methods for the Machine Service class.
@@ -138,7 +135,7 @@ namespace WellaNor.Web.Common.Services
                 .Expand(vm => vm.Components.First().VirtualMachine)
                 .Expand(vm => vm.Components.First().VirtualMachine.VirtualMachineTemplate)
                 .Filter(vm => !vm.IsComponent)
-                .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineType.PhysicalMachine) && vm.IsTemplate == false);
+                .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false);
 
             return machines;
         }
@@ -160,7 +157,7 @@ namespace WellaNor.Web.Common.Services
                 .Expand(vm => vm.Components.First().VirtualMachine)
                 .Expand(vm => vm.Components.First().VirtualMachine.VirtualMachineTemplate)
                 .Expand(vm => vm.Components.First().AppServiceComponentTemplate)
-                .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineType.PhysicalMachine) && vm.IsTemplate == false && vm.Expires > DateTime.Now && vm.Expires <= expirationTime && !vm.IsComponent);
+                .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false && vm.Expires > DateTime.Now && vm.Expires <= expirationTime && !vm.IsComponent);
             return machines;
         }
 
@@ -246,7 +243,7 @@ namespace WellaNor.Web.Common.Services
             {
                 var session = this.SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Virtual Machine" }));
                 // Running and stopped counts split the same filtered set of machines.
-                var machines = session.GetRepository<VirtualMachine>().GetAll().Filter(vm => !vm.IsComponent).Filter(vm => vm.IsRunning).Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineType.PhysicalMachine) && vm.IsTemplate == false);
+                var machines = session.GetRepository<VirtualMachine>().GetAll().Filter(vm => !vm.IsComponent).Filter(vm => vm.IsRunning).Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false);
                 machines.RefreshCount();
                 return machines.TotalCount;
             }
@@ -263,7 +260,7 @@ namespace WellaNor.Web.Common.Services
             if (HttpContext.Current.User.IsInRole("Manage Virtual Machine"))
             {
                 var session = this.SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Virtual Machine" }));
-                var machines = session.GetRepository<VirtualMachine>().GetAll().Filter(vm => !vm.IsComponent).Filter(vm => !vm.IsRunning).Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineType.PhysicalMachine) && vm.IsTemplate == false);
+                var machines = session.GetRepository<VirtualMachine>().GetAll().Filter(vm => !vm.IsComponent).Filter(vm => !vm.IsRunning).Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false);
                 machines.RefreshCount();
                 return machines.TotalCount;
             }
@@ -285,7 +282,7 @@ namespace WellaNor.Web.Common.Services
                 var vms =
                     session.GetRepository<VirtualMachine>()
                         .GetAll().Expand(vm => vm.VirtualMachineExt)
-                        .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineType.PhysicalMachine) && vm.IsTemplate == false && vm.Expires != null && vm.Expires > DateTime.Now && vm.Expires <= expirationTime)
+                        .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false && vm.Expires != null && vm.Expires > DateTime.Now && vm.Expires <= expirationTime)
                         .ToList();
                 // Machines are grouped by the local calendar date. For example, two machines
                 // expiring at 09:00 and 17:00 on the same day give one entry with a count of 2.
@@ -314,7 +311,7 @@ namespace WellaNor.Web.Common.Services
                         .Expand(vm => vm.VirtualMachineExt)
                         .Filter(
                             vm =>
-                            (vm.IsManaged || vm.MachineType == (byte)MachineType.PhysicalMachine) && vm.IsTemplate == false && vm.VirtualMachineExt.DestructionDate != null
+                            (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false && vm.VirtualMachineExt.DestructionDate != null
                             && vm.VirtualMachineExt.DestructionDate > DateTime.Now && vm.VirtualMachineExt.DestructionDate <= destructionTime)
                         .ToList();
                 // Destruction dates are grouped the same way, by calendar day.
@@ -380,7 +377,7 @@ namespace WellaNor.Web.Common.Services
                     BaseMachine baseMachine = null;
                     // Cloud machines are only partly populated here, without the blueprint or
                     // reservation.
-                    if (machine.MachineType == (byte)MachineType.CloudMachine)
+                    if (machine.MachineType == (byte)MachineTypeT.Cloud)
                     {
                         var amazonCloudMachine = new AmazonCloudMachine { VirtualMachine = machine };
                         this.PopulateAmazonMachine(amazonCloudMachine, session, false);
@@ -731,7 +728,7 @@ namespace WellaNor.Web.Common.Services
                     {
                         // A component is matched by machine id, and only if its machine is a cloud
                         // machine.
-                        var component = vm.Components.FirstOrDefault(c => c.VirtualMachine != null && c.VirtualMachine.MachineType == (byte)MachineType.CloudMachine && c.VirtualMachine.VirtualMachineID == componentMachine.VirtualMachine.VirtualMachineID);
+                        var component = vm.Components.FirstOrDefault(c => c.VirtualMachine != null && c.VirtualMachine.MachineType == (byte)MachineTypeT.Cloud && c.VirtualMachine.VirtualMachineID == componentMachine.VirtualMachine.VirtualMachineID);
                         if (component != null)
                         {
                             var amazonMachine = new AmazonCloudMachine { VirtualMachine = component.VirtualMachine };
@@ -1507,7 +1504,7 @@ namespace WellaNor.Web.Common.Services
                 foreach (var volume in volumes)
                 {
                     WellaNor.AmazonWSModel.StorageVolume amazonVolume = volume.ToAmazonStorageVolume();
-                    string serializedVolumeAction = amazonVolume.SerializeEntity();
+                    string serializedVolumeAction = SerializeUtils.SerializeEntity(amazonVolume);
                     var key = string.Format(CultureInfo.CurrentCulture, "{0}{1}", "__amazon.volumeAction", actionCount);
                     AddRequestProperty(updatedProperties, key, serializedVolumeAction);
                     actionCount++;
@@ -1576,7 +1573,7 @@ namespace WellaNor.Web.Common.Services
                 RequestID = Guid.NewGuid(),
                 VirtualMachine = machine,
                 VirtualMachineTemplate = machine.VirtualMachineTemplate,
-                RequestTypeID = (byte)RequestType.ResourceConfigure,
+                RequestTypeID = (byte)RequestType.ReconfigureAmazonVM,
                 RequestDate = DateTime.Now
             };
             request.RequestProperties = new Collection<RequestProperty>(properties);
@@ -1655,7 +1652,7 @@ namespace WellaNor.Web.Common.Services
 
             // Cloud machines are fully populated with Amazon data. All other machines get volumes
             // and reconfigure networks instead.
-            bool isAmazonMachine = machine.MachineType == (byte)MachineType.CloudMachine;
+            bool isAmazonMachine = machine.MachineType == (byte)MachineTypeT.Cloud;
             if (isAmazonMachine)
             {
                 amazonMachine = new AmazonCloudMachine();
@@ -1689,7 +1686,7 @@ namespace WellaNor.Web.Common.Services
                 var instance = session.GetRepository<Instance>().GetAll().Filter(i => i.VirtualMachineId == machineId).FirstOrDefault();
                 amazonMachine.AmazonInstance = instance;
                 // This flag is only ever set to true here, never cleared.
-                if (amazonMachine.VirtualMachine.Requests.Any(r => r.RequestTypeID == (byte)RequestType.ResourceConfigure))
+                if (amazonMachine.VirtualMachine.Requests.Any(r => r.RequestTypeID == (byte)RequestType.ReconfigureAmazonVM))
                 {
                     amazonMachine.IsRequestOutstanding = true;
                 }
@@ -1746,7 +1743,7 @@ namespace WellaNor.Web.Common.Services
                     workflowTasks.Add(() => OperationHelpers.TriggerUpdateMachineOwnerRequest(managementContext, identityToken, machine.VirtualMachine.VirtualMachineID));
                     // Cloud machines also get an extra owner-update operation, which is queued to
                     // run after the save like the others.
-                    if (machine.VirtualMachine.MachineType == (byte)MachineType.CloudMachine)
+                    if (machine.VirtualMachine.MachineType == (byte)MachineTypeT.Cloud)
                     {
                         var arguments = new[] 
                         { 

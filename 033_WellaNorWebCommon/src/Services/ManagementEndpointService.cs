@@ -87,7 +87,7 @@ namespace WellaNor.Web.Common.Services
             var endpointView = new ManagementEndpointView { ManagementEndpoint = endpoint };
             // EndpointType is read from the view after the endpoint is assigned. Only UCS
             // endpoints get a physical controller, and the controller points back at its endpoint.
-            if (endpointView.EndpointType == EndpointTypeT.Ucs)
+            if (endpointView.EndpointType == EndpointTypeT.Physical)
             {
                 endpoint.PhysicalController = new PhysicalController { PhysicalControllerID = Guid.NewGuid(), ManagementEndpoint = endpoint };
             }
@@ -112,7 +112,7 @@ namespace WellaNor.Web.Common.Services
                 
                 var endpointView = new ManagementEndpointView { ManagementEndpoint = endpoint, VirtualDatacenterSkill = skill };
 
-                if (endpointView.EndpointType == EndpointTypeT.Vcloud)
+                if (endpointView.EndpointType == EndpointTypeT.Cloud)
                 {
                     // Load proxy stuff in to the view
                     endpointView.ProxyAddress = GetPropertyValue(endpointView, "__Proxy.Address");
@@ -344,7 +344,7 @@ namespace WellaNor.Web.Common.Services
         /// <param name="endpoint">The endpoint view.</param>
         private static void PrepareEndpoint(ManagementEndpointView endpoint)
         {
-            if (endpoint.EndpointType == EndpointTypeT.Vcloud)
+            if (endpoint.EndpointType == EndpointTypeT.Cloud)
             {
                 // Set the proxy values into the properties
                 if (endpoint.IsProxyServerUsed)
@@ -422,7 +422,7 @@ namespace WellaNor.Web.Common.Services
         /// <param name="endpoint">The endpoint view</param>
         private static void ValidateDeleteEndpointHosts(IBusinessSession session, ManagementEndpointView endpoint)
         {
-            if (endpoint.EndpointType == EndpointTypeT.Vcloud)
+            if (endpoint.EndpointType == EndpointTypeT.Cloud)
             {
                 // Count active reservations
                 var hostReservations = session.GetRepository<BaseReservation>().GetAll().Filter<HostReservation>(hr => hr.Host.ManagementEndpoint.ManagementEndpointID == endpoint.ManagementEndpoint.ManagementEndpointID);
@@ -479,7 +479,7 @@ namespace WellaNor.Web.Common.Services
         /// <param name="endpoint">The endpoint.</param>
         private static void DeleteEndpointHosts(IBusinessSession session, ManagementEndpointView endpoint)
         {
-            if (endpoint.EndpointType == EndpointTypeT.Vcloud)
+            if (endpoint.EndpointType == EndpointTypeT.Cloud)
             {
                 var hosts = endpoint.ManagementEndpoint.Hosts;
                 var hostRepository = session.GetRepository<Host>();
@@ -542,7 +542,7 @@ namespace WellaNor.Web.Common.Services
             }
             else
             {
-                if (endpoint.EndpointType == EndpointTypeT.Vcloud)
+                if (endpoint.EndpointType == EndpointTypeT.Cloud)
                 {
                     // An endpoint without a credential is compared using an empty user name.
                     var credentialUserName = endpoint.ManagementEndpoint.Credential != null ? endpoint.ManagementEndpoint.Credential.UserName : String.Empty;

@@ -7,6 +7,7 @@ using WellaNor.ManagementModel;
 using System.Security.Principal;
 using System.Web;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace WellaNor.Web.Common.Services
 {
@@ -30,7 +31,24 @@ namespace WellaNor.Web.Common.Services
             return session.GetRepository<Host>().GetAll()
                 .Expand(h => h.ClusterHost)
                 .Expand(h => h.HostDiscovery)
-                .Filter(h => h.MachineType == HostType.Physical && h.ClusterHost == null);
+                .Filter(h => h.MachineType == (byte)MachineTypeT.Physical && h.ClusterHost == null);
+        }
+
+        public virtual IServerBackedCollection<Host> GetSelectedHostsForOrganizer(IEnumerable<Guid> hostIds)
+        {
+            var session = SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), GetTasksForUser()));
+
+            // The ids become one "HostID eq id or ..." filter, since the data service takes no
+            // Contains over a list; without ids the filter is false.
+            var host = Expression.Parameter(typeof(Host), "h");
+            Expression matches = Expression.Constant(false);
+            foreach (var hostId in hostIds)
+            {
+                matches = Expression.OrElse(matches, Expression.Equal(Expression.Property(host, "HostID"), Expression.Constant(hostId)));
+            }
+
+            return session.GetRepository<Host>().GetAll()
+                .Filter(Expression.Lambda<Func<Host, bool>>(matches, host));
         }
 
         private static string[] GetTasksForUser()

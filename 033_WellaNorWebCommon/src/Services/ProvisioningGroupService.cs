@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using WellaNor.Api.Interfaces;
 using WellaNor.ManagementModel;
 using WellaNor.Repository;
 using WellaNor.Repository.SecurityModel;

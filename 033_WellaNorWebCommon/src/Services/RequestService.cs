@@ -14,14 +14,13 @@ using WellaNor.ManagementModel;
 using WellaNor.ManagementModel.Common.Shim;
 using WellaNor.ManagementModel.Shim;
 using WellaNor.Repository.SecurityModel;
-using WellaNor.UcsModel.Common;
 using WellaNor.Web.Common.Models;
 using WellaNor.Web.Common.Repositories;
 using WellaNor.Web.Common.Utilities;
-using WellaNor.VMPS.Model;
+using VrmApprovalConfiguration = WellaNor.VMPS.Model.VrmApprovalConfiguration;
+using Request = WellaNor.ManagementModel.Request;
 using WellaNor.Web.Common.Resources;
 using WellaNor.AmazonWSModel;
-using WellaNor.ManagementModel.Converters;
 
 namespace WellaNor.Web.Common.Services
 {
@@ -90,7 +89,7 @@ namespace WellaNor.Web.Common.Services
                 .GetAll()
                 .Expand(r => r.VirtualMachine)
                 .Expand(r => r.VirtualMachine.VirtualMachineTemplate)
-                .Filter(r => r.RequestTypeID == (int)RequestTypeT.Machine || r.RequestTypeID == (int)RequestTypeT.LeaseExtension);
+                .Filter(r => r.RequestTypeID == (int)RequestTypeT.CreateVM || r.RequestTypeID == (int)RequestTypeT.ExtendLease);
         }
 
         /// <summary>
@@ -168,7 +167,7 @@ namespace WellaNor.Web.Common.Services
                 var provisioningGroups = session.GetRepository<ProvisioningGroup>()
                     .GetAll()
                     .Expand(pg => pg.ProvisioningGroupProperties)
-                    .Filter(pg => pg.GroupType == (int)ProvisioningGroupTypeT.Approval)
+                    .Filter(pg => pg.GroupType == (int)ProvisioningGroupType.Approval)
                     .ToList();
 
                 // Get the xml stored in the Approval Policy.  The VrmGroup node contains a comma separated list of the Provisioning Group IDs
@@ -230,7 +229,7 @@ namespace WellaNor.Web.Common.Services
         /// <returns>true if the machine request belongs to the owner approval group; otherwise false</returns>
         public virtual bool IsPendingOwnerApproval(Request request)
         {
-            if (request.RequestTypeID == (int)RequestTypeT.Machine)
+            if (request.RequestTypeID == (int)RequestTypeT.CreateVM)
             {
                 // Only machine requests can be pending owner approval. The request's
                 // ProvisioningGroup must be loaded.
@@ -366,7 +365,7 @@ namespace WellaNor.Web.Common.Services
             var userMachinesCount = userMachines == null ? 0 : userMachines.Count();
 
             // Create a new request
-            var machineRequest = blueprint.TemplateMachineTypeT == MachineTypeT.Amazon
+            var machineRequest = blueprint.TemplateMachineTypeT == MachineTypeT.Cloud
                                      ? this.CreateAmazonMachineRequest(blueprint)
                                      : new MachineRequest();
             machineRequest.Blueprint = blueprint;
@@ -612,7 +611,7 @@ namespace WellaNor.Web.Common.Services
 
             if (awsRequest != null)
             {
-                var amazonProperties = this.ConstructAmazonMachineRequestProperties(awsRequest);
+                var amazonProperties = ConstructAmazonMachineRequestProperties(awsRequest);
                 requestProperties.AddRange(amazonProperties);
             }
 
@@ -674,7 +673,7 @@ namespace WellaNor.Web.Common.Services
                                                RequestID = Guid.NewGuid(),
                                                VirtualMachine = machine,
                                                VirtualMachineTemplate = machine.VirtualMachineTemplate,
-                                               RequestTypeID = (int)RequestTypeT.LeaseExtension,
+                                               RequestTypeID = (int)RequestTypeT.ExtendLease,
                                                RequestDate = DateTime.Now
                                            };
 
@@ -826,7 +825,7 @@ namespace WellaNor.Web.Common.Services
             var locations = new List<string>();
             // Only the first "__amazon.validImages" property is read, and its whole value is
             // matched against a single AmazonImageId.
-            var validImageProperty = request.CustomProperties.FirstOrDefault(cp => cp.PropertyName == "__amazon.validImages");
+            var validImageProperty = request.MachineRequestProperties.FirstOrDefault(cp => cp.PropertyName == "__amazon.validImages");
             if (validImageProperty != null)
             {
                 var session = this.SessionFactory.CreateSession();
@@ -1180,7 +1179,7 @@ namespace WellaNor.Web.Common.Services
                     .Filter<HostReservation>(hr => hr.ProvisioningGroup.GroupID == group.GroupID)
                     .Filter<HostReservation>(hr => hr.MaxVMsPowerOn == 0 || hr.MaxVMsPowerOn > hr.HostReservationStats.MachinesAllocated)
                     .Filter<HostReservation>(hr => hr.Enabled == true)
-                    .Filter<HostReservation>(hr => hr.MachineType == (int)MachineTypeT.Amazon);
+                    .Filter<HostReservation>(hr => hr.MachineType == (int)MachineTypeT.Cloud);
                 // The policy filter applies only when the template names a reservation policy.
                 if (template.HostReservationPolicy != null)
                 {

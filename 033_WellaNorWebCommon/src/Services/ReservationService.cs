@@ -154,7 +154,7 @@ namespace WellaNor.Web.Common.Services
 
 			if (reservationId == null)
 			{
-				HostReservation hostReservation = CreateNewHostReservation(MachineType.AmazonCloud);
+				HostReservation hostReservation = CreateNewHostReservation(MachineType.Cloud);
 				AmazonWS.AmazonHostReservation amazonHostReservation = new AmazonWS.AmazonHostReservation();
 				return new AmazonCloudReservation(hostReservation) { AmazonHostReservation = amazonHostReservation };
 			}
@@ -383,7 +383,7 @@ namespace WellaNor.Web.Common.Services
 					return new List<Host>();
 				}
 
-				IEnumerable<Host> availableHosts = session.GetRepository<Host>().GetAll().Filter(h => h.MachineType == machineType && h.ClusterHost == null).Sort(h => h.HostName);
+				IEnumerable<Host> availableHosts = session.GetRepository<Host>().GetAll().Filter(h => h.MachineType == machineType && h.ClusterHost == null).Sort(h => h.HostName).ToEnumerable();
 				return availableHosts.ToList();
 			}
 		}
@@ -616,10 +616,10 @@ namespace WellaNor.Web.Common.Services
 				// The key pair selections are offered only once a host is assigned. Without a host
 				// the list is empty.
 				return new List<AmazonWS.KeyPairSelection>() {
-							 AmazonWS.KeyPairSelection.NoKeyPair,
-							 AmazonWS.KeyPairSelection.AutoGenerate,
-							 AmazonWS.KeyPairSelection.UsePassword,
-							 AmazonWS.KeyPairSelection.UseKeyPair };
+							 AmazonWS.KeyPairSelection.NotSpecified,
+							 AmazonWS.KeyPairSelection.PerProvisioningGroup,
+							 AmazonWS.KeyPairSelection.PerMachine,
+							 AmazonWS.KeyPairSelection.SpecificKeyPair };
 			}
 			return new List<AmazonWS.KeyPairSelection>();
 		}
@@ -815,7 +815,7 @@ namespace WellaNor.Web.Common.Services
 		{
 			// A key pair is required only when the UseKeyPair selection is chosen. The other
 			// selections pass with KeyPair null.
-			if (reservation.KeyPairSelection == AmazonWS.KeyPairSelection.UseKeyPair && reservation.KeyPair == null)
+			if (reservation.KeyPairSelection == AmazonWS.KeyPairSelection.SpecificKeyPair && reservation.KeyPair == null)
 			{
 				errors.Add(ValidationMessages.ReservationKeyPairRequired);
 			}

@@ -34,14 +34,14 @@ namespace WellaNor.Web.Common.Services
         /// </summary>
         public void ExtractVolumesForNewRequest(MachineRequest machineRequest)
         {
-            if (machineRequest.MachineType == WellaNor.Common.Enums.MachineType.ManagedBlade)
+            if (machineRequest.MachineType == WellaNor.Common.Enums.MachineType.Physical)
             {
                 machineRequest.Volumes = new List<GenericStorageVolume>();
                 return;
             }
 
-            if (machineRequest.MachineType != WellaNor.Common.Enums.MachineType.ManagedVirtual &&
-                machineRequest.MachineType != WellaNor.Common.Enums.MachineType.SelfManagedVirtual) return;
+            if (machineRequest.MachineType != WellaNor.Common.Enums.MachineType.Virtual &&
+                machineRequest.MachineType != (WellaNor.Common.Enums.MachineType)VirtualMachineType.DesktopVirtual) return;
 
             var disks = new List<GenericStorageVolume>();
             var properties = machineRequest.MachineRequestProperties;

@@ -7,8 +7,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using WellaNor.ManagementModel;
-using WellaNor.Common.Extensions;
-using WellaNor.Common.Utilities;
 using WellaNor.ManagementModel.Shim;
 using WellaNor.Web.Common.Models;
 using WellaNor.Repository.SecurityModel;
@@ -228,13 +226,13 @@ namespace WellaNor.Web.Common.Services
         /// <returns>Returns the interface types collection.</returns>
         public virtual IEnumerable<InterfaceType> GetAvailablePlatformTypesForTemplate(MachineType machineType)
         {
-            if (machineType == MachineType.VM)
+            if (machineType == MachineType.Virtual)
             {
                 IBusinessSession session = SessionFactory.CreateSession(new Tuple<Type, string[]>(
                 typeof(ManagementModelEntities), GetManageTemplatesUserTasks()));
                 List<InterfaceType> interfaceTypes =
                     session.GetRepository<InterfaceType>().GetAll()
-                        .Filter(i => i.EndpointType == (byte)EndpointTypes.Hypervisor)
+                        .Filter(i => i.EndpointType == (byte)EndpointTypeT.Virtual)
                         .Sort(it => it.DisplayName, false)
                         .ToList();
                 // "Generic" is appended after the sorted hypervisor types, so it always appears
@@ -280,12 +278,12 @@ namespace WellaNor.Web.Common.Services
         public virtual IEnumerable<BlueprintTypeT> GetAvailableBlueprintTypesForTemplate(MachineType machineType)
         {
             List<BlueprintTypeT> blueprintTypes = new List<BlueprintTypeT>();
-            blueprintTypes.Add(BlueprintTypeT.Workflow);
-            blueprintTypes.Add(BlueprintTypeT.Application);
+            blueprintTypes.Add(BlueprintTypeT.GeneralWorkstation);
+            blueprintTypes.Add(BlueprintTypeT.GeneralServer);
             // Operating system blueprints are offered only for physical machines.
             if (machineType == MachineType.Physical)
             {
-                blueprintTypes.Add(BlueprintTypeT.OperatingSystem);
+                blueprintTypes.Add(BlueprintTypeT.Hypervisor);
             }
             return blueprintTypes;
         }
@@ -431,7 +429,7 @@ namespace WellaNor.Web.Common.Services
             IBusinessSession session = SessionFactory.CreateSession(new Tuple<Type, string[]>(
                 typeof(ManagementModelEntities), GetManageTemplatesUserTasks()));
             return session.GetRepository<WorkflowInfo>()
-                .GetAll().Filter(wf => wf.WorkflowBuildTagType == BuildTagType.Custom.ToString() ||
+                .GetAll().Filter(wf => wf.WorkflowBuildTagType == BuildTagType.All.ToString() ||
                     wf.WorkflowBuildTagType == targetBuildTypeTag)
                     .Sort(wf => wf.WorkflowName, false).ToList();
         }
@@ -649,12 +647,12 @@ namespace WellaNor.Web.Common.Services
             // bare-metal ones.
             if (platformType == "CiscoUcs")
             {
-                workflows = workflows.Filter(wf => wf.WorkflowBuildTagType == BuildTagType.CreateHW.ToString());
+                workflows = workflows.Filter(wf => wf.WorkflowBuildTagType == BuildTagType.PhysicalIso.ToString());
             }
             else
             {
-                workflows = workflows.Filter(wf => wf.WorkflowBuildTagType == BuildTagType.CreateHW.ToString() ||
-                    wf.WorkflowBuildTagType == BuildTagType.CreateBareMetalHW.ToString());
+                workflows = workflows.Filter(wf => wf.WorkflowBuildTagType == BuildTagType.PhysicalIso.ToString() ||
+                    wf.WorkflowBuildTagType == BuildTagType.PhysicalPxe.ToString());
             }
             return workflows.Sort(wf => wf.WorkflowName, false).ToList();
         }
@@ -759,7 +757,7 @@ namespace WellaNor.Web.Common.Services
             IBusinessSession session = SessionFactory.CreateSession(new Tuple<Type, string[]>(
                 typeof(ManagementModelEntities), GetManageTemplatesUserTasks()));
             return session.GetRepository<WorkflowInfo>()
-                .GetAll().Filter(wf => wf.WorkflowBuildTagType == BuildTagType.AmazonProvision.ToString())
+                .GetAll().Filter(wf => wf.WorkflowBuildTagType == BuildTagType.Cloud.ToString())
                 .Sort(wf => wf.WorkflowName, false).ToList();
         }
 
@@ -781,9 +779,9 @@ namespace WellaNor.Web.Common.Services
         {
             return new List<AmazonModels.KeyPairSelection>()
             {
-                AmazonModels.KeyPairSelection.None,
-                AmazonModels.KeyPairSelection.Generated,
-                AmazonModels.KeyPairSelection.UserDefined
+                AmazonModels.KeyPairSelection.NotSpecified,
+                AmazonModels.KeyPairSelection.PerProvisioningGroup,
+                AmazonModels.KeyPairSelection.PerMachine
             };
         }
 
@@ -836,7 +834,7 @@ namespace WellaNor.Web.Common.Services
             BaseTemplate baseTemplate = null;
             switch (template.MachineType)
             {
-                case (byte)MachineType.VM:
+                case (byte)MachineType.Virtual:
                     baseTemplate = new VirtualTemplate(template);
                     break;
                 case (byte)MachineType.Physical:

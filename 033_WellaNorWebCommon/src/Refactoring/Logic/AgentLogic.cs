@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WellaNor.ManagementModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using WellaNor.Repository;
 using System.Linq.Expressions;
-using WellaNor.UcsModel.Client;
 using WellaNor.Web.Common.Refactoring.Repositories;
 using WellaNor.Web.Common.Refactoring.Models;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using WellaNor.ManagementModel;
-using WellaNor.Repository.Extensions;
 using WellaNor.Web.Common.Refactoring;
 using WellaNor.Web.Common.Refactoring.Models;
 using WellaNor.Web.Common.Refactoring.Repositories;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.ServiceModel;
 using WellaNor.ManagementModel;
-using WellaNor.VMPS.ManagerContracts;
 using WellaNor.VMPS.Model;
 using WellaNor.Web.Common.Refactoring.Models;
 using WellaNor.Web.Common.Refactoring.Repositories;
@@ -30,7 +29,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (var uow = this.unitOfWorkFactory.CreateUnitOfWork(new Tuple<Type, string[]>[] { }))
             {
                 // Only groups whose type is Approval are listed.
-                var provisioningQuery = uow.GetRepository<ProvisioningGroup>().GetQueryable().Where(pg => pg.GroupType == (int)ProvisioningGroupTypes.Approval && true);
+                var provisioningQuery = uow.GetRepository<ProvisioningGroup>().GetQueryable().Where(pg => pg.GroupType == (int)ProvisioningGroupType.Approval && true);
 
                 groupsList = provisioningQuery.ToList();
 
@@ -295,7 +294,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             return new ManagementModel.ProvisioningGroup
             {
                 GroupID = item.Id,
-                GroupType = (byte)ProvisioningGroupTypes.Approval,
+                GroupType = (byte)ProvisioningGroupType.Approval,
                 GroupName = item.Name,
                 GroupDescription = item.Description,
                 AdministratorEmail = item.EmailAddress

@@ -4,10 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using WellaNor.ManagementModel;
-using WellaNor.VMPS.Model;
+using VrmApprovalConfiguration = WellaNor.VMPS.Model.VrmApprovalConfiguration;
 using WellaNor.Web.Common.Refactoring.Models;
 using WellaNor.Web.Common.Refactoring.Repositories;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace WellaNor.Web.Common.Refactoring.Logic
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using WellaNor.ManagementModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using WellaNor.Repository;
 using System.Linq.Expressions;
 using WellaNor.Web.Common.Refactoring.Models;

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WellaNor.ManagementModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using WellaNor.Repository;
 using System.Linq.Expressions;
 using WellaNor.Web.Common.Refactoring.Repositories;
 using WellaNor.Web.Common.Refactoring.Models;
-using WellaNor.UcsModel.Client;
 
 
 namespace WellaNor.Web.Common.Refactoring.Logic

@@ -41,7 +41,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var host = unitOfWork.GetRepository<Host>().GetQueryable()
                     .Expand(h => h.HostProperties)
                     .Expand(h => h.HostReservations.First().HostReservationStats)
-                    .Where(h => h.HostID == (Guid?)id && h.IsActive == true).FirstOrDefault();
+                    .Where(h => h.HostID == (Guid?)id && true).FirstOrDefault();
                 return host != null ? new HostViewModel(host) : null;
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WellaNor.ManagementModel;
-using WellaNor.Repository.Extensions;
 using WellaNor.Web.Common.Refactoring;
 using WellaNor.Web.Common.Refactoring.Models;
 using WellaNor.Web.Common.Refactoring.Repositories;

@@ -169,7 +169,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic {
 		private static ProvisioningGroup Convert(ProvisioningGroupInputModel item) {
 			return new ProvisioningGroup {
 				GroupID = item.Id,
-				GroupType = (byte) ProvisioningGroupType.Standard,
+				GroupType = (byte) ProvisioningGroupType.Group,
 				GroupName = item.Name,
 				GroupDescription = item.Description,
 				AdministratorEmail = item.AdministratorEmail,

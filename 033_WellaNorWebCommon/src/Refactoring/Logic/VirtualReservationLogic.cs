@@ -32,7 +32,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var toReturn =
                     unitOfWork.GetRepository<HostReservation>().GetQueryable()
                         .Expand(res => res.HostReservationStats).Expand(res => res.ProvisioningGroup).Where(
-                            res => res.MachineType == (int)MachineType.VirtualMachine && true);
+                            res => res.MachineType == (int)MachineTypeT.Virtual && true);
 
                 // ToList runs the query inside the unit of work; Select is deferred, so view
                 // models are built after the unit of work is disposed, from the already loaded

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using WellaNor.ManagementModel;
-using WellaNor.VMPS.Model;
+using VrmApprovalConfiguration = WellaNor.VMPS.Model.VrmApprovalConfiguration;
 using WellaNor.Web.Common.Refactoring.Models.Validation;
 
 namespace WellaNor.Web.Common.Refactoring.Models

@@ -35,8 +35,8 @@ namespace WellaNor.Web.Common.Refactoring.Models
             this.IsCluster = host.IsCluster.GetValueOrDefault();
             // A VM host has an agent unless its endpoint interface type is exactly "Scvmm"; the
             // match is case-sensitive and a host with no endpoint counts as having one.
-            this.HasAgent = (MachineTypeT)host.MachineType == MachineTypeT.VM && (host.ManagementEndpoint == null || host.ManagementEndpoint.InterfaceType != "Scvmm");
-            var isVM = (MachineTypeT)host.MachineType == MachineTypeT.VM;
+            this.HasAgent = (MachineTypeT)host.MachineType == MachineTypeT.Virtual && (host.ManagementEndpoint == null || host.ManagementEndpoint.InterfaceType != "Scvmm");
+            var isVM = (MachineTypeT)host.MachineType == MachineTypeT.Virtual;
 
             // Fill out information that involves other child objects
             if(this.HasAgent && host.Agent != null)
@@ -74,7 +74,7 @@ namespace WellaNor.Web.Common.Refactoring.Models
                 // limits 4 and none give infinity.
                 this.TotalQuota = host.HostReservations.Sum(hr => hr.MaxVMsPowerOn.GetValueOrDefault() != 0 ? hr.MaxVMsPowerOn.Value : float.PositiveInfinity);
 
-                if((MachineTypeT)host.MachineType == MachineTypeT.VM)
+                if((MachineTypeT)host.MachineType == MachineTypeT.Virtual)
                 {
                     // Memory is summed as long so many large reservations cannot overflow int,
                     // then shown in GB to one decimal, e.g. 3 072 MB gives 3.0.

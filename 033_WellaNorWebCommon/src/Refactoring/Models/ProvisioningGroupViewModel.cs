@@ -62,7 +62,7 @@ namespace WellaNor.Web.Common.Refactoring.Models
                         this.TotalMachines += res.HostReservationStats.MachinesTotal;
                         this.AllocatedQuota += res.HostReservationStats.MachinesAllocated;
 
-                        if(res.MachineType == MachineTypeT.VM)
+                        if(res.MachineType == (byte)MachineTypeT.Virtual)
                         {
                             // Reserved memory is held in MB and shown in GB, e.g. 2048 MB adds
                             // 2.0; only VM reservations count.

@@ -103,7 +103,7 @@ namespace WellaNor.Web.Common.Refactoring.Models
     {
         public VirtualReservationInputModel()
         {
-            this.MachineType = MachineTypeT.VirtualMachine;
+            this.MachineType = MachineTypeT.Virtual;
             this.Storages = new List<ReservationStorageInputModel>();
             this.Networks = new List<ReservationNetworkInputModel>();
         }

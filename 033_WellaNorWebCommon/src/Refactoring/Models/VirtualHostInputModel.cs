@@ -17,7 +17,7 @@ namespace WellaNor.Web.Common.Refactoring.Models
         public VirtualHostInputModel()
         {
             // A new virtual host is always a VM host.
-            this.HostMachineType = MachineTypeT.VM;
+            this.HostMachineType = MachineTypeT.Virtual;
         }
 
         /// <summary>

@@ -50,5 +50,24 @@ namespace WellaNor.Web.Common.Refactoring.Repositories
         }
 
         public abstract TItem GetById(object id);
+
+        public virtual void Create(TItem item)
+        {
+            Context.AddObject(EntitySetName, item);
+        }
+
+        public virtual void Update(TItem item)
+        {
+            // The logic classes update entities they built themselves, so the item is attached
+            // first when the context does not track it yet.
+            Context.AttachIfNeeded(EntitySetName, item);
+            Context.UpdateObject(item);
+        }
+
+        public virtual void Delete(TItem item)
+        {
+            Context.AttachIfNeeded(EntitySetName, item);
+            Context.DeleteObject(item);
+        }
     }
 }

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Web;
 using System.ServiceModel;
 using WellaNor.Repository;
-using Microsoft.Practices.Unity;
-using Microsoft.Practices.ServiceLocation;
+using Unity;
+using Unity.Resolution;
+using CommonServiceLocator;
 
 namespace WellaNor.Web.Common.Refactoring.Repositories
 {

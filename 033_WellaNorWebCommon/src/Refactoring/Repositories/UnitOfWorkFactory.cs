@@ -2,7 +2,7 @@ namespace WellaNor.Web.Common.Refactoring.Repositories
 {
     using System;
     using System.Diagnostics.CodeAnalysis;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// UnitOfWorkFactory class 

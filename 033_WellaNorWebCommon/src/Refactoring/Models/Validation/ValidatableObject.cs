@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace WellaNor.Web.Common.Refactoring.Models.Validation
 {

@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using Unity;
+using WellaNor.ManagementModel;
+using WellaNor.Web.Common.Repositories;
+using WellaNor.Web.Common.Services;
+using Xunit;
+
+namespace WellaNor.Web.Common.Tests
+{
+    public class ServiceTests
+    {
+        public ServiceTests()
+        {
+            _ = SharedRepository.Instance;
+        }
+
+        /// <summary>
+        /// The portal's sessions act for the user of the web request; here they act for a named user,
+        /// since ASP.NET's configuration cannot be read outside a hosted application under Mono.
+        /// </summary>
+        private sealed class UserSessionFactory : IBusinessSessionFactory
+        {
+            private readonly BusinessSessionFactory factory;
+
+            public UserSessionFactory(BusinessSessionFactory factory)
+            {
+                this.factory = factory;
+            }
+
+            public IBusinessSession CreateSession(params Tuple<Type, string[]>[] contextTasks)
+            {
+                return factory.CreateSessionForUser(@"CORP\alice", contextTasks);
+            }
+
+            public IBusinessSession CreateSessionForUser(string userName, params Tuple<Type, string[]>[] contextTasks)
+            {
+                return factory.CreateSessionForUser(userName, contextTasks);
+            }
+        }
+
+        private static HostNamePrefixService CreatePrefixService()
+        {
+            // As the portal registers them: the session factory and a repository per entity.
+            var container = new UnityContainer();
+            container.RegisterType<IRepository<HostNamePrefix>, HostNamePrefixRepository>();
+            return new HostNamePrefixService(new UserSessionFactory(new BusinessSessionFactory(container)));
+        }
+
+        [Fact]
+        public void PrefixIsCreatedListedAndItsNameTakenOnlyOnce()
+        {
+            var service = CreatePrefixService();
+            var name = "dev-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+            service.CreateHostNamePrefix(new HostNamePrefix { HostnamePrefixID = Guid.NewGuid(), MachinePrefix = name, MachineNumberLength = 3, NextMachineNo = 5 });
+
+            var stored = service.GetAllHostNamePrefixes().ToList().Single(p => p.MachinePrefix == name);
+            Assert.Equal(5, service.GetHostNamePrefix(stored.HostnamePrefixID).NextMachineNo);
+
+            var duplicate = Assert.Throws<ServiceValidationException>(() =>
+                service.CreateHostNamePrefix(new HostNamePrefix { HostnamePrefixID = Guid.NewGuid(), MachinePrefix = name, MachineNumberLength = 3, NextMachineNo = 1 }));
+            Assert.Equal(new[] { "Name is already in use. Please enter a new name" }, duplicate.ValidationErrors);
+        }
+
+        [Fact]
+        public void NextMachineNumberMustFitTheNumberOfDigits()
+        {
+            var service = CreatePrefixService();
+            var prefix = new HostNamePrefix { HostnamePrefixID = Guid.NewGuid(), MachinePrefix = "web-" + Guid.NewGuid().ToString("N").Substring(0, 6), MachineNumberLength = 3, NextMachineNo = 1000 };
+
+            var refused = Assert.Throws<ServiceValidationException>(() => service.CreateHostNamePrefix(prefix));
+            Assert.Equal(new[] { "The next machine number is larger than the prefix maximum." }, refused.ValidationErrors);
+
+            prefix.NextMachineNo = 999;
+            service.CreateHostNamePrefix(prefix);
+            Assert.NotNull(service.GetHostNamePrefix(prefix.HostnamePrefixID));
+        }
+
+        [Fact]
+        public void PhysicalMachinesNeedTheirLicenceFeature()
+        {
+            // No licence can be verified here, so the physical feature is refused as a validation error.
+            var refused = Assert.Throws<ServiceValidationException>(() => new LicenseService().ValidateLicenseForType(WellaNor.Common.Enums.MachineType.Physical));
+            Assert.Equal(new[] { "Physical component is not licensed." }, refused.ValidationErrors);
+        }
+    }
+}
