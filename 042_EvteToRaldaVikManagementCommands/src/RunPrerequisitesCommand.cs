@@ -45,9 +45,10 @@ namespace EvteTo.RaldaVik.Management.Commands.RaldaVikInstaller
                 MetadataHelper.ParseInputParameters(
                     metadataCommand, commandParams, parameterName => ParsingHelper.ParseParameter(parser, CommandDefinition, parameterName));
 
-                // The VAMI host is set on its own after the metadata parse; it is not filled in by
-                // ParseInputParameters.
+                // The VAMI host and thumbprint are set on their own after the metadata parse; they
+                // are not filled in by ParseInputParameters.
                 commandParams.VirtualApplianceManagementInterfaceHost = ParsingHelper.ParseParameter(parser, CommandDefinition, Arguments.VirtualApplianceManagementInterfaceHostIndex);
+                commandParams.VirtualApplianceManagementInterfaceThumbprint = ParsingHelper.ParseParameter(parser, CommandDefinition, LocalArguments.VirtualApplianceManagementInterfaceThumbprintIndex);
 
                 // Verbose mode prints the technical information instead of the user-facing
                 // message, not both.

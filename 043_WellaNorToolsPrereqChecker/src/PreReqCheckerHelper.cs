@@ -12,7 +12,6 @@ using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using WellaNor.Repository;
 using WellaNor.Repository.RepositoryModel;
-using WellaNor.Tools.PrereqChecker.Properties;
 using Microsoft.VisualBasic.Devices;
 using Microsoft.Win32;
 using EvteTo.RaldaVik.ComponentHelper;
@@ -399,7 +398,7 @@ namespace WellaNor.Tools.PrereqChecker
             var result = new Dictionary<ComponentTypes, Dictionary<string, Func<CheckerRules>>>
             {
                 {
-                    ComponentTypes.DatabaseServer,
+                    ComponentTypes.BaseServices,
                     new Dictionary<string, Func<CheckerRules>>
                     {
                        {
@@ -474,7 +473,7 @@ namespace WellaNor.Tools.PrereqChecker
                     }
                     },
                 {
-                    ComponentTypes.IIS7Server,
+                    ComponentTypes.Default,
                     new Dictionary<string, Func<CheckerRules>>
                     {
                         {
@@ -743,7 +742,7 @@ namespace WellaNor.Tools.PrereqChecker
                     }
                     },
                 {
-                    ComponentTypes.ModelManagerDataInstallation,
+                    ComponentTypes.Infrastructure,
                     new Dictionary<string, Func<CheckerRules>>()
                     {
                         {
@@ -831,7 +830,7 @@ namespace WellaNor.Tools.PrereqChecker
                     }
                     },
                 {
-                    ComponentTypes.ModelManagerData,
+                    ComponentTypes.VRMGSoftwareToolKits,
                     new Dictionary<string, Func<CheckerRules>>()
                     {
                         {
@@ -904,7 +903,7 @@ namespace WellaNor.Tools.PrereqChecker
                     }
                     },
                 {
-                    ComponentTypes.DemAgent,
+                    ComponentTypes.ProxyAgent,
                     new Dictionary<string, Func<CheckerRules>>()
                         {
                             {

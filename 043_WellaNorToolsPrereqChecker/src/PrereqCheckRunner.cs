@@ -211,14 +211,14 @@ namespace WellaNor.Tools.PrereqChecker
 
         /// <summary>
         /// Fills in WebsiteName and HttpsPort only when the caller left them empty. On an upgrade
-        /// that includes the Appliance, values come from the registry first; otherwise, or when the
+        /// that includes the web role (Default), values come from the registry first; otherwise, or when the
         /// registry value is missing or empty, the fixed defaults are used.
         /// </summary>
         private static void SetComponentSpecificParameters(PrereqCheckerParameters parameters, IList<ComponentTypes> components)
         {
             if (string.IsNullOrEmpty(parameters.WebsiteName))
             {
-                if (parameters.IsUpgrade && components.Contains(ComponentTypes.Appliance))
+                if (parameters.IsUpgrade && components.Contains(ComponentTypes.Default))
                 {
                     string websiteName = null;
                     // The returned flag is ignored. A missing key or value leaves websiteName
@@ -234,7 +234,7 @@ namespace WellaNor.Tools.PrereqChecker
 
             if (string.IsNullOrEmpty(parameters.HttpsPort))
             {
-                if (parameters.IsUpgrade && components.Contains(ComponentTypes.Appliance))
+                if (parameters.IsUpgrade && components.Contains(ComponentTypes.Default))
                 {
                     string portNumber = null;
                     CommonUtilityHelper.GetLocalRegistryValue<string>(ApplianceWebsiteRegistryKey, "HttpsPort", RegistryValueKind.String, out portNumber);

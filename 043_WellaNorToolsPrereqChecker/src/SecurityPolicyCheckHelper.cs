@@ -1,9 +1,5 @@
 using System;
 using System.Globalization;
-using WellaNor.Tools.Logging;
-using WellaNor.Tools.PowerShell;
-using WellaNor.Tools.ServerUtilities;
-using WellaNor.Tools.WinServiceManagement;
 
 namespace WellaNor.Tools.PrereqChecker
 {

@@ -195,6 +195,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         /// </summary>
         public static readonly string DemServiceNameTemplate = "EvteTo DEM-{0} - {1}";
         public static readonly string AgentServiceNameTemplate = "EvteTo vCloud Automation Center Agent - {0}";
+        public static readonly string DefaultAgentsServiceName = "EvteTo vCloud Automation Center Agent";
         public static readonly string HttpsApacheHostWithPort = "https://{0}:443";
 
         public const string RepositoryBaseUriSettingName = "repositoryAddress";

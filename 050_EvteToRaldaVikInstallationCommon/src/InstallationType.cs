@@ -12,6 +12,12 @@ namespace EvteTo.RaldaVik.Installation.Common
         Custom = 1,
 
         /// <summary>Upgrade installation type. The current installation of vRealize Automation Core is updated to the new version.</summary>
-        Upgrade = 2
+        Upgrade = 2,
+
+        /// <summary>Only the configuration of an installed component is applied.</summary>
+        ConfigurationOnly = 3,
+
+        /// <summary>The component and its configuration are installed.</summary>
+        FullInstall = 4
     }
 }

@@ -11,6 +11,7 @@ using System.Text;
 using EvteTo.RaldaVik.ComponentHelper;
 using EvteTo.RaldaVik.Installation.Common;
 using EvteTo.RaldaVik.Utilities;
+using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 
 namespace EvteTo.RaldaVik.Upgrade.Common
 {
@@ -207,7 +208,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             {
                 UpdateManagementModelWeb(repositoryWebInstallSettings, connectionString, notifyUserEvent, notifyInstallErrorEvent);
                 // no need to stop and start the application pool since machine is still in maintenance mode
-                InternetInformationServiceHelper.IisReset(RestartOption.AlwaysRestartServices, notifyUserEvent);
+                InternetInformationServiceHelper.IisReset(RestartOption.Restart, notifyUserEvent);
             }
 
             if (managerServiceInstallSettings != null)
@@ -372,7 +373,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
             // Maintenance mode must be off before the catalog, archive, blueprint and reservation
             // steps. Those steps go through the running web and Cafe tools.
-            CommonUtilityHelper.ToggleRaldavikMaintenanceMode(MaintenanceModeState.Off);
+            CommonUtilityHelper.ToggleRaldavikMaintenanceMode(MaintenanceModeState.Disabled);
 
             if (repositoryDataInstallSettings != null && repositoryWebInstallSettings != null)
             {
@@ -537,7 +538,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
             UpgradeHelper.RunMSBuild(msBuildArguments, true, notifyDebuggerEvent, notifyInstallError);
 
-            InternetInformationServiceHelper.IisReset(RestartOption.AlwaysRestartServices, notifyUserEvent);
+            InternetInformationServiceHelper.IisReset(RestartOption.Restart, notifyUserEvent);
         }
 
         private static void UpgradeApprovalsEntitlements(ManagementModelDataInstallSettings repositoryDataInstallSettings,
@@ -562,7 +563,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
             UpgradeHelper.RunMSBuild(msBuildArguments, true, notifyDebuggerEvent, notifyInstallError);
 
-            InternetInformationServiceHelper.IisReset(RestartOption.AlwaysRestartServices, notifyUserEvent);
+            InternetInformationServiceHelper.IisReset(RestartOption.Restart, notifyUserEvent);
         }
 
         private static void UpgradeReservations(ManagementModelDataInstallSettings repositoryDataInstallSettings,

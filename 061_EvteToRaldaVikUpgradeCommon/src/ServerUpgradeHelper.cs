@@ -17,6 +17,7 @@ using Microsoft.Web.Administration;
 using EvteTo.RaldaVik.ComponentHelper;
 using EvteTo.RaldaVik.Installation.Common;
 using EvteTo.RaldaVik.Utilities;
+using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 
 namespace EvteTo.RaldaVik.Upgrade.Common
 {
@@ -697,7 +698,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
                 // IIS is reset even when the certificate update failed, and the status text is
                 // passed to the user in both cases.
-                InternetInformationServiceHelper.IisReset(RestartOption.Always, notifyUserEvent);
+                InternetInformationServiceHelper.IisReset(RestartOption.Restart, notifyUserEvent);
                 if (notifyUserEvent != null)
                 {
                     notifyUserEvent.Invoke(status.ExecuteStatusInfo);
@@ -785,13 +786,13 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                 // the repository service picks up the new state before the next target runs.
                 UpgradeHelper.RunMSBuild(updateRepoArgs, true, notifyDebuggerEvent, notifyInstallError);
 
-                InternetInformationServiceHelper.IisReset(RestartOption.Always, notifyUserEvent);
+                InternetInformationServiceHelper.IisReset(RestartOption.Restart, notifyUserEvent);
 
                 notifyUserEvent.Invoke(CommonStrings.UpgradeModelManagerDataModelUpgrade);
 
                 RunMSBuildForRepoUtil(installDir, "InstallRepoModel", InstallationType.ConfigurationOnly, maskedConnectionString, sqlBuilder.DataSource, sqlBuilder.InitialCatalog, notifyDebuggerEvent, notifyInstallError);
 
-                InternetInformationServiceHelper.IisReset(RestartOption.Always, notifyUserEvent);
+                InternetInformationServiceHelper.IisReset(RestartOption.Restart, notifyUserEvent);
 
                 notifyUserEvent.Invoke(CommonStrings.UpgradeModelManagerDataRepositoryDataUpgrade);
 

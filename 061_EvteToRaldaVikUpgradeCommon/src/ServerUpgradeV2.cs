@@ -9,6 +9,7 @@ using Microsoft.Win32;
 using EvteTo.RaldaVik.ComponentHelper;
 using EvteTo.RaldaVik.Installation.Common;
 using EvteTo.RaldaVik.Utilities;
+using RestartOption = EvteTo.RaldaVik.Installation.Common.RestartOption;
 using CommonUtility = EvteTo.RaldaVik.Utilities.CommonUtilityHelper;
 
 namespace EvteTo.RaldaVik.Upgrade.Common
@@ -944,7 +945,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                     this.AbortUpgrade(CommonStrings.ErrorUpdatingModelManagerWebConfig.FormatString(exception.Message), exception, false);
                 }
 
-                InternetInformationServiceHelper.IisReset(RestartOption.RestartHttp, this.NotifyUserEvent);
+                InternetInformationServiceHelper.IisReset(RestartOption.Restart, this.NotifyUserEvent);
                 this.SetCondition(this.WebRepository, ComponentCondition.Installed);
             }
 
@@ -1163,7 +1164,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                     this.Wapi.Upgrade(this.Parameters, this.NotifyUserEvent, this.NotifyDebuggerEvent, this.NotifyInstallationFailedEvent);
                     this.SetCondition(this.Wapi, ComponentCondition.Installed);
 
-                    CommonUtility.ToggleRaldavikMaintenanceMode(MaintenanceModeState.Disable);
+                    CommonUtility.ToggleRaldavikMaintenanceMode(MaintenanceModeState.Disabled);
                 }
                 catch (Exception exception)
                 {
@@ -1333,7 +1334,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
                     UpgradeHelper.RunMSBuild(arguments, true, this.NotifyDebuggerEvent, this.NotifyInstallError);
                     // HTTP is restarted so IIS sees the migrated blueprints.
-                    InternetInformationServiceHelper.IisReset(RestartOption.RestartHttp, this.NotifyUserEvent);
+                    InternetInformationServiceHelper.IisReset(RestartOption.Restart, this.NotifyUserEvent);
 
                     this.Blueprint.ChangeVersion(this.NewVersion);
                     this.SetCondition(this.Blueprint, ComponentCondition.Installed);
@@ -1412,7 +1413,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                         InstallationType.Upgrade.ToString());
 
                     UpgradeHelper.RunMSBuild(arguments, true, this.NotifyDebuggerEvent, this.NotifyInstallError);
-                    InternetInformationServiceHelper.IisReset(RestartOption.RestartHttp, this.NotifyUserEvent);
+                    InternetInformationServiceHelper.IisReset(RestartOption.Restart, this.NotifyUserEvent);
 
                     this.Entitlement.ChangeVersion(this.NewVersion);
                     this.SetCondition(this.Entitlement, ComponentCondition.Installed);

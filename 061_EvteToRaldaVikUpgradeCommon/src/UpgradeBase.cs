@@ -122,6 +122,19 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             }
         }
 
+        /// <summary>
+        /// Initializes the upgrade and, when validation passes, runs it between the BeforeExecuting
+        /// and AfterExecuted hooks.
+        /// </summary>
+        public void Run()
+        {
+            this.Initialize();
+            if (this.Validate())
+            {
+                this.InvokeWithIntercept(this.ProcessUpgrade);
+            }
+        }
+
         protected abstract bool Upgrade();
 
         /// <summary>

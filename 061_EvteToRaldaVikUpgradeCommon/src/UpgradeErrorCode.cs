@@ -28,6 +28,21 @@ namespace EvteTo.RaldaVik.Upgrade.Common
         /// <summary>
         /// Primary machine needs revert.
         /// </summary>
-        PrimaryMachineNeedsRevert
+        PrimaryMachineNeedsRevert,
+
+        /// <summary>
+        /// The upgrade failed and can be retried after the failing action is fixed.
+        /// </summary>
+        UpgradeWithReinstallAction,
+
+        /// <summary>
+        /// The upgrade failed and the machine has to be rolled back.
+        /// </summary>
+        UpgradeWithRollback,
+
+        /// <summary>
+        /// The upgrade failed and the components have to be reinstalled from the source.
+        /// </summary>
+        UpgradeWithReinstallSource
     }
 }

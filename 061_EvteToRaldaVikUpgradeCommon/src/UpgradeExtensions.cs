@@ -29,7 +29,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
         /// registry value. If skipName is false, the component's last folder name is kept. Example:
         /// "C:\Old\Web\" with "D:\New" becomes "D:\New\Web\".
         /// </summary>
-        public static void ChangeInstallDirectory(this ComponentInfo component, string installPath, bool skipName)
+        public static void ChangeInstallDirectory(this ComponentInfo component, string installPath, bool skipName = false)
         {
             if (component != null)
             {

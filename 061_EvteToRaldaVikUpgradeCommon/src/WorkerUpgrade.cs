@@ -68,6 +68,25 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             }
         }
 
+        /// <summary>
+        /// Upgrades one component: its configuration is backed up under its old version (an
+        /// uninstall before a reinstall has already done so), the component is upgraded, the new
+        /// configuration is backed up under the new version, the two are merged into the live file
+        /// and the service is restarted.
+        /// </summary>
+        protected virtual void AtomicComponentUpgrade(TComponent component)
+        {
+            if (!Parameters.OptionalParametersProvided)
+            {
+                BackupFile(component.ConfigurationFile, component.Version, true);
+            }
+
+            UpgradeComponent(component);
+            BackupFile(component.ConfigurationFile, NewVersion, true);
+            UpdateConfiguration(component);
+            RestartService(component.ServiceName);
+        }
+
         protected abstract void UpgradeComponent(TComponent component);
         protected abstract void UpdateConfiguration(TComponent component);
 
