@@ -18,6 +18,7 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
     using EvteTo.RaldaVik.Management.Commands.AddInViews;
     using EvteTo.RaldaVik.Utilities;
     using ExtensionMethods = EvteTo.RaldaVik.Utilities.ExtensionMethods;
+    using Constants = EvteTo.RaldaVik.Utilities.Constants;
 
     /// <summary>
     /// Utility to facilitate the gathering and transmittal of log bundles.
@@ -58,24 +59,15 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
         // Installed directory logs.
         private static Dictionary<ComponentTypes, int> componentInstallLogDepth = new Dictionary<ComponentTypes, int>
         {
-            { ComponentTypes.Distributed, 2 },
-            { ComponentTypes.Manager, 2 },
-            { ComponentTypes.Model, 2 },
+            { ComponentTypes.DemWorker, 2 },
+            { ComponentTypes.DemOrchestrator, 2 },
+            { ComponentTypes.ModelManagerData, 2 },
             { ComponentTypes.Database, 2 },
-            { ComponentTypes.CoreInfrastructure, 2 },
-            { ComponentTypes.BusinessInterface, 2 },
-            { ComponentTypes.WebSite, 2 },
-            { ComponentTypes.Console, 2 },
             { ComponentTypes.ManagerService, 3 },
-            { ComponentTypes.ConsoleProxyEndpoints | ComponentTypes.RhttpProxy, 2 },
-            { ComponentTypes.ConsoleProxyEndpoints, 2 },
-            { ComponentTypes.RhttpProxy, 2 },
             { ComponentTypes.ManagementAgent, 2 },
-            { ComponentTypes.DistributedConsole, 2 },
-            { ComponentTypes.RaldaVik_CM_Service, 3 },
-            { ComponentTypes.EvteTo_DataAccessProviderAgent, 3 },
-            { ComponentTypes.HyperV_DataAccessProviderAgent, 2 },
-            { ComponentTypes.RaldaVik_WebSite, 3 }
+            { ComponentTypes.vSphereAgent, 3 },
+            { ComponentTypes.HyperVAgent, 2 },
+            { ComponentTypes.Website, 3 }
         };
 
         /// <summary>
@@ -96,8 +88,7 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
 
             if (type == LogBundleType.Support)
             {
-                if (allComponents.Any(c => c.ComponentType == ComponentTypes.RaldaVik_WebSite) ||
-                    allComponents.Any(c => c.ComponentType == ComponentTypes.DistributedConsole))
+                if (allComponents.Any(c => c.ComponentType == ComponentTypes.Website))
                 {
                     if (IisServerCheckHelper.IsIis7Installed())
                     {
@@ -141,6 +132,23 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
             string bundleFile = GetTempFileName();
             await CreateLogBundleStream(CommandUtils.EnumerateLogBundleFilesToCollect(LogBundleType.Support), bundleFile);
             return bundleFile;
+        }
+
+        /// <summary>
+        /// Collects the support bundle for the log-bundle command.
+        /// </summary>
+        /// <returns>The zip bundle, base64 encoded (command outputs carry text)</returns>
+        public static async Task<string> ExecuteSupportBundleCommand()
+        {
+            string bundleFile = await CollectLogBundle().ConfigureAwait(false);
+            try
+            {
+                return Convert.ToBase64String(File.ReadAllBytes(bundleFile));
+            }
+            finally
+            {
+                File.Delete(bundleFile);
+            }
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Upgrade
 
                 // These checks are independent ifs; if codes ever overlapped, the last match would
                 // win.
-                if (ex.ErrorCode == UpgradeErrorCode.MachineNeedsReboot)
+                if (ex.ErrorCode == UpgradeErrorCode.MachineNeedsRestart)
                 {
                     additionalMessage = CommonStrings.UpgradeFailedMachineNeedsRestartMessage;
                     errorCode = CommandErrorCode.MachineNeedsReboot;
@@ -109,7 +109,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Upgrade
                     errorCode = CommandErrorCode.MachineNeedsRevert;
                 }
 
-                if (ex.ErrorCode == UpgradeErrorCode.PrimaryNodeNeedsRevert)
+                if (ex.ErrorCode == UpgradeErrorCode.PrimaryMachineNeedsRevert)
                 {
                     // Primary-node revert concatenates both messages, so the user sees the machine
                     // revert notice followed by the primary-node note.
