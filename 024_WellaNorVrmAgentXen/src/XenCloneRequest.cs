@@ -1,6 +1,5 @@
 using System;
 using XenAPI;
-using XenServer;
 
 namespace WellaNor.Vrm.Agent.Xen
 {

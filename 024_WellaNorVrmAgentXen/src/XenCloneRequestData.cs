@@ -1,4 +1,3 @@
-using WellaNor.Vrm.Requests;
 
 namespace WellaNor.Vrm.Agent.Xen
 {

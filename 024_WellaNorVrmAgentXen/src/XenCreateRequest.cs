@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using XenAPI;
-using XenServer;
 
 namespace WellaNor.Vrm.Agent.Xen
 {
@@ -168,7 +167,7 @@ namespace WellaNor.Vrm.Agent.Xen
         {
             var vifRecord = new VIF
             {
-                network = Network.get_by_uuid(Session, networkInterfaceCard.ParentIdentity),
+                network = XenAPI.Network.get_by_uuid(Session, networkInterfaceCard.ParentIdentity),
                 device = device.ToString(CultureInfo.InvariantCulture),
                 VM = vmRef,
                 MTU = networkInterfaceCard.MTU

@@ -1,5 +1,4 @@
 using XenAPI;
-using XenServer;
 
 namespace WellaNor.Vrm.Agent.Xen
 {

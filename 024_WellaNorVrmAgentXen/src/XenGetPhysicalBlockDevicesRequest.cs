@@ -31,7 +31,7 @@ namespace WellaNor.Vrm.Agent.Xen
                 var hostRef = pbdRecord.Value.host.ServerOpaqueRef;
                 if (!physicalBlockDeviceRefToHostIdentityCache.ContainsKey(hostRef))
                 {
-                    var hostRecord = Host.get_record(Session, pbdRecord.Value.host);
+                    var hostRecord = XenAPI.Host.get_record(Session, pbdRecord.Value.host);
                     physicalBlockDeviceRefToHostIdentityCache[hostRef] = hostRecord.uuid;
                 }
                 // A repeated PBD uuid overwrites its earlier entry. An empty pool gives an empty

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WellaNor.Vrm.Configuration;
-using WellaNor.Vrm.Requests;
 
 namespace WellaNor.Vrm.Agent.Xen
 {

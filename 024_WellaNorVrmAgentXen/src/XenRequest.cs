@@ -1,7 +1,5 @@
 using System;
-using WellaNor.Vrm.Requests;
 using XenAPI;
-using XenServer;
 
 namespace WellaNor.Vrm.Agent.Xen
 {
@@ -80,7 +78,7 @@ namespace WellaNor.Vrm.Agent.Xen
                     return _hostIdentity;
                 }
             }
-            var hosts = Host.get_all_records(Session);
+            var hosts = XenAPI.Host.get_all_records(Session);
             foreach (var host in hosts)
             {
                 _hostIdentity = host.Value.uuid;

@@ -41,7 +41,7 @@ namespace WellaNor.Vrm.Agent.Xen
             var timeoutThreshold = DateTime.Now.Add(RequestData.Timeout);
             while (DateTime.Now < timeoutThreshold)
             {
-                var vmRecord = GetRecordByIdentity();
+                var vmRecord = GetRecordByIdentity(GetVirtualMachineIdentity());
                 if (vmRecord.power_state == vm_power_state.Halted)
                     return;
                 Thread.Sleep(TimeSpan.FromSeconds(15));

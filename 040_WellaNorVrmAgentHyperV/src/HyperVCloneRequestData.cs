@@ -1,5 +1,4 @@
 using System.Net.NetworkInformation;
-using WellaNor.Common.Serialization;
 
 namespace WellaNor.Vrm.Agent.HyperV
 {

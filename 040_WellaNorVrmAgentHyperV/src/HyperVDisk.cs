@@ -1,4 +1,3 @@
-using WellaNor.Common.Serialization;
 
 namespace WellaNor.Vrm.Agent.HyperV
 {

@@ -7,7 +7,6 @@ using WellaNor.Vrm.Agent.HyperV;
 using WellaNor.Vrm.Agent.HyperV.ROOT.CIMV2;
 using WellaNor.Vrm.Agent.HyperV.ROOT.VIRTUALIZATION;
 using ComputerSystem = WellaNor.Vrm.Agent.HyperV.ROOT.VIRTUALIZATION.ComputerSystem;
-using Host = WellaNor.Vrm.Agent.HyperV.ROOT.CIMV2.Host;
 
 namespace WellaNor.Vrm.Agent.HyperV
 {

@@ -5,7 +5,6 @@ using WellaNor.Repository.Tracking;
 using WellaNor.Vrm.Agent.HyperV;
 using WellaNor.Vrm.Agent.HyperV.ROOT.CIMV2;
 using FileInfo=System.IO.FileInfo;
-using Host=WellaNor.Vrm.Agent.HyperV.ROOT.CIMV2.Host;
 using Thread=System.Threading.Thread;
 
 namespace WellaNor.Vrm.Agent.HyperV

@@ -6,6 +6,7 @@ namespace WellaNor.Vrm.Agent.HyperV
 
     using ROOT.CIMV2;
     using ROOT.VIRTUALIZATION;
+    using ComputerSystem = ROOT.VIRTUALIZATION.ComputerSystem;
 
     /// <summary>
     /// Wraps the hypervisor image management WMI service for disk creation, mounting, ISO handling
