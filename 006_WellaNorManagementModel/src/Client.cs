@@ -950,6 +950,42 @@ namespace WellaNor.ManagementModel
                 }
             }
         }
+        /// <summary>Thumbprint(s) of the endpoint's server certificate that are trusted.</summary>
+        [DataMember]
+        public string Certificate
+        {
+            get
+            {
+                return _Certificate;
+            }
+            set
+            {
+                if (_Certificate != value)
+                {
+                    _Certificate = value;
+                    OnPropertyChanged("Certificate");
+                }
+            }
+        }
+        private string _Certificate;
+        /// <summary>Whether any server certificate of the endpoint is trusted.</summary>
+        [DataMember]
+        public bool? TrustAllCertificate
+        {
+            get
+            {
+                return _TrustAllCertificate;
+            }
+            set
+            {
+                if (_TrustAllCertificate != value)
+                {
+                    _TrustAllCertificate = value;
+                    OnPropertyChanged("TrustAllCertificate");
+                }
+            }
+        }
+        private bool? _TrustAllCertificate;
         [DataMember]
         public string ManagementEndpointName
         {

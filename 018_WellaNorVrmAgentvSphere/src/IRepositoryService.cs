@@ -13,6 +13,6 @@ namespace WellaNor.Vrm.Agent.vSphere
 		/// </summary>
 		/// <param name="name">System object name</param>
 		/// <returns>ManagementEndpoint object</returns>
-		ManagementEndpoint GetManagementEndpoint(string name);
+		WellaNor.ManagementModel.ManagementEndpoint GetManagementEndpoint(string name);
 	}
 }

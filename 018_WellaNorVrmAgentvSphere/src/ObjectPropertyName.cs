@@ -1,5 +1,4 @@
 using WellaNor.Common;
-using WellaNor.Globalization;
 using ManagedObjectReference = EvteTo.vSphere.ManagedObjectReference;
 using ObjectContent = EvteTo.vSphere.ObjectContent;
 using ObjectSpec = EvteTo.vSphere.ObjectSpec;

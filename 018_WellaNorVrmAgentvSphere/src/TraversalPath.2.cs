@@ -1,4 +1,3 @@
-using WellaNor.CloudOS.Common;
 using EvteTo.vSphere;
 
 namespace WellaNor.Vrm.Agent.vSphere

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Web.Services.Protocols;
 
 using WellaNor.Common;
-using WellaNor.Common.Extensions;
 using WellaNor.Common.Utils;
 using WellaNor.Repository.Tracking;
 using WellaNor.Vrm.Agent.Common.Configuration;
@@ -17,7 +16,7 @@ using Evteto.VSphereInterface;
 
 namespace WellaNor.Vrm.Agent.vSphere
 {
-    internal abstract class VSphereActionRequest<TRequestData>
+    internal abstract partial class VSphereActionRequest<TRequestData>
         : VSphereRequest<TRequestData>
         where TRequestData : ActionRequestData<VSphereVirtualMachine>
     {

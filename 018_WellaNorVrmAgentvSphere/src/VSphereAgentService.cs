@@ -13,7 +13,6 @@ using WellaNor.Common.Utils;
 using WellaNor.Common.WorkItems;
 using WellaNor.Generic.Messaging.Model;
 using WellaNor.ManagementModel;
-using WellaNor.ManagementModel.Client;
 using WellaNor.ManagementModel.Common.Enums;
 using WellaNor.ManagementModel.Common.Shim;
 using WellaNor.Repository.Tracking;
@@ -26,6 +25,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using EvteTo.Cafe;
 using Evteto.VSphereInterface;
 using PropertyBagKeys = WellaNor.Common.WorkItems.PropertyBagKeys;
+using WorkItem = WellaNor.Common.WorkItems.WorkItem;
 
 namespace WellaNor.Vrm.Agent.vSphere
 {
@@ -378,7 +378,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 							utex.Message);
 						var testConnectionWorkItemResponse = CreateWorkItemResponse(workItem, false, result);
 
-                        testConnectionWorkItemResponse.Properties.Add("TestConnection.Endpoint.Request.ResultCode", EndpointTestConnectionResult.UntrustedCertificate.ToString());
+                        testConnectionWorkItemResponse.Properties.Add("TestConnection.Endpoint.Request.ResultCode", EndpointTestConnectionResult.INVALID_CERTIFICATE.ToString());
 						return testConnectionWorkItemResponse;
 					}
 
@@ -480,8 +480,9 @@ namespace WellaNor.Vrm.Agent.vSphere
 			    // replaced and the change is logged, so nodes carry the current endpoint id.
 			    if (ManagementEndpointId == null || ManagementEndpointId != hypervisor.GetHypervisorData().ManagementEndpointId)
 			    {
+			        var previousManagementEndpointId = _managementEndpointId;
 			        _managementEndpointId = hypervisor.GetHypervisorData().ManagementEndpointId;
-                    Logs.WriteInfoFormatted(Resource.NewVCenterEndpointDetected, ManagementEndpointId);
+                    Logs.WriteInfoFormatted(Resource.NewVCenterEndpointDetected, previousManagementEndpointId, ManagementEndpointId);
 			    }
 			    Collection<Host> computeResources = hypervisor.GetComputeResources(me);
 

@@ -519,7 +519,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             // Check range
             if (diskIndex >= RequestData.Machine.Disks.Count || diskIndex < 0)
             {
-                throw new ArgumentException(string.Format(Resource.InvalidDiskIndex, diskIndex));
+                throw new ArgumentException(string.Format(Resource.InvalidDiskIndex, diskIndex, RequestData.Machine.VirtualDiskAdapterType));
             }
 
             // Get DataStore name from disk at index...
@@ -721,7 +721,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             // free.
             if (ipPingReply.Status == IPStatus.Success)
             {
-                throw new ArgumentException(string.Format(Resource.PingAddressInUse, ipString));
+                throw new ArgumentException(string.Format(Resource.PingAddressInUse, ipString, RequestData.Machine.Name));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading;
-using WellaNor.Core.Common.Utilities;
 using WellaNor.Repository.Tracking;
 using Evteto.VSphereInterface;
 using EvteTo.vSphere;

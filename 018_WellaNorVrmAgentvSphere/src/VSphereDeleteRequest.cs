@@ -2,8 +2,6 @@ using System;
 using WellaNor.Repository.Tracking;
 using WellaNor.EvteToModel.Common;
 using WellaNor.Vrm.Agent.Common.Model;
-using WellaNor.Core.Common.Exceptions;
-using WellaNor.CloudOS.Common;
 using EvteTo.vSphere;
 using Evteto.VSphereInterface;
 using System.Web.Services.Protocols;
@@ -77,7 +75,7 @@ namespace WellaNor.Vrm.Agent.vSphere
                 {
                     // VM actually not found issue. throw InvalidVmDisposeException , so continue to delete VM within VMan, in ManagementAgentCommands.DeleteMachine method
                     // Since: Server actually found the VM, but client can't.
-                    throw new InvalidVmDisposeException(String.Format(Resource.FailedToDestroyVMInvalidState, RequestData.Machine.Name, RequestData.Machine.ExternalReferenceId));
+                    throw new InvalidVmDisposeException(String.Format(Resource.FailedToDestroyVMInvalidState, RequestData.Machine.Name, RequestData.Machine.ExternalReferenceId, RequestData.Machine.ExternalReferenceId));
                 }
                 else
                 {

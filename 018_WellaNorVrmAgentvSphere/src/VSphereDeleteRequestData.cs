@@ -1,5 +1,4 @@
 using System;
-using WellaNor.CloudOS.Common;
 
 namespace WellaNor.Vrm.Agent.vSphere
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using WellaNor.Repository.Tracking;
 using Evteto.VSphereInterface;
 using EvteTo.vSphere;
 
@@ -127,7 +128,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             catch (global::NetApp.Manage.NaApiFailedException e)
             {
                 var message = string.Format(Resource.CannotLocateTemplateOnDatastoreTemplate,
-                    RequestData.Template.Name);
+                    RequestData.Template.Name, VSphereServer.Endpoint);
                 Logs.WriteError(string.Format("[{0}] [{1}] {2}", RequestData.Machine.Name, "CloneVM", e.ToString()));
                 Logs.WriteError(string.Format("[{0}] [{1}] {2}", RequestData.Machine.Name, "CloneVM", message));
 

@@ -52,7 +52,8 @@ namespace WellaNor.Vrm.Agent.vSphere
                               Evteto.VSphereInterface.ManagedObjectProperty.HostSystem.NumberOfSockets,
                               Evteto.VSphereInterface.ManagedObjectProperty.HostSystem.Memory,
                               Evteto.VSphereInterface.ManagedObjectProperty.HostSystem.MemoryUsedMB,
-                              Evteto.VSphereInterface.ManagedObjectProperty.HostSystem.TpmSupported)
+                              Evteto.VSphereInterface.ManagedObjectProperty.HostSystem.TpmSupported,
+                              Evteto.VSphereInterface.ManagedObjectProperty.HostSystem.DataStore)
                     },
                     (objectContent) =>
                         {
@@ -71,7 +72,7 @@ namespace WellaNor.Vrm.Agent.vSphere
                             }
                             else if (((bool)properties[ManagedObjectProperty.HostSystem.InMaintenanceMode.Path]))
                             {
-                                Logs.WriteDebugFormatted(Resource.HostInMaintenanceModeTemplate, properties[ManagedObjectProperty.HostSystem.Name.Path]);
+                                Logs.WriteDebugFormatted(Resource.HostInMaintenanceModeTemplate, string.Join(", ", ((ManagedObjectReference[])properties[ManagedObjectProperty.HostSystem.DataStore.Path]).Select(d => d.Value)), properties[ManagedObjectProperty.HostSystem.Name.Path]);
                             }
                             else
                             {

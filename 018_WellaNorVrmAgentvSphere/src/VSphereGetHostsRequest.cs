@@ -92,7 +92,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 
             if (narrowNetworkNames.Any())
             {
-                string message = string.Format(Resource.NetworkNotAvailableAllHostsTemplate, string.Join(", ", narrowNetworkNames));
+                string message = string.Format(Resource.NetworkNotAvailableAllHostsTemplate, string.Join(", ", narrowNetworkNames), computeResourceMoRef.Value);
                 Logs.WriteDebug(message);
             }
 
@@ -216,7 +216,7 @@ namespace WellaNor.Vrm.Agent.vSphere
                         }
                         else if (((bool)hsProperties[ManagedObjectProperty.HostSystem.InMaintenanceMode.Path]))
                         {
-                            Logs.WriteDebugFormatted(Resource.HostInMaintenanceModeTemplate, hsProperties[ManagedObjectProperty.HostSystem.Name.Path]);
+                            Logs.WriteDebugFormatted(Resource.HostInMaintenanceModeTemplate, string.Join(", ", ((ManagedObjectReference[])hsProperties[ManagedObjectProperty.HostSystem.DataStore.Path]).Select(d => d.Value)), hsProperties[ManagedObjectProperty.HostSystem.Name.Path]);
                         }
                         else
                         {

@@ -5,8 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using WellaNor.Repository.Tracking;
 using WellaNor.EvteToModel.Common;
 using WellaNor.Vrm.Agent.Common.Model;
-using WellaNor.CloudOS.Common;
-using WellaNor.Core.Common.Exceptions;
 using WellaNor.Common;
 using EvteTo.vSphere;
 using Evteto.VSphereInterface;
@@ -89,7 +87,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             // for each machine.
             Logs.WriteDebug(!intervals.Any()
                 ? string.Format(Resource.NoIntervalForPerformanceMetrics, String.Join(",", RequestData.Counters))
-                : string.Format(Resource.CollectingPerformanceMetricsData, intervals[0], String.Join(",", RequestData.Counters)));
+                : string.Format(Resource.CollectingPerformanceMetricsData, intervals[0], String.Join(",", RequestData.Counters), RequestData.StatsHistoryTimeSpan));
 
             // Passed to the traversal pattern so the set of machine properties fetched matches
             // what the server's API version offers.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WellaNor.CloudOS.Common;
 
 namespace WellaNor.Vrm.Agent.vSphere
 {

@@ -123,7 +123,8 @@ namespace WellaNor.Vrm.Agent.vSphere
             LargestFreeSize = 0,
             IsSdrsEnabled = isSdrsEnabled,
             ExternalReferenceId = objectContent.obj.Value,
-            DefaultVmBehavior = defaultVmBehavior
+            DefaultVmBehavior = defaultVmBehavior,
+            VmDrsInfo = storageDrsvmConfig.Where(c => c.vm != null).ToDictionary(c => c.vm.Value)
          };
          return storageCluster;
       }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using WellaNor.ManagementModel;
-using WellaNor.ManagementModel.Client;
 
 namespace WellaNor.Vrm.Agent.vSphere
 {
@@ -69,7 +68,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         /// </summary>
         public void FetchEndpointData()
         {
-            ManagementEndpoint managementEndpoint = this.RepositoryService.GetManagementEndpoint(this.ManagementEndpointName);
+            WellaNor.ManagementModel.ManagementEndpoint managementEndpoint = this.RepositoryService.GetManagementEndpoint(this.ManagementEndpointName);
             this.ManagementEndpointId = managementEndpoint.ManagementEndpointID;
 
             this.UserName = managementEndpoint.Credential.UserName;

@@ -71,7 +71,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             CollectedObject collectedMachine = base.XlateMachine(machine, parentName);
             // Disks already built by the base translation are matched by identity below, so
             // properties go on the same objects.
-            List<CollectedObject> disks = (from c in collectedMachine.ChildCollection where c.Type == CollectedObjectType.Disk select c).ToList();
+            List<CollectedObject> disks = (from c in collectedMachine.Children where c.Type == CollectedObjectType.VirtualMachineDisk select c).ToList();
 
             if (!String.IsNullOrWhiteSpace(machine.DatastoreClusterName))
             {

@@ -4,7 +4,6 @@ using System.Linq;
 using WellaNor.Repository.Tracking;
 using Evteto.VSphereInterface;
 using WellaNor.Vrm.Agent.Common.Model;
-using WellaNor.Vrm.Agent.Common.WSProxy.DesktopService;
 using EvteTo.vSphere;
 
 namespace WellaNor.Vrm.Agent.vSphere

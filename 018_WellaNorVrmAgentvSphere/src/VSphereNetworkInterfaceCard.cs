@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WellaNor.Repository.ManagementModel;
 using WellaNor.Vrm.Agent.Common.Model;
 
 

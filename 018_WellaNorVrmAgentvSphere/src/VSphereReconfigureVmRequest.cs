@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
-using WellaNor.Configuration.ActiveDirectory;
 using WellaNor.Repository.Tracking;
 using WellaNor.Vrm.Agent.Common.Configuration;
 using WellaNor.Vrm.Agent.Common.Model;
-using WellaNor.Vrm.Agent.Configuration.vSphere;
 using ICSharpCode.SharpZipLib.Tar;
 using EvteTo.vSphere;
 using Evteto.VSphereInterface;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using WellaNor.EvteToModel;
-using WellaNor.EvteToModel.StorageInfo;
 using EvteTo.vSphere;
 
 namespace WellaNor.Vrm.Agent.vSphere

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using WellaNor.Common.Extensions;
 using EvteTo.vSphere;
 
 namespace WellaNor.Vrm.Agent.vSphere
@@ -75,7 +74,7 @@ namespace WellaNor.Vrm.Agent.vSphere
                 // state is also error.
                 if (taskInfo.cancelled)
                 {
-                    var message = string.Format(Resource.TaskCancelledTemplate, taskInfo.name);
+                    var message = string.Format(Resource.TaskCancelledTemplate, taskInfo.name, VSphereServer.Endpoint);
                     throw new ApplicationException(message);
                 }
 

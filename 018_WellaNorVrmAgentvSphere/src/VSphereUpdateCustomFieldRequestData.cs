@@ -1,4 +1,3 @@
-using WellaNor.Vrm.CloudModel;
 
 namespace WellaNor.Vrm.Agent.vSphere
 {

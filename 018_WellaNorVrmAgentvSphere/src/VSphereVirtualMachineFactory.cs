@@ -109,6 +109,11 @@ namespace WellaNor.Vrm.Agent.vSphere
               adapterType = "busLogic";
               break;
             }
+          case "lsi":
+            {
+              adapterType = "lsiLogic";
+              break;
+            }
           case "lsisas":
             {
               adapterType = "lsiLogicSas";

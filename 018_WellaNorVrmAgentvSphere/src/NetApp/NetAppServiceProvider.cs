@@ -465,5 +465,10 @@ namespace WellaNor.Vrm.Agent.vSphere.NetApp
         {
             return connection.InvokeElem(command);
         }
+
+        public void Log(params String[] strings)
+        {
+            WellaNor.Repository.Tracking.Logs.WriteInfo(string.Join(" ", strings));
+        }
     }
 }

@@ -793,6 +793,26 @@ namespace WellaNor.Common.WorkItems
         }
 
         /// <summary>
+        /// Build the key of the name of the datastore cluster a disk is on, used in the property bag.
+        /// </summary>
+        /// <param name="deviceNumber">The disk number.</param>
+        /// <returns></returns>
+        public static string FormDiskStorageClusterNameKey(int deviceNumber)
+        {
+            return FormDiskDeviceKey("Storage.Cluster.Name", deviceNumber);
+        }
+
+        /// <summary>
+        /// Build the key of the external reference id of the datastore cluster a disk is on, used in the property bag.
+        /// </summary>
+        /// <param name="deviceNumber">The disk number.</param>
+        /// <returns></returns>
+        public static string FormDiskStorageClusterExtrnalReferenceIdKey(int deviceNumber)
+        {
+            return FormDiskDeviceKey("Storage.Cluster.ExternalReferenceId", deviceNumber);
+        }
+
+        /// <summary>
         /// Get/set the disk's storage reservation policy key used in the property bag.
         /// </summary>
         /// <param name="deviceNumber">The disk number.</param>
@@ -950,6 +970,16 @@ namespace WellaNor.Common.WorkItems
             // NetworkInterfaceCardType is "Network", so NIC 0's address key is
             // "VirtualMachine.Network0.Address".
             return FormVirtualMachineDeviceKey(NetworkInterfaceCardType, deviceProperty, deviceNumber);
+        }
+
+        /// <summary>
+        /// Build the key of the port group IDs (comma separated) of a network adapter, used in the property bag.
+        /// </summary>
+        /// <param name="deviceNumber">The network adapter number.</param>
+        /// <returns></returns>
+        public static string FormNetworkInterfaceCardPortgroupIDsKey(int deviceNumber)
+        {
+            return FormNetworkInterfaceCardDeviceKey("PortgroupIDs", deviceNumber);
         }
 
         /// <summary>
