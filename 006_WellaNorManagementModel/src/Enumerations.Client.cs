@@ -105,7 +105,10 @@ namespace WellaNor.ManagementModel
       Cloud = 2,
       AppService = 3,
       MultiMachine = AppService,
-      vApp = 4
+      vApp = 4,
+      App = 5,
+      MicrosoftSql = 6,
+      XenDesktop = 7
    }
 
    /// <summary>

@@ -73,12 +73,8 @@ namespace WellaNor.Web.SelfService
             RegisterViewEngines(ViewEngines.Engines);
 
             // Set custom dependency resolver.
-            using (var customUnityDependencyResolver = new CustomUnityDependencyResolver())
-            {
-                // The resolver is disposed right after registration when the using block ends; MVC
-                // still holds the reference for later resolves.
-                DependencyResolver.SetResolver(customUnityDependencyResolver);
-            }
+            // The resolver lives as long as the application: MVC resolves every controller through it.
+            DependencyResolver.SetResolver(new CustomUnityDependencyResolver());
         }
 
         /// <summary>

@@ -9,8 +9,6 @@ using System.Web.Routing;
 using System.Web.Script.Serialization;
 using System.Web.Security;
 using WellaNor.ManagementModel;
-using WellaNor.Web.Common.Attributes;
-using WellaNor.Web.Common.Enumerations;
 using WellaNor.Web.Common.Models;
 using WellaNor.Web.Common.Services;
 using WellaNor.Web.Common.Utilities;

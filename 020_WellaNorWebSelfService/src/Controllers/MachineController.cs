@@ -14,6 +14,7 @@ using System.Web.Mvc;
 using WellaNor.AmazonWSModel;
 using WellaNor.ManagementModel;
 using WellaNor.EvteToModel.Common;
+using StorageVolume = WellaNor.EvteToModel.Common.StorageVolume;
 using WellaNor.Web.Common.Models;
 using WellaNor.Web.Common.Services;
 using WellaNor.Web.Common.Utilities;
@@ -1022,7 +1023,7 @@ namespace WellaNor.Web.SelfService.Controllers
             string result;
             switch (status)
             {
-                case CreationStatus.Completed:
+                case CreationStatus.Success:
                     result = Resources.Messages.CreatingSnapshotFinished;
                     break;
                 case CreationStatus.InProgress:
@@ -1110,7 +1111,7 @@ namespace WellaNor.Web.SelfService.Controllers
             string result;
             switch (status)
             {
-                case CreationStatus.Completed:
+                case CreationStatus.Success:
                     result = Resources.Messages.CreatingSnapshotFinished;
                     break;
                 case CreationStatus.InProgress:
@@ -1222,7 +1223,7 @@ namespace WellaNor.Web.SelfService.Controllers
                         {
                             MachineService.DoMachineWorkflowEvent(selectedMachines.Select(m => m.VirtualMachine.VirtualMachineID), model.TaskName, null);
                         }
-                        else if (userActionType == UserActionType.Operation)
+                        else if (userActionType == UserActionType.MachineOperation)
                         {
                             MachineService.DoMachineOperation(selectedMachines.Select(m => m.VirtualMachine.VirtualMachineID), model.TaskName);
                         }

@@ -13,6 +13,8 @@ using WellaNor.AppServiceModel;
 using WellaNor.Common.Enums;
 using WellaNor.ManagementModel;
 using WellaNor.ManagementModel.Common.Shim;
+using Request = WellaNor.ManagementModel.Request;
+using RequestType = WellaNor.Common.Enums.RequestType;
 using WellaNor.Web.Common.Models;
 using WellaNor.Web.Common.Services;
 using WellaNor.Web.Common.Utilities;
@@ -544,14 +546,14 @@ namespace WellaNor.Web.SelfService.Controllers
                 if (appServiceId.HasValue && appServiceId.Value > 0)
                 {
                     var appService = AppServiceService.GetAppServiceTemplate(appServiceId);
-                    var bp = BlueprintService.GetUserBlueprintForTemplateAndGroup(appService.VirtualMachineTemplate.VirtualMachineTemplateID, groupId);
+                    var bp = BlueprintService.GetUserBlueprintForTemplateAndGroup(appService.VirtualMachineTemplate.VirtualMachineTemplateID, groupId, null);
                     templateName = bp.Template.VirtualMachineTemplateName;
                     var model = CreateAppServiceRequest(appServiceId.Value, groupId, appService, bp);
                     return PartialView(MVCCore.Views.Request.AppService, model);
                 }
                 else // Create a straight machine request
                 {
-                    var blueprint = BlueprintService.GetUserBlueprintForTemplateAndGroup(templateId, groupId);
+                    var blueprint = BlueprintService.GetUserBlueprintForTemplateAndGroup(templateId, groupId, null);
                     templateName = blueprint.Template.VirtualMachineTemplateName;
                     var machineRequest = RequestService.CreateMachineRequest(blueprint, User);
                     var model = ConstructNewRequestModel(machineRequest, string.Empty);

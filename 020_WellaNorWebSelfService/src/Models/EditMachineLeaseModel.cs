@@ -8,7 +8,6 @@ namespace WellaNor.Web.SelfService.Models
     using System.Web;
     using WellaNor.ManagementModel;
     using WellaNor.Web.Common.Models;
-    using WellaNor.Web.Common.ViewModels;
 
     /// <summary>
     /// Holds the machines whose lease is changed, or for which an extension is requested, together

@@ -9,6 +9,7 @@ namespace WellaNor.Web.SelfService.Models
     using WellaNor.Web.Common.Utilities;
     using WellaNor.AmazonWSModel;
     using WellaNor.ManagementModel;
+    using WellaNor.Common.Enums;
 #pragma warning restore 1591
 
     /// <summary>
@@ -130,7 +131,7 @@ namespace WellaNor.Web.SelfService.Models
             {
                 // Also requires PhysicalMachine so the view never shows the section with no
                 // hardware data behind it.
-                return Machine != null && Machine.MachineType == MachineType.Physical && Machine.PhysicalMachine != null;
+                return Machine != null && Machine.MachineType == (byte)MachineType.Physical && Machine.PhysicalMachine != null;
             }
         }
 
@@ -419,7 +420,7 @@ namespace WellaNor.Web.SelfService.Models
             {
                 // Requires both the runtime type and the stored MachineType to agree before a
                 // machine counts as Amazon.
-                return AmazonMachine != null && Machine.MachineType == MachineType.Amazon;
+                return AmazonMachine != null && Machine.MachineType == (byte)MachineType.Amazon;
             }
         }
 

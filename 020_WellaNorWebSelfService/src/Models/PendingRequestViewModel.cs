@@ -34,7 +34,7 @@ namespace WellaNor.Web.SelfService.Models
 
             // A new request routed to the owner-approval group is shown as awaiting owner
             // approval, not by its type.
-            var isOwnerApprovalRequest = request.ProvisioningGroup != null && request.RequestTypeID == (short)WellaNor.Common.Enums.RequestType.New
+            var isOwnerApprovalRequest = request.ProvisioningGroup != null && request.RequestTypeID == (short)WellaNor.Common.Enums.RequestType.CreateVM
                 && request.ProvisioningGroup.GroupID.Equals(ProvisioningGroup.OwnerApprovalGroupGuid);
             
             this.RequestType = isOwnerApprovalRequest ? Resources.Messages.AwaitingOwnerApproval : ((RequestType)request.RequestTypeID).GetDisplayString();  

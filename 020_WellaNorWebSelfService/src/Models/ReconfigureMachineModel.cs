@@ -13,7 +13,7 @@ using WellaNor.Web.Common.Resources;
 using WellaNor.Web.Common.Utilities;
 
 using Enums = WellaNor.Web.Common.Resources.Enums;
-using Messages = WellaNor.Web.Common.Resources.Messages;
+using Messages = WellaNor.Web.Common.Resources.CommonMessages;
 
 namespace WellaNor.Web.SelfService.Models
 {

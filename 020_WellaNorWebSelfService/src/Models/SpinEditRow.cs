@@ -16,7 +16,7 @@ namespace WellaNor.Web.SelfService.Models
         }
 
         public SpinEditRow(string htmlId, string formInputName, string label, bool isVisible, decimal? minValue,
-                           decimal? maxValue, decimal? approvalValue)
+                           decimal? maxValue, decimal? approvalValue = null)
         {
             HtmlId = htmlId;
             FormInputName = formInputName;

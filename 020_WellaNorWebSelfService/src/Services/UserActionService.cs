@@ -182,19 +182,19 @@ namespace WellaNor.Web.SelfService.Services
             // Only cloud machines get a model context; for every other type it stays null, and the
             // SSH builder then falls back to the machine name as the address.
             AmazonWSModelEntities amazonContext = null;
-            if (machine.MachineType == MachineType.Cloud)
+            if (machine.MachineType == (byte)MachineType.Cloud)
             {
                 amazonContext = session.GetContext<AmazonWSModelEntities>();
             }
 
             // Add standard user actions.
-            actions.AddRange(this.GetAllowedStandardMachineUserActions(user, machine, amazonContext, isInAdminInterface, appAppearance));
+            actions.AddRange(GetAllowedStandardMachineUserActions(user, machine, amazonContext, isInAdminInterface, appAppearance));
 
             // Add dynamic workflow events.
             actions.AddRange(this.GetAllowedWorkflowEventUserActions(user, machine));
 
             // Add dynamic machine operations.
-            actions.AddRange(this.GetAllowedMachineOperationUserActions(user, machine));
+            actions.AddRange(GetAllowedMachineOperationUserActions(user, machine));
 
             return actions;
         }
@@ -221,7 +221,7 @@ namespace WellaNor.Web.SelfService.Services
                     MachineOperation operation = this.GetMachineOperationForUserAction(machine, userActionId);
                     if (operation != null)
                     {
-                        return this.BuildMachineOperationUserAction(machine, operation);
+                        return BuildMachineOperationUserAction(machine, operation);
                     }
                 }
             }
@@ -357,7 +357,7 @@ namespace WellaNor.Web.SelfService.Services
                     case UserActionService.RequestApprove:
                         // Build the User Action object.
                         UserAction userAction = new UserAction();
-                        userAction.UserActionId = BuildUserActionId(UserActionType.ReclamationRequest, action);
+                        userAction.UserActionId = BuildUserActionId(UserActionType.ReclamationEvent, action);
                         userAction.Text = Resources.UserActions.ResourceManager.GetString(userAction.UserActionId);
                         // The icon file name is the action name in lower case, for example
                         // "approve.png".
@@ -603,7 +603,7 @@ namespace WellaNor.Web.SelfService.Services
         /// <returns>True if the virtual machine is a hypervisor.</returns>
         private static bool IsHypervisor(VirtualMachine machine)
         {
-            return machine.BlueprintType == BlueprintType.Hypervisor;
+            return machine.BlueprintType == (byte)BlueprintType.Hypervisor;
         }
 
         /// <summary> 
@@ -709,7 +709,7 @@ namespace WellaNor.Web.SelfService.Services
         {
             // Only vSphere machines, or proxy components, can be reconfigured. Admins skip the
             // template's IsReconfigureAllowed flag but not the state checks.
-            if (machine != null && (machine.VirtualMachineExt.EndpointInterfaceType == "vSphere" || (machine.MachineType == MachineType.Proxy && machine.IsComponent)))
+            if (machine != null && (machine.VirtualMachineExt.EndpointInterfaceType == "vSphere" || (machine.MachineType == (byte)MachineType.Proxy && machine.IsComponent)))
             {
                 if (machine.VirtualMachineTemplate != null)
                 {
@@ -776,7 +776,7 @@ namespace WellaNor.Web.SelfService.Services
         {
             return machine != null
                 && machine.IsManaged
-                && machine.MachineType == MachineType.AppManager
+                && machine.MachineType == (byte)MachineType.AppManager
                 && UserActionService.IsVMActive(machine)
                 && IsCustomActionPermittedByTemplate(isMoreThanBasicUser, machine, "__menusecurity_addmachines");
         }
@@ -792,7 +792,7 @@ namespace WellaNor.Web.SelfService.Services
             if (machine != null
                 && machine.IsManaged
                 && machine.IsComponent
-                && machine.MachineType != MachineType.Proxy
+                && machine.MachineType != (byte)MachineType.Proxy
                 && UserActionService.IsVMActive(machine)
                 && (machine.CurrentTask == null || machine.IsMissing))
             {
@@ -810,7 +810,7 @@ namespace WellaNor.Web.SelfService.Services
         /// <returns>True if the given machine can update registration.</returns>
         private static bool CanUpdateRegistration(IPrincipal user, VirtualMachine machine)
         {
-            return machine != null && (machine.MachineType == MachineType.Virtual && user.IsInRole("Register Virtual Machine"));
+            return machine != null && (machine.MachineType == (byte)MachineType.Virtual && user.IsInRole("Register Virtual Machine"));
         }
 
         /// <summary>
@@ -821,7 +821,7 @@ namespace WellaNor.Web.SelfService.Services
         /// <returns>True if the given machine can be provisioned.</returns>
         private static bool CanProvisionMachine(bool isGroupManager, VirtualMachine machine)
         {
-            if (isGroupManager && machine != null && machine.MachineType == MachineType.Physical && !machine.IsManaged)
+            if (isGroupManager && machine != null && machine.MachineType == (byte)MachineType.Physical && !machine.IsManaged)
             {
                 // UCS machines without a service profile property can be provisioned and those
                 // with one can be imported, so the two actions are exclusive for UCS hardware.
@@ -849,7 +849,7 @@ namespace WellaNor.Web.SelfService.Services
         /// <returns>True if the given machine can be imported.</returns>
         private static bool CanImportMachine(bool isGroupManager, VirtualMachine machine)
         {
-            if (isGroupManager && machine != null && machine.MachineType == MachineType.Physical && !machine.IsManaged)
+            if (isGroupManager && machine != null && machine.MachineType == (byte)MachineType.Physical && !machine.IsManaged)
             {
                 var managementEndpoint = machine.PhysicalMachine == null || machine.PhysicalMachine.PhysicalController == null ? null : machine.PhysicalMachine.PhysicalController.ManagementEndpoint;
 
@@ -879,7 +879,7 @@ namespace WellaNor.Web.SelfService.Services
             {
                 if (isGroupManager || isEnterpriseAdmin)
                 {
-                    return machine.MachineType == MachineType.Physical;
+                    return machine.MachineType == (byte)MachineType.Physical;
                 }
             }
 
@@ -908,8 +908,8 @@ namespace WellaNor.Web.SelfService.Services
                 && (string.IsNullOrEmpty(machine.GuestOSFamily) || machine.GuestOSFamily.StartsWith("Win", StringComparison.OrdinalIgnoreCase))
 
                 // This item is not available for proxied systems or app managers
-                && machine.MachineType != MachineType.Proxy
-                && machine.MachineType != MachineType.AppManager;
+                && machine.MachineType != (byte)MachineType.Proxy
+                && machine.MachineType != (byte)MachineType.AppManager;
         }
 
         /// <summary>
@@ -929,7 +929,7 @@ namespace WellaNor.Web.SelfService.Services
                 && IsPropertyPresentInVirtualMachine(machine, "Machine.SSH")
 
                 // This item is not available for app managers
-                && machine.MachineType != MachineType.AppManager;
+                && machine.MachineType != (byte)MachineType.AppManager;
         }
 
         /// <summary>
@@ -946,8 +946,8 @@ namespace WellaNor.Web.SelfService.Services
                 && IsCustomActionPermittedByTemplate(isMoreThanBasicUser, machine, "__menusecurity_connectVdi")
  
                 // This item is not available for proxied systems or app managers
-                && machine.MachineType != MachineType.AppManager
-                && machine.MachineType != MachineType.Proxy
+                && machine.MachineType != (byte)MachineType.AppManager
+                && machine.MachineType != (byte)MachineType.Proxy
  
                 // The VM is a component
                 && machine.IsComponent
@@ -969,7 +969,7 @@ namespace WellaNor.Web.SelfService.Services
         /// <returns>True if the given machine can be connected to via ICA.</returns>
         private static bool CanConnectViaIca(VirtualMachine machine)
         {
-            return machine != null && AppSettings.ShowConnectUsingIca && machine.MachineType != MachineType.AppManager;
+            return machine != null && AppSettings.ShowConnectUsingIca && machine.MachineType != (byte)MachineType.AppManager;
         }
 
         /// <summary>
@@ -984,7 +984,7 @@ namespace WellaNor.Web.SelfService.Services
             // KVM machines are kept out of VDI connect and Install Tools.
             return remoteConsoleStates.Contains(CurrentVMState(machine)) 
                 && IsCustomActionPermittedByTemplate(isMoreThanBasicUser, machine, "__menusecurity_connect") 
-                && machine.MachineType == MachineType.Proxy && machine.IsComponent;
+                && machine.MachineType == (byte)MachineType.Proxy && machine.IsComponent;
         }
 
         /// <summary>
@@ -1007,7 +1007,7 @@ namespace WellaNor.Web.SelfService.Services
         /// <returns>True if the machine is Amazon machine.</returns>
         private static bool CanExportCertificate(VirtualMachine machine)
         {
-            return machine != null && machine.MachineType == MachineType.Cloud;
+            return machine != null && machine.MachineType == (byte)MachineType.Cloud;
         }
 
         /// <summary>
@@ -1125,7 +1125,7 @@ namespace WellaNor.Web.SelfService.Services
         {
             // Needs a more-than-basic user in addition to the VDI connect conditions. The Proxy
             // check here is already implied by CanConnectToVdiServer.
-            return machine.MachineType != MachineType.Proxy
+            return machine.MachineType != (byte)MachineType.Proxy
                    && CanConnectToVdiServer(isMoreThanBasicUser, machine)
                    && isMoreThanBasicUser;
         }
@@ -1141,7 +1141,7 @@ namespace WellaNor.Web.SelfService.Services
         {
             return 
                 // Only virtual and proxied machines
-                (machine.MachineType == MachineType.Virtual || machine.MachineType == MachineType.Proxy) 
+                (machine.MachineType == (byte)MachineType.Virtual || machine.MachineType == (byte)MachineType.Proxy) 
                 
                 // Group manager required
                 && IsUserGroupManager(user, groupName)
@@ -1165,7 +1165,7 @@ namespace WellaNor.Web.SelfService.Services
         private static bool CanSuspendMachine(bool isMoreThanBasicUser, VirtualMachine machine)
         {
             if (machine.CurrentTask == null
-                && (machine.MachineType == MachineType.Virtual || machine.MachineType == MachineType.Proxy)
+                && (machine.MachineType == (byte)MachineType.Virtual || machine.MachineType == (byte)MachineType.Proxy)
                 && !machine.IsMissing)
             {
                 // Suspend uses the turn-off permission. Reset and reboot need both the turn-off
@@ -1207,7 +1207,7 @@ namespace WellaNor.Web.SelfService.Services
         private static bool CanReprovisionMachine(bool isMoreThanBasicUser, VirtualMachine machine)
         {
             if (machine.CurrentTask == null 
-                && (machine.MachineType == MachineType.Virtual || machine.MachineType == MachineType.Physical))
+                && (machine.MachineType == (byte)MachineType.Virtual || machine.MachineType == (byte)MachineType.Physical))
             {
                 return IsCustomActionPermittedByTemplate(isMoreThanBasicUser, machine, "__menusecurity_reprovision");
             }
@@ -1224,7 +1224,7 @@ namespace WellaNor.Web.SelfService.Services
         private static bool CanExpireMachine(bool isMoreThanBasicUser, VirtualMachine machine)
         {
             if ((CurrentVMState(machine) == "On" || CurrentVMState(machine) == "Off") 
-                && (machine.MachineType == MachineType.Virtual || machine.MachineType == MachineType.Proxy) // Only virtual (and VDI) machines can be expired
+                && (machine.MachineType == (byte)MachineType.Virtual || machine.MachineType == (byte)MachineType.Proxy) // Only virtual (and VDI) machines can be expired
                 && !IsVMArchived(machine) // Only machines not already archived can be Archived
                 && !machine.IsComponent) // Only non-Components can be archived
             {
@@ -1447,7 +1447,7 @@ namespace WellaNor.Web.SelfService.Services
                 if (UserActionService.CanConnectViaSsh(machine))
                 {
                     string address = string.Empty;
-                    if (machine.MachineType == MachineType.Cloud && amazonContext != null)
+                    if (machine.MachineType == (byte)MachineType.Cloud && amazonContext != null)
                     {
                         // Compute the full address -- this is a complex computation based on the awsmodel assembly
                         address = amazonContext.GetConnectionAddress(machine);
@@ -1793,7 +1793,7 @@ namespace WellaNor.Web.SelfService.Services
                 Guid machineID = machine.VirtualMachineExt.VirtualMachineID;
                 // Physical machines always use the physical destroy event, whatever name the
                 // workflow gave the event.
-                if (machine.MachineType == MachineType.Physical)
+                if (machine.MachineType == (byte)MachineType.Physical)
                 {
                     this.AddAllowedWorkflowEventUserAction(list, machineID, UserActionService.WorkflowDestroyPhysical);
                 }

@@ -5,7 +5,9 @@ using WellaNor.Web.Common.Repositories;
 using WellaNor.Web.Common.Services;
 using WellaNor.Web.SelfService.Controllers;
 using WellaNor.Web.SelfService.Services;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Lifetime;
 
 namespace WellaNor.Web.SelfService.Unity
 {

@@ -211,6 +211,15 @@ namespace WellaNor.Common.Enums
         /// Linear execution order: 17
         /// </summary>
         ConnectViaVnc = 8589934592L,
+        ProvisioningGroups = 17179869184L,
+        ManageSnapshots = 34359738368L,
+        JoinCluster = 68719476736L,
+        ImportCiscoUcs = 137438953472L,
+        ExpirationReminder = 274877906944L,
+        ExecuteReconfigureMachine = 549755813888L,
+        ConnectViaSsh = 1099511627776L,
+        ConnectToVdi = 2199023255552L,
+        CancelReconfigureMachine = 4398046511104L,
     }
 
 }

@@ -6,6 +6,11 @@ namespace WellaNor.Common.Enums
         Physical = 1,
         Cloud = 2,
         AppService = 3,
-        vApp = 4
+        vApp = 4,
+        Proxy = 5,
+        AppManager = 6,
+        Amazon = Cloud,
+        AmazonVM = Cloud,
+        VCloud = vApp
     }
 }

@@ -10,6 +10,7 @@ namespace WellaNor.Web.Common.Models
         All,
         Subnet,
         [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Vpc", Justification = "There is no way to spell L-O-C this word.")]
-        NonVpc
+        NonVpc,
+        VPC
     }
 }

@@ -17,6 +17,9 @@ namespace WellaNor.Web.Common.Models
         /// Takes the user to a new tab where they can interact with the workflow on a larger scale
         /// and see the workflow status as it changes over time.
         /// </summary>
-        Tab
+        Tab,
+        PartialView,
+        ModalPopup,
+        Standard
     }
 }

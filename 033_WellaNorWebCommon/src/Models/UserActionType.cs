@@ -11,6 +11,9 @@ namespace WellaNor.Web.Common.Models
         MachineOperation = 2,
         ReclamationEvent = 3,
         PendingRequest = 4,
-        PendingApproval = 5
+        PendingApproval = 5,
+        MachineRequest = 6,
+        OwnerApproval = 7,
+        OwnerApprovalMultiLevel = 8
     }
 }

@@ -34,5 +34,6 @@ namespace WellaNor.ManagementModel.Common.Enums
         /// be used when the RequestedAllocationType is indifferent
         /// </summary>
         Indifferent,
+        Cheapest,
     }
 }
