@@ -42,7 +42,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         /// The object's reference value becomes its external reference id; without a given
         /// reference the one the properties were read from is used.
         /// </summary>
-        protected void SetExternalReferenceId(ManagementObject managementObject, Dictionary<string, object> properties, ManagedObjectReference moRef)
+        protected void SetExternalReferenceId(BaseManagementAgentObject managementObject, Dictionary<string, object> properties, ManagedObjectReference moRef)
         {
             object readFrom;
             var reference = moRef ?? (properties.TryGetValue("__object__", out readFrom) ? (ManagedObjectReference)readFrom : null);

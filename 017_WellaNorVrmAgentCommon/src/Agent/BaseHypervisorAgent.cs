@@ -121,6 +121,7 @@ namespace WellaNor.Vrm.Agent
                 case "clonevm":
                     return CloneVM(workItem, propertyBag);
                 case "destroy":
+                case "destroyvm":
                     return ExecuteMachineAction(workItem, propertyBag, Hypervisor.Delete);
                 case "poweron":
                     return ExecuteMachineAction(workItem, propertyBag, Hypervisor.PowerOn);
@@ -144,9 +145,13 @@ namespace WellaNor.Vrm.Agent
                     return ExecuteMachineAction(workItem, propertyBag, Hypervisor.UpdateOwner);
                 case "registermachine":
                     return ExecuteMachineAction(workItem, propertyBag, Hypervisor.RegisterMachine);
+                case "reconfigurevm":
+                    return ReconfigureVM(workItem, propertyBag);
                 case DataCollectionTaskNames.Inventory:
+                case "collectinventory":
                     return CollectInventory(workItem, propertyBag);
                 case DataCollectionTaskNames.State:
+                case "collectstate":
                     return CollectState(workItem, propertyBag);
                 case "testconnection":
                     return TestConnection(workItem, propertyBag);
@@ -235,6 +240,22 @@ namespace WellaNor.Vrm.Agent
         }
 
         /// <summary>
+        /// Changes the machine to the work item's processors, memory, disks and network cards and
+        /// answers with its disks, MAC addresses and the free space left on its storage.
+        /// </summary>
+        protected virtual WorkItemResponse ReconfigureVM(WorkItem workItem, PropertyBagHelper propertyBagHelper)
+        {
+            var machine = CreateMachineFromPropertyBag(propertyBagHelper);
+            Hypervisor.ReconfigureVm(machine);
+            var response = CreateWorkItemResponse(workItem);
+            var pools = Hypervisor.GetStoragePools(machine.ManagementEndpoint);
+            AddDisksIdToWorkItemResponse(machine, response, pools);
+            AddStoragePoolFreeSpaceToWorkItemResponse(propertyBagHelper, response, pools);
+            AddMacAddressesToWorkItemResponse(machine, response);
+            return response;
+        }
+
+        /// <summary>
         /// Throws ArgumentException when the endpoint has no template of that name.
         /// </summary>
         public virtual TMachine GetTemplateByName(ManagementEndpoint managementEndpoint, string name)
@@ -255,8 +276,9 @@ namespace WellaNor.Vrm.Agent
         }
 
         /// <summary>
-        /// Runs the collector and answers with the serialized data collection as the message. A
-        /// collection that fails is still sent, with status Other and the error as its message.
+        /// Runs the collector and answers with the serialized data collection as the message and
+        /// the attachment. A collection that fails is still sent, with status Other and the error
+        /// as its message.
         /// </summary>
         protected WorkItemResponse EnumerateHypervisorResources(Collector<TMachine, TDisk, TNetworkInterfaceCard> collector, WorkItem workItem, PropertyBagHelper propertyBagHelper)
         {
@@ -272,7 +294,9 @@ namespace WellaNor.Vrm.Agent
             }
 
             var dataCollection = collector.DataCollection;
-            return CreateWorkItemResponse(workItem, dataCollection.Status == CollectionStatus.Success, dataCollection.Serialize());
+            var response = CreateWorkItemResponse(workItem, dataCollection.Status == CollectionStatus.Success, dataCollection.Serialize());
+            response.Properties[PropertyBagKeys.AttachmentFile] = response.Message;
+            return response;
         }
 
         /// <summary>
@@ -315,6 +339,11 @@ namespace WellaNor.Vrm.Agent
             {
                 response.Properties[PropertyBagKeys.HostIdentity] = machine.ParentIdentity;
             }
+            if (machine.BiosGuid != Guid.Empty)
+            {
+                // The BIOS GUID by which the machine's guest agent knows it.
+                response.Properties[PropertyBagKeys.AgentIdentity] = machine.BiosGuid.ToString();
+            }
         }
 
         protected void AddMachineExternalReferenceIdToWorkItemResponse(PropertyBagHelper propertyBagHelper, WorkItemResponse response, TMachine machine)
@@ -355,17 +384,26 @@ namespace WellaNor.Vrm.Agent
         }
 
         /// <summary>
-        /// Free megabytes of every storage pool of the endpoint, by pool name.
+        /// Free megabytes of every storage pool of the endpoint, by pool name; null when the
+        /// storage pools cannot be read.
         /// </summary>
         protected Dictionary<string, long> GetStoragePoolFreeSpace(PropertyBagHelper propertyBagHelper)
         {
-            return GetStoragePoolFreeSpace(Hypervisor.GetStoragePools(GetManagementEndpoint(propertyBagHelper)));
+            try
+            {
+                return GetStoragePoolFreeSpace(Hypervisor.GetStoragePools(GetManagementEndpoint(propertyBagHelper)));
+            }
+            catch (Exception e)
+            {
+                Logs.WriteException("Cannot read the free space of the storage pools", e);
+                return null;
+            }
         }
 
         private static Dictionary<string, long> GetStoragePoolFreeSpace(IEnumerable<StoragePool> storagePools)
         {
             var freeSpace = new Dictionary<string, long>();
-            foreach (var storagePool in storagePools)
+            foreach (var storagePool in storagePools.Concat(storagePools.SelectMany(p => p.Children.Values)))
             {
                 freeSpace[storagePool.Name] = storagePool.FreeSpace / (long)BytesInMegaByte;
             }
@@ -391,6 +429,19 @@ namespace WellaNor.Vrm.Agent
                 response.Properties[PropertyBagKeys.StoragePoolFreeMegaBytes] = free.ToString();
             }
             return freeSpace;
+        }
+
+        /// <summary>The free space of every storage the machine's disks are on, as "name:MB" pairs.</summary>
+        protected void UpdateStoragesFreeMegaBytesUsedByVM(TMachine machine, PropertyBagHelper propertyBagHelper, WorkItemResponse response, Dictionary<string, long> freeSpace)
+        {
+            if (freeSpace == null)
+            {
+                return;
+            }
+            var storages = machine.Disks.Select(d => string.IsNullOrWhiteSpace(d.StorageName) ? d.StoragePoolName : d.StorageName)
+                .Where(s => s != null && freeSpace.ContainsKey(s)).Distinct();
+            response.Properties[PropertyBagKeys.UsedStoragesByVirtualMachineFreeMegaBytes] =
+                string.Join(",", storages.Select(s => string.Format("{0}:{1}", s, freeSpace[s])));
         }
 
         #endregion

@@ -45,6 +45,11 @@ namespace WellaNor.Vrm.Agent
             get { return _dataCollection; }
         }
 
+        public void SetManagementEndpointName(string managementEndpointName)
+        {
+            _dataCollection.ManagementEnpointName = managementEndpointName;
+        }
+
         public abstract void Collect();
 
         protected static long ToMegaBytes(long bytes)
@@ -66,6 +71,7 @@ namespace WellaNor.Vrm.Agent
             collectedMachine.AddProperty(VMPropertyNames.VMName, machine.Name);
             collectedMachine.AddProperty(VMPropertyNames.UUID, machine.Identity);
             collectedMachine.AddProperty(VMPropertyNames.State, machine.MachineState);
+            collectedMachine.AddProperty(PropertyNames.State, XlateObjectsHelper.GetStateName(machine.MachineState));
             collectedMachine.AddProperty(VMPropertyNames.Hostname, parentName);
             collectedMachine.AddProperty(HostPropertyNames.ParentIdentity, machine.ParentIdentity);
             collectedMachine.AddProperty(PropertyNames.DnsName, machine.Endpoint);
@@ -168,6 +174,7 @@ namespace WellaNor.Vrm.Agent
         {
             var collectedHost = new CollectedObject(host.Identity, type);
             collectedHost.AddProperty(HostPropertyNames.Name, host.Name);
+            collectedHost.AddProperty(PropertyNames.Name, host.Name);
             collectedHost.AddProperty(HostPropertyNames.Description, host.Description);
             collectedHost.AddProperty(HostPropertyNames.CpuCount, host.CPU);
             collectedHost.AddProperty(HostPropertyNames.MemorySize, ToMegaBytes(host.Memory));
@@ -252,6 +259,44 @@ namespace WellaNor.Vrm.Agent
                 index++;
             }
             return collectedMachine;
+        }
+    }
+
+    /// <summary>Translates the agent's objects into the objects of a data collection.</summary>
+    public static class XlateObjectsHelper
+    {
+        /// <summary>A machine's identity, name and power state.</summary>
+        public static CollectedObject XlateVirtualMachinePowerState<TMachine, TDisk, TNetworkInterfaceCard>(TMachine machine)
+            where TMachine : Machine<TDisk, TNetworkInterfaceCard>
+            where TDisk : Disk
+            where TNetworkInterfaceCard : NetworkInterfaceCard
+        {
+            var collectedObject = new CollectedObject(machine.Identity, CollectedObjectType.VirtualMachine);
+            collectedObject.AddProperty(PropertyNames.Name, machine.Name);
+            collectedObject.AddProperty(PropertyNames.State, GetStateName(machine.MachineState));
+            return collectedObject;
+        }
+
+        /// <summary>The state as On, Off, Paused, Other or Unknown, whatever name the hypervisor gives it.</summary>
+        public static string GetStateName(MachineState state)
+        {
+            switch (state)
+            {
+                case MachineState.On:
+                case MachineState.Running:
+                    return "On";
+                case MachineState.Off:
+                case MachineState.Halted:
+                case MachineState.Stopped:
+                    return "Off";
+                case MachineState.Paused:
+                case MachineState.Suspended:
+                    return "Paused";
+                case MachineState.Other:
+                    return "Other";
+                default:
+                    return "Unknown";
+            }
         }
     }
 }

@@ -42,6 +42,12 @@ namespace WellaNor.Vrm.Agent
         /// File of the disk inside its storage pool.
         /// </summary>
         public string Path { get; set; }
+
+        public ulong UsedSizeInBytes { get; set; }
+
+        public string DeviceId { get; set; }
+
+        public bool IsFixed { get; set; }
     }
 
     /// <summary>

@@ -22,7 +22,8 @@ namespace WellaNor.Vrm.Agent
         NonBootable,
         Bootable,
         True = Bootable,
-        MachineRoot
+        MachineRoot,
+        NotBootable = NonBootable
     }
 
     /// <summary>
@@ -43,21 +44,26 @@ namespace WellaNor.Vrm.Agent
     {
         Virtual,
         Physical,
-        Emulated
+        Emulated,
+        Standard = Virtual
     }
 
     /// <summary>
-    /// Generated: the hypervisor assigns the address; Static (or Specified): the given one is kept.
+    /// Generated (or Automatic): the hypervisor assigns the address; Static (or Specified): the
+    /// given one is kept; Evteto: the address the hypervisor generated, as read back from it.
     /// </summary>
     public enum MacAddressType
     {
         Generated,
         Static,
-        Specified = Static
+        Specified = Static,
+        Automatic = Generated,
+        Evteto
     }
 
     /// <summary>
-    /// Power states of a machine; the names are those the hypervisors report.
+    /// Power states of a machine; the names are those the hypervisors report (TurnedOn and
+    /// TurnedOff are other names for On and Off).
     /// </summary>
     public enum MachineState
     {
@@ -67,7 +73,13 @@ namespace WellaNor.Vrm.Agent
         Running,
         Suspended,
         Stopped,
-        UNKNOWN
+        UNKNOWN,
+        Unknown,
+        On,
+        Off,
+        Other,
+        TurnedOn = On,
+        TurnedOff = Off
     }
 
     /// <summary>
@@ -98,6 +110,10 @@ namespace WellaNor.Vrm.Agent
         Udev,
         Cifs,
         Vmfs,
-        VMMStoragePool
+        VMMStoragePool,
+        Disk,
+        ThinVolume,
+        StorageCluster,
+        Cluster = StorageCluster
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Net;
 
 namespace WellaNor.Vrm.Agent
 {
@@ -7,6 +9,8 @@ namespace WellaNor.Vrm.Agent
     /// </summary>
     public class Host : BaseManagementAgentObject
     {
+        private readonly List<string> _resourcePoolIdentities = new List<string>();
+
         public Host()
         {
             StoragePoolIdentities = new List<string>();
@@ -25,9 +29,17 @@ namespace WellaNor.Vrm.Agent
 
         public long MemoryUsed { get; set; }
 
-        public virtual bool IsCluster
+        public bool IsCluster { get; set; }
+
+        public string HostUuid { get; set; }
+
+        public string DatacenterExternalReferenceId { get; set; }
+
+        public bool IsTpmEnabled { get; set; }
+
+        public List<string> ResourcePoolIdentities
         {
-            get { return false; }
+            get { return _resourcePoolIdentities; }
         }
 
         public List<string> StoragePoolIdentities { get; private set; }
@@ -40,17 +52,25 @@ namespace WellaNor.Vrm.Agent
     /// </summary>
     public class Cluster : Host
     {
+        private readonly List<string> _hostIdentities = new List<string>();
+
         public Cluster()
         {
+            IsCluster = true;
         }
 
         public Cluster(string name, string description) : base(name, description)
         {
+            IsCluster = true;
         }
 
-        public override bool IsCluster
+        public bool IsHighlyAvailable { get; set; }
+
+        public bool IsDataReplicated { get; set; }
+
+        public List<string> HostIdentities
         {
-            get { return true; }
+            get { return _hostIdentities; }
         }
 
         /// <summary>
@@ -83,6 +103,8 @@ namespace WellaNor.Vrm.Agent
     /// </summary>
     public class StoragePool : BaseManagementAgentObject
     {
+        private readonly Dictionary<string, StoragePool> _children = new Dictionary<string, StoragePool>();
+
         public StoragePool()
         {
             Disks = new ManagementObjectCollection<Disk>();
@@ -125,21 +147,61 @@ namespace WellaNor.Vrm.Agent
         public string NameInStorageArray { get; set; }
 
         public ManagementObjectCollection<Disk> Disks { get; private set; }
+
+        public long LargestFreeSize { get; set; }
+
+        public bool IsSdrsEnabled { get; set; }
+
+        /// <summary>Member pools of a pool cluster, by name.</summary>
+        public Dictionary<string, StoragePool> Children
+        {
+            get { return _children; }
+        }
+
+        public StoragePool Parent { get; private set; }
+
+        public void AddChild(StoragePool child)
+        {
+            child.Parent = this;
+            _children[child.Name] = child;
+        }
     }
 
     public class ResourcePool : BaseManagementAgentObject
     {
+        public ResourcePool()
+        {
+        }
+
+        public ResourcePool(string name, string description) : base(name, description)
+        {
+        }
     }
 
     public class BasicMachinePerfMetrics : BaseManagementAgentObject
     {
+        private readonly List<WellaNor.Common.PerfMetrics> _perfMetrics = new List<WellaNor.Common.PerfMetrics>();
+
+        public List<WellaNor.Common.PerfMetrics> PerfMetrics
+        {
+            get { return _perfMetrics; }
+        }
     }
 
     /// <summary>
-    /// Where an OVF package is fetched from.
+    /// Where an OVF or OVA package is fetched from.
     /// </summary>
     public class OvfServerInfo
     {
+        public Uri Url { get; set; }
+
+        public NetworkCredential Credentials { get; set; }
+
+        public WebProxy Proxy { get; set; }
+
+        public bool TrustAllCerts { get; set; }
+
+        public string Thumbprint { get; set; }
     }
 
     public class SnapshotRequest
@@ -148,5 +210,18 @@ namespace WellaNor.Vrm.Agent
 
     public class MigrationRequest
     {
+    }
+}
+
+namespace WellaNor.Common
+{
+    /// <summary>One averaged sample of a performance counter such as "cpu.usage.average".</summary>
+    public class PerfMetrics
+    {
+        public string CounterName { get; set; }
+
+        public DateTime TimeStamp { get; set; }
+
+        public double Value { get; set; }
     }
 }

@@ -72,6 +72,30 @@ namespace WellaNor.Vrm.Agent
 
         public DateTime? LastPowerOffDate { get; set; }
 
+        /// <summary>The id of the machine's record in the repository.</summary>
+        public Guid InternalId { get; set; }
+
+        /// <summary>Cores per socket; 0 leaves it to the hypervisor.</summary>
+        public uint NumberOfCores { get; set; }
+
+        public string ResourcePoolName { get; set; }
+
+        public string ResourcePoolUniqueId { get; set; }
+
+        public bool? IsEagerZero { get; set; }
+
+        /// <summary>The guest customization to apply.</summary>
+        public string SysprepName { get; set; }
+
+        /// <summary>The machine or template this one is cloned from.</summary>
+        public Machine<TDisk, TNetworkInterfaceCard> Template { get; set; }
+
+        public bool IsTemplate { get; set; }
+
+        public string OperatingSystem { get; set; }
+
+        public string OperatingSystemFamily { get; set; }
+
         public virtual Guid BiosGuid
         {
             get { return _biosGuid; }

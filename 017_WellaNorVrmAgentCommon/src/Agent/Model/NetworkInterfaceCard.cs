@@ -38,10 +38,16 @@ namespace WellaNor.Vrm.Agent
         }
 
         public NetworkInterfaceCard(string name, string description, NetworkInterfaceCardType type, MacAddress macAddress)
+            : this(name, description, type, macAddress, null)
+        {
+        }
+
+        public NetworkInterfaceCard(string name, string description, NetworkInterfaceCardType type, MacAddress macAddress, string portKey)
             : base(name, description)
         {
             Type = type;
             MacAddress = macAddress;
+            PortID = portKey;
         }
 
         public NetworkInterfaceCardType Type { get; set; }
@@ -54,6 +60,9 @@ namespace WellaNor.Vrm.Agent
         public string NetworkName { get; set; }
 
         public int MTU { get; set; }
+
+        /// <summary>Port of a distributed switch the card is connected to.</summary>
+        public string PortID { get; set; }
     }
 
     /// <summary>

@@ -14,7 +14,6 @@ namespace WellaNor.Vrm.Agent
     /// One operation against a hypervisor: the data it acts on and the data to reach the server.
     /// </summary>
     public abstract class GenericRequest<TRequestData, THypervisorData>
-        where THypervisorData : HypervisorData
     {
         private readonly TRequestData _requestData;
         private readonly THypervisorData _genericData;
