@@ -3105,6 +3105,12 @@ namespace WellaNor.Setup.Helper
                 {
                     Site targetSite = iisManager.Sites[siteName];
 
+                    if (targetSite == null)
+                    {
+                        configMessage = string.Format(System.Globalization.CultureInfo.InvariantCulture, Resource.WebSiteNotFoundInIIS, siteName);
+                        return false;
+                    }
+
                     // The application path gets a leading slash, and physicalPath becomes the root
                     // virtual directory of the new application.
                     targetSite.Applications.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "/{0}", appName),
@@ -3141,7 +3147,15 @@ namespace WellaNor.Setup.Helper
                 {
                     // This finds the application that CreateApplication committed, using a fresh
                     // ServerManager that reads the saved configuration.
-                    Application targetVcacApp = iisManager.Sites[siteName].Applications[string.Format(System.Globalization.CultureInfo.InvariantCulture, "/{0}", appName)];
+                    Site targetSite = iisManager.Sites[siteName];
+
+                    if (targetSite == null)
+                    {
+                        configMessage = string.Format(System.Globalization.CultureInfo.InvariantCulture, Resource.WebSiteNotFoundInIIS, siteName);
+                        return false;
+                    }
+
+                    Application targetVcacApp = targetSite.Applications[string.Format(System.Globalization.CultureInfo.InvariantCulture, "/{0}", appName)];
 
                     // A further virtual directory "/appName" is added beneath the application,
                     // pointing at the same physical path.
@@ -3181,10 +3195,14 @@ namespace WellaNor.Setup.Helper
                     ApplicationCollection applications = null;
                     Application targetApp = null;
 
-                    // A site name that is not found gives a null targetSite, and the next line
-                    // then throws a NullReferenceException that ServerManagerException does not
-                    // catch.
+                    // A site that is gone holds no application, so there is nothing to remove,
+                    // as RemoveIisBinding does for a missing site.
                     targetSite = iisManager.Sites[siteName];
+                    if (targetSite == null)
+                    {
+                        return true;
+                    }
+
                     applications = targetSite.Applications;
                     targetApp = applications[string.Format(System.Globalization.CultureInfo.InvariantCulture, "/{0}", appName)];
 

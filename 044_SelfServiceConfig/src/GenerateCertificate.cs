@@ -83,7 +83,15 @@ namespace SelfServiceConfig
 
                 string pfx = enrollment.CreatePFX(string.Empty, PFXExportOptions.PFXExportEEOnly, EncodingType.XCN_CRYPT_STRING_BASE64);
                 var certificate = new X509Certificate2(Convert.FromBase64String(pfx), string.Empty, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.MachineKeySet);
-                certificate.FriendlyName = friendlyName;
+                try
+                {
+                    certificate.FriendlyName = friendlyName;
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono cannot name a certificate object; the enrollment named the stored copy.
+                }
+
                 message = friendlyName;
                 return certificate;
             }

@@ -739,7 +739,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to [{0}] {1}.
+        ///   Looks up a localized string similar to yyyyMMddHHmmss.
         /// </summary>
         internal static string ConfigurationToolApplicationWizardDateTimeStringFormatTemplate {
             get {
@@ -848,7 +848,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Log File {0}.
+        ///   Looks up a localized string similar to _yyyyMMdd_HHmmss.
         /// </summary>
         internal static string ConfigurationToolApplicationWizardSelfServiceLogFileNameTemplate {
             get {

@@ -571,6 +571,12 @@ namespace SelfServiceConfig
                     {
                         Console.WriteLine(SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationWizardCompletedText"));
                     }
+                    else
+                    {
+                        // RunSqlRepoUtilCommand has logged why the step failed.
+                        Console.WriteLine(SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationFailedConfigurationText"));
+                        return 1;
+                    }
                 }
             }
             catch (ArgumentNullException exp)
@@ -1949,9 +1955,9 @@ namespace SelfServiceConfig
         /// <summary>
         /// Runs on the configure worker thread and only pushes text to configHelper. The progress
         /// worker drains that queue into the log box. Any step failure sets the status label to
-        /// failed, requests cancellation of both workers and throws VcacConfigurationException. The
-        /// catch below turns that into one queued failure line, so the footer lines are still
-        /// written afterward.
+        /// failed and throws VcacConfigurationException. The catch below turns that into one queued
+        /// failure line, so the footer lines are still written afterward; the progress worker is
+        /// cancelled once the queue is empty.
         /// </summary>
         private void DoConfigureWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e)
         {
@@ -2007,8 +2013,6 @@ namespace SelfServiceConfig
                         selfServiceWizard.BtnBack.Enabled = false;
                         selfServiceWizard.CancelEnabled = true;
                         selfServiceWizard.BtnNext.Enabled = false;
-                        backgroundWorkerConfigure.CancelAsync();
-                        backgroundWorkerProgress.CancelAsync();
                         throw new VcacConfigurationException(deployStatusLabel);
                     }
 
@@ -2024,8 +2028,6 @@ namespace SelfServiceConfig
                         this.selfServiceWizard.BtnBack.Enabled = false;
                         this.selfServiceWizard.CancelEnabled = true;
                         this.selfServiceWizard.BtnNext.Enabled = false;
-                        this.backgroundWorkerConfigure.CancelAsync();
-                        this.backgroundWorkerProgress.CancelAsync();
                         throw new VcacConfigurationException(deployStatusLabel);
                     }
                 }
@@ -2045,8 +2047,6 @@ namespace SelfServiceConfig
                         worker.ReportProgress(0, new ConfigurationLabel { ConfigMessage = SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationWizardFailedText"), ConfigLabel = this.configuredFeatureSelfServiceStatusLabel });
                         this.selfServiceWizard.BtnBack.Enabled = false;
                         this.selfServiceWizard.CancelEnabled = true;
-                        this.backgroundWorkerConfigure.CancelAsync();
-                        this.backgroundWorkerProgress.CancelAsync();
                         this.selfServiceWizard.BtnNext.Enabled = false;
                         // deployStatusLabel still holds the message from
                         // ConfigureSelfServiceWebsite here. RunSqlRepoUtilCommand reports its own
@@ -2059,19 +2059,15 @@ namespace SelfServiceConfig
                     worker.ReportProgress(0, new ConfigurationLabel { ConfigMessage = SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationWizardFailedText"), ConfigLabel = this.configuredFeatureSelfServiceStatusLabel });
                     this.selfServiceWizard.BtnBack.Enabled = false;
                     this.selfServiceWizard.CancelEnabled = true;
-                    this.backgroundWorkerConfigure.CancelAsync();
-                    this.backgroundWorkerProgress.CancelAsync();
                     this.selfServiceWizard.BtnNext.Enabled = false;
                     throw new VcacConfigurationException(deployStatusLabel);
                 }
             }
             catch (VcacConfigurationException exp)
             {
-                // Reached for every step failure above. The progress worker is cancelled again
-                // here.
+                // Reached for every step failure above. The progress worker keeps running until
+                // the queue below is empty, so the failure is shown.
                 this.configHelper.PushMessage(string.Format(CultureInfo.CurrentCulture, SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationFailedConfigurationTemplate"), exp.Message));
-
-                this.backgroundWorkerProgress.CancelAsync();
             }
 
             string configurationInformationFooter = string.Format(CultureInfo.CurrentCulture, SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationLoggingFooterTemplate"), DateTime.Now.ToString(SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationWizardLogEntryTemplate"), CultureInfo.CurrentCulture));
@@ -2116,8 +2112,8 @@ namespace SelfServiceConfig
         private void ShowProgessText(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e)
         {
             // The progress worker stops as soon as either worker has a cancellation pending.
-            // DoConfigureWork calls CancelAsync on the progress worker when it finishes, and calls
-            // it on both workers when a step fails.
+            // DoConfigureWork calls CancelAsync on the progress worker when it finishes and the
+            // queue is empty, after a failed step as well.
             while (!this.backgroundWorkerProgress.CancellationPending && !this.backgroundWorkerConfigure.CancellationPending)
             {
                 string configurationMessage = this.configHelper.PopMessage();

@@ -3,7 +3,8 @@
 // properties in memory (an unset property reads as "", as in Windows Installer), writes log lines
 // to standard output, and holds an in-memory installer Database. DoAction hands the
 // CustomActionData to the named action the way the installer does, through the property of that
-// name; the deferred action runs later in its own session whose "CustomActionData" property holds it.
+// name, and records it as scheduled; the deferred action runs later in its own session whose "CustomActionData"
+// property holds it (stubs/CustomActionHost does that part).
 namespace Microsoft.Deployment.WindowsInstaller
 {
     using System;
@@ -12,6 +13,7 @@ namespace Microsoft.Deployment.WindowsInstaller
     public class Session
     {
         private readonly Dictionary<string, string> properties = new Dictionary<string, string>();
+        private readonly List<string> scheduledActions = new List<string>();
 
         public Session()
         {
@@ -42,6 +44,18 @@ namespace Microsoft.Deployment.WindowsInstaller
 
         public Database Database { get; private set; }
 
+        /// <summary>The names of the properties set so far.</summary>
+        public IEnumerable<string> PropertyNames
+        {
+            get { return this.properties.Keys; }
+        }
+
+        /// <summary>The actions DoAction scheduled, in order, for the installer to run later.</summary>
+        public IList<string> ScheduledActions
+        {
+            get { return this.scheduledActions; }
+        }
+
         public void Log(string msg)
         {
             Console.WriteLine(msg);
@@ -58,6 +72,7 @@ namespace Microsoft.Deployment.WindowsInstaller
         public void DoAction(string action, CustomActionData actionData)
         {
             this[action] = actionData.ToString();
+            this.scheduledActions.Add(action);
         }
     }
 }

@@ -1,13 +1,21 @@
 // Stand-in for Microsoft.Web.Administration (the IIS 7+ management API). There is no IIS on this
-// machine, so a ServerManager starts with no sites and no application pools. What callers add lives
-// in that instance only; CommitChanges writes nothing, as there is no applicationHost.config here.
+// machine. As IIS keeps its sites in applicationHost.config, this one keeps its sites (with their
+// applications, virtual directories, bindings and log folder) and application pools in one file in
+// that file's form, at the path the environment variable APPLICATIONHOST_CONFIG names. The user
+// writes the sites there; nothing is built in. Each ServerManager reads the file when it is made and
+// CommitChanges writes it back, so separate managers share what was committed. With no variable set,
+// a ServerManager starts empty and CommitChanges writes nothing. Configuration sections live in that
+// instance only.
 namespace Microsoft.Web.Administration
 {
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
     using System.Linq;
     using System.Net;
+    using System.Xml.Linq;
 
     public enum ObjectState { Starting = 0, Started = 1, Stopping = 2, Stopped = 3, Unknown = 4 }
 
@@ -35,6 +43,17 @@ namespace Microsoft.Web.Administration
         {
             this.Sites = new SiteCollection();
             this.ApplicationPools = new ApplicationPoolCollection();
+            string path = ConfigurationFilePath;
+            if (!string.IsNullOrEmpty(path) && File.Exists(path))
+            {
+                this.Load(XDocument.Load(path).Root.Element("system.applicationHost"));
+            }
+        }
+
+        /// <summary>The file that holds the sites and pools: the APPLICATIONHOST_CONFIG variable.</summary>
+        public static string ConfigurationFilePath
+        {
+            get { return Environment.GetEnvironmentVariable("APPLICATIONHOST_CONFIG"); }
         }
 
         public SiteCollection Sites { get; private set; }
@@ -75,10 +94,101 @@ namespace Microsoft.Web.Administration
 
         public void CommitChanges()
         {
+            string path = ConfigurationFilePath;
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
+
+            var pools = new XElement("applicationPools", this.ApplicationPools.Select(p => new XElement("add",
+                new XAttribute("name", p.Name ?? string.Empty),
+                Attribute("managedRuntimeVersion", p.ManagedRuntimeVersion),
+                new XAttribute("managedPipelineMode", p.ManagedPipelineMode),
+                new XAttribute("autoStart", p.AutoStart),
+                new XElement("processModel", new XAttribute("identityType", p.ProcessModel.IdentityType),
+                    Attribute("userName", p.ProcessModel.UserName), Attribute("password", p.ProcessModel.Password)))));
+            var sites = new XElement("sites", this.Sites.Select((site, index) => new XElement("site",
+                new XAttribute("name", site.Name ?? string.Empty),
+                new XAttribute("id", index + 1),
+                site.Applications.Select(a => new XElement("application",
+                    new XAttribute("path", a.Path ?? string.Empty),
+                    Attribute("applicationPool", a.ApplicationPoolName),
+                    a.VirtualDirectories.Select(v => new XElement("virtualDirectory", new XAttribute("path", v.Path ?? string.Empty), Attribute("physicalPath", v.PhysicalPath))))),
+                new XElement("bindings", site.Bindings.Select(b => new XElement("binding",
+                    Attribute("protocol", b.Protocol),
+                    Attribute("bindingInformation", b.BindingInformation),
+                    Attribute("certificateHash", b.CertificateHash == null ? null : string.Concat(b.CertificateHash.Select(x => x.ToString("X2", CultureInfo.InvariantCulture)))),
+                    Attribute("certificateStoreName", b.CertificateStoreName)))),
+                site.LogFile == null ? null : new XElement("logFile", Attribute("directory", site.LogFile.Directory)))));
+            new XDocument(new XElement("configuration", new XElement("system.applicationHost", pools, sites))).Save(path);
         }
 
         public void Dispose()
         {
+        }
+
+        private static XAttribute Attribute(string name, string value)
+        {
+            return value == null ? null : new XAttribute(name, value);
+        }
+
+        private static string Value(XElement element, string name)
+        {
+            return (string)element.Attribute(name);
+        }
+
+        private void Load(XElement host)
+        {
+            if (host == null)
+            {
+                return;
+            }
+
+            foreach (var add in host.Elements("applicationPools").Elements("add"))
+            {
+                var pool = this.ApplicationPools.Add(Value(add, "name"));
+                pool.ManagedRuntimeVersion = Value(add, "managedRuntimeVersion");
+                pool.ManagedPipelineMode = (ManagedPipelineMode)Enum.Parse(typeof(ManagedPipelineMode), Value(add, "managedPipelineMode") ?? "Integrated", true);
+                pool.AutoStart = !"false".Equals(Value(add, "autoStart"), StringComparison.OrdinalIgnoreCase);
+                var processModel = add.Element("processModel");
+                if (processModel != null)
+                {
+                    pool.ProcessModel.IdentityType = (ProcessModelIdentityType)Enum.Parse(typeof(ProcessModelIdentityType), Value(processModel, "identityType") ?? "ApplicationPoolIdentity", true);
+                    pool.ProcessModel.UserName = Value(processModel, "userName");
+                    pool.ProcessModel.Password = Value(processModel, "password");
+                }
+            }
+
+            foreach (var element in host.Elements("sites").Elements("site"))
+            {
+                var site = this.Sites.AddItem(new Site { Name = Value(element, "name") });
+                foreach (var app in element.Elements("application"))
+                {
+                    var application = site.Applications.AddItem(new Application { Path = Value(app, "path"), ApplicationPoolName = Value(app, "applicationPool") });
+                    foreach (var directory in app.Elements("virtualDirectory"))
+                    {
+                        application.VirtualDirectories.Add(Value(directory, "path"), Value(directory, "physicalPath"));
+                    }
+                }
+
+                foreach (var binding in element.Elements("bindings").Elements("binding"))
+                {
+                    string hash = Value(binding, "certificateHash");
+                    site.Bindings.AddItem(new Binding
+                    {
+                        Protocol = Value(binding, "protocol"),
+                        BindingInformation = Value(binding, "bindingInformation"),
+                        CertificateHash = hash == null ? null : Enumerable.Range(0, hash.Length / 2).Select(i => Convert.ToByte(hash.Substring(i * 2, 2), 16)).ToArray(),
+                        CertificateStoreName = Value(binding, "certificateStoreName")
+                    });
+                }
+
+                var logFile = element.Element("logFile");
+                if (logFile != null)
+                {
+                    site.LogFile = new SiteLogFile { Directory = Value(logFile, "directory") };
+                }
+            }
         }
     }
 
@@ -121,7 +231,7 @@ namespace Microsoft.Web.Administration
             return this.GetEnumerator();
         }
 
-        protected T AddItem(T element)
+        protected internal T AddItem(T element)
         {
             this.items.Add(element);
             return element;

@@ -20,7 +20,7 @@ namespace WellaNor.Repository.StandIn
     /// Serves every "&lt;Model&gt;.svc" address under its base address (any prefix, e.g. /repository/Data/); each model
     /// keeps its own entity sets. Entries are stored as sent (property elements, Atom category type, links).
     /// </summary>
-    public sealed class RepositoryStandIn : IDisposable
+    public sealed partial class RepositoryStandIn : IDisposable
     {
         private static readonly XNamespace A = "http://www.w3.org/2005/Atom";
         private static readonly XNamespace D = "http://schemas.microsoft.com/ado/2007/08/dataservices";
@@ -56,6 +56,7 @@ namespace WellaNor.Repository.StandIn
             var server = new RepositoryStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
             server.Start();
             Console.WriteLine(server.BaseAddress);
+            StartTlsOption(server, args);
             Console.WriteLine("Data services: " + server.GetServiceUri("<Model>") + " (Ctrl+C stops)");
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
@@ -99,6 +100,7 @@ namespace WellaNor.Repository.StandIn
             var current = listener;
             listener = null;
             if (current != null) current.Close();
+            StopTls();
         }
 
         public void Dispose() { Stop(); }

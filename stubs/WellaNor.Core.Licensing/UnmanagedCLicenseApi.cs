@@ -1,3 +1,6 @@
+// Stand-in for the outside native licence library (its managed wrapper UnmanagedCLicenseApi, the
+// lookup answer and its exceptions) that 009's LicensingHelpers validates serial numbers through.
+// Neither the library nor its verifying data are here, so every serial number is refused.
 namespace WellaNor.Core.Licensing
 {
     using System;
