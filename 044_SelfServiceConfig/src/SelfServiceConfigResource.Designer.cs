@@ -550,7 +550,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RepoUtil.exe.
+        ///   Looks up a localized string similar to RepoUtil.exe.config.
         /// </summary>
         internal static string ConfigurationToolApplicationRepoUtilExeConfigurationFileName {
             get {
