@@ -103,10 +103,10 @@ namespace CDK.UnifiedInstaller.RepoCustomAction
                     process.StartInfo.RedirectStandardOutput = true;
                     process.StartInfo.Arguments = string.Format(@"Assembly-Install -f ""{0}"" -v", dllName);
                     process.Start();
-                    // Standard output is read to the end before ExitCode is read, which means the
-                    // tool has closed its output by then. The text goes into both the success and
-                    // the error message.
+                    // Standard output is read to the end, then the tool is waited for before
+                    // ExitCode is read. The text goes into both the success and the error message.
                     var processResults = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
 
                     int exitCode = process.ExitCode;
                     // Any nonzero exit code counts as failure. The exception carries the tool's
@@ -146,6 +146,7 @@ namespace CDK.UnifiedInstaller.RepoCustomAction
 					process.StartInfo.Arguments = string.Format(@"Assembly-Uninstall -f ""{0}"" -v", dllName);
 					process.Start();
 					var processResults = process.StandardOutput.ReadToEnd();
+					process.WaitForExit();
 
 					int exitCode = process.ExitCode;
 					if (exitCode != 0)

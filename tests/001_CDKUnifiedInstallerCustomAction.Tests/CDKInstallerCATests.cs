@@ -29,6 +29,30 @@ public class CDKInstallerCATests
         }
     }
 
+    [Fact]
+    public void ScheduledCopyRunsAsTheDeferredActionWithItsData()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "ca001-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string licence = Path.Combine(folder, "given.lic.xml");
+        File.WriteAllText(licence, "<wellaNorLicense/>");
+        try
+        {
+            int exitCode = CustomActionHost.Program.Main(new[]
+            {
+                typeof(CDKInstallerCA).Assembly.Location, "SetupCopyDeveloperLicenseFileAction",
+                "INSTALLLOCATION=" + folder, "CDK_LIC_FILE= " + licence + " "
+            });
+
+            Assert.Equal(0, exitCode);
+            Assert.Equal("<wellaNorLicense/>", File.ReadAllText(Path.Combine(folder, "CDK.lic.xml")));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
     [Theory]
     [InlineData("", "DesignCenter", 0)]
     [InlineData("", "CDK", 1)]

@@ -86,6 +86,29 @@ namespace WellaNor.Setup.Helper.Tests
         }
 
         [Fact]
+        public void SiteBoundThroughOneServerManagerIsOfferedByTheWizardHelper()
+        {
+            string file = Write("applicationHost.config", new XElement("configuration", new XElement("system.applicationHost",
+                new XElement("sites", new XElement("site", new XAttribute("name", "Portal Site"), new XElement("bindings"))))));
+            Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", file);
+            try
+            {
+                Assert.Empty(InternetInformationServiceHelpers.GetAvailableWebsites(true));
+                using (var iis = new Microsoft.Web.Administration.ServerManager())
+                {
+                    iis.Sites["Portal Site"].Bindings.Add("*:8443:", new byte[] { 1, 2 }, "My");
+                    iis.CommitChanges();
+                }
+
+                Assert.Equal(new[] { "Portal Site" }, InternetInformationServiceHelpers.GetAvailableWebsites(true));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", null);
+            }
+        }
+
+        [Fact]
         public void SerialNumberIsRefusedWithoutTheLicenceLibrary()
         {
             Assert.False(LicensingHelpers.ValidateLicense("AAAAA-BBBBB-CCCCC-DDDDD-EEEEE"));

@@ -1,9 +1,20 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Microsoft.Win32;
 using Xunit;
 
 namespace SelfServiceConfig.Tests
 {
     public class ConsoleModeTests
     {
+        static ConsoleModeTests()
+        {
+            // Mono keeps HKLM in the folder this names; read once, before the first registry use.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "r044-" + Guid.NewGuid().ToString("N")));
+        }
+
         [Theory]
         [InlineData(0, "/help")]
         [InlineData(1, "/unknown")]
@@ -13,9 +24,46 @@ namespace SelfServiceConfig.Tests
         [InlineData(1, "/s", "/p:no-such-property-file.xml")]
         public void ConsoleModeExitCodes(int exitCode, params string[] args)
         {
-            var main = typeof(SelfServiceMainForm).Assembly.EntryPoint;
+            Assert.Equal(exitCode, Run(args));
+        }
 
-            Assert.Equal(exitCode, (int)main.Invoke(null, new object[] { args }));
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)] // the site is gone: nothing to take from it, the pool still goes
+        public void RemovalTakesTheConfiguredPortalOutOfIis(bool siteKept)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "iis044-" + Guid.NewGuid().ToString("N") + ".config");
+            new XElement("configuration", new XElement("system.applicationHost",
+                new XElement("applicationPools", new XElement("add", new XAttribute("name", "WellaNor.SelfService.Application.Pool"))),
+                new XElement("sites", siteKept ? new XElement("site", new XAttribute("name", "Portal Site"),
+                    new XElement("application", new XAttribute("path", "/")),
+                    new XElement("application", new XAttribute("path", "/Self Service"))) : null))).Save(file);
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WellaNor\SelfServicePortalTests\SelfService"))
+            {
+                key.SetValue("ConfiguredStatus", 1, RegistryValueKind.DWord);
+                key.SetValue("WebsiteName", "Portal Site");
+            }
+
+            Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", file);
+            try
+            {
+                Assert.Equal(0, Run("/r", "/f:SelfService"));
+
+                var host = XDocument.Load(file).Root.Element("system.applicationHost");
+                Assert.Empty(host.Element("applicationPools").Elements());
+                Assert.Equal(siteKept ? new[] { "/" } : new string[0], host.Descendants("application").Select(a => (string)a.Attribute("path")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", null);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\WellaNor\SelfServicePortalTests");
+                File.Delete(file);
+            }
+        }
+
+        private static int Run(params string[] args)
+        {
+            return (int)typeof(SelfServiceMainForm).Assembly.EntryPoint.Invoke(null, new object[] { args });
         }
     }
 }
