@@ -1,12 +1,13 @@
 // Stand-in for a XenServer pool behind the XenAPI SDK: an in-memory inventory of hosts, pools,
-// storage repositories, disks, networks and machines that the SDK calls read and change.
+// storage repositories, disks, networks and machines that the SDK calls read and change. It is
+// filled from the inventory file of InventoryFile.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace XenAPI
 {
-    public class InMemoryServer
+    public partial class InMemoryServer
     {
         private static readonly Dictionary<string, InMemoryServer> Servers =
             new Dictionary<string, InMemoryServer>(StringComparer.OrdinalIgnoreCase);
@@ -37,6 +38,7 @@ namespace XenAPI
 
         internal static InMemoryServer Find(string address)
         {
+            LoadInventoryFile();
             lock (Servers)
             {
                 InMemoryServer server;
