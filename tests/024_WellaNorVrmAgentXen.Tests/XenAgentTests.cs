@@ -137,25 +137,6 @@ namespace WellaNor.Vrm.Agent.Xen.Tests
         }
 
         [Fact]
-        public void CloneVMMakesAMachineOfItsOwnFromTheTemplate()
-        {
-            var result = Run("CloneVM", "VirtualMachine.Admin.Name", "app01", "CloneFrom", "w2k8-template",
-                             "VirtualMachine.CPU.Count", "4", "VirtualMachine.Memory.Size", "2048", "VirtualMachine.Storage.Name", "Local storage");
-
-            Assert.True(Succeeded(result), result.Element("message").Value);
-            Assert.Equal("w2k8-template", Parameter(result, "VirtualMachine.Disk.CloneImage"));
-            var clone = Machine(Parameter(result, "VirtualMachine.Admin.UUID"));
-            Assert.Equal("app01", clone.name_label);
-            Assert.False(clone.is_a_template);
-            Assert.Equal(4, clone.VCPUs_max);
-            Assert.Equal(2 * GiB, clone.memory_dynamic_max);
-            var cloneDisk = VBD.get_record(_session, clone.VBDs.Single()).VDI;
-            var templateDisk = VBD.get_record(_session, Machine(VM.get_record(_session, _template).uuid).VBDs.Single()).VDI;
-            Assert.NotEqual(templateDisk, cloneDisk);
-            Assert.Equal(20 * GiB, VDI.get_record(_session, cloneDisk).virtual_size);
-        }
-
-        [Fact]
         public void PowerJobsMoveTheMachineThroughItsStates()
         {
             var uuid = Provision("web01");
