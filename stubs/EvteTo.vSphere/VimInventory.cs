@@ -1,7 +1,8 @@
 // Stand-in for a vCenter server (what the vendor's SOAP proxy EvteTo.vSphere talks to): an
 // in-memory inventory of datacenters, clusters, hosts, datastores (with their files), networks,
 // resource pools and virtual machines. It is registered under the SDK address that the agent is
-// configured with; VimService calls read and change it. The Add... methods build an inventory.
+// configured with; VimService calls read and change it. The Add... methods build an inventory,
+// from the user's inventory file (InventoryFile.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,6 +61,7 @@ namespace EvteTo.vSphere
             {
                 return null;
             }
+            LoadInventoryFile();
             lock (Servers)
             {
                 VimInventory inventory;

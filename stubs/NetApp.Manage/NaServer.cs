@@ -1,6 +1,7 @@
 // Stand-in for the storage filer SDK (NetApp.Manage) and the filer behind it: NaServer sends API
 // calls to an in-memory filer (NaFiler) registered under its host name, which keeps files by path,
-// NFS exports, licences and its release; it reads, writes and clones files.
+// NFS exports, licences and its release; it reads, writes and clones files. The filers come from
+// the user's inventory file (InventoryFile.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,7 +49,7 @@ namespace NetApp.Manage
         }
     }
 
-    public class NaFiler
+    public partial class NaFiler
     {
         private static readonly Dictionary<string, NaFiler> Filers = new Dictionary<string, NaFiler>(StringComparer.OrdinalIgnoreCase);
 
@@ -87,6 +88,7 @@ namespace NetApp.Manage
 
         internal static NaFiler Find(string host)
         {
+            LoadInventoryFile();
             lock (Filers)
             {
                 NaFiler filer;

@@ -30,7 +30,18 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                     try
                     {
                         Assembly asm = Assembly.LoadFile(AssemblyFileItem);
-                        foreach (Type T in asm.GetTypes())
+                        Type[] types;
+                        try
+                        {
+                            types = asm.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException e)
+                        {
+                            // Types over a framework assembly the runtime lacks (WF4 under Mono)
+                            // do not load; the others are still searched.
+                            types = e.Types.Where(t => t != null).ToArray();
+                        }
+                        foreach (Type T in types)
                         {
                             // A substring match, so the first type whose full name contains
                             // TypeName and implements the interface wins.
