@@ -49,7 +49,6 @@ namespace WellaNor.Vrm.Agent.Core
         {
             Logs.Initialize(0);
             var core = CommonSettings.Core;
-            ServiceName = core.AgentName;
 
             // The agent's own section is named after its assembly; the factory finds the agent type by that name.
             var parameters = new object[] { ParseArguments(args) };
