@@ -75,11 +75,11 @@ namespace WellaNor.Vrm.Agent.Core
             var proxyAgent = Agent as IVRMProxyAgent;
             if (proxyAgent != null && core.ExecutePing)
             {
-                StartPolling(VRMAgentServices.PingService, core.PingTimerInterval, () => SendPingReport(proxyAgent));
+                StartPolling(VRMAgentServices.PingService, core.PingTimerInterval, () => WritePingReport(proxyAgent));
             }
             if (proxyAgent != null && core.ExecuteState)
             {
-                StartPolling(VRMAgentServices.HostStateReportService, core.StateTimerInterval, () => SendStateReports(proxyAgent));
+                StartPolling(VRMAgentServices.HostStateReportService, core.StateTimerInterval, () => WriteStateReports(proxyAgent));
             }
             Logs.WriteInfo(string.Format("Agent {0} started", Agent.AgentId));
         }
@@ -139,7 +139,7 @@ namespace WellaNor.Vrm.Agent.Core
             pollingService.Timer.Start();
         }
 
-        private static void SendPingReport(IVRMProxyAgent agent)
+        private static void WritePingReport(IVRMProxyAgent agent)
         {
             PingReport report;
             try
@@ -154,7 +154,7 @@ namespace WellaNor.Vrm.Agent.Core
             Logs.WriteInfo(PingReportSerializer.Serialize(report));
         }
 
-        private static void SendStateReports(IVRMProxyAgent agent)
+        private static void WriteStateReports(IVRMProxyAgent agent)
         {
             foreach (var node in agent.GetHostClusterList())
             {
