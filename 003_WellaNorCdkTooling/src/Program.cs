@@ -5,6 +5,7 @@ using System.Windows;
 using DevExpress.Xpf.Core;
 using WellaNor.Cdk.Tooling.Services;
 using WellaNor.Cdk.Tooling.View;
+using WellaNor.Common.Entity;
 using WellaNor.Common.Parsing;
 using Unity;
 
@@ -17,6 +18,7 @@ namespace WellaNor.Cdk.Tooling {
     internal static class Program {
         [STAThread]
         private static int Main(string[] args) {
+            EntityResources.Register();
             IUnityContainer container = new UnityContainer();
             new Bootstrapper(container).ConfigureContainer(false);
             var licensingService = container.Resolve<ILicensingService>();

@@ -261,10 +261,11 @@ namespace WellaNor.Tools.Common
                 {
                     dataContext.DeleteObject(entities);
                 }
-                // An application is matched to a model by name. A model without an application is
-                // skipped rather than failing (Name is the key: the lookup's 404 is no result).
+                // The model's application is the one its install stored as its authorization store.
+                // A model without an application is skipped rather than failing (Name is the key:
+                // the lookup's 404 is no result).
                 securityContext.IgnoreResourceNotFoundException = true;
-                var application = securityContext.Applications.Where(a => a.Name == model.Name).FirstOrDefault();
+                var application = securityContext.Applications.Where(a => a.Name == model.AuthorizationStore).FirstOrDefault();
                 if (application != null)
                 {
                     securityContext.DeleteObject(application);

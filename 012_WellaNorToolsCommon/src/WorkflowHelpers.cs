@@ -212,8 +212,9 @@ namespace WellaNor.Tools.Common
 
             // Relies on the server returning revisions of one name in the same order on each
             // query; with revisions 0,1,2 (count 3) this picks the element at index 1, the one
-            // before the newest. Count and ElementAt are two separate round trips.
-            var previousWorkflow = wfVersions.ElementAt(count - 2);
+            // before the newest. Count and the fetch are two separate round trips; the element is
+            // picked from the fetched revisions (a data-service query has no ElementAt).
+            var previousWorkflow = wfVersions.AsEnumerable().ElementAt(count - 2);
 
             RollbackWorkflow(workflowName, previousWorkflow.Revision, repositoryAddress);
         }

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Principal;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -256,7 +257,7 @@ namespace WellaNor.Repository.StandIn
 
         private static void Find(Model model, Target target, string key)
         {
-            target.Entry = model.FindByKey(target.Set, target.Items, key);
+            target.Entry = model.FindByKey(target.Set, target.Items, key) ?? (target.Parent == null ? model.Identity(target.Set, key) : null);
             if (target.Entry == null) throw new Fault(404, "Resource not found for the segment '" + target.Set.Name + "(" + key + ")'.");
             target.Single = true;
         }
@@ -662,13 +663,20 @@ namespace WellaNor.Repository.StandIn
                 string changeset = "changesetresponse_" + Guid.NewGuid();
                 var inner = new StringBuilder();
                 Reply failed = null;
+                var saved = models.ToDictionary(m => m.Key, m => m.Value.Copy());
                 foreach (var operation in Parts(part.Value, contentType))
                 {
                     var reply = Inner(root, operation.Value, ids);
                     if (reply.Status >= 400) { failed = reply; break; }
                     inner.Append("--").Append(changeset).Append("\r\n").Append(HttpPart(reply));
                 }
-                if (failed != null) output.Append(HttpPart(failed));
+                if (failed != null)
+                {
+                    // A changeset is one transaction: nothing of it stays.
+                    models.Clear();
+                    foreach (var model in saved) models[model.Key] = model.Value;
+                    output.Append(HttpPart(failed));
+                }
                 else output.Append("Content-Type: multipart/mixed; boundary=").Append(changeset).Append("\r\n\r\n")
                     .Append(inner).Append("--").Append(changeset).Append("--\r\n");
             }
@@ -881,13 +889,23 @@ namespace WellaNor.Repository.StandIn
             public List<Entry> Read(Entry entry, string nav)
             {
                 var found = Inverse(entry, nav).Select(p => p.Key).ToList();
-                if (entry.Set.Keys != null && entry.Set.Keys.Length == 1)
-                {
-                    string property = Singular(entry.Set.Name) + entry.Set.Keys[0];
-                    object key = Value(entry.Prop(entry.Set.Keys[0]));
-                    found.AddRange(Sets.Values.SelectMany(s => s.Items).Where(e => e.Prop(property) != null && Names(nav, e) > 0 && ODataExpression.Equal(Value(e.Prop(property)), key)));
-                }
+                found.AddRange(Sets.Values.SelectMany(s => s.Items).Where(e => Names(nav, e) > 0 && NamesByKey(e, entry)));
                 return entry.Linked(nav).Union(found).ToList();
+            }
+
+            /// <summary>
+            /// Whether entry e names the principal by its key: each key property as the principal's singular set name
+            /// plus the key name (TaskDefinition.ApplicationName for Application('x')); a part of a composite key may be
+            /// named as it is (RoleAssignment.ScopeName and .ApplicationName for Scope(Name='a',ApplicationName='x')).
+            /// </summary>
+            private static bool NamesByKey(Entry e, Entry principal)
+            {
+                var keys = principal.Set.Keys;
+                if (keys == null || e == principal) return false;
+                string one = Singular(principal.Set.Name);
+                Func<string, XElement> part = k => e.Prop(one + k) ?? (keys.Length > 1 ? e.Prop(k) : null);
+                return keys.Any(k => e.Prop(one + k) != null)
+                    && keys.All(k => part(k) != null && ODataExpression.Equal(Value(part(k)), Value(principal.Prop(k))));
             }
 
             /// <summary>Whether a navigation is a collection: as recorded when it was linked, else as its name reads (plural).</summary>
@@ -942,11 +960,58 @@ namespace WellaNor.Repository.StandIn
                 return name.EndsWith("s", StringComparison.Ordinal) && !name.EndsWith("ss", StringComparison.Ordinal) ? name.Substring(0, name.Length - 1) : name;
             }
 
+            /// <summary>
+            /// Removes an entry and, as the server's cascading keys do, what depends on it: the entries that refer to it
+            /// by a reference (a ClrType to its assembly, a model to its ClrType) or name it by its key properties.
+            /// </summary>
             public void Remove(Entry entry)
             {
-                entry.Set.Items.Remove(entry);
+                if (!entry.Set.Items.Remove(entry)) return;
+                var dependents = new List<Entry>();
                 foreach (var other in Sets.Values.SelectMany(s => s.Items))
-                    foreach (var list in other.Links.Values) list.Remove(entry);
+                {
+                    foreach (var link in other.Links)
+                        if (link.Value.Remove(entry) && !Many(other, link.Key)) dependents.Add(other);
+                    if (NamesByKey(other, entry)) dependents.Add(other);
+                }
+                foreach (var dependent in dependents.Distinct().ToList()) Remove(dependent);
+            }
+
+            /// <summary>An identity is an account of the directory: one asked for by its SID exists, named as the SID maps.</summary>
+            public Entry Identity(SetInfo set, string key)
+            {
+                var parts = ODataExpression.ParseKey(key);
+                string sid = parts.Count == 1 ? parts[0].Value as string : null, name;
+                if (sid == null || !set.Name.Equals("Identities", IgnoreCase)) return null;
+                try { name = new SecurityIdentifier(sid).Translate(typeof(NTAccount)).Value; }
+                catch (SystemException) { return null; }
+                var entry = new Entry { Set = GetSet(set.Name, true), Type = set.Items.Select(i => i.Type).FirstOrDefault(t => t != null) };
+                entry.Props.Add(new XElement(D + "Sid", sid));
+                entry.Props.Add(new XElement(D + "Name", name));
+                Add(entry, key);
+                return entry;
+            }
+
+            /// <summary>A deep copy (entries with their properties and links), put back when a changeset fails.</summary>
+            public Model Copy()
+            {
+                var copy = new Model { surrogate = surrogate };
+                var map = new Dictionary<Entry, Entry>();
+                foreach (var set in Sets.Values)
+                {
+                    var s = copy.Sets[set.Name] = new SetInfo { Name = set.Name, Keys = set.Keys, LastNumber = set.LastNumber };
+                    foreach (var e in set.Items)
+                    {
+                        var c = map[e] = new Entry { Set = s, Type = e.Type, Key = e.Key, KeyParts = e.KeyParts, Media = e.Media, MediaType = e.MediaType };
+                        c.Props.AddRange(e.Props.Select(p => new XElement(p)));
+                        s.Items.Add(c);
+                    }
+                }
+                foreach (var pair in map)
+                    foreach (var link in pair.Key.Links) pair.Value.Links[link.Key] = link.Value.Where(map.ContainsKey).Select(t => map[t]).ToList();
+                foreach (var nav in navs) copy.navs[nav.Key] = new Dictionary<string, bool>(nav.Value);
+                foreach (var type in setOfType) copy.setOfType[type.Key] = copy.GetSet(type.Value.Name, true);
+                return copy;
             }
 
             /// <summary>
@@ -985,7 +1050,7 @@ namespace WellaNor.Repository.StandIn
 
             private static string[] GuessKeys(Entry entry)
             {
-                var names = entry.Props.Where(p => !p.HasElements).Select(p => p.Name.LocalName).ToList();
+                var names = entry.Props.Where(p => !p.HasElements && Value(p) != null).Select(p => p.Name.LocalName).ToList();
                 string type = entry.Type == null ? entry.Set.Name : entry.Type.Substring(entry.Type.LastIndexOf('.') + 1);
                 string single = entry.Set.Name.EndsWith("ies", StringComparison.Ordinal) ? entry.Set.Name.Substring(0, entry.Set.Name.Length - 3) + "y"
                     : entry.Set.Name.TrimEnd('s');

@@ -14,9 +14,9 @@ namespace WellaNor.Cdk.Tooling.Services {
     /// Licensing of the tool. The command-line commands (the development kit) are its basic
     /// functions, open at every level; the graphical design center needs the Licensed level. The
     /// licence is the LicenseKey stored in the repository's management model (the configured
-    /// "repositoryAddress"), read once on first use: with no key the install is Unlicensed. A key's
-    /// serial number cannot be verified here (no verifier ships with the tool), so every key is
-    /// refused as LicensedInvalid.
+    /// "repositoryAddress"), read once on first use: with no key the install is Unlicensed. A stored
+    /// key is checked by the management model's own validation (its ValidateLicenseKeyRequest
+    /// service operation): a key it returns is Licensed, a key it refuses LicensedInvalid.
     /// </summary>
     public class LicensingService : ILicensingService {
         /// <summary>The action of opening the graphical design center.</summary>
@@ -127,9 +127,12 @@ namespace WellaNor.Cdk.Tooling.Services {
                 return;
 
             loaded = true;
+            LicenseKey validatedKey = null;
             try {
                 using (var unitOfWork = new UnitOfWorkFactory(container).CreateUnitOfWork<ManagementModelEntities>()) {
                     licenseKey = unitOfWork.Context.LicenseKeys.ToList().FirstOrDefault();
+                    if (licenseKey != null)
+                        validatedKey = Validate(unitOfWork.Context, licenseKey);
                 }
             }
             catch (Exception) {
@@ -142,9 +145,25 @@ namespace WellaNor.Cdk.Tooling.Services {
                 licensingLevel = LicensingLevel.Unlicensed;
                 licenseMessage = string.Format(CultureInfo.CurrentCulture, ApplicationResources.Licensing_FeatureNotLicensed, ApplicationResources.Licensing_DesignCenter);
             }
+            else if (validatedKey != null) {
+                licensingLevel = LicensingLevel.Licensed;
+            }
             else {
                 licensingLevel = LicensingLevel.LicensedInvalid;
                 licenseMessage = ApplicationResources.Licening_LicenseInvalid;
+            }
+        }
+
+        /// <summary>
+        /// The key as the repository's licence validation returns it; null when it refuses the key.
+        /// </summary>
+        private static LicenseKey Validate(ManagementModelEntities context, LicenseKey key) {
+            try {
+                return context.ValidateLicenseKeyRequest(key);
+            }
+            catch (InvalidOperationException) {
+                // The refusal (a WebException is one too).
+                return null;
             }
         }
     }

@@ -48,7 +48,7 @@ namespace WellaNor.Cdk.Tooling.Services
             const int dbFieldLength = 50;
             if (skillName.Length > dbFieldLength)
             {
-                throw new ArgumentException(ApplicationResources.Skill_TooLong_Exception, "skillName");
+                throw new ArgumentException(String.Format(CultureInfo.CurrentUICulture, ApplicationResources.Skill_TooLong_Exception, dbFieldLength), "skillName");
             }
 
             // Check for name conflict
@@ -240,8 +240,8 @@ namespace WellaNor.Cdk.Tooling.Services
         }
 
         /// <summary>
-        /// Throws when the skill still has any DEM or workflow link, listing both kinds in one
-        /// message. An empty collection on one side leaves that part of the message empty.
+        /// Throws when the skill still has any DEM or workflow link; the message names the skill
+        /// (its text has no place for the DEM and workflow lists).
         /// </summary>
         private static void CanDeleteSkill(Skill skill)
         {
@@ -251,8 +251,7 @@ namespace WellaNor.Cdk.Tooling.Services
             }
             bool deleteFailed = false;
             string demsReferencingSkill = String.Empty;
-            // Both checks run before throwing, so the message names every DEM and every workflow
-            // together, not just the first kind found.
+            // Both checks run before throwing.
             if (skill.DEMs.Any())
             {
                 deleteFailed = true;
@@ -269,7 +268,7 @@ namespace WellaNor.Cdk.Tooling.Services
             if (deleteFailed)
             {
                 throw new InvalidOperationException(String.Format(CultureInfo.CurrentUICulture, ApplicationResources.Skill_CannotDelete_Exception,
-                    Environment.NewLine, demsReferencingSkill, workflowsReferencingSkill));
+                    skill.Name, demsReferencingSkill, workflowsReferencingSkill));
             }
         }
 
