@@ -1,3 +1,4 @@
+using System.CodeDom.Compiler;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -7,6 +8,7 @@ using WellaNor.Repository.SecurityModel;
 using WellaNor.Repository.StandIn;
 using Xunit;
 using File = System.IO.File;
+using LicenseKey = WellaNor.ManagementModel.LicenseKey;
 using ManagementModelEntities = WellaNor.ManagementModel.ManagementModelEntities;
 
 namespace WellaNor.Cdk.Tooling.Tests
@@ -286,6 +288,80 @@ namespace WellaNor.Cdk.Tooling.Tests
             string output;
             Assert.Equal(1, Tool.RunExactly(out output));
             Assert.Equal("Feature Published is not licensed. Your license may have expired.", output.Trim());
+
+            // A stored key is put to the repository's licence validation, which refuses it.
+            var context = Tool.Context<ManagementModelEntities>();
+            var key = new LicenseKey { SerialNumber = "AAAAA-BBBBB-CCCCC-DDDDD" };
+            context.AddToLicenseKeys(key);
+            context.SaveChanges();
+            var log = new StringWriter();
+            Tool.StandIn.Log = log;
+            try
+            {
+                Assert.Equal(1, Tool.RunExactly(out output));
+            }
+            finally
+            {
+                Tool.StandIn.Log = null;
+                context.DeleteObject(key);
+                context.SaveChanges();
+            }
+            Assert.Equal(new[] { "License is invalid.", "Feature Published is not licensed. Your license may have expired." }, output.Trim().Split('\n').Select(l => l.Trim()));
+            Assert.Contains("ValidateLicenseKeyRequest -> 403", log.ToString());
+        }
+
+        [Fact]
+        public void WorkflowUpdateValidatesTheNewDefinition()
+        {
+            var directory = Tool.WorkDirectory();
+            var xaml = Path.Combine(directory, "Updater.xaml");
+            File.WriteAllText(xaml, HelloXaml);
+            var broken = Path.Combine(directory, "Broken.xaml");
+            File.WriteAllText(broken, "not a workflow");
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", xaml, "-n", "Updater"));
+
+            Assert.Equal(1, Tool.Run(out output, "Workflow-Update", "-f", broken, "-n", "Updater"));
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Update", "-f", xaml, "-n", "Updater", "-d", "second"));
+            var revisions = Tool.Context<RepositoryModelEntities>().WorkflowDefinitions.Where(w => w.Name == "Updater").ToList();
+            Assert.Equal(new[] { 0, 1 }, revisions.Select(w => w.Revision).OrderBy(r => r));
+        }
+
+        [Fact]
+        public void WorkflowRollbackToThePreviousRevision()
+        {
+            var directory = Tool.WorkDirectory();
+            var first = Path.Combine(directory, "First.xaml");
+            File.WriteAllText(first, HelloXaml);
+            var second = Path.Combine(directory, "Second.xaml");
+            File.WriteAllText(second, HelloXaml.Replace("Hello\" />", "Hello again\" />"));
+            string output;
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Install", "-f", first, "-n", "Roller", "--Force"));
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Update", "-f", second, "-n", "Roller"));
+
+            Assert.Equal(0, Tool.Run(out output, "Workflow-Rollback", "-n", "Roller", "-r", "previous"));
+            var latest = Tool.Context<RepositoryModelEntities>().WorkflowDefinitions.Where(w => w.Name == "Roller").ToList().OrderBy(w => w.Revision).Last();
+            Assert.Equal(2, latest.Revision);
+            Assert.Equal(HelloXaml, latest.XamlDefinition);
+        }
+
+        [Fact]
+        public void ModelInstallReadsTheModelAndInstallsItsSecurity()
+        {
+            var directory = Tool.WorkDirectory();
+            var model = CompileModel(directory);
+            var security = Path.Combine(directory, "ShelfSecurityConfig.xml");
+            File.WriteAllText(security, SecurityConfig("Shelf", "Volume").Replace("</roles>",
+                "</roles><roleAssignments scope=\"Main\"><roleAssignment role=\"Readers\"><identity>Everyone</identity></roleAssignment></roleAssignments>"));
+            string output;
+
+            Assert.Equal(0, Tool.Run(out output, "Model-Install", "-f", model, "-c", security, "-s", "sqlhost", "-d", "shelf", "-u", "sa", "-p", "pw"));
+            var entity = Tool.Context<RepositoryModelEntities>().RepositoryEntities.Expand(e => e.Model).Where(e => e.Name == "Volume").ToList().Single();
+            Assert.Equal(new[] { "Shelf", "Volumes" }, new[] { entity.Model.Name, entity.EntitySetName });
+            var exported = Path.Combine(directory, "exported.xml");
+            Assert.Equal(0, Tool.Run(out output, "Model-Config-Export", "-n", "Shelf", "-o", exported));
+            XNamespace ns = "http://www.wellanor.com/schemas/2009/SecurityConfig/";
+            Assert.Equal("Everyone", (string)XDocument.Load(exported).Descendants(ns + "identity").Single());
         }
 
         [Fact]
@@ -297,6 +373,23 @@ namespace WellaNor.Cdk.Tooling.Tests
 
             Assert.Equal(1, Tool.Run(out output, "Skill-Install"));
             Assert.Contains("The required argument 'Name' is missing.", output);
+        }
+
+        /// <summary>A model assembly as a user builds one: an ObjectContext over embedded conceptual, storage and mapping schemas.</summary>
+        private static string CompileModel(string directory)
+        {
+            File.WriteAllText(Path.Combine(directory, "Shelf.csdl"), "<Schema Namespace=\"ShelfModel\" xmlns=\"http://schemas.microsoft.com/ado/2008/09/edm\"><EntityContainer Name=\"ShelfContext\"><EntitySet Name=\"Volumes\" EntityType=\"ShelfModel.Volume\" /></EntityContainer>"
+                + "<EntityType Name=\"Volume\"><Key><PropertyRef Name=\"Id\" /></Key><Property Name=\"Id\" Type=\"Int32\" Nullable=\"false\" /><Property Name=\"Title\" Type=\"String\" MaxLength=\"200\" /><Property Name=\"Added\" Type=\"DateTime\" /></EntityType></Schema>");
+            File.WriteAllText(Path.Combine(directory, "Shelf.ssdl"), "<Schema Namespace=\"ShelfModel.Store\" Provider=\"System.Data.SqlClient\" ProviderManifestToken=\"2008\" xmlns=\"http://schemas.microsoft.com/ado/2009/02/edm/ssdl\"><EntityContainer Name=\"ShelfStore\"><EntitySet Name=\"Volumes\" EntityType=\"ShelfModel.Store.Volumes\" Schema=\"dbo\" /></EntityContainer>"
+                + "<EntityType Name=\"Volumes\"><Key><PropertyRef Name=\"Id\" /></Key><Property Name=\"Id\" Type=\"int\" Nullable=\"false\" /><Property Name=\"Title\" Type=\"nvarchar\" MaxLength=\"200\" /><Property Name=\"Added\" Type=\"datetime\" /></EntityType></Schema>");
+            File.WriteAllText(Path.Combine(directory, "Shelf.msl"), "<Mapping Space=\"C-S\" xmlns=\"http://schemas.microsoft.com/ado/2008/09/mapping/cs\"><EntityContainerMapping StorageEntityContainer=\"ShelfStore\" CdmEntityContainer=\"ShelfContext\"><EntitySetMapping Name=\"Volumes\"><EntityTypeMapping TypeName=\"ShelfModel.Volume\"><MappingFragment StoreEntitySet=\"Volumes\">"
+                + "<ScalarProperty Name=\"Id\" ColumnName=\"Id\" /><ScalarProperty Name=\"Title\" ColumnName=\"Title\" /><ScalarProperty Name=\"Added\" ColumnName=\"Added\" /></MappingFragment></EntityTypeMapping></EntitySetMapping></EntityContainerMapping></Mapping>");
+            var parameters = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Data.Entity.dll" }, Path.Combine(directory, "Shelf.Model.dll"));
+            parameters.EmbeddedResources.AddRange(new[] { "Shelf.csdl", "Shelf.ssdl", "Shelf.msl" }.Select(f => Path.Combine(directory, f)).ToArray());
+            var results = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(parameters,
+                "namespace ShelfModel { public class ShelfContext : System.Data.Objects.ObjectContext { public ShelfContext(System.Data.EntityClient.EntityConnection connection) : base(connection, \"ShelfContext\") { } } }");
+            Assert.Empty(results.Errors);
+            return parameters.OutputAssembly;
         }
 
         private static void SeedModel(string name, string entityName, string assemblyFile, bool application = true)

@@ -19,6 +19,11 @@ namespace WellaNor.Cdk.Tooling.Tests
     {
         private static readonly Lazy<RepositoryStandIn> repository = new Lazy<RepositoryStandIn>(Start);
 
+        public static RepositoryStandIn StandIn
+        {
+            get { return repository.Value; }
+        }
+
         public static string Root
         {
             get { return new Uri(repository.Value.BaseAddress, "repository/").ToString(); }
