@@ -8,10 +8,12 @@ namespace WellaNor.VS.Addin
 
     using Extensibility;
 
+    using Microsoft.VisualStudio.CommandBars;
+
     /// <summary>
     /// The add-in object Visual Studio creates (registered by WellaNor.VS.Addin.AddIn): on UI setup
-    /// it adds the named command CreateWorkFlowTemplate, and running that command opens the
-    /// MainWindow on the IDE's automation object.
+    /// it adds the named command CreateWorkFlowTemplate with a control on the Tools menu, and
+    /// running that command opens the MainWindow on the IDE's automation object.
     /// </summary>
     public class Connect : IDTExtensibility2, IDTCommandTarget
     {
@@ -35,9 +37,11 @@ namespace WellaNor.VS.Addin
             }
 
             object[] contextGuids = new object[] { };
+            CommandBar menuBar = ((CommandBars)this.applicationObject.CommandBars)["MenuBar"];
+            CommandBarPopup toolsPopup = (CommandBarPopup)menuBar.Controls["Tools"];
             try
             {
-                ((Commands2)this.applicationObject.Commands).AddNamedCommand2(
+                Command command = ((Commands2)this.applicationObject.Commands).AddNamedCommand2(
                     this.addInInstance,
                     Resources.Addin_CommandShortName,
                     Resources.Addin_CommandDisplayText,
@@ -48,6 +52,7 @@ namespace WellaNor.VS.Addin
                     (int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled,
                     (int)vsCommandStyle.vsCommandStylePictAndText,
                     vsCommandControlType.vsCommandControlTypeButton);
+                command.AddControl(toolsPopup.CommandBar, 1);
             }
             catch (ArgumentException)
             {

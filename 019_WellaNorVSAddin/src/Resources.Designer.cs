@@ -592,7 +592,7 @@ namespace WellaNor.VS.Addin {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to xaml.
+        ///   Looks up a localized string similar to .xaml.
         /// </summary>
         public static string XamlSuffix {
             get {

@@ -2,49 +2,110 @@ namespace AZROLESLib
 {
     using System;
     using System.Collections;
+    using System.Reflection;
+    using System.Runtime.InteropServices;
 
     // The Authorization Manager objects the security provider uses beyond those declared in
-    // Interop.AzRoles.cs, with the members it calls. They are plain interfaces: no type library
-    // identifiers are known for them here (and there is no Authorization Manager on Linux).
+    // Interop.AzRoles.cs, with the members it calls, declared for COM interop as the ones there
+    // are (interface ids and dispatch ids of the Authorization Manager type library).
 
+    [ComImport()]
+    [Guid("929B11A9-95C5-4A84-A29A-20AD42C2F16C")]
+    [DefaultMember("Item")]
     public interface IAzApplications : IEnumerable
     {
-        int Count { get; }
+        int Count
+        {
+            [DispId(1610743809)]
+            get;
+        }
+
+        [DispId(-4)]
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        new IEnumerator GetEnumerator();
     }
 
+    [ComImport()]
+    [Guid("987BC7C7-B813-4D27-BEDE-6BA5AE867E95")]
     public interface IAzApplication
     {
-        string Name { get; set; }
+        string Name
+        {
+            [DispId(1610743808)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+            [DispId(1610743808)]
+            [param: In()]
+            [param: MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
 
-        IAzScopes Scopes { get; }
+        IAzScopes Scopes
+        {
+            [DispId(1610743831)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
 
-        IAzTasks Tasks { get; }
+        IAzTasks Tasks
+        {
+            [DispId(1610743839)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
 
-        IAzScope OpenScope(string bstrScopeName, object varReserved);
+        [DispId(1610743832)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IAzScope OpenScope([In()][MarshalAs(UnmanagedType.BStr)] string bstrScopeName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        IAzScope CreateScope(string bstrScopeName, object varReserved);
+        [DispId(1610743833)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IAzScope CreateScope([In()][MarshalAs(UnmanagedType.BStr)] string bstrScopeName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        void DeleteScope(string bstrScopeName, object varReserved);
+        [DispId(1610743834)]
+        void DeleteScope([In()][MarshalAs(UnmanagedType.BStr)] string bstrScopeName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        IAzTask OpenTask(string bstrTaskName, object varReserved);
+        [DispId(1610743840)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IAzTask OpenTask([In()][MarshalAs(UnmanagedType.BStr)] string bstrTaskName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        IAzTask CreateTask(string bstrTaskName, object varReserved);
+        [DispId(1610743841)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IAzTask CreateTask([In()][MarshalAs(UnmanagedType.BStr)] string bstrTaskName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        void DeleteTask(string bstrTaskName, object varReserved);
+        [DispId(1610743842)]
+        void DeleteTask([In()][MarshalAs(UnmanagedType.BStr)] string bstrTaskName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        IAzRole OpenRole(string bstrRoleName, object varReserved);
+        [DispId(1610743848)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IAzRole OpenRole([In()][MarshalAs(UnmanagedType.BStr)] string bstrRoleName, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        IAzClientContext InitializeClientContextFromStringSid(string sidString, int lOptions, object varReserved);
+        [DispId(1610743854)]
+        void Submit([In()][DefaultParameterValue(0)][Optional()] int lFlags, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
 
-        void Submit(int lFlags, object varReserved);
+        [DispId(1610743859)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IAzClientContext InitializeClientContextFromStringSid([In()][MarshalAs(UnmanagedType.BStr)] string sidString, [In()] int lOptions, [In()][Optional()][MarshalAs(UnmanagedType.Struct)] object varReserved);
     }
 
+    [ComImport()]
+    [Guid("B338CCAB-4C85-4388-8C0A-C58592BAD398")]
+    [DefaultMember("Item")]
     public interface IAzTasks : IEnumerable
     {
+        [DispId(-4)]
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        new IEnumerator GetEnumerator();
     }
 
+    [ComImport()]
+    [Guid("95E0F119-13B4-4DAE-B65F-2F7D60D822E4")]
+    [DefaultMember("Item")]
     public interface IAzRoles : IEnumerable
     {
+        [DispId(-4)]
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        new IEnumerator GetEnumerator();
     }
 
     /// <summary>
