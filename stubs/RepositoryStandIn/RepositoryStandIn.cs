@@ -52,11 +52,13 @@ namespace WellaNor.Repository.StandIn
 
         public static int Main(string[] args)
         {
-            int port = args.Select(a => { int n; return int.TryParse(a, out n) ? n : 0; }).FirstOrDefault(n => n > 0);
+            int data = Array.IndexOf(args, "--data") + 1;
+            int port = args.Where((a, i) => i != data).Select(a => { int n; return int.TryParse(a, out n) ? n : 0; }).FirstOrDefault(n => n > 0);
             var server = new RepositoryStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
             server.Start();
             Console.WriteLine(server.BaseAddress);
             Console.WriteLine("Data services: " + server.GetServiceUri("<Model>") + " (Ctrl+C stops)");
+            if (data > 0) Console.WriteLine("{0} entries from {1}", DataFile.Load(server, args[data]), args[data]);
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();
