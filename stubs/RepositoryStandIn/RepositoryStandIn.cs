@@ -20,7 +20,7 @@ namespace WellaNor.Repository.StandIn
     /// Serves every "&lt;Model&gt;.svc" address under its base address (any prefix, e.g. /repository/Data/); each model
     /// keeps its own entity sets. Entries are stored as sent (property elements, Atom category type, links).
     /// </summary>
-    public sealed class RepositoryStandIn : IDisposable
+    public sealed partial class RepositoryStandIn : IDisposable
     {
         private static readonly XNamespace A = "http://www.w3.org/2005/Atom";
         private static readonly XNamespace D = "http://schemas.microsoft.com/ado/2007/08/dataservices";
@@ -267,6 +267,7 @@ namespace WellaNor.Repository.StandIn
             Func<string, string> header, byte[] body, Dictionary<string, Entry> ids)
         {
             var target = Walk(model, segments, ids);
+            if (method == "GET" && target.Parent == null) target.Items = AsIdentity(model, target.Set, target.Items, header);
             switch (method)
             {
                 case "GET":
