@@ -133,7 +133,9 @@ namespace Kendo.Mvc.Extensions
                 query = Call(query, "Take", request.PageSize);
             }
 
-            IEnumerable data = query.Cast<object>().ToList();
+            var list = new List<object>();
+            foreach (var item in query) list.Add(item);
+            IEnumerable data = list;
             if (request.Groups != null && request.Groups.Any())
             {
                 data = GroupBy(data.Cast<object>(), itemType, request.Groups, 0);
