@@ -10,8 +10,10 @@ namespace WellaNor.Web.SelfService.Utilities {
     public class AppResourceProviderFactory :ResourceProviderFactory {
         /// <summary>
         /// The built-in factory type is not public, so it is looked up by name through reflection.
+        /// Mono's System.Web names its built-in factory DefaultResourceProviderFactory.
         /// </summary>
-        private static readonly Type resXProviderType = typeof(ResourceProviderFactory).Assembly.GetType("System.Web.Compilation.ResXResourceProviderFactory");
+        private static readonly Type resXProviderType = typeof(ResourceProviderFactory).Assembly.GetType("System.Web.Compilation.ResXResourceProviderFactory")
+            ?? typeof(ResourceProviderFactory).Assembly.GetType("System.Web.Compilation.DefaultResourceProviderFactory");
         private ResourceProviderFactory defaultFactory;
 
         public AppResourceProviderFactory() {
