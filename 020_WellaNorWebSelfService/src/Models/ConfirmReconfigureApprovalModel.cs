@@ -50,11 +50,14 @@ namespace WellaNor.Web.SelfService.Models
         {
             get
             {
-                // The message resource is chosen by IsApprove, and the machine name fills its
-                // placeholder.
+                // The message resource is chosen by IsApprove; the machine name, and for an approval
+                // the user who asked and when, fill its placeholders.
+                var instance = this.ApprovalInstanceItem == null ? null : this.ApprovalInstanceItem.ApprovalInstance;
                 return this.IsApprove
                     ? string.Format(
-                                CultureInfo.CurrentCulture, Resources.Messages.ReconfigureRequestApprove, this.MachineName)
+                                CultureInfo.CurrentCulture, Resources.Messages.ReconfigureRequestApprove, this.MachineName,
+                                instance == null || instance.TriggeringUser == null ? string.Empty : instance.TriggeringUser.UserName,
+                                instance == null || instance.StateOperation == null ? null : instance.StateOperation.CreatedDatetime)
                     : string.Format(
                                 CultureInfo.CurrentCulture, Resources.Messages.ReconfigureRequestReject, this.MachineName);
             }
