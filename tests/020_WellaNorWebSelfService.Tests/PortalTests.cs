@@ -118,5 +118,29 @@ namespace WellaNor.Web.SelfService.Tests
 
             Assert.Equal(new[] { "Machine dev-web01 was created.", "Reclamation of dev-db01 requested." }, Field(logs, "Message").OrderBy(m => m));
         }
+    
+        [Fact]
+        public void PreferencesKeepTheChosenMachineDetailsInTheProfile()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            Assert.Contains("Machine details required", browser.Post("/UserPreferences/UserPreferences", "CurrentView=Default&CurrentTheme=Default").Body);
+            Assert.Equal("", browser.Post("/UserPreferences/UserPreferences", "CurrentView=Default&CurrentTheme=Default&MachineDetails=MachineName&MachineDetails=Status").Body);
+
+            var details = Portal.SignIn(Portal.Alice).Get("/Machine/UserMachineCompleteDetails?machineId=" + Web01).Body;
+            Assert.Contains("<dt>Status</dt><dd>On</dd>", details);
+            Assert.DoesNotContain("<dt>Owner</dt>", details);
+        }
+
+        [Fact]
+        public void StorageVolumesOfANewRequestAreAddedAndChecked()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            browser.Get("/Request/NewRequest?templateId=00000000-0000-0000-0000-0000000000b1&groupId=00000000-0000-0000-0000-0000000000d1&appServiceId=0");
+            const string key = "?modelSessionKey=WellaNor_NewRequestStorageModel";
+
+            Assert.Contains("\"Size\":20", browser.Post("/StorageVolume/AddStorageVolumeJson" + key, "Name=data&Size=20").Body);
+            Assert.Contains("\"Size\":20", browser.Get("/StorageVolume/StorageVolumesJson" + key).Body);
+            Assert.Contains("must be greater than zero", browser.Post("/StorageVolume/ValidateStorageVolume" + key, "Name=&Size=0").Body);
+        }
     }
 }
