@@ -31,16 +31,11 @@ namespace WellaNor.Web.SelfService.Tests
             var tests = AppDomain.CurrentDomain.BaseDirectory;
             DataFile.Load(Repository, Path.Combine(tests, "portal-data.xml"));
 
-            var source = tests;
-            while (!Directory.Exists(Path.Combine(source, "020_WellaNorWebSelfService"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
-            source = Path.Combine(source, "020_WellaNorWebSelfService");
-            var web = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N"));
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { Directory.Delete(web, true); } catch (IOException) { } };
-            foreach (var folder in new[] { "Views", "Content", "App_Themes" })
-                foreach (var file in Directory.GetFiles(Path.Combine(source, folder), "*", SearchOption.AllDirectories))
-                    Copy(file, Path.Combine(web, file.Substring(source.Length + 1)));
-            Copy(Path.Combine(source, "Global.asax"), Path.Combine(web, "Global.asax"));
-            Copy(Path.Combine(source, "Web.sitemap"), Path.Combine(web, "Web.sitemap"));
+            var source = Path.Combine(tests, "web");
+            var web = Path.Combine(tests, "portal");
+            if (Directory.Exists(web)) Directory.Delete(web, true);
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+                Copy(file, Path.Combine(web, file.Substring(source.Length + 1)));
             File.WriteAllText(Path.Combine(web, "web.config"), Regex.Replace(File.ReadAllText(Path.Combine(source, "web.config")),
                 "key=\"repositoryAddress\" value=\"[^\"]*\"", "key=\"repositoryAddress\" value=\"" + new Uri(Repository.BaseAddress, "repository/") + "\""));
             // bin: the portal's assemblies as built beside these tests, and this one (the host), without the test runner's.
