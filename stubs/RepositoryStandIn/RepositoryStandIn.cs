@@ -53,12 +53,14 @@ namespace WellaNor.Repository.StandIn
 
         public static int Main(string[] args)
         {
-            int port = args.Select(a => { int n; return int.TryParse(a, out n) ? n : 0; }).FirstOrDefault(n => n > 0);
+            int data = Array.IndexOf(args, "--data") + 1;
+            int port = args.Where((a, i) => i != data).Select(a => { int n; return int.TryParse(a, out n) ? n : 0; }).FirstOrDefault(n => n > 0);
             var server = new RepositoryStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
             server.Start();
             Console.WriteLine(server.BaseAddress);
             StartTlsOption(server, args);
             Console.WriteLine("Data services: " + server.GetServiceUri("<Model>") + " (Ctrl+C stops)");
+            if (data > 0) Console.WriteLine("{0} entries from {1}", DataFile.Load(server, args[data]), args[data]);
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();
@@ -268,6 +270,7 @@ namespace WellaNor.Repository.StandIn
             Func<string, string> header, byte[] body, Dictionary<string, Entry> ids)
         {
             var target = Walk(model, segments, ids);
+            if (method == "GET" && target.Parent == null) target.Items = AsIdentity(model, target.Set, target.Items, header);
             switch (method)
             {
                 case "GET":
@@ -644,6 +647,7 @@ namespace WellaNor.Repository.StandIn
                 case "AddMultipleLicenseKeyRequest":
                     return Error(403, "The licence is refused: no licence verifying key is present.");
             }
+            if (name.Equals("SubmitVirtualMachineRequest", IgnoreCase)) return SubmitVirtualMachineRequest(model, body);
             return Error(501, "The service operation '" + name + "' is not provided by the repository stand-in.");
         }
 
