@@ -66,19 +66,10 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // Store the certificate in trusted people store only when it is not a trusted root certificate
                         if (!certificate.Verify())
                         {
-                            // Save the private key and put a null in it due to the "Access Denied" error. The Trusted People store is not allowed to acces the private key.
-                            AsymmetricAlgorithm privateKey = certificate.PrivateKey;
-                            // The private key is cleared before storing and put back afterwards,
-                            // so later stores still receive the key; if storing throws, the key is
-                            // not restored.
-                            certificate.PrivateKey = null;
-
-                            // Add the certificate to store
-                            CertificatesHelper.StoreCertificate(certificate, storeName, certificateStoreLocation);
+                            // A copy without the private key is stored, due to the "Access Denied" error. The Trusted People store is not allowed to acces the private key.
+                            // Later stores still receive the certificate with its key.
+                            CertificatesHelper.StoreCertificate(new X509Certificate2(certificate.RawData), storeName, certificateStoreLocation);
                             notifyUserEvent.Call(CommonStrings.CertificateAddedToStore.FormatString(certificate.Thumbprint, "Trusted People"));
-
-                            // Put back the private key
-                            certificate.PrivateKey = privateKey;
                         }
                     }
                     else

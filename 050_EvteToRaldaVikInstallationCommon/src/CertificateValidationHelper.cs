@@ -2,6 +2,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Diagnostics.CodeAnalysis;
     using System.Net.Security;
     using System.Security.Cryptography.X509Certificates;
@@ -114,19 +115,16 @@ namespace EvteTo.RaldaVik.Installation.Common
             {
                 try
                 {
-                    // Assigning the key to the certificate also attaches it to the caller's
-                    // certificate object as a side effect of the check.
                     RSACryptoServiceProvider privateKey = privateKeyInput.DecodePemPrivateKey(password);
-                    
-                    // CryptographicUnexpectedOperationException will be thrown if the public key of the certificate is different than the private key.
-                    // If the public key is the same as the one in the certificate, the private key is assigned
-                    certificate.PrivateKey = privateKey;
-                }
-                catch (CryptographicUnexpectedOperationException)
-                {
-                    // This catch must come before the CryptographicException catch, because it is
-                    // a subclass of that type.
-                    return new ValidationResult(ValidationStatusCode.CertificateKeysMismatch, CommonStrings.CertificateKeysMismatchMessage);
+
+                    // The private key must be the one of the certificate's public key.
+                    using (RSA publicKey = certificate.GetRSAPublicKey())
+                    {
+                        if (publicKey == null || !publicKey.ExportParameters(false).Modulus.SequenceEqual(privateKey.ExportParameters(false).Modulus))
+                        {
+                            return new ValidationResult(ValidationStatusCode.CertificateKeysMismatch, CommonStrings.CertificateKeysMismatchMessage);
+                        }
+                    }
                 }
                 catch (CryptographicException cryptoEx)
                 {

@@ -144,11 +144,11 @@ namespace EvteTo.RaldaVik.Installation.Common
 
                     if (!string.IsNullOrEmpty(privateKeyInput))
                     {
-                        // The key is decoded into a new machine key container and attached to the
-                        // reloaded certificate. A null password is passed through to the PEM
+                        // The key is decoded into a new machine key container and joined to a copy
+                        // of the reloaded certificate. A null password is passed through to the PEM
                         // reader unchanged.
                         RSACryptoServiceProvider privateKey = DecodePemPrivateKey(privateKeyInput, password);
-                        certificate.PrivateKey = privateKey;
+                        certificate = certificate.CopyWithPrivateKey(privateKey);
                     }
 
                     if (!string.IsNullOrEmpty(friendlyName))

@@ -390,8 +390,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         public static bool ChangeRegistryValue<T>(RegistryHive hive, string key, string keyValue, T value, RegistryValueKind kind)
         {
             bool result = false;
-            // OpenRemoteBaseKey with an empty machine name opens the local hive.
-            using (RegistryKey localKey = RegistryKey.OpenRemoteBaseKey(hive, string.Empty))
+            using (RegistryKey localKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
             {
                 if (localKey != null)
                 {

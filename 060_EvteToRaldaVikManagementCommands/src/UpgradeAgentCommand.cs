@@ -71,6 +71,21 @@ namespace EvteTo.RaldaVik.Management.Commands.Upgrade
                     CommonUtilityHelper.LogCommandOutput(installer.PopupErrorMessage, "upgrade-agent", output);
                 };
 
+                // As the upgrades of 061 do: the mode is told before Validate, and a validation-mode run
+                // stops after checking the parameters.
+                if (command.ValidationMode)
+                {
+                    notifyUserEvent.Call(Strings.ValidationModeMessage);
+                }
+
+                command.Validate();
+
+                if (command.ValidationMode)
+                {
+                    result.ExecutionOutput = output.ToString();
+                    return result;
+                }
+
                 // Disposing the processor when the block exits, even on an exception, releases it
                 // before the result is built.
                 using (var upgradeProcessor = new AgentUpgradeV2(command, notifyUserEvent, notifyDebugger, notifyError, notifyInstallationFailed))

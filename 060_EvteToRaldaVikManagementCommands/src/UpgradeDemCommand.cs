@@ -62,6 +62,21 @@ namespace EvteTo.RaldaVik.Management.Commands.Upgrade
                         CommonUtilityHelper.LogCommandOutput(installer.PopupErrorMessage, "upgrade-dem", output);
                     });
 
+                // As the upgrades of 061 do: the mode is told before Validate, and a validation-mode run
+                // stops after checking the parameters.
+                if (upgradeParameters.ValidationMode)
+                {
+                    notifyUser.Call(Strings.ValidationModeMessage);
+                }
+
+                upgradeParameters.Validate();
+
+                if (upgradeParameters.ValidationMode)
+                {
+                    result.ExecutionOutput = output.ToString();
+                    return result;
+                }
+
                 // Disposal runs even when Run throws, before the catch blocks record the error.
                 using (var upgrader = new DemUpgradeV2(upgradeParameters, notifyUser, notifyDebugger, notifyError, notifyFailure))
                 {                  

@@ -67,6 +67,21 @@ namespace EvteTo.RaldaVik.Management.Commands.Upgrade
                     CommonUtilityHelper.LogCommandOutput(installer.PopupErrorMessage, "upgrade-server", output);
                 };
 
+                // As the upgrades of 061 do: the mode is told before Validate, and a validation-mode run
+                // stops after checking the parameters.
+                if (command.ValidationMode)
+                {
+                    notifyUserEvent.Call(Strings.ValidationModeMessage);
+                }
+
+                command.Validate();
+
+                if (command.ValidationMode)
+                {
+                    result.ExecutionOutput = output.ToString();
+                    return result;
+                }
+
                 using (var upgradeProcessor = new ServerUpgradeV2(command, notifyUserEvent, notifyDebugger, notifyError, notifyInstallationFailed))
                 {
                     upgradeProcessor.OnProgressChanged += (sender, args) =>

@@ -277,7 +277,7 @@ namespace EvteTo.RaldaVik.Utilities
             {
                 // An empty machine name opens the local hive. The local-only helpers below rely on
                 // this.
-                using (RegistryKey root = RegistryKey.OpenRemoteBaseKey(hive, machineName))
+                using (RegistryKey root = (string.IsNullOrEmpty(machineName) ? RegistryKey.OpenBaseKey(hive, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(hive, machineName)))
                 {
                     if (root != null)
                     {
@@ -355,7 +355,7 @@ namespace EvteTo.RaldaVik.Utilities
             
             try
             {
-                using (RegistryKey root = RegistryKey.OpenRemoteBaseKey(hive, machineName))
+                using (RegistryKey root = (string.IsNullOrEmpty(machineName) ? RegistryKey.OpenBaseKey(hive, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(hive, machineName)))
                 {
                     if (root != null)
                     {
@@ -410,7 +410,7 @@ namespace EvteTo.RaldaVik.Utilities
 
             try
             {
-                using (RegistryKey root = RegistryKey.OpenRemoteBaseKey(hive, machineName))
+                using (RegistryKey root = (string.IsNullOrEmpty(machineName) ? RegistryKey.OpenBaseKey(hive, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(hive, machineName)))
                 {
                     if (root != null)
                     {
@@ -626,7 +626,7 @@ namespace EvteTo.RaldaVik.Utilities
 
             try
             {
-                using (RegistryKey root = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, machineName))
+                using (RegistryKey root = (string.IsNullOrEmpty(machineName) ? RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, machineName)))
                 {
                     if (root != null)
                     {
@@ -695,7 +695,7 @@ namespace EvteTo.RaldaVik.Utilities
 
             try
             {
-                using (RegistryKey root = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, machineName))
+                using (RegistryKey root = (string.IsNullOrEmpty(machineName) ? RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, machineName)))
                 {
                     localKey = root.OpenSubKey(keyLocation, true);
 

@@ -3,7 +3,8 @@
 // agent's endpoint address comes from its configuration): it keeps a queue of commands per node, hands them out on
 // next-command, and records every request with its body and Authorization header. Every answer comes from what was
 // queued or sent. The node's signed credential is only checked against a certificate the node registered, and the
-// outcome is recorded, never used to refuse.
+// outcome is recorded, never used to refuse. It answers GET / (the endpoint checks of 050) and serves the installer
+// files of a folder it is given (GET installer/{file}), nothing else.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,7 +42,8 @@ namespace EvteTo.Appliance.StandIn
     /// POST config/nodes?userNameAuth=B, GET/PUT config/nodes/{id}, PUT config/nodes/{id}/ping,
     /// GET config/nodes/{id}/commands[?state=S], GET config/nodes/{id}/commands/next-command,
     /// GET/PUT config/commands/{id}; and, without credentials, POST admin/nodes, POST admin/nodes/{id}/commands,
-    /// PUT admin/nodes/{id}/polling-interval, GET admin/requests.
+    /// PUT admin/nodes/{id}/polling-interval, GET admin/requests; and GET / (200: the endpoint answers) and
+    /// GET installer/{file} (the file of that name in <see cref="InstallerFolder"/>), as the appliance serves them.
     /// </summary>
     public sealed class ApplianceStandIn : IDisposable
     {
@@ -75,23 +77,29 @@ namespace EvteTo.Appliance.StandIn
         /// <summary>When set, one line per request.</summary>
         public TextWriter Log { get; set; }
 
-        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...</summary>
+        /// <summary>The folder whose files GET installer/{file} serves; none are served while it is not set.</summary>
+        public string InstallerFolder { get; set; }
+
+        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password [--tls-port port]] [--installer folder] [--queue nodeId commandJson]...</summary>
         public static int Main(string[] args)
         {
-            int port = 0;
+            int port = 0, tlsPort = 0;
+            string installerFolder = null;
             X509Certificate2 tlsCertificate = null;
             var queued = new List<Tuple<string, string>>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--queue" && i + 2 < args.Length) { queued.Add(Tuple.Create(args[i + 1], args[i + 2])); i += 2; }
                 else if (args[i] == "--tls" && i + 2 < args.Length) { tlsCertificate = new X509Certificate2(args[i + 1], args[i + 2]); i += 2; }
+                else if (args[i] == "--tls-port" && i + 1 < args.Length && int.TryParse(args[i + 1], out tlsPort)) { i++; }
+                else if (args[i] == "--installer" && i + 1 < args.Length) { installerFolder = Path.GetFullPath(args[++i]); }
                 else if (args[i] != "-v" && !int.TryParse(args[i], out port))
                 {
-                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...");
+                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password [--tls-port port]] [--installer folder] [--queue nodeId commandJson]...");
                     return 2;
                 }
             }
-            var server = new ApplianceStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
+            var server = new ApplianceStandIn(port) { Log = args.Contains("-v") ? Console.Error : null, InstallerFolder = installerFolder };
             foreach (var item in queued)
             {
                 Console.WriteLine("Queued " + server.QueueCommand(item.Item1, (JObject)ParseJson(item.Item2))["cmdId"] + " for " + item.Item1);
@@ -100,7 +108,7 @@ namespace EvteTo.Appliance.StandIn
             Console.WriteLine(server.BaseAddress);
             if (tlsCertificate != null)
             {
-                Console.WriteLine(server.StartTls(tlsCertificate) + " (thumbprint " + tlsCertificate.Thumbprint + ")");
+                Console.WriteLine(server.StartTls(tlsCertificate, tlsPort) + " (thumbprint " + tlsCertificate.Thumbprint + ")");
             }
             Console.WriteLine("Queue: POST " + server.BaseAddress + "admin/nodes/{nodeId}/commands (Ctrl+C stops)");
             var stop = new ManualResetEvent(false);
@@ -144,9 +152,10 @@ namespace EvteTo.Appliance.StandIn
         /// The https face the agent needs: TLS with the given certificate on another loopback port, each connection
         /// passed on to the plain http listener. Returns <see cref="TlsAddress"/>.
         /// </summary>
-        public Uri StartTls(X509Certificate2 certificate)
+        /// <param name="port">The loopback port, or 0 for a free one.</param>
+        public Uri StartTls(X509Certificate2 certificate, int port = 0)
         {
-            tlsListener = new TcpListener(IPAddress.Loopback, 0);
+            tlsListener = new TcpListener(IPAddress.Loopback, port);
             tlsListener.Start();
             TlsAddress = new Uri("https://127.0.0.1:" + ((IPEndPoint)tlsListener.LocalEndpoint).Port + "/");
             var accepting = tlsListener;
@@ -289,7 +298,7 @@ namespace EvteTo.Appliance.StandIn
                 if (log != null) lock (log) log.WriteLine("{0} {1} -> {2}", request.HttpMethod, request.Url.PathAndQuery, reply.Status);
                 response.StatusCode = reply.Status;
                 foreach (var header in reply.Headers) response.AddHeader(header.Key, header.Value);
-                var bytes = reply.Body == null ? new byte[0] : new UTF8Encoding(false).GetBytes(reply.Body.ToString(Formatting.None));
+                var bytes = reply.Content ?? (reply.Body == null ? new byte[0] : new UTF8Encoding(false).GetBytes(reply.Body.ToString(Formatting.None)));
                 if (reply.Body != null) response.ContentType = "application/json; charset=utf-8";
                 response.ContentLength64 = bytes.Length;
                 response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -309,6 +318,12 @@ namespace EvteTo.Appliance.StandIn
         private Reply Dispatch(string method, Uri url, RecordedRequest record, string body)
         {
             var segments = url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
+            if (method == "GET" && segments.Count == 0) return Json(200, new JObject());
+            if (method == "GET" && segments.Count == 2 && segments[0] == "installer")
+            {
+                var file = InstallerFolder == null ? null : Path.Combine(InstallerFolder, Path.GetFileName(segments[1]));
+                return file != null && File.Exists(file) ? new Reply { Status = 200, Content = File.ReadAllBytes(file) } : Error(404, "No installer " + segments[1]);
+            }
             int at = segments.IndexOf("config");
             bool admin = at < 0;
             if (admin) at = segments.IndexOf("admin");
@@ -447,6 +462,7 @@ namespace EvteTo.Appliance.StandIn
         {
             public int Status;
             public JToken Body;
+            public byte[] Content;
             public readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
         }
     }

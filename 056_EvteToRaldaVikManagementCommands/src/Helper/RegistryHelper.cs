@@ -42,7 +42,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
         [SuppressMessage("Microsoft.Design", "CA1021:AvoidOutParameters", MessageId = "4#")]
         public static bool GetLocalRegistryValue<T>(RegistryHive hive, string key, string value, RegistryValueKind kind, out T data)
         {
-            // An empty machine name makes OpenRemoteBaseKey open the local hive.
+            // An empty machine name opens the local hive.
             return RegistryHelper.GetRegistryValue<T>(hive, string.Empty, key, value, kind, out data);
         }
 
@@ -67,7 +67,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
 
             try
             {
-                using (RegistryKey baseKey = RegistryKey.OpenRemoteBaseKey(hive, machineName))
+                using (RegistryKey baseKey = (string.IsNullOrEmpty(machineName) ? RegistryKey.OpenBaseKey(hive, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(hive, machineName)))
                 {
                     if (null != baseKey)
                     {
