@@ -1195,7 +1195,7 @@ namespace EvteTo.RaldaVik.Utilities
                 @"SOFTWARE\Wow6432Node\EvteTo, Inc.\EvteTo vCloud Automation Center Management Agent",
                 "RaldaVikMaintenanceMode",
                 RegistryValueKind.String,
-                value);
+                value.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>

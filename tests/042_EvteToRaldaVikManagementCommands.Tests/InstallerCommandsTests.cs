@@ -58,14 +58,16 @@ public class InstallerCommandsTests
     }
 
     [Fact]
-    public void InstallCertificateAddsThePemCertificateToTheStore()
+    public void InstallCertificateAddsThePemCertificateWithItsPrivateKeyToTheStoreAndRefusesAnotherKey()
     {
         // Mono keeps the CurrentUser stores under the config home: use a fresh one.
         string home = Path.Combine(Path.GetTempPath(), "h042-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-        var (pem, thumbprint) = SelfSignedPem();
+        var (pem, key, thumbprint) = SelfSignedPem();
+        var (_, otherKey, _) = SelfSignedPem();
 
-        var (code, output) = Run("install-certificate", "-c", pem, "-sn", "My", "-sl", "CurrentUser");
+        var (code, output) = Run("install-certificate", "-c", pem, "-k", key, "-sn", "My", "-sl", "CurrentUser");
+        var (mismatchCode, mismatchOutput) = Run("install-certificate", "-c", pem, "-k", otherKey, "-sn", "My", "-sl", "CurrentUser");
 
         Assert.True(code == 0, output);
         Assert.Contains("The certificate with thumbprint '" + thumbprint + "' was added to the 'Personal' store.", output);
@@ -75,6 +77,8 @@ public class InstallerCommandsTests
         Assert.Single(found);
         store.Remove(found[0]);
         store.Close();
+        Assert.Equal(1, mismatchCode);
+        Assert.Contains("The certificate private key is not paired with its public key.", mismatchOutput);
     }
 
     [Fact]
@@ -113,7 +117,7 @@ public class InstallerCommandsTests
         return port;
     }
 
-    private static (string, string) SelfSignedPem()
+    private static (string, string, string) SelfSignedPem()
     {
         var keys = new RsaKeyPairGenerator();
         keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new SecureRandom(), 2048));
@@ -130,6 +134,8 @@ public class InstallerCommandsTests
 
         var text = new StringWriter();
         new PemWriter(text).WriteObject(certificate);
-        return (text.ToString(), new X509Certificate2(certificate.GetEncoded()).Thumbprint);
+        var key = new StringWriter();
+        new PemWriter(key).WriteObject(pair.Private);
+        return (text.ToString(), key.ToString(), new X509Certificate2(certificate.GetEncoded()).Thumbprint);
     }
 }

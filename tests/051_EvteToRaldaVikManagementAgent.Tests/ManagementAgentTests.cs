@@ -81,6 +81,99 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
             Assert.Equal(5000L, (long)ping["managementAgentPollingInterval"]);
         }
 
+        [Fact]
+        public void ManagerServiceAddressIsReadFromTheConfigurationOfTheInstalledDem()
+        {
+            var demFolder = agent.CreateFolder();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(demFolder, "WellaNor.DEM.exe.config"),
+                "<configuration><system.serviceModel><client><endpoint address='https://ms.example.test/VMPS' contract='Provision' />" +
+                "</client></system.serviceModel></configuration>");
+            const string DemKey = @"SOFTWARE\Wow6432Node\EvteTo, Inc.\EvteTo vCloud Automation Center DEM";
+            using (var key = Registry.LocalMachine.CreateSubKey(DemKey + @"\DEM-1"))
+            {
+                key.SetValue("InstallDir", demFolder);
+            }
+
+            try
+            {
+                var report = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "get-manager-service-address"));
+
+                Assert.Equal("COMPLETED", (string)report["cmdStatus"]);
+                Assert.Equal("https://ms.example.test/VMPS", (string)report["output"]["ManagerServiceAddress"]);
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(DemKey);
+            }
+        }
+
+        [Fact]
+        public void HotfixIsDownloadedFromTheTrustedApplianceAndExtracted()
+        {
+            agent.Appliance.InstallerFolder = agent.CreateFolder();
+            using (var zip = System.IO.Compression.ZipFile.Open(System.IO.Path.Combine(agent.Appliance.InstallerFolder, "hotfix-1.zip"), System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new System.IO.StreamWriter(zip.CreateEntry("readme.txt").Open()))
+            {
+                writer.Write("hotfix 1");
+            }
+
+            var report = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "vra-hotfix-download",
+                new Dictionary<string, string> { ["HotfixFileName"] = "hotfix-1.zip" }));
+
+            Assert.Equal("COMPLETED", (string)report["cmdStatus"]);
+            Assert.Equal("hotfix 1", System.IO.File.ReadAllText(System.IO.Path.Combine((string)report["output"]["HotfixExtractPath"], "readme.txt")));
+        }
+
+        [Fact]
+        public void MaintenanceModeIsStoredAndReadBack()
+        {
+            var enabled = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "toggle-raldavik-maintenance-mode",
+                new Dictionary<string, string> { ["NewState"] = "Enabled" }));
+            var status = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "toggle-raldavik-maintenance-mode",
+                new Dictionary<string, string> { ["GetStatusOnly"] = "true" }));
+            var invalid = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "toggle-raldavik-maintenance-mode",
+                new Dictionary<string, string> { ["NewState"] = "Sometimes" }));
+
+            Assert.Equal("COMPLETED", (string)enabled["cmdStatus"]);
+            Assert.Contains("Maintenance mode was successfully enabled.", (string)status["output"]["executionOutput"]);
+            Assert.Equal("FAILED", (string)invalid["cmdStatus"]);
+            Assert.Contains("Sometimes", (string)invalid["resultMsg"]);
+        }
+
+        [Fact]
+        public void PrerequisiteChecksOfAComponentAreRunAndTheirResultsReturned()
+        {
+            var report = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "run-prereq",
+                new Dictionary<string, string> { ["Components"] = "Database" }));
+
+            // MSDTC has nothing behind it off Windows, so the command fails with that check's error.
+            Assert.Equal("FAILED", (string)report["cmdStatus"]);
+            Assert.Contains("\"RuleName\":\"MemoryRequirement\"", (string)report["output"]["PrereqCheckerResults"]);
+            Assert.Contains("Prerequisite 'MSDTC' failed", (string)report["resultMsg"]);
+        }
+
+        [Fact]
+        public void UpgradeInValidationModeOnlyValidates()
+        {
+            // A machine without a pending rename, as Windows keeps it.
+            foreach (var name in new[] { "ComputerName", "ActiveComputerName" })
+            {
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\ComputerName\" + name))
+                {
+                    key.SetValue("ComputerName", "H051");
+                }
+            }
+
+            var validation = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "upgrade-agent",
+                new Dictionary<string, string> { ["ValidationMode"] = "true" }));
+            var upgrade = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "upgrade-agent"));
+
+            Assert.Equal("COMPLETED", (string)validation["cmdStatus"]);
+            Assert.Contains("Validating the current environment for errors.", (string)validation["output"]["executionOutput"]);
+            Assert.DoesNotContain("components found", (string)validation["output"]["executionOutput"]);
+            Assert.Contains("There is no Agent components found which can be applied for upgrade", (string)upgrade["output"]["executionOutput"]);
+        }
+
         /// <summary>
         /// The installed agent: its certificate in the machine store, its install key in the registry (Mono's,
         /// kept in a temporary folder), its configuration pointing at the stand-in, and the agent started.
@@ -132,6 +225,12 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
 
             public string Id { get; }
 
+            /// <summary>A new folder under the agent's temporary folder.</summary>
+            public string CreateFolder()
+            {
+                return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(registry + "-files", Guid.NewGuid().ToString("N"))).FullName;
+            }
+
             public ApplianceStandIn Appliance { get; }
 
             /// <summary>The last report of a command once it is no longer running.</summary>
@@ -167,6 +266,10 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
                 }
 
                 System.IO.Directory.Delete(registry, true);
+                if (System.IO.Directory.Exists(registry + "-files"))
+                {
+                    System.IO.Directory.Delete(registry + "-files", true);
+                }
             }
 
             /// <summary>
