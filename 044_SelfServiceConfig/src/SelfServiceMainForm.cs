@@ -829,7 +829,7 @@ namespace SelfServiceConfig
 
                             // Reading standard output to the end drains the redirected pipe, so
                             // the child cannot stall on a full buffer. ExitCode is read only after
-                            // output ends.
+                            // output ends and the process has exited.
                             while (!cmdDbProcess.StandardOutput.EndOfStream)
                             {
                                 string outputMessage = cmdDbProcess.StandardOutput.ReadLine();
@@ -845,6 +845,7 @@ namespace SelfServiceConfig
 
                             // A failing script returns false before the remaining scripts and
                             // before any assembly is installed.
+                            cmdDbProcess.WaitForExit();
                             int processExitCode = cmdDbProcess.ExitCode;
                             if (processExitCode != 0)
                             {
@@ -959,6 +960,7 @@ namespace SelfServiceConfig
                             logger.LogConfigurationMessage(outputMessage, CONFIG_OUTPUT_TYPE.INFORMATION);
                         }
 
+                        cmdRepoUtilProcess.WaitForExit();
                         int processExitCode = cmdRepoUtilProcess.ExitCode;
                         // A failed install stops the remaining assemblies.
                         if (processExitCode != 0)
