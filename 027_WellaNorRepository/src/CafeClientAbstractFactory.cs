@@ -180,23 +180,24 @@ namespace WellaNor.Repository
         {
             var registryLocation = (from prop in coreModelContext.Value.GlobalPropertyItems
                                     where prop.Name == "Installation.Cafe.ComponentRegistryUrl"
-                                    select prop.Value).FirstOrDefault();
-            return new Uri(registryLocation);
+                                    select prop).FirstOrDefault();
+            return new Uri(registryLocation == null ? null : registryLocation.Value);
         }
 
         private static Guid LoadComponentRegistryId()
         {
-            string registryId = (from prop in coreModelContext.Value.GlobalPropertyItems
+            var registryId = (from prop in coreModelContext.Value.GlobalPropertyItems
                                     where prop.Name == "Installation.Cafe.ComponentRegistryId"
-                                    select prop.Value).FirstOrDefault();
-            return new Guid(registryId);
+                                    select prop).FirstOrDefault();
+            return new Guid(registryId == null ? null : registryId.Value);
         }
 
         private static string LoadTenantId()
         {
-            return (from prop in coreModelContext.Value.GlobalPropertyItems
+            var tenantId = (from prop in coreModelContext.Value.GlobalPropertyItems
                     where prop.Name == "Installation.Cafe.TenantId"
-                    select prop.Value).FirstOrDefault();
+                    select prop).FirstOrDefault();
+            return tenantId == null ? null : tenantId.Value;
         }
 
         /// <summary>

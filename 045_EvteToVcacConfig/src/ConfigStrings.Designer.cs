@@ -774,7 +774,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HTTP Response: {0} ${1} StatusDescription:  {2}.
+        ///   Looks up a localized string similar to HTTP Response: {0} {1} StatusDescription:  {2}.
         /// </summary>
         internal static string HttpResponse {
             get {

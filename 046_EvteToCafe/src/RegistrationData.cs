@@ -259,8 +259,9 @@ namespace EvteTo.Cafe
         private static string ConvertCertificateToCertString(X509Certificate cert)
         {
             // Line breaks are inserted into the base64; Convert.FromBase64String ignores
-            // whitespace, so it still round-trips.
-            return System.Convert.ToBase64String(cert.Export(X509ContentType.Pfx), System.Base64FormattingOptions.InsertLineBreaks);
+            // whitespace, so it still round-trips. The empty password (which ConvertCertStringToCertificate
+            // gives) makes a PFX that Mono reads back too; without one, Mono writes one it cannot read.
+            return System.Convert.ToBase64String(cert.Export(X509ContentType.Pfx, string.Empty), System.Base64FormattingOptions.InsertLineBreaks);
         }
 
         private readonly Dictionary<String, String> cafeData;

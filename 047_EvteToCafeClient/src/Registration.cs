@@ -155,7 +155,7 @@ namespace EvteTo.Cafe.Client
             client.UpdateSolutionUser(commonName, userDataNew).Wait();
 
             // update global properties with the new certificate
-            string certBase64 = Convert.ToBase64String(newCert.Export(X509ContentType.Pfx), Base64FormattingOptions.InsertLineBreaks);
+            string certBase64 = Convert.ToBase64String(newCert.Export(X509ContentType.Pfx, string.Empty), Base64FormattingOptions.InsertLineBreaks);
 
             // Scramble the certificate to avoid it from being stored in plain text
             GlobalPropertyHelper.SetValue("Installation.Cafe.SolutionUserCert", ScramblerHelpers.Scramble(certBase64, true));

@@ -43,7 +43,7 @@ namespace EvteTo.Appliance.StandIn
     /// GET/PUT config/commands/{id}; and, without credentials, POST admin/nodes, POST admin/nodes/{id}/commands,
     /// PUT admin/nodes/{id}/polling-interval, GET admin/requests.
     /// </summary>
-    public sealed class ApplianceStandIn : IDisposable
+    public sealed partial class ApplianceStandIn : IDisposable
     {
         /// <summary>The status a queued command gets when none is given: the one the agent accepts (by enum name).</summary>
         public const string PendingAgentStatus = "PendingAgent";
@@ -75,23 +75,26 @@ namespace EvteTo.Appliance.StandIn
         /// <summary>When set, one line per request.</summary>
         public TextWriter Log { get; set; }
 
-        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...</summary>
+        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]... [--user tenant name password]...</summary>
         public static int Main(string[] args)
         {
             int port = 0;
             X509Certificate2 tlsCertificate = null;
             var queued = new List<Tuple<string, string>>();
+            var cafeUsers = new List<string[]>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--queue" && i + 2 < args.Length) { queued.Add(Tuple.Create(args[i + 1], args[i + 2])); i += 2; }
+                else if (args[i] == "--user" && i + 3 < args.Length) { cafeUsers.Add(new[] { args[i + 1], args[i + 2], args[i + 3] }); i += 3; }
                 else if (args[i] == "--tls" && i + 2 < args.Length) { tlsCertificate = new X509Certificate2(args[i + 1], args[i + 2]); i += 2; }
                 else if (args[i] != "-v" && !int.TryParse(args[i], out port))
                 {
-                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...");
+                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]... [--user tenant name password]...");
                     return 2;
                 }
             }
             var server = new ApplianceStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
+            foreach (var user in cafeUsers) server.AddUser(user[0], user[1], user[2]);
             foreach (var item in queued)
             {
                 Console.WriteLine("Queued " + server.QueueCommand(item.Item1, (JObject)ParseJson(item.Item2))["cmdId"] + " for " + item.Item1);
@@ -308,6 +311,8 @@ namespace EvteTo.Appliance.StandIn
 
         private Reply Dispatch(string method, Uri url, RecordedRequest record, string body)
         {
+            var cafe = DispatchCafe(method, url, record, body);
+            if (cafe != null) return cafe;
             var segments = url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
             int at = segments.IndexOf("config");
             bool admin = at < 0;

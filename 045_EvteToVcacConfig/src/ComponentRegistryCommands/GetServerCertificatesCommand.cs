@@ -26,7 +26,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                 return new CommandLineSubCommand()
                 {
                     IndexName = "GetServerCertificates",
-                    HelpMessage = ConfigStrings.CmdGetServerCertificatesMessage,
+                    HelpMessage = string.Format(CultureInfo.InvariantCulture, ConfigStrings.CmdGetServerCertificatesMessage, "<FileName>"),
                     ExecuteCommand = Execute,
                     CommandLineArguments =
                     {

@@ -222,8 +222,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
 
                 if (httpEx != null)
                 {
-                    Console.WriteLine(ConfigStrings.HttpResponse);
-                    Console.WriteLine(httpEx.Response);
+                    Console.WriteLine(ConfigStrings.HttpResponse, (int)httpEx.Response.StatusCode, httpEx.Response.StatusCode, httpEx.Response.ReasonPhrase);
                 }
 
                 return 1;

@@ -194,8 +194,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
 
                 if (httpException != null)
                 {
-                    Console.WriteLine(ConfigStrings.HttpResponse);
-                    Console.WriteLine(httpException.Response);
+                    Console.WriteLine(ConfigStrings.HttpResponse, (int)httpException.Response.StatusCode, httpException.Response.StatusCode, httpException.Response.ReasonPhrase);
                 }
 
                 return 1;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using WellaNor.Common.Parsing;
 using EvteTo.Cafe.Client.Setup;
 
@@ -105,11 +106,12 @@ namespace EvteTo.VcacConfig.UpgradeCommands
                 }
 
                 // Deletes the property definitions that were migrated
-                Console.WriteLine(ConfigStrings.DeletePropertyDefinitionsCommand_Log_Start);
+                var migratedNames = string.Join(", ", Upgrade.FindPropertyDefinitionsToDelete().Select(p => p.Item2));
+                Console.WriteLine(ConfigStrings.DeletePropertyDefinitionsCommand_Log_Start, migratedNames);
                 // Reached even if some upgrades threw, because those exceptions were only logged
                 // inside the loop.
                 Upgrade.DeleteMigratedPropertyDefinitions();
-                Console.WriteLine(ConfigStrings.DeletePropertyDefinitionsCommand_Log_Complete);
+                Console.WriteLine(ConfigStrings.DeletePropertyDefinitionsCommand_Log_Complete, migratedNames);
             }
             catch (Exception ex)
             {

@@ -438,12 +438,11 @@ namespace EvteTo.Cafe.Client.Setup
         public static IEnumerable<Tuple<Guid, String>> FindBuildProfileToUpgrade()
         {
             var managementContext = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-            // The filter and the two-column projection run on the service. The Tuple is built in
-            // memory after ToList.
-            var result = managementContext.GlobalProfiles
-                                    .Where(gp => !gp.GlobalProfileProperties.Any(p => p.PropertyName == isMigratedPropertyName))
-                                    .Select(gp => new { gp.GlobalProfileID, gp.ProfileName })
+            // The data-service client has no any() in a filter: the properties come expanded and the
+            // marker is looked for in memory.
+            var result = managementContext.GlobalProfiles.Expand(gp => gp.GlobalProfileProperties)
                                     .ToList()
+                                    .Where(gp => !gp.GlobalProfileProperties.Any(p => p.PropertyName == isMigratedPropertyName))
                                     .Select(gp => new Tuple<Guid, String>(gp.GlobalProfileID, gp.ProfileName));
 
             return result;
@@ -843,11 +842,11 @@ namespace EvteTo.Cafe.Client.Setup
         private static IEnumerable<Tuple<Guid, String>> FindBlueprintsToMigrate(Expression<Func<VirtualMachineTemplate, Boolean>> filterExpression)
         {
             var managementContext = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-            var query = managementContext.VirtualMachineTemplates.Where(filterExpression);
+            var query = managementContext.VirtualMachineTemplates.Expand(vmt => vmt.VirtualMachineTemplateProperties).Where(filterExpression);
 
-            var result = query.Where(vmt => !vmt.VirtualMachineTemplateProperties.Any(p => p.PropertyName == isMigratedPropertyName))
-                            .Select(vmt => new { vmt.VirtualMachineTemplateID, vmt.VirtualMachineTemplateName })
-                            .ToList()
+            // The marker is looked for in memory (no any() in the data-service client's filters).
+            var result = query.ToList()
+                            .Where(vmt => !vmt.VirtualMachineTemplateProperties.Any(p => p.PropertyName == isMigratedPropertyName))
                             .Select(a => new Tuple<Guid, String>(a.VirtualMachineTemplateID, a.VirtualMachineTemplateName));
 
 
@@ -865,8 +864,9 @@ namespace EvteTo.Cafe.Client.Setup
                                     .Expand(vmt => vmt.AppServiceTemplate.AppServiceComponentTemplates)
                                     .Expand(vmt => vmt.AppServiceComponentTemplates)
                                     .Expand(vmt => vmt.InterfaceType)
+                                    .Expand(vmt => vmt.VirtualMachineTemplateProperties)
                                     .Where(filterExpression);
-            var result = query.Where(
+            var result = query.ToList().Where(
                                 vmt => vmt.VirtualMachineTemplateProperties.Any(p => p.PropertyName == isMigratedPropertyName))
                                 .ToList();
 

@@ -1,0 +1,305 @@
+// Stands in for the appliance's component registry, its identity service and the appliance services that the
+// configuration tool (045, through 046's clients and 047's Registration/Upgrade) calls: the plug-in service, the
+// notification service, the authentication service's solution users and the IaaS proxy provider's callbacks.
+// Everything it answers comes from what clients registered or what the user gave on the command line (--user):
+// services and their endpoints, solution users and their secrets, issued tokens, plug-ins, notification scenarios and
+// catalog-registration tasks. The registry also lists the appliance's own services (the ones below), at the address
+// the request came in on; their endpoints are not stored.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+
+namespace EvteTo.Appliance.StandIn
+{
+    public sealed partial class ApplianceStandIn
+    {
+        /// <summary>The appliance's own services: endpoint type id and the path they are served under.</summary>
+        private static readonly Dictionary<string, string> OwnServices = new Dictionary<string, string>
+        {
+            { "sso", "SAAS/" },
+            { "com.evteto.csp.cafe.authentication.api", "identity/api/" },
+            { "com.evteto.csp.core.plugin.service.api", "plugin-service/api/" },
+            { "com.evteto.csp.cafe.notification.api", "notification-service/api/" },
+            { "com.evteto.csp.component.raldavik.proxy.provider.api", "iaas-proxy-provider/api/" },
+        };
+
+        private readonly Guid applianceServiceId = Guid.NewGuid();
+        private readonly Dictionary<Guid, JObject> services = new Dictionary<Guid, JObject>();
+        private readonly List<JObject> endpoints = new List<JObject>();
+        private readonly Dictionary<string, string> users = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, string> solutionSecrets = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
+        private readonly Dictionary<string, JObject> plugins = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, JObject> scenarios = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<Guid, JArray> registrationTasks = new Dictionary<Guid, JArray>();
+
+        /// <summary>A user of the identity service: system login with this name and password in this tenant.</summary>
+        public void AddUser(string tenant, string name, string password)
+        {
+            lock (sync) users[tenant + "\\" + name] = password;
+        }
+
+        /// <summary>The services registered so far (ServiceInfo JSON).</summary>
+        public IList<JObject> Services
+        {
+            get { lock (sync) return services.Values.Select(s => (JObject)s.DeepClone()).ToList(); }
+        }
+
+        /// <summary>The endpoints registered so far (Endpoint JSON).</summary>
+        public IList<JObject> Endpoints
+        {
+            get { lock (sync) return endpoints.Select(e => (JObject)e.DeepClone()).ToList(); }
+        }
+
+        /// <summary>The plug-ins (Plugin JSON) and notification scenarios (NotificationScenario JSON) by id.</summary>
+        public IDictionary<string, JObject> Plugins { get { lock (sync) return plugins.ToDictionary(p => p.Key, p => (JObject)p.Value.DeepClone()); } }
+
+        public IDictionary<string, JObject> NotificationScenarios { get { lock (sync) return scenarios.ToDictionary(p => p.Key, p => (JObject)p.Value.DeepClone()); } }
+
+        /// <summary>The component registry, identity and appliance service routes; null when the path is none of them.</summary>
+        private Reply DispatchCafe(string method, Uri url, RecordedRequest record, string body)
+        {
+            var segments = url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
+            int at = segments.IndexOf("component-registry");
+            if (at >= 0) return Registry(method, url, "/" + string.Join("/", segments.Take(at + 1)) + "/", segments.Skip(at + 1).ToArray(), record, body);
+            if (segments.Count > 0 && segments[0] == "SAAS") return Identity(method, url, segments.ToArray(), record, body);
+            foreach (var own in OwnServices.Where(o => o.Key != "sso"))
+            {
+                var prefix = own.Value.TrimEnd('/').Split('/');
+                if (segments.Count < prefix.Length || !segments.Take(prefix.Length).SequenceEqual(prefix)) continue;
+                var s = segments.Skip(prefix.Length).ToArray();
+                var principal = Principal(record);
+                if (principal == null) return Error(401, "A bearer token of the identity service is required");
+                var route = method + " " + string.Join("/", s.Select((part, i) => i % 2 == 1 ? "{}" : part));
+                return own.Key.Contains("plugin") ? Plugin(route, s, body)
+                    : own.Key.Contains("notification") ? Notification(route, s, body)
+                    : own.Key.Contains("authentication") ? Authentication(route, principal, body)
+                    : ProxyProvider(route, url, "/" + own.Value, s);
+            }
+            return null;
+        }
+
+        private Reply Registry(string method, Uri url, string root, string[] s, RecordedRequest record, string body)
+        {
+            bool anonymous = method == "GET" && s.Length == 3 && s[0] == "endpoints" && s[1] == "types" && s[2] == "sso";
+            var principal = Principal(record);
+            if (principal == null && !anonymous) return Error(401, "A bearer token of the identity service is required");
+            var parts = s.ToArray();
+            if (parts.Length > 2 && parts[0] == "endpoints" && parts[1] == "types") parts[2] = "{}";
+            if (parts.Length > 1 && parts[0] == "services" && parts[1] != "registration") parts[1] = "{}";
+            if (parts.Length > 3 && parts[0] == "services" && parts[2] == "endpoints") parts[3] = "{}";
+            Guid id = Guid.Empty;
+            if (parts.Length > 1 && parts[1] == "{}" && s[0] == "services" && !Guid.TryParse(s[1], out id)) return Error(404, "No service " + s[1]);
+            switch (method + " " + string.Join("/", parts))
+            {
+                case "GET endpoints/types/{}":
+                case "GET endpoints/types/{}/default":
+                    var endpoint = AllEndpoints(url).FirstOrDefault(e => (string)e["endPointType"]["typeId"] == s[2]);
+                    return endpoint == null ? Error(404, "No endpoint of type " + s[2]) : Json(200, endpoint);
+                case "GET endpoints":
+                    return Page(AllEndpoints(url));
+                case "POST services/registration":
+                    var request = ParseObject(body);
+                    var service = (JObject)request["serviceInfo"];
+                    var solution = (JObject)request["solutionInfo"];
+                    var name = (string)solution?["solutionName"];
+                    if (service == null || string.IsNullOrEmpty(name)) return Error(400, "serviceInfo and solutionInfo.solutionName are required");
+                    if (solutionSecrets.ContainsKey(principal.Split('\\')[0] + "\\" + name)) return Error(409, "Solution user " + name + " exists");
+                    solutionSecrets[principal.Split('\\')[0] + "\\" + name] = (string)solution["secret"];
+                    id = Guid.NewGuid();
+                    service["id"] = id.ToString();
+                    services[id] = service;
+                    return Created(url, root + "services/" + id);
+                case "GET services":
+                    return Page(services.Values);
+                case "GET services/{}":
+                    return services.TryGetValue(id, out service) ? Json(200, service) : Error(404, "No service " + id);
+                case "POST services/{}":
+                    bool existed = services.ContainsKey(id);
+                    service = ParseObject(body);
+                    service["id"] = id.ToString();
+                    services[id] = service;
+                    return existed ? Json(204, null) : Created(url, root + "services/" + id);
+                case "DELETE services/{}":
+                    if (!services.Remove(id)) return Error(404, "No service " + id);
+                    endpoints.RemoveAll(e => (string)e["serviceInfoId"] == id.ToString());
+                    return Json(204, null);
+                case "GET services/{}/endpoints":
+                    return Page(AllEndpoints(url).Where(e => (string)e["serviceInfoId"] == id.ToString()));
+                case "GET services/{}/endpoints/{}":
+                    endpoint = AllEndpoints(url).FirstOrDefault(e => (string)e["serviceInfoId"] == id.ToString() && (string)e["endPointType"]["typeId"] == s[3]);
+                    return endpoint == null ? Error(404, "No endpoint " + s[3] + " for service " + id) : Json(200, endpoint);
+                case "POST services/{}/endpoints/{}":
+                    if (!services.ContainsKey(id)) return Error(404, "No service " + id);
+                    endpoint = ParseObject(body);
+                    endpoint["serviceInfoId"] = id.ToString();
+                    endpoint["endPointType"] = endpoint["endPointType"] as JObject ?? new JObject();
+                    endpoint["endPointType"]["typeId"] = s[3];
+                    int index = endpoints.FindIndex(e => (string)e["serviceInfoId"] == id.ToString() && (string)e["endPointType"]["typeId"] == s[3]);
+                    endpoint["id"] = index < 0 ? Guid.NewGuid().ToString() : (string)endpoints[index]["id"];
+                    if (index < 0) endpoints.Add(endpoint); else endpoints[index] = endpoint;
+                    return Json(index < 0 ? 201 : 204, null);
+                case "DELETE services/{}/endpoints/{}":
+                    return endpoints.RemoveAll(e => (string)e["serviceInfoId"] == id.ToString() && (string)e["endPointType"]["typeId"] == s[3]) > 0
+                        ? Json(204, null) : Error(404, "No endpoint " + s[3] + " for service " + id);
+                default:
+                    return Error(404, "No route " + method + " " + url.AbsolutePath);
+            }
+        }
+
+        /// <summary>POST SAAS/t/{tenant}/API/1.0/REST/auth/system/login and POST SAAS/t/{tenant}/auth/oauthtoken?grant_type=client_credentials.</summary>
+        private Reply Identity(string method, Uri url, string[] s, RecordedRequest record, string body)
+        {
+            if (method != "POST" || s.Length < 4 || s[1] != "t") return Error(404, "No route " + method + " " + url.AbsolutePath);
+            var tenant = s[2];
+            var path = string.Join("/", s.Skip(3));
+            if (path == "API/1.0/REST/auth/system/login")
+            {
+                var login = ParseObject(body);
+                if (!users.TryGetValue(tenant + "\\" + (string)login["username"], out var password) || password != (string)login["password"])
+                {
+                    // Not the JSON error envelope: the client reads the text (and then retries with the full user name).
+                    return Json(400, "Invalid username or password");
+                }
+                var session = Issue(tenant + "\\" + (string)login["username"]);
+                return Json(200, new JObject { ["id"] = Guid.NewGuid().ToString(), ["sessionToken"] = session, ["admin"] = true });
+            }
+            if (path == "auth/oauthtoken" && url.Query.Contains("grant_type=client_credentials"))
+            {
+                string[] client = null;
+                var header = record.Authorization;
+                if (header != null && header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+                {
+                    try { client = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim())).Split(new[] { ':' }, 2); }
+                    catch (FormatException) { }
+                }
+                if (client == null || client.Length < 2 || !solutionSecrets.TryGetValue(tenant + "\\" + client[0], out var secret) || secret != client[1])
+                {
+                    return Json(401, new JObject { ["error"] = "invalid_client", ["error_description"] = "Bad client credentials" });
+                }
+                return Json(200, new JObject { ["access_token"] = Issue(tenant + "\\" + client[0]), ["token_type"] = "Bearer", ["expires_in"] = 3600 });
+            }
+            return Error(404, "No route " + method + " " + url.AbsolutePath);
+        }
+
+        /// <summary>Plug-in service: POST plugins (created or replaced by id), GET/DELETE plugins/{id}.</summary>
+        private Reply Plugin(string route, string[] s, string body)
+        {
+            switch (route)
+            {
+                case "POST plugins":
+                    var plugin = ParseObject(body);
+                    var id = (string)plugin["id"];
+                    if (string.IsNullOrEmpty(id)) return Error(400, "The plug-in id is required");
+                    bool existed = plugins.ContainsKey(id);
+                    plugins[id] = plugin;
+                    return Json(existed ? 204 : 201, null);
+                case "GET plugins/{}":
+                    return plugins.TryGetValue(s[1], out plugin) ? Json(200, plugin) : Error(404, "No plug-in " + s[1]);
+                case "DELETE plugins/{}":
+                    return plugins.Remove(s[1]) ? Json(204, null) : Error(404, "No plug-in " + s[1]);
+                default:
+                    return Error(404, "No route " + route);
+            }
+        }
+
+        /// <summary>Notification service: PUT/GET/DELETE notifications/scenarios/{id}.</summary>
+        private Reply Notification(string route, string[] s, string body)
+        {
+            var id = s.Length == 3 ? s[2] : null;
+            switch (route)
+            {
+                case "PUT notifications/{}/{}" when s[1] == "scenarios":
+                    bool existed = scenarios.ContainsKey(id);
+                    var scenario = ParseObject(body);
+                    scenario["id"] = id;
+                    scenarios[id] = scenario;
+                    return Json(existed ? 204 : 201, null);
+                case "GET notifications/{}/{}" when s[1] == "scenarios":
+                    return scenarios.TryGetValue(id, out scenario) ? Json(200, scenario) : Error(404, "No scenario " + id);
+                case "DELETE notifications/{}/{}" when s[1] == "scenarios":
+                    return scenarios.Remove(id) ? Json(204, null) : Error(404, "No scenario " + id);
+                default:
+                    return Error(404, "No route " + route);
+            }
+        }
+
+        /// <summary>Authentication service: PUT tenants/solutions sets the secret of the calling tenant's solution user.</summary>
+        private Reply Authentication(string route, string principal, string body)
+        {
+            if (route != "PUT tenants/{}") return Error(404, "No route " + route);
+            var solution = ParseObject(body);
+            var key = principal.Split('\\')[0] + "\\" + (string)solution["solutionName"];
+            if (!solutionSecrets.ContainsKey(key)) return Error(404, "No solution user " + (string)solution["solutionName"]);
+            solutionSecrets[key] = (string)solution["secret"];
+            return Json(204, null);
+        }
+
+        /// <summary>
+        /// The IaaS proxy provider's callbacks: POST services/{id}[?task=true] registers a registered service's catalog
+        /// types (a task whose history GET services/{id}/status/{task} reads), POST upgrade/... runs an upgrade step (201;
+        /// the request is recorded).
+        /// </summary>
+        private Reply ProxyProvider(string route, Uri url, string root, string[] s)
+        {
+            if (route.StartsWith("POST upgrade", StringComparison.Ordinal)) return Created(url, root + "upgrade/" + Guid.NewGuid());
+            if (s.Length < 2 || s[0] != "services" || !Guid.TryParse(s[1], out var serviceId)) return Error(404, "No route " + route);
+            switch (route)
+            {
+                case "POST services/{}":
+                    if (!services.ContainsKey(serviceId)) return Error(404, "No service " + serviceId + " in the component registry");
+                    if (!url.Query.Contains("task=true")) return Json(204, null);
+                    var taskId = Guid.NewGuid();
+                    var status = new JObject { ["id"] = "REGISTRATION_COMPLETE", ["label"] = "Registered the catalog types of " + (string)services[serviceId]["name"] };
+                    registrationTasks[taskId] = new JArray(new JObject { ["serviceId"] = serviceId, ["taskId"] = taskId, ["raldavikRegistrationStatus"] = status });
+                    return Created(url, root + "services/" + serviceId + "/status/" + taskId);
+                case "GET services/{}/status/{}" when s.Length == 4:
+                    return Guid.TryParse(s[3], out taskId) && registrationTasks.TryGetValue(taskId, out var history) ? Json(200, history) : Error(404, "No task " + s[3]);
+                default:
+                    return Error(404, "No route " + route);
+            }
+        }
+
+        /// <summary>Registered endpoints, then the appliance's own at the scheme, host and port the request came in on.</summary>
+        private IEnumerable<JObject> AllEndpoints(Uri url)
+        {
+            var scheme = TlsAddress != null && url.Port == TlsAddress.Port ? "https" : "http";
+            var root = scheme + "://" + url.Authority + "/";
+            return endpoints.Concat(OwnServices.Select(own => new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["url"] = root + own.Value, ["serviceInfoId"] = applianceServiceId.ToString(),
+                ["endPointType"] = new JObject { ["typeId"] = own.Key, ["protocol"] = "REST" },
+                ["sslTrust"] = new JArray(), ["endPointAttributes"] = new JArray(),
+            }));
+        }
+
+        private string Issue(string principal)
+        {
+            var token = Convert.ToBase64String(Guid.NewGuid().ToByteArray()).TrimEnd('=');
+            tokens[token] = principal;
+            return token;
+        }
+
+        /// <summary>tenant\name of the bearer token's holder, or null.</summary>
+        private string Principal(RecordedRequest record)
+        {
+            var header = record.Authorization;
+            if (header == null || !header.StartsWith("Bearer ", StringComparison.Ordinal)) return null;
+            return tokens.TryGetValue(header.Substring(7).Trim(), out var principal) ? principal : null;
+        }
+
+        private static Reply Page(IEnumerable<JObject> items)
+        {
+            return Json(200, new JObject { ["content"] = new JArray(items.Select(i => i.DeepClone())) });
+        }
+
+        private static Reply Created(Uri url, string path)
+        {
+            var reply = Json(201, null);
+            reply.Headers["Location"] = new Uri(url, path).AbsoluteUri;
+            return reply;
+        }
+    }
+}
