@@ -233,7 +233,8 @@ namespace EvteTo.Cafe.Client
       public static void RegisterEndpoints(string endpointSpecifier, Uri raldavikUri, X509Certificate endpointCertificate)
       {
          var solutionServiceId = GlobalPropertyHelper.GetValue<Guid>("Installation.Cafe.ComponentRegistryId");
-         using (ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result)
+         // The factory keeps this client for the solution context and disposes it itself: not disposed here.
+         ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
          {
             bool registerSpecificEndpoints = endpointSpecifier != null;
 
@@ -273,7 +274,8 @@ namespace EvteTo.Cafe.Client
       public static void RemoveEndpoints(string endpointSpecifier)
       {
          var solutionServiceId = GlobalPropertyHelper.GetValue<Guid>("Installation.Cafe.ComponentRegistryId");
-         using (ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result)
+         // The factory keeps this client for the solution context and disposes it itself: not disposed here.
+         ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
          {
             bool registerSpecificEndpoints = endpointSpecifier != null;
 
@@ -311,7 +313,8 @@ namespace EvteTo.Cafe.Client
       public static void DeleteOldServices()
       {
          IEnumerable<ServiceInfo> servicesList;
-         using (ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result)
+         // The factory keeps this client for the solution context and disposes it itself: not disposed here.
+         ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
          {
             servicesList = client.ListAllServices().Result;
             var solutionServiceId = GlobalPropertyHelper.GetValue<Guid>("Installation.Cafe.ComponentRegistryId");

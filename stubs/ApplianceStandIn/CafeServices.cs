@@ -110,6 +110,13 @@ namespace EvteTo.Appliance.StandIn
                     solutionSecrets[principal.Split('\\')[0] + "\\" + name] = (string)solution["secret"];
                     id = Guid.NewGuid();
                     service["id"] = id.ToString();
+                    // Service types are qualified by their product ("com.evteto.csp.raldavik" + "." + "blueprint.service").
+                    var type = service["serviceType"] as JObject;
+                    var product = (string)type?["productId"];
+                    if (!string.IsNullOrEmpty(product) && !((string)type["serviceTypeId"] ?? "").StartsWith(product + ".", StringComparison.Ordinal))
+                    {
+                        type["serviceTypeId"] = product + "." + (string)type["serviceTypeId"];
+                    }
                     services[id] = service;
                     return Created(url, root + "services/" + id);
                 case "GET services":
@@ -208,18 +215,18 @@ namespace EvteTo.Appliance.StandIn
         /// <summary>Notification service: PUT/GET/DELETE notifications/scenarios/{id}.</summary>
         private Reply Notification(string route, string[] s, string body)
         {
-            var id = s.Length == 3 ? s[2] : null;
-            switch (route)
+            var id = s.Length == 3 && s[0] == "notifications" && s[1] == "scenarios" ? s[2] : null;
+            switch (id == null ? null : route.Split(' ')[0])
             {
-                case "PUT notifications/{}/{}" when s[1] == "scenarios":
+                case "PUT":
                     bool existed = scenarios.ContainsKey(id);
                     var scenario = ParseObject(body);
                     scenario["id"] = id;
                     scenarios[id] = scenario;
                     return Json(existed ? 204 : 201, null);
-                case "GET notifications/{}/{}" when s[1] == "scenarios":
+                case "GET":
                     return scenarios.TryGetValue(id, out scenario) ? Json(200, scenario) : Error(404, "No scenario " + id);
-                case "DELETE notifications/{}/{}" when s[1] == "scenarios":
+                case "DELETE":
                     return scenarios.Remove(id) ? Json(204, null) : Error(404, "No scenario " + id);
                 default:
                     return Error(404, "No route " + route);

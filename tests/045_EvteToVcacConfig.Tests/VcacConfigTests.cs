@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using EvteTo.VcacConfig;
 using Org.BouncyCastle.Asn1.X509;
@@ -10,12 +11,31 @@ using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using WellaNor.Common.Utils;
+using GlobalProfile = WellaNor.ManagementModel.GlobalProfile;
+using GlobalProfileProperty = WellaNor.ManagementModel.GlobalProfileProperty;
+using ManagementModelEntities = WellaNor.ManagementModel.ManagementModelEntities;
+using WellaNor.Repository;
+using WellaNor.Repository.Core;
 using Xunit;
 
 // One class: the tests capture the console, so they must not run side by side.
-public class VcacConfigTests
+public class VcacConfigTests : IClassFixture<CafeAppliance>
 {
-    private static int Run(out string output, params string[] args)
+    private readonly CafeAppliance cafe;
+
+    public VcacConfigTests(CafeAppliance cafe)
+    {
+        this.cafe = cafe;
+    }
+
+    /// <summary>Runs a command that must succeed; its output is the failure message otherwise.</summary>
+    private static string Ok(params string[] args)
+    {
+        Assert.True(Run(out var output, args) == 0, output);
+        return output;
+    }
+
+    internal static int Run(out string output, params string[] args)
     {
         var previous = Console.Out;
         var writer = new StringWriter();
@@ -79,13 +99,7 @@ public class VcacConfigTests
         {
             Assert.Equal(1, Run(out var output, "RegisterNotificationScenarios", "-c", file));
             Assert.Contains("'id'", output);
-
-            // The shipped file passes the schema and is read; the command then needs the server.
-            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NotificationScenarios", "NotificationScenariosConfig.xml");
-            Assert.True(File.Exists(shipped));
-            Assert.Equal(1, Run(out output, "RegisterNotificationScenarios", "-c", shipped));
-            Assert.DoesNotContain("attribute", output);
-            Assert.DoesNotContain("element", output);
+            Assert.Empty(cafe.Appliance.NotificationScenarios);
         }
         finally
         {
@@ -108,7 +122,7 @@ public class VcacConfigTests
         store.Close();
         try
         {
-            Assert.Equal(0, Run(out var output, "RemoveSolutionUserCertFromStore", "-f", file));
+            Ok("RemoveSolutionUserCertFromStore", "-f", file);
             store.Open(OpenFlags.ReadOnly);
             Assert.Empty(store.Certificates.Find(X509FindType.FindByThumbprint, certificate.Thumbprint, false));
             Assert.Single(store.Certificates.Find(X509FindType.FindByThumbprint, other.Thumbprint, false));
@@ -122,6 +136,95 @@ public class VcacConfigTests
             store.Close();
             File.Delete(file);
         }
+    }
+
+    [Fact]
+    public void EndpointsAreRegisteredForTheSolutionsServiceAndRemoved()
+    {
+        var address = new Uri(cafe.RegistryUri, "vcac").ToString();
+        Ok("RegisterEndpoint", "-ea", address, "-e", "ui");
+
+        var endpoint = Assert.Single(cafe.Appliance.Endpoints, e => (string)e["endPointType"]["typeId"] == "com.evteto.csp.raldavik.ui");
+        Assert.Equal(cafe.Registration.ComponentRegistryId.ToString(), (string)endpoint["serviceInfoId"]);
+        Assert.Equal(address, (string)endpoint["url"]);
+        // No thumbprint given: the certificate is the one the endpoint's server presents.
+        Assert.Equal(Convert.ToBase64String(cafe.ApplianceCertificate.RawData), (string)Assert.Single(endpoint["sslTrust"]));
+
+        Ok("RemoveEndpoint", "-e", "ui");
+        Assert.DoesNotContain(cafe.Appliance.Endpoints, e => (string)e["endPointType"]["typeId"] == "com.evteto.csp.raldavik.ui");
+    }
+
+    [Fact]
+    public void PluginsAreRegisteredWithTheirMetadata()
+    {
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "{\"view\":\"{UIEndpointTypeID}/forms\"}");
+        try
+        {
+            Ok("RegisterUIPlugin", "-f", file);
+            Ok("RegisterUIFormsPlugin", "-f", file);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+
+        var plugins = cafe.Appliance.Plugins;
+        Assert.Equal("{\"view\":\"com.evteto.csp.raldavik.ui/forms\"}", (string)plugins["com.evteto.csp.components.raldavik-proxy-provider"]["metadata"]);
+        Assert.Equal("{\"view\":\"{UIEndpointTypeID}/forms\"}", (string)plugins["com.evteto.csp.components.raldavik-ui.forms"]["metadata"]);
+    }
+
+    [Fact]
+    public void SolutionUsersAreRegisteredOldServicesDeletedAndTheCertificateRenewed()
+    {
+        Assert.Null(cafe.RegisterSolutionUser("wrong password"));
+        var second = cafe.RegisterSolutionUser(null);
+        Assert.Contains(cafe.Appliance.Services, s => (string)s["id"] == second.ComponentRegistryId.ToString());
+        Assert.Equal("com.evteto.csp.raldavik.blueprint.service", (string)cafe.Appliance.Services[0]["serviceType"]["serviceTypeId"]);
+
+        Ok("DeleteOldServices");
+        Assert.Equal(cafe.Registration.ComponentRegistryId.ToString(), (string)Assert.Single(cafe.Appliance.Services)["id"]);
+
+        var before = GlobalPropertyHelper.GetValue("Installation.Cafe.SolutionUserCert");
+        Ok("UpdateSolutionUserCertificate", "-v");
+        Assert.NotEqual(before, GlobalPropertyHelper.GetValue("Installation.Cafe.SolutionUserCert"));
+        Assert.Contains(cafe.Appliance.Requests, r => r.Method == "PUT" && r.PathAndQuery.EndsWith("/tenants/solutions") && r.Status == 204);
+    }
+
+    [Fact]
+    public void CatalogTypesAndNotificationScenariosAreRegistered()
+    {
+        Ok("RegisterCatalogTypes");
+        var output = Ok("RegisterCatalogTypesAsync");
+        Assert.Contains("Registered the catalog types of raldavik-service", output);
+
+        var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NotificationScenarios", "NotificationScenariosConfig.xml");
+        Ok("RegisterNotificationScenarios", "-c", shipped);
+        var scenario = cafe.Appliance.NotificationScenarios["Alerts.HostReservationAlert"];
+        Assert.Equal("Reservation alert", (string)scenario["name"]);
+        Assert.Equal("com.evteto.csp.raldavik.blueprint.service", (string)scenario["serviceTypeId"]);
+    }
+
+    [Fact]
+    public void UpgradesCallTheProxyProviderForWhatIsNotMigratedYet()
+    {
+        var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+        var migrated = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "h045-migrated" };
+        var pending = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "h045-pending" };
+        management.AddToGlobalProfiles(migrated);
+        management.AddToGlobalProfiles(pending);
+        var marker = new GlobalProfileProperty { PropertyName = "Evteto.Blueprint.Migrated", PropertyValue = string.Empty };
+        management.AddToGlobalProfileProperties(marker);
+        management.SetLink(marker, "GlobalProfile", migrated);
+        management.SaveChanges();
+
+        Ok("UpgradeBuildProfiles");
+        Ok("UpgradeBuildProfiles");
+        var calls = cafe.Appliance.Requests.Where(r => r.PathAndQuery.Contains("/upgrade/buildProfile/")).ToList();
+        Assert.EndsWith("/upgrade/buildProfile/" + pending.GlobalProfileID, Assert.Single(calls).PathAndQuery);
+
+        Ok("UpgradeAdministrators");
+        Assert.Contains(cafe.Appliance.Requests, r => r.Method == "POST" && r.PathAndQuery.EndsWith("/upgrade/administrators") && r.Status == 201);
     }
 
     private static X509Certificate2 CreateCertificate(string commonName)
