@@ -23,6 +23,9 @@ namespace EvteTo.Appliance.StandIn
             { "com.evteto.csp.core.plugin.service.api", "plugin-service/api/" },
             { "com.evteto.csp.cafe.notification.api", "notification-service/api/" },
             { "com.evteto.csp.component.raldavik.proxy.provider.api", "iaas-proxy-provider/api/" },
+            { "com.evteto.vcac.core.cafe.reservation.api", "reservation-service/api/" },
+            { "com.evteto.csp.core.cafe.catalog.api", "catalog-service/api/" },
+            { "com.evteto.csp.component.cafe.composition.api", "composition-service/api/" },
         };
 
         private readonly Guid applianceServiceId = Guid.NewGuid();
@@ -34,11 +37,21 @@ namespace EvteTo.Appliance.StandIn
         private readonly Dictionary<string, JObject> plugins = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, JObject> scenarios = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<Guid, JArray> registrationTasks = new Dictionary<Guid, JArray>();
+        private readonly List<JObject> blueprintDocuments = new List<JObject>();
+        private readonly Dictionary<string, JObject> catalogResources = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> syncedReservations = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, List<JObject>> subtenants = new Dictionary<string, List<JObject>>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>A user of the identity service: system login with this name and password in this tenant.</summary>
         public void AddUser(string tenant, string name, string password)
         {
             lock (sync) users[tenant + "\\" + name] = password;
+        }
+
+        /// <summary>A blueprint document of the composition service (BlueprintDocument JSON: id.id, id.tenantId, publishStatus…).</summary>
+        public void AddBlueprintDocument(JObject document)
+        {
+            lock (sync) blueprintDocuments.Add((JObject)document.DeepClone());
         }
 
         /// <summary>The services registered so far (ServiceInfo JSON).</summary>
@@ -75,7 +88,10 @@ namespace EvteTo.Appliance.StandIn
                 var route = method + " " + string.Join("/", s.Select((part, i) => i % 2 == 1 ? "{}" : part));
                 return own.Key.Contains("plugin") ? Plugin(route, s, body)
                     : own.Key.Contains("notification") ? Notification(route, s, body)
-                    : own.Key.Contains("authentication") ? Authentication(route, principal, body)
+                    : own.Key.Contains("authentication") ? Authentication(route, url, "/" + own.Value, s, principal, body)
+                    : own.Key.Contains("reservation") ? Reservation(method, s)
+                    : own.Key.Contains("catalog") ? Catalog(method, s, body)
+                    : own.Key.Contains("composition") ? Composition(route, url)
                     : ProxyProvider(route, url, "/" + own.Value, s);
             }
             return null;
@@ -233,10 +249,43 @@ namespace EvteTo.Appliance.StandIn
             }
         }
 
-        /// <summary>Authentication service: PUT tenants/solutions sets the secret of the calling tenant's solution user.</summary>
-        private Reply Authentication(string route, string principal, string body)
+        /// <summary>
+        /// Authentication service: PUT tenants/solutions sets the secret of the calling tenant's solution user; GET tenants
+        /// lists the tenants of the identity's users; GET/POST tenants/{t}/subtenants, GET/PUT/DELETE tenants/{t}/subtenants/{id}.
+        /// </summary>
+        private Reply Authentication(string route, Uri url, string root, string[] s, string principal, string body)
         {
-            if (route != "PUT tenants/{}") return Error(404, "No route " + route);
+            if (route == "GET tenants")
+            {
+                return Page(users.Keys.Select(k => k.Split('\\')[0]).Distinct(StringComparer.OrdinalIgnoreCase).Select(t => new JObject { ["id"] = t, ["name"] = t }));
+            }
+            if (route.Contains(" tenants/{}/subtenants"))
+            {
+                if (!subtenants.TryGetValue(s[1], out var list)) subtenants[s[1]] = list = new List<JObject>();
+                var index = s.Length == 4 ? list.FindIndex(t => (string)t["id"] == s[3]) : -1;
+                switch (route)
+                {
+                    case "GET tenants/{}/subtenants":
+                        return Page(list);
+                    case "POST tenants/{}/subtenants":
+                        var created = ParseObject(body);
+                        created["id"] = Guid.NewGuid().ToString();
+                        list.Add(created);
+                        return Created(url, root + "tenants/" + s[1] + "/subtenants/" + (string)created["id"]);
+                    case "GET tenants/{}/subtenants/{}":
+                        return index < 0 ? Error(404, "No subtenant " + s[3]) : Json(200, list[index]);
+                    case "PUT tenants/{}/subtenants/{}":
+                        var subtenant = ParseObject(body);
+                        subtenant["id"] = s[3];
+                        if (index < 0) list.Add(subtenant); else list[index] = subtenant;
+                        return Json(index < 0 ? 201 : 204, null);
+                    case "DELETE tenants/{}/subtenants/{}":
+                        if (index < 0) return Error(404, "No subtenant " + s[3]);
+                        list.RemoveAt(index);
+                        return Json(204, null);
+                }
+            }
+            if (route != "PUT tenants/{}" || s[1] != "solutions") return Error(404, "No route " + route);
             var solution = ParseObject(body);
             var key = principal.Split('\\')[0] + "\\" + (string)solution["solutionName"];
             if (!solutionSecrets.ContainsKey(key)) return Error(404, "No solution user " + (string)solution["solutionName"]);
@@ -267,6 +316,49 @@ namespace EvteTo.Appliance.StandIn
                 default:
                     return Error(404, "No route " + route);
             }
+        }
+
+        /// <summary>
+        /// Reservation service: POST reservations/sync/{serviceType}/[{id}] and reservations/policies/sync/{serviceType}/[{id}]
+        /// have it read the reservations (policies) from the IaaS side, which the stand-in does not reach: the request is
+        /// recorded and answered 204, and a reservation synced by id is counted (GET reservations/count).
+        /// </summary>
+        private Reply Reservation(string method, string[] s)
+        {
+            if (method == "GET" && s.Length == 2 && s[0] == "reservations" && s[1] == "count") return Json(200, syncedReservations.Count);
+            bool sync = s.Length > 2 && s[0] == "reservations" && (s[1] == "sync" || (s[1] == "policies" && s[2] == "sync"));
+            if (method != "POST" || !sync) return Error(404, "No route " + method + " " + string.Join("/", s));
+            if (s[1] == "sync" && s.Length == 4) syncedReservations.Add(s[3]);
+            return Json(204, null);
+        }
+
+        /// <summary>Service catalog, provider side: GET/PUT provider/providers/{provider}/resources/{binding id} (a catalog resource).</summary>
+        private Reply Catalog(string method, string[] s, string body)
+        {
+            if (s.Length != 5 || s[0] != "provider" || s[1] != "providers" || s[3] != "resources") return Error(404, "No route " + method + " " + string.Join("/", s));
+            var key = s[2] + "/" + s[4].Trim();
+            switch (method)
+            {
+                case "GET":
+                    return catalogResources.TryGetValue(key, out var resource) ? Json(200, resource) : Error(404, "No resource " + s[4]);
+                case "PUT":
+                    bool existed = catalogResources.ContainsKey(key);
+                    catalogResources[key] = ParseObject(body);
+                    return Json(existed ? 204 : 201, null);
+                default:
+                    return Error(404, "No route " + method + " " + string.Join("/", s));
+            }
+        }
+
+        /// <summary>Composition service: GET blueprintdocuments, filtered by the tenant and publish status the $filter names.</summary>
+        private Reply Composition(string route, Uri url)
+        {
+            if (route != "GET blueprintdocuments") return Error(404, "No route " + route);
+            var filter = Uri.UnescapeDataString(url.Query);
+            string value(string name) => System.Text.RegularExpressions.Regex.Match(filter, name + " eq '([^']*)'").Groups[1].Value;
+            var tenant = value("id/tenantId");
+            var status = value("publishStatus");
+            return Page(blueprintDocuments.Where(d => (tenant.Length == 0 || (string)d["id"]?["tenantId"] == tenant) && (status.Length == 0 || (string)d["publishStatus"] == status)));
         }
 
         /// <summary>Registered endpoints, then the appliance's own at the scheme, host and port the request came in on.</summary>
