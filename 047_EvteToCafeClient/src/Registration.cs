@@ -399,6 +399,9 @@ namespace EvteTo.Cafe.Client
          httpClientHandler.ServerCertificateValidationCallback =
              new RemoteCertificateValidationCallback(StoreCertificatesAndApprove);
 
+         // Mono calls only the process-wide callback, not the handler's own: it is set for this request too.
+         var previousCallback = System.Net.ServicePointManager.ServerCertificateValidationCallback;
+         System.Net.ServicePointManager.ServerCertificateValidationCallback = StoreCertificatesAndApprove;
          using (var httpClient = new HttpClient(httpClientHandler))
          {
             var jsonRestClient = new JsonRestClient(httpClient);
@@ -406,7 +409,14 @@ namespace EvteTo.Cafe.Client
             // we just need something from the server so we can get the server certificate.
             var ssoEndpoint = new Uri("component-registry/endpoints/types/sso", UriKind.Relative);
             var uri = new Uri(serverAddress, ssoEndpoint);
-            jsonRestClient.GetResource<Endpoint>(uri).Wait();
+            try
+            {
+               jsonRestClient.GetResource<Endpoint>(uri).Wait();
+            }
+            finally
+            {
+               System.Net.ServicePointManager.ServerCertificateValidationCallback = previousCallback;
+            }
          }
 
          return collection;

@@ -26,7 +26,7 @@ public sealed class CafeAppliance : IDisposable
 
     public CafeAppliance()
     {
-        existingSolutionUsers = SolutionUserCertificates().Select(c => c.Thumbprint).ToList();
+        existingSolutionUsers = SolutionUserCertificates(StoreName.My).Concat(SolutionUserCertificates(StoreName.TrustedPeople)).Select(c => c.Thumbprint).ToList();
         ApplianceCertificate = Certificates.CreateSelfSignedCertificate("h045-appliance-" + Guid.NewGuid(), TimeSpan.FromDays(1));
         Certificates.RemoveCertificate(ApplianceCertificate, StoreName.My, StoreLocation.LocalMachine);
 
@@ -84,10 +84,13 @@ public sealed class CafeAppliance : IDisposable
 
     public void Dispose()
     {
-        // The solution users' certificates these runs left in the machine store (also those of refused registrations).
-        foreach (var certificate in SolutionUserCertificates().Where(c => !existingSolutionUsers.Contains(c.Thumbprint)))
+        // The solution users' certificates these runs left in the machine stores (also those of refused registrations).
+        foreach (var store in new[] { StoreName.My, StoreName.TrustedPeople })
         {
-            Certificates.RemoveCertificate(certificate, StoreName.My, StoreLocation.LocalMachine);
+            foreach (var certificate in SolutionUserCertificates(store).Where(c => !existingSolutionUsers.Contains(c.Thumbprint)))
+            {
+                Certificates.RemoveCertificate(certificate, store, StoreLocation.LocalMachine);
+            }
         }
 
         ServicePointManager.ServerCertificateValidationCallback = null;
@@ -97,13 +100,13 @@ public sealed class CafeAppliance : IDisposable
 
     private readonly List<string> existingSolutionUsers;
 
-    private static IEnumerable<X509Certificate2> SolutionUserCertificates()
+    private static IEnumerable<X509Certificate2> SolutionUserCertificates(StoreName name)
     {
-        var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+        var store = new X509Store(name, StoreLocation.LocalMachine);
         store.Open(OpenFlags.ReadOnly);
         try
         {
-            return store.Certificates.Cast<X509Certificate2>().Where(c => c.Subject.StartsWith("CN=raldavik.usr-", StringComparison.Ordinal)).ToList();
+            return store.Certificates.Cast<X509Certificate2>().Where(c => c.Subject.StartsWith("CN=raldavik.usr-", StringComparison.Ordinal) || c.Subject.StartsWith("CN=sso.usr-", StringComparison.Ordinal)).ToList();
         }
         finally
         {

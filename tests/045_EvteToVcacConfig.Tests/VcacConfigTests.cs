@@ -152,6 +152,17 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
 
         Ok("RemoveEndpoint", "-e", "ui");
         Assert.DoesNotContain(cafe.Appliance.Endpoints, e => (string)e["endPointType"]["typeId"] == "com.evteto.csp.raldavik.ui");
+
+        var file = Path.Combine(Path.GetTempPath(), "h045-" + Guid.NewGuid() + ".xml");
+        try
+        {
+            Ok("GetServerCertificates", "-url", cafe.RegistryUri.ToString(), "-f", file);
+            Assert.Contains(cafe.ApplianceCertificate.Thumbprint, File.ReadAllText(file));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
     }
 
     [Fact]
@@ -184,6 +195,11 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
 
         Ok("DeleteOldServices");
         Assert.Equal(cafe.Registration.ComponentRegistryId.ToString(), (string)Assert.Single(cafe.Appliance.Services)["id"]);
+
+        var clients = Path.Combine(Path.GetTempPath(), "h045-" + Guid.NewGuid() + ".xml");
+        Ok("RegisterSolutionClients", "-url", cafe.RegistryUri.ToString(), "-t", CafeAppliance.Tenant, "-cu", CafeAppliance.Admin, "-cp", CafeAppliance.Password, "-f", clients);
+        File.Delete(clients);
+        Assert.Contains(cafe.Appliance.Services, s => ((string)s["ownerId"]).StartsWith("sso.usr-", StringComparison.Ordinal));
 
         var before = GlobalPropertyHelper.GetValue("Installation.Cafe.SolutionUserCert");
         Ok("UpdateSolutionUserCertificate", "-v");
