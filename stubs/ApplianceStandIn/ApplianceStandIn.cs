@@ -75,7 +75,7 @@ namespace EvteTo.Appliance.StandIn
         /// <summary>When set, one line per request.</summary>
         public TextWriter Log { get; set; }
 
-        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]... [--user tenant name password]...</summary>
+        /// <summary>Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...</summary>
         public static int Main(string[] args)
         {
             int port = 0;
@@ -89,16 +89,16 @@ namespace EvteTo.Appliance.StandIn
                 else if (args[i] == "--tls" && i + 2 < args.Length) { tlsCertificate = new X509Certificate2(args[i + 1], args[i + 2]); i += 2; }
                 else if (args[i] != "-v" && !int.TryParse(args[i], out port))
                 {
-                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]... [--user tenant name password]...");
+                    Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password] [--queue nodeId commandJson]...");
                     return 2;
                 }
             }
             var server = new ApplianceStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
-            foreach (var user in cafeUsers) server.AddUser(user[0], user[1], user[2]);
             foreach (var item in queued)
             {
                 Console.WriteLine("Queued " + server.QueueCommand(item.Item1, (JObject)ParseJson(item.Item2))["cmdId"] + " for " + item.Item1);
             }
+            foreach (var user in cafeUsers) server.AddUser(user[0], user[1], user[2]);
             server.Start();
             Console.WriteLine(server.BaseAddress);
             if (tlsCertificate != null)
