@@ -197,7 +197,8 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         Assert.Equal(cafe.Registration.ComponentRegistryId.ToString(), (string)Assert.Single(cafe.Appliance.Services)["id"]);
 
         var clients = Path.Combine(Path.GetTempPath(), "h045-" + Guid.NewGuid() + ".xml");
-        Ok("RegisterSolutionClients", "-url", cafe.RegistryUri.ToString(), "-t", CafeAppliance.Tenant, "-cu", CafeAppliance.Admin, "-cp", CafeAppliance.Password, "-f", clients);
+        // -updc: a client certificate an earlier run left in the store is replaced, not reused.
+        Ok("RegisterSolutionClients", "-url", cafe.RegistryUri.ToString(), "-t", CafeAppliance.Tenant, "-cu", CafeAppliance.Admin, "-cp", CafeAppliance.Password, "-f", clients, "-updc");
         File.Delete(clients);
         Assert.Contains(cafe.Appliance.Services, s => ((string)s["ownerId"]).StartsWith("sso.usr-", StringComparison.Ordinal));
 
