@@ -1,9 +1,10 @@
 // Stands in for the appliance's component registry, its identity service and the appliance services that the
-// configuration tool (045, through 046's clients and 047's Registration/Upgrade) calls: the plug-in service, the
-// notification service, the authentication service's solution users and the IaaS proxy provider's callbacks.
-// Everything it answers comes from what clients registered or what the user gave on the command line (--user):
-// services and their endpoints, solution users and their secrets, issued tokens, plug-ins, notification scenarios and
-// catalog-registration tasks. The registry also lists the appliance's own services (the ones below), at the address
+// configuration tool (045, through 046's clients and 047's Registration/Upgrade/Synchronization) calls: the plug-in and
+// notification services, the authentication service (solution users, tenants, subtenants), the reservation service's
+// sync, the catalog's provider resources, the composition service's blueprint documents and the IaaS proxy provider's
+// callbacks. Everything it answers comes from what clients registered or what the user gave (--user, AddUser,
+// AddBlueprintDocument): services and their endpoints, solution users and their secrets, issued tokens, plug-ins,
+// notification scenarios, subtenants, catalog resources and catalog-registration tasks. The registry also lists the appliance's own services (the ones below), at the address
 // the request came in on; their endpoints are not stored.
 using System;
 using System.Collections.Generic;
