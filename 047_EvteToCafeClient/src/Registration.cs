@@ -155,7 +155,7 @@ namespace EvteTo.Cafe.Client
             client.UpdateSolutionUser(commonName, userDataNew).Wait();
 
             // update global properties with the new certificate
-            string certBase64 = Convert.ToBase64String(newCert.Export(X509ContentType.Pfx), Base64FormattingOptions.InsertLineBreaks);
+            string certBase64 = Convert.ToBase64String(newCert.Export(X509ContentType.Pfx, string.Empty), Base64FormattingOptions.InsertLineBreaks);
 
             // Scramble the certificate to avoid it from being stored in plain text
             GlobalPropertyHelper.SetValue("Installation.Cafe.SolutionUserCert", ScramblerHelpers.Scramble(certBase64, true));
@@ -233,7 +233,8 @@ namespace EvteTo.Cafe.Client
       public static void RegisterEndpoints(string endpointSpecifier, Uri raldavikUri, X509Certificate endpointCertificate)
       {
          var solutionServiceId = GlobalPropertyHelper.GetValue<Guid>("Installation.Cafe.ComponentRegistryId");
-         using (ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result)
+         // The factory keeps this client for the solution context and disposes it itself: not disposed here.
+         ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
          {
             bool registerSpecificEndpoints = endpointSpecifier != null;
 
@@ -273,7 +274,8 @@ namespace EvteTo.Cafe.Client
       public static void RemoveEndpoints(string endpointSpecifier)
       {
          var solutionServiceId = GlobalPropertyHelper.GetValue<Guid>("Installation.Cafe.ComponentRegistryId");
-         using (ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result)
+         // The factory keeps this client for the solution context and disposes it itself: not disposed here.
+         ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
          {
             bool registerSpecificEndpoints = endpointSpecifier != null;
 
@@ -311,7 +313,8 @@ namespace EvteTo.Cafe.Client
       public static void DeleteOldServices()
       {
          IEnumerable<ServiceInfo> servicesList;
-         using (ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result)
+         // The factory keeps this client for the solution context and disposes it itself: not disposed here.
+         ComponentRegistryClient client = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
          {
             servicesList = client.ListAllServices().Result;
             var solutionServiceId = GlobalPropertyHelper.GetValue<Guid>("Installation.Cafe.ComponentRegistryId");
@@ -396,6 +399,9 @@ namespace EvteTo.Cafe.Client
          httpClientHandler.ServerCertificateValidationCallback =
              new RemoteCertificateValidationCallback(StoreCertificatesAndApprove);
 
+         // Mono calls only the process-wide callback, not the handler's own: it is set for this request too.
+         var previousCallback = System.Net.ServicePointManager.ServerCertificateValidationCallback;
+         System.Net.ServicePointManager.ServerCertificateValidationCallback = StoreCertificatesAndApprove;
          using (var httpClient = new HttpClient(httpClientHandler))
          {
             var jsonRestClient = new JsonRestClient(httpClient);
@@ -403,7 +409,14 @@ namespace EvteTo.Cafe.Client
             // we just need something from the server so we can get the server certificate.
             var ssoEndpoint = new Uri("component-registry/endpoints/types/sso", UriKind.Relative);
             var uri = new Uri(serverAddress, ssoEndpoint);
-            jsonRestClient.GetResource<Endpoint>(uri).Wait();
+            try
+            {
+               jsonRestClient.GetResource<Endpoint>(uri).Wait();
+            }
+            finally
+            {
+               System.Net.ServicePointManager.ServerCertificateValidationCallback = previousCallback;
+            }
          }
 
          return collection;

@@ -45,7 +45,7 @@ namespace EvteTo.Appliance.StandIn
     /// PUT admin/nodes/{id}/polling-interval, GET admin/requests; and GET / (200: the endpoint answers) and
     /// GET installer/{file} (the file of that name in <see cref="InstallerFolder"/>), as the appliance serves them.
     /// </summary>
-    public sealed class ApplianceStandIn : IDisposable
+    public sealed partial class ApplianceStandIn : IDisposable
     {
         /// <summary>The status a queued command gets when none is given: the one the agent accepts (by enum name).</summary>
         public const string PendingAgentStatus = "PendingAgent";
@@ -87,9 +87,11 @@ namespace EvteTo.Appliance.StandIn
             string installerFolder = null;
             X509Certificate2 tlsCertificate = null;
             var queued = new List<Tuple<string, string>>();
+            var cafeUsers = new List<string[]>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--queue" && i + 2 < args.Length) { queued.Add(Tuple.Create(args[i + 1], args[i + 2])); i += 2; }
+                else if (args[i] == "--user" && i + 3 < args.Length) { cafeUsers.Add(new[] { args[i + 1], args[i + 2], args[i + 3] }); i += 3; }
                 else if (args[i] == "--tls" && i + 2 < args.Length) { tlsCertificate = new X509Certificate2(args[i + 1], args[i + 2]); i += 2; }
                 else if (args[i] == "--tls-port" && i + 1 < args.Length && int.TryParse(args[i + 1], out tlsPort)) { i++; }
                 else if (args[i] == "--installer" && i + 1 < args.Length) { installerFolder = Path.GetFullPath(args[++i]); }
@@ -104,6 +106,7 @@ namespace EvteTo.Appliance.StandIn
             {
                 Console.WriteLine("Queued " + server.QueueCommand(item.Item1, (JObject)ParseJson(item.Item2))["cmdId"] + " for " + item.Item1);
             }
+            foreach (var user in cafeUsers) server.AddUser(user[0], user[1], user[2]);
             server.Start();
             Console.WriteLine(server.BaseAddress);
             if (tlsCertificate != null)
@@ -317,6 +320,8 @@ namespace EvteTo.Appliance.StandIn
 
         private Reply Dispatch(string method, Uri url, RecordedRequest record, string body)
         {
+            var cafe = DispatchCafe(method, url, record, body);
+            if (cafe != null) return cafe;
             var segments = url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
             if (method == "GET" && segments.Count == 0) return Json(200, new JObject());
             if (method == "GET" && segments.Count == 2 && segments[0] == "installer")
