@@ -51,7 +51,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to the copyright notice.
+        ///   Looks up a localized string similar to {0}.{1}.
         /// </summary>
         internal static string About_InformationalFormatString {
             get {
@@ -172,7 +172,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The password to use when connecting to the repository. Defaults to no password.
+        ///   Looks up a localized string similar to The password to use when connecting to the repository. Defaults to {0}.
         /// </summary>
         internal static string Argument_Help_Common_Password {
             get {
@@ -214,7 +214,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The user to connect as. Defaults to Admin.
+        ///   Looks up a localized string similar to The user to connect as. Defaults to {0}.
         /// </summary>
         internal static string Argument_Help_Common_User {
             get {
@@ -538,11 +538,11 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The specified assembly cannot be updated. 
-        ///	
+        ///   Looks up a localized string similar to The specified assembly cannot be updated.
+        ///
         ///Add the &quot;Skill&quot; property to the assembly and specify a skill that is currently not in use
-        ///	
-        ///Example:  {1} = &quot;MicrosoftHyperVModel&quot;
+        ///
+        ///Example:  Skill = &quot;MicrosoftHyperVModel&quot;
         ///
         ///Please specify a skill that is available in order for the command to complete successfully..
         /// </summary>
@@ -571,10 +571,10 @@ namespace WellaNor.Cdk.Tooling {
         
         /// <summary>
         ///   Looks up a localized string similar to The specified model cannot be updated.
-        ///	
+        ///
         ///Add the &quot;Skill&quot; property to the model and specify a skill that is currently not in use
         ///
-        ///Example:  {0} = &quot;MicrosoftHyperVModel&quot;
+        ///Example:  Skill = &quot;MicrosoftHyperVModel&quot;
         ///
         ///Please specify a skill that is available in order for the command to complete successfully..
         /// </summary>
@@ -585,12 +585,12 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The specified workflow cannot be updated. 
-        ///	
+        ///   Looks up a localized string similar to The specified workflow cannot be updated.
+        ///
         ///Add the &quot;Skill&quot; property to the workflow and specify a skill that is currently not in use
-        ///	
-        ///Example:  {0} = &quot;MicrosoftHyperVModel&quot;
-        ///	
+        ///
+        ///Example:  Skill = &quot;MicrosoftHyperVModel&quot;
+        ///
         ///Please specify a skill that is available in order for the command to complete successfully..
         /// </summary>
         internal static string Command_Exception_ActionNotAllowedOnWorkflow {
@@ -600,7 +600,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to One or multiple assemblies that are listed were not exported and will need to be manually added.
+        ///   Looks up a localized string similar to One or multiple assemblies that are listed were not exported and will need to be manually added: {0}.
         /// </summary>
         internal static string Command_Exception_PackageExport_CoreAssemblies {
             get {
@@ -609,7 +609,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to One or multiple workflows that are listed were not exported and will need to be manually added.
+        ///   Looks up a localized string similar to One or multiple workflows that are listed were not exported and will need to be manually added: {0}.
         /// </summary>
         internal static string Command_Exception_PackageExport_CoreWorkflows {
             get {
@@ -1070,7 +1070,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A skill of the same name already exists.
+        ///   Looks up a localized string similar to A skill of the same name &apos;{0}&apos; already exists.
         /// </summary>
         internal static string Exception_SkillAlreadyExists {
             get {
@@ -1241,7 +1241,7 @@ namespace WellaNor.Cdk.Tooling {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The skill named &quot;{0}&quot; cannot be removed because it is currently in use..
+        ///   Looks up a localized string similar to The skill named &quot;{0}&quot; cannot be removed because it is currently in use. Agents: {1}. Workflows: {2}..
         /// </summary>
         internal static string Skill_CannotDelete_Exception {
             get {

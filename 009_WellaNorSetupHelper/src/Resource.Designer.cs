@@ -50,7 +50,7 @@ namespace WellaNor.Setup.Helper {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The website.Node to IIS site not found.The vCAC configuration tool requires that the Website endpoint and the IIS Default website be in same site. Please check with your network administrator about your vCAC deployment topology and ensure that your deployment is configured according to the documentation..
+        ///   Looks up a localized string similar to The website '{0}'.Node to IIS site not found.The vCAC configuration tool requires that the Website endpoint and the IIS Default website be in same site. Please check with your network administrator about your vCAC deployment topology and ensure that your deployment is configured according to the documentation..
         /// </summary>
         internal static string WebSiteNotFoundInIIS {
             get {

@@ -52,7 +52,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Agent with provided friendly name already exists..
+        ///   Looks up a localized string similar to Agent with provided friendly name '{0}' already exists..
         /// </summary>
         internal static string AgentFriendlyNameAlreadyExists {
             get {
@@ -61,7 +61,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The agent has instances..
+        ///   Looks up a localized string similar to The agent '{0}' has instances..
         /// </summary>
         internal static string AgentHasInstance {
             get {
@@ -70,7 +70,7 @@ namespace WellaNor.Tools.Common {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Agent with provided name already exists..
+        ///   Looks up a localized string similar to Agent with provided name '{0}' already exists..
         /// </summary>
         internal static string AgentNameAlreadyExists {
             get {
@@ -79,7 +79,7 @@ namespace WellaNor.Tools.Common {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to An agent could not be found for the given request..
+        ///   Looks up a localized string similar to An agent '{0}' could not be found for the given request..
         /// </summary>
         internal static string AgentNotFound {
             get {
@@ -88,7 +88,7 @@ namespace WellaNor.Tools.Common {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The agent is still onllne..
+        ///   Looks up a localized string similar to The agent '{0}' is still onllne..
         /// </summary>
         internal static string AgentStillOnline {
             get {
@@ -97,7 +97,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application not found for model {0}..
+        ///   Looks up a localized string similar to Application not found for model {0} in {1}..
         /// </summary>
         internal static string ApplicationNotFoundForModel {
             get {
@@ -142,7 +142,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The assembly must contain a WellaNor MetaModel..
+        ///   Looks up a localized string similar to The assembly {0} must contain a WellaNor MetaModel ({1} found)..
         /// </summary>
         internal static string AssemblyMustContainOneModel {
             get {
@@ -160,7 +160,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find Context in the application assembly..
+        ///   Looks up a localized string similar to Cannot find Context in the application assembly {0}..
         /// </summary>
         internal static string CannotFindContext {
             get {
@@ -169,7 +169,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find revision {0} for workflow {1} in repository..
+        ///   Looks up a localized string similar to Cannot find revision {1}.{2} for workflow {0} in repository..
         /// </summary>
         internal static string CannotFindFileRevision {
             get {
@@ -178,7 +178,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find type {0} in application..
+        ///   Looks up a localized string similar to Cannot find type {0} in application {1}..
         /// </summary>
         internal static string CannotFindType {
             get {
@@ -205,7 +205,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot version-protect a protected workflow.
+        ///   Looks up a localized string similar to Cannot version-protect a protected workflow {0}.
         /// </summary>
         internal static string CannotVersionProtectedWorkflow {
             get {
@@ -268,7 +268,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The application entity could not be found..
+        ///   Looks up a localized string similar to The application entity {0} could not be found in {1}..
         /// </summary>
         internal static string EntityCannotBeFound {
             get {
@@ -304,7 +304,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The operation must have one or more tasks..
+        ///   Looks up a localized string similar to The operation {0} must have one or more tasks..
         /// </summary>
         internal static string ErrorOperationMustHaveTasks {
             get {
@@ -313,7 +313,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Event configuration file has not been loaded..
+        ///   Looks up a localized string similar to Event configuration file {0} has not been loaded..
         /// </summary>
         internal static string EventConfigFileNotLoaded {
             get {
@@ -331,7 +331,7 @@ namespace WellaNor.Tools.Common {
         }
      
         /// <summary>
-        ///   Looks up a localized string similar to Failed to load Event configuration schema. {0}.
+        ///   Looks up a localized string similar to Failed to load Event configuration schema..
         /// </summary>
         internal static string FailedToLoadEventConfigSchema {
             get {
@@ -340,7 +340,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to load Operation configuration schema. {0}.
+        ///   Looks up a localized string similar to Failed to load Operation configuration schema..
         /// </summary>
         internal static string FailedToLoadOperationConfigSchema {
             get {
@@ -358,7 +358,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to load Schedule configuration schema. {0}.
+        ///   Looks up a localized string similar to Failed to load Schedule configuration schema..
         /// </summary>
         internal static string FailedToLoadScheduleConfigSchema {
             get {
@@ -376,7 +376,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Filename already exists..
+        ///   Looks up a localized string similar to Filename {0} already exists..
         /// </summary>
         internal static string FilenameAlreadyExists {
             get {
@@ -385,7 +385,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Filename does not exist..
+        ///   Looks up a localized string similar to Filename {0} does not exist..
         /// </summary>
         internal static string FilenameDoesNotExist {
             get {
@@ -394,7 +394,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to File not found..
+        ///   Looks up a localized string similar to File {0} not found..
         /// </summary>
         internal static string FileNotFound {
             get {
@@ -412,7 +412,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid event configuration file..
+        ///   Looks up a localized string similar to Invalid event configuration file. {0}.
         /// </summary>
         internal static string InvalidEventConfig {
             get {
@@ -421,7 +421,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid operation configuration file (Row {0}, Column {1})..
+        ///   Looks up a localized string similar to Invalid operation configuration file. {0}.
         /// </summary>
         internal static string InvalidOperationConfig {
             get {
@@ -430,7 +430,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid schedule configuration file..
+        ///   Looks up a localized string similar to Invalid schedule configuration file. {0}.
         /// </summary>
         internal static string InvalidScheduleConfig {
             get {
@@ -448,7 +448,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Model already exists..
+        ///   Looks up a localized string similar to Model {0} already exists..
         /// </summary>
         internal static string ModelAlreadyExists {
             get {
@@ -475,7 +475,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Model with provided name cannot be found..
+        ///   Looks up a localized string similar to Model with provided name '{0}' cannot be found..
         /// </summary>
         internal static string ModelNotFound {
             get {
@@ -511,7 +511,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No model/s found in the assembly..
+        ///   Looks up a localized string similar to No model/s found in the assembly {0}..
         /// </summary>
         internal static string NoModelFoundInAssembly {
             get {
@@ -520,7 +520,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The workflow doesn't have revisions. Cannot roll back..
+        ///   Looks up a localized string similar to The workflow {0} doesn't have revisions. Cannot roll back..
         /// </summary>
         internal static string NoRevisionsOfWorkflowToRollBack {
             get {
@@ -547,7 +547,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output path not found..
+        ///   Looks up a localized string similar to Output path {0} not found..
         /// </summary>
         internal static string OutputPathNotFound {
             get {
@@ -556,7 +556,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Package export file could not be loaded..
+        ///   Looks up a localized string similar to Package export file {0} could not be loaded..
         /// </summary>
         internal static string PackageExportFileCouldNotBeLoaded {
             get {
@@ -565,7 +565,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Package is formatted incorrectly..
+        ///   Looks up a localized string similar to Package {0} is formatted incorrectly. {1}.
         /// </summary>
         internal static string PackageExportFileFormattedIncorrectly {
             get {
@@ -574,7 +574,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Proxy creation enabled is not supported..
+        ///   Looks up a localized string similar to Proxy creation enabled is not supported ({0})..
         /// </summary>
         internal static string ProxyCreationEnabledNotSupported {
             get {
@@ -592,7 +592,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Schedule configuration file has not been loaded..
+        ///   Looks up a localized string similar to Schedule configuration file {0} has not been loaded..
         /// </summary>
         internal static string ScheduleConfigFileNotLoaded {
             get {
@@ -601,7 +601,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Schedule ID for definition not found..
+        ///   Looks up a localized string similar to Schedule ID {0} for definition not found..
         /// </summary>
         internal static string ScheduleIdNotFound {
             get {
@@ -619,7 +619,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Script {0} already exists..
+        ///   Looks up a localized string similar to Script {0} ({1}) already exists..
         /// </summary>
         internal static string ScriptAlreadyExists {
             get {
@@ -628,7 +628,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Script {0} could not be found..
+        ///   Looks up a localized string similar to Script {0} ({1}) could not be found..
         /// </summary>
         internal static string ScriptNotFound {
             get {
@@ -646,7 +646,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Entity {0} is not found in the current generated model..
+        ///   Looks up a localized string similar to Entity {0} is not found in the current generated model {1}..
         /// </summary>
         internal static string SecurityConfigEntityNotFound {
             get {
@@ -655,7 +655,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Security configuration file has not been loaded..
+        ///   Looks up a localized string similar to Security configuration file {0} has not been loaded..
         /// </summary>
         internal static string SecurityConfigFileNotLoaded {
             get {
@@ -664,7 +664,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Model name in the security package must match the model we are exporting. Expecting {0}, but found {1}..
+        ///   Looks up a localized string similar to Model name in the security package must match the model we are exporting..
         /// </summary>
         internal static string SecurityConfigModelNameMustMatch {
             get {
@@ -682,7 +682,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task {0} referenced in {1} is not found in the current generated model..
+        ///   Looks up a localized string similar to Task {0} is not found in the current generated model..
         /// </summary>
         internal static string SecurityConfigTaskInRoleNotFound {
             get {
@@ -709,7 +709,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression configuration file has not been loaded..
+        ///   Looks up a localized string similar to Skill expression configuration file {0} has not been loaded..
         /// </summary>
         internal static string SkillExpressionConfigFileNotLoaded {
             get {
@@ -718,7 +718,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression already exists..
+        ///   Looks up a localized string similar to Skill expression {0} already exists..
         /// </summary>
         internal static string SkillExpressionExists {
             get {
@@ -736,7 +736,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression name is not set. Anonymous skill expressions are not supported..
+        ///   Looks up a localized string similar to Skill expression name '{0}' is not set. Anonymous skill expressions are not supported..
         /// </summary>
         internal static string SkillExpressionNameNotSet {
             get {
@@ -745,7 +745,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression not found..
+        ///   Looks up a localized string similar to Skill expression {0} not found..
         /// </summary>
         internal static string SkillExpressionNotFound {
             get {
@@ -754,7 +754,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression process order is not short..
+        ///   Looks up a localized string similar to Skill expression process order is not short in {0}..
         /// </summary>
         internal static string SkillExpressionProcessOrderNotShort {
             get {
@@ -763,7 +763,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression is associated with a workflow that cannot be found..
+        ///   Looks up a localized string similar to Skill expression {0} is associated with a workflow that cannot be found..
         /// </summary>
         internal static string SkillExpressionWorkflowNotFound {
             get {
@@ -772,7 +772,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill group already exists..
+        ///   Looks up a localized string similar to Skill group {0} already exists..
         /// </summary>
         internal static string SkillGroupExists {
             get {
@@ -781,7 +781,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill ID for group not found..
+        ///   Looks up a localized string similar to Skill ID for group {0} not found..
         /// </summary>
         internal static string SkillGroupIdNotFound {
             get {
@@ -790,7 +790,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill group missing..
+        ///   Looks up a localized string similar to Skill group {0} missing..
         /// </summary>
         internal static string SkillGroupMissing {
             get {
@@ -808,7 +808,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill missing..
+        ///   Looks up a localized string similar to Skill {0} missing..
         /// </summary>
         internal static string SkillMissing {
             get {
@@ -871,7 +871,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Type already exists..
+        ///   Looks up a localized string similar to Type {0} already exists..
         /// </summary>
         internal static string TypeAlreadyExists {
             get {
@@ -880,7 +880,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Type must have a namespace..
+        ///   Looks up a localized string similar to Type {0} must have a namespace..
         /// </summary>
         internal static string TypeMustHaveNamespace {
             get {
@@ -916,7 +916,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Event already exists..
+        ///   Looks up a localized string similar to Event already exists for {0}..
         /// </summary>
         internal static string WorkflowDefinitionEventExists {
             get {
@@ -925,7 +925,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Schedule already exists..
+        ///   Looks up a localized string similar to Schedule already exists for {0}..
         /// </summary>
         internal static string WorkflowDefinitionScheduleExists {
             get {
@@ -934,7 +934,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skill expression already exists..
+        ///   Looks up a localized string similar to Skill expression already exists for {0}..
         /// </summary>
         internal static string WorkflowDefinitionSkillExpressionExists {
             get {
@@ -943,7 +943,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Workflow {0} is in use, must remove from operation first before you can delete {1}..
+        ///   Looks up a localized string similar to Workflow {0} is in use, must remove from operation first before you can delete {0}..
         /// </summary>
         internal static string WorkflowDefInUse {
             get {
@@ -961,7 +961,7 @@ namespace WellaNor.Tools.Common {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Workflow ID is nonexistent..
+        ///   Looks up a localized string similar to Workflow ID is nonexistent: {0}..
         /// </summary>
         internal static string WorkflowNonexistent {
             get {
@@ -979,7 +979,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Workflow Version ID is nonexistent..
+        ///   Looks up a localized string similar to Workflow Version ID is nonexistent: {0} {1}..
         /// </summary>
         internal static string WorkflowVersionNonexistent {
             get {
@@ -997,7 +997,7 @@ namespace WellaNor.Tools.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Yes, No.
+        ///   Looks up a localized string similar to {0}, {1}.
         /// </summary>
         internal static string YesNo {
             get {

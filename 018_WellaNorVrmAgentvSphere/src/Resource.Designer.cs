@@ -111,7 +111,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find compute resource..
+        ///   Looks up a localized string similar to Cannot find compute resource {0}..
         /// </summary>
         internal static string CannotFindComputeResource {
             get {
@@ -129,7 +129,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find data store..
+        ///   Looks up a localized string similar to Cannot find data store {0}..
         /// </summary>
         internal static string CannotFindDataStore {
             get {
@@ -138,7 +138,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find management endpoint storing information related to data store with MOREF {0}.
+        ///   Looks up a localized string similar to Cannot find management endpoint storing information related to data store {0} with MOREF {1}.
         /// </summary>
         internal static string CannotFindManagementEndpointForStorageTemplate {
             get {
@@ -156,7 +156,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot locate machine template using the name &apos;{0}&apos;, as multiple machine templates have this name.
+        ///   Looks up a localized string similar to Cannot locate machine template using the name &apos;{0}&apos; on &apos;{1}&apos;, as multiple machine templates have this name.
         /// </summary>
         internal static string CannotLocateMachineTemplateByNameTemplate {
             get {
@@ -194,7 +194,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Timed out waiting for customization to complete. VM may still start up. Cannot delete the VM. (Default 30m). Full timeout log: {1}.
+        ///   Looks up a localized string similar to Timed out waiting for customization to complete. VM may still start up. Cannot delete the VM. (Default 30m)..
         /// </summary>
         internal static string CustomizeVMCompletedEventTimeout {
             get {
@@ -203,7 +203,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Timed out waiting for customization to complete. VM may still start up. Ignoring customization timeout because the {0} setting is on. Full timeout log: {1}.
+        ///   Looks up a localized string similar to Timed out waiting for customization to complete. VM may still start up. Ignoring customization timeout because the setting is on..
         /// </summary>
         internal static string CustomizeVMCompletedEventTimeoutIgnore {
             get {
@@ -230,7 +230,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot determine network info for distributed virtual port group for uplink port {0}.
+        ///   Looks up a localized string similar to Cannot determine network info for distributed virtual port group &apos;{0}&apos; for uplink port {1}.
         /// </summary>
         internal static string ErrorCannotDetermineDistributedVirtualPortgroupInfo {
             get {
@@ -338,7 +338,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error retrieving management endpoint associated with data store.
+        ///   Looks up a localized string similar to Error retrieving management endpoint {0} associated with data store: {1}.
         /// </summary>
         internal static string ErrorRetrievingManagementEndpoint {
             get {
@@ -392,7 +392,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Network &apos;{0}&apos; type Distributed Virtual Standard connected with status {1} on switch &apos;{2}&apos;..
+        ///   Looks up a localized string similar to Machine &apos;{0}&apos; network type Distributed Virtual Standard connected..
         /// </summary>
         internal static string InfoTemplateConnectedToDvSwitchNicConnectedStandard {
             get {
@@ -401,7 +401,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Network &apos;{0}&apos; type {1} connected with status {2} on switch &apos;{3}&apos;..
+        ///   Looks up a localized string similar to Machine &apos;{0}&apos; network type opaque connected..
         /// </summary>
         internal static string InfoTemplateConnectedToOpaqueNicConnectedStandard {
             get {
@@ -437,7 +437,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Linked Clone snapshot doesn&apos;t exist{0}.
+        ///   Looks up a localized string similar to Linked Clone snapshot doesn&apos;t exist.
         /// </summary>
         internal static string LinkedCloneSnapshotDoesntExist {
             get {
@@ -446,7 +446,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Property {0} is not supported when source is template and thin provision is not set (template {1}).
+        ///   Looks up a localized string similar to Machine &apos;{0}&apos; disk(s) thin provision do not match: {1}, disk &apos;{2}&apos; {3}..
         /// </summary>
         internal static string MachineDiskThinProvisionMismatchTemplate {
             get {
@@ -527,7 +527,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Operation did not complete in the expected time.
+        ///   Looks up a localized string similar to Operation did not complete in the expected time ({0}).
         /// </summary>
         internal static string OperationTimedOutTemplate {
             get {
@@ -563,7 +563,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Template &apos;{0}&apos; not accessible on vSphere {1} and datastore {2}..
+        ///   Looks up a localized string similar to Template &apos;{0}&apos; not accessible..
         /// </summary>
         internal static string TemplateNotAccessible {
             get {
@@ -572,7 +572,7 @@ namespace WellaNor.Vrm.Agent.vSphere {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Services could not validate certificate.
+        ///   Looks up a localized string similar to Services could not validate certificate: {0}.
         /// </summary>
         internal static string TestConnectionFailureMessage {
             get {

@@ -181,7 +181,7 @@ namespace WellaNor.VS.Addin {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Deployment.
+        ///   Looks up a localized string similar to Deployment {0}.
         /// </summary>
         public static string Deployment {
             get {
@@ -385,7 +385,7 @@ namespace WellaNor.VS.Addin {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No templates found in directory.
+        ///   Looks up a localized string similar to No templates found in directory {0}.
         /// </summary>
         public static string NoTemplatesFound {
             get {
@@ -538,7 +538,7 @@ namespace WellaNor.VS.Addin {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Workflow Installed on %MachineName% .
+        ///   Looks up a localized string similar to Workflow {0} ({1}) Installed on %MachineName% .
         /// </summary>
         public static string WorkflowInstall {
             get {

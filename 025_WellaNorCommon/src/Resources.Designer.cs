@@ -206,7 +206,7 @@ namespace WellaNor.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Exception details: error={0}||severity={1}||error_number={2}||error_procedure={3}||error_line={4}||error_message={5}.
+        ///   Looks up a localized string similar to Exception details.
         /// </summary>
         public static string RetryingTransactionExceptionDetails {
             get {
@@ -224,7 +224,7 @@ namespace WellaNor.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Conflicting database operation failed {0} times, retried the request {1} times..
+        ///   Looks up a localized string similar to Conflicting database operation failed, retried the request..
         /// </summary>
         public static string TransactionRetried {
             get {
@@ -233,7 +233,7 @@ namespace WellaNor.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Retry attempts exceeded. Retry is {0}.Retry max is {1}..
+        ///   Looks up a localized string similar to Retry attempts exceeded. Retry is {0}..
         /// </summary>
         public static string TransactionRetryExceeded {
             get {

@@ -49,7 +49,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Get Hyper-V virtual hard disk info failed..
+        ///   Looks up a localized string similar to Get Hyper-V virtual hard disk {0} info failed..
         /// </summary>
         internal static string GetVirtualHardDiskInfoFailed {
             get {
@@ -67,7 +67,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Machine &apos;{0}&apos; disk(s) thin provision do not match..
+        ///   Looks up a localized string similar to Machine &apos;{0}&apos; disk(s) thin provision do not match: {1}, disk &apos;{2}&apos; {3}..
         /// </summary>
         internal static string MachineDiskThinProvisionMismatchTemplate {
             get {
@@ -94,7 +94,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hyper-V wmi call failed..
+        ///   Looks up a localized string similar to Hyper-V wmi call failed with {0} ({1})..
         /// </summary>
         internal static string WmiHyperVCallFailed {
             get {

@@ -233,9 +233,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Profile Manager Web Portal configuration is successful.
-        ///
-        ///Web Server URL: {0}.
+        ///   Looks up a localized string similar to Profile Manager Web Portal configuration is successful..
         /// </summary>
         internal static string ConfigurationToolApplicationConsoleCompleteWebsiteConfigurationText {
             get {
@@ -244,7 +242,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed binding given certificate {0} with port {1}.
+        ///   Looks up a localized string similar to Failed binding given certificate with port.
         /// </summary>
         internal static string ConfigurationToolApplicationConsoleFailedIisBindingText {
             get {
@@ -338,11 +336,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The following lists the status of the features you are configuring.
-        ///
-        ///{0}
-        ///
-        ///.
+        ///   Looks up a localized string similar to The following lists the status of the features you are configuring..
         /// </summary>
         internal static string ConfigurationToolApplicationFeatureConfigurationDetailsText {
             get {
@@ -414,7 +408,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Model manager administrator domain user name {0} should have same domain as model manager web domain name {1}..
+        ///   Looks up a localized string similar to Model manager administrator domain user name should have same domain as model manager web domain name..
         /// </summary>
         internal static string ConfigurationToolApplicationInvalidModelManagerAdminUserNamePasswordMismatchText {
             get {
@@ -459,7 +453,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Profile Manager Web Portal service account located in domain {0} should have same domain as filter profile database located in domain {1}.
+        ///   Looks up a localized string similar to Profile Manager Web Portal service account should have same domain as filter profile database.
         /// </summary>
         internal static string ConfigurationToolApplicationInvalidServiceUserNamePasswordMismatchText {
             get {
@@ -504,7 +498,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to -->
+        ///   Looks up a localized string similar to {0} --&gt;
         ///.
         /// </summary>
         internal static string ConfigurationToolApplicationLoggingFooterTemplate {
@@ -523,7 +517,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Confirmed password {1} doesn&apos;t match SQL user {0} password..
+        ///   Looks up a localized string similar to Confirmed password doesn&apos;t match SQL user password..
         /// </summary>
         internal static string ConfigurationToolApplicationMismatchSqlUserPasswordText {
             get {
@@ -577,7 +571,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Note: If SQL Server snapshot isolation is disabled, any manager settings change request will fail at lease once when Profile Manager Web Portal web site is active. For a long-term fix, please enable snapshot isolation on the model manager database..
+        ///   Looks up a localized string similar to Note: If SQL Server snapshot isolation is disabled, any manager settings change request will fail at lease once when Profile Manager Web Portal web site is active. For a long-term fix, please enable snapshot isolation on the model manager database {0}..
         /// </summary>
         internal static string ConfigurationToolApplicationSnapshotIsolationTemplate {
             get {
@@ -748,7 +742,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Repository assembly {0} already exists{1}. If you answer Yes, the repository assembly will be backed-up and deployed with the latest one..
+        ///   Looks up a localized string similar to Repository assembly {0} already exists. If you answer Yes, the repository assembly will be backed-up and deployed with the latest one..
         /// </summary>
         internal static string ConfigurationToolApplicationWizardDeployRepositoryAssemblyExistTemplate {
             get {
@@ -757,7 +751,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Repository assembly {0} or repository assembly configuration {1} doesn&apos;t exist at repository assembly path {2}..
+        ///   Looks up a localized string similar to Repository assembly {0} doesn&apos;t exist..
         /// </summary>
         internal static string ConfigurationToolApplicationWizardDeployRepositoryAssemblyNotExistTemplate {
             get {
@@ -811,8 +805,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}
-        ///.
+        ///   Looks up a localized string similar to yyyy-MM-dd HH:mm:ss.
         /// </summary>
         internal static string ConfigurationToolApplicationWizardLogEntryTemplate {
             get {
@@ -821,7 +814,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Searching certificate using friendly name {0}.
+        ///   Looks up a localized string similar to Searching certificate using friendly name.
         /// </summary>
         internal static string ConfigurationToolApplicationWizardSearchCertificateUsingFriendlyNameText {
             get {
@@ -830,7 +823,7 @@ namespace SelfServiceConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Searching certificate using hash {0}.
+        ///   Looks up a localized string similar to Searching certificate using hash.
         /// </summary>
         internal static string ConfigurationToolApplicationWizardSearchCertificateUsingThumbprintText {
             get {

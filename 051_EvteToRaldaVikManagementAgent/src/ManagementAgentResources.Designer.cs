@@ -52,7 +52,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management Agent has already been started..
+        ///   Looks up a localized string similar to {0} has already been started..
         /// </summary>
         internal static string ApplicationAlreadyStarted {
             get {
@@ -61,7 +61,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management Agent has not been started..
+        ///   Looks up a localized string similar to {0} has not been started..
         /// </summary>
         internal static string ApplicationAlreadyStopped {
             get {
@@ -70,7 +70,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application configuration: .
+        ///   Looks up a localized string similar to {0} configuration: .
         /// </summary>
         internal static string ApplicationConfiguration {
             get {
@@ -79,7 +79,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management Agent has been started..
+        ///   Looks up a localized string similar to {0} has been started..
         /// </summary>
         internal static string ApplicationHasStarted {
             get {
@@ -88,7 +88,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management Agent has been stopped..
+        ///   Looks up a localized string similar to {0} has been stopped..
         /// </summary>
         internal static string ApplicationHasStopped {
             get {
@@ -97,7 +97,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management Agent is starting....
+        ///   Looks up a localized string similar to {0} is starting....
         /// </summary>
         internal static string ApplicationIsStarting {
             get {
@@ -106,7 +106,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management Agent is stopping....
+        ///   Looks up a localized string similar to {0} is stopping....
         /// </summary>
         internal static string ApplicationIsStopping {
             get {
@@ -151,7 +151,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The authorized NodeId for this Management Agent ({0}) does not match the current NodeId({1}).
+        ///   Looks up a localized string similar to The authorized NodeId for this Management Agent does not match the current NodeId.
         /// </summary>
         internal static string CheckTargetNodeIdMismatchMessage {
             get {
@@ -160,7 +160,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Command execution out-of-process add-in is now disposed..
+        ///   Looks up a localized string similar to Command execution out-of-process add-in {0} is now running in process {1}..
         /// </summary>
         internal static string CommandFrameworkAddInNewProcess {
             get {
@@ -169,7 +169,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add-ins cache for the Command Execution (v2) framework is updated..
+        ///   Looks up a localized string similar to Add-ins cache for the Command Execution (v2) framework is updated from {0}: {1} add-ins..
         /// </summary>
         internal static string CommandFrameworkAddinsCacheUpdated {
             get {
@@ -178,7 +178,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Available add-in for {0}.
+        ///   Looks up a localized string similar to Available add-in for {0} version {1}.
         /// </summary>
         internal static string CommandFrameworkAvailableAddin {
             get {
@@ -197,9 +197,8 @@ namespace EvteTo.RaldaVik.Management.Agent {
         
         /// <summary>
         ///   Looks up a localized string similar to Error = {0}. 
-        ///{1}
-        ///Stacktrace:
-        ///{2}.
+        ///{1}{2}Stacktrace:
+        ///{3}.
         /// </summary>
         internal static string CommandFrameworkCommandErrorLogTemplate {
             get {
@@ -208,8 +207,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Command Id = {0}, Type = {1}, Content = 
-        ///{3}.
+        ///   Looks up a localized string similar to Command Id = {0}, Type = {1}, Content = {2}{3}.
         /// </summary>
         internal static string CommandFrameworkCommandExecutionOutputFormat {
             get {
@@ -227,7 +225,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last Command status updated.
+        ///   Looks up a localized string similar to Last Command status updated to {0}.
         /// </summary>
         internal static string CommandFrameworkCommandLastStatusUpdatedMessage {
             get {
@@ -236,7 +234,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Command not found..
+        ///   Looks up a localized string similar to Command {0} not found..
         /// </summary>
         internal static string CommandFrameworkCommandNotFoundMessage {
             get {
@@ -245,7 +243,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot update the last command status because the restart status is set to &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Cannot update the last command status of command {0} because the restart status is set to &apos;{1}&apos;..
         /// </summary>
         internal static string CommandFrameworkCommandStatusIsNotProcessingMessage {
             get {
@@ -263,7 +261,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Command pipelines for the Command Execution (v2) framework is updated..
+        ///   Looks up a localized string similar to Command pipelines for the Command Execution (v2) framework is updated from {0}: {1} commands..
         /// </summary>
         internal static string CommandFrameworkPipelineCacheUpdated {
             get {
@@ -322,7 +320,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Target version missing..
+        ///   Looks up a localized string similar to {0} missing..
         /// </summary>
         internal static string CommandFrameworkUpgradeTargetVersionMissing {
             get {
@@ -340,7 +338,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The AgentId value specified in the configuration file is not a valid Guid..
+        ///   Looks up a localized string similar to The AgentId value &apos;{0}&apos; specified in the configuration file is not a valid Guid..
         /// </summary>
         internal static string ConfigurationAgentIdNotValidMessage {
             get {
@@ -358,7 +356,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Certificate thumbprint: .
+        ///   Looks up a localized string similar to Certificate thumbprint: {0}.
         /// </summary>
         internal static string ConfigurationCertificateThumbprint {
             get {
@@ -367,7 +365,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Id: .
+        ///   Looks up a localized string similar to Id: {0}.
         /// </summary>
         internal static string ConfigurationCurrentId {
             get {
@@ -376,7 +374,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Machine UUID: .
+        ///   Looks up a localized string similar to Machine UUID: {0}.
         /// </summary>
         internal static string ConfigurationCurrentMachineUuid {
             get {
@@ -385,7 +383,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Endpoint: .
+        ///   Looks up a localized string similar to Endpoint: {0} {1}.
         /// </summary>
         internal static string ConfigurationEndpoint {
             get {
@@ -412,7 +410,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to store a backup of the Management Agent configuration file..
+        ///   Looks up a localized string similar to Failed to store a backup of the Management Agent configuration file. {0}.
         /// </summary>
         internal static string ConfigurationFileBackupFailedMessage {
             get {
@@ -421,7 +419,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to load the Management Agent configuration file..
+        ///   Looks up a localized string similar to Failed to load the Management Agent configuration file. {0}.
         /// </summary>
         internal static string ConfigurationFileLoadFailedMessage {
             get {
@@ -457,7 +455,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to update the Management Agent configuration file..
+        ///   Looks up a localized string similar to Failed to update the Management Agent configuration file. {0}.
         /// </summary>
         internal static string ConfigurationFileUpdateFailedMessage {
             get {
@@ -466,7 +464,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last command Id: .
+        ///   Looks up a localized string similar to Last command Id: {0}.
         /// </summary>
         internal static string ConfigurationLastCommandId {
             get {
@@ -475,7 +473,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last command restart status: .
+        ///   Looks up a localized string similar to Last command restart status: {0}.
         /// </summary>
         internal static string ConfigurationLastCommandRestartStatus {
             get {
@@ -484,7 +482,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The LastCommandRestartStatus value specified in the configuration file is not a valid string..
+        ///   Looks up a localized string similar to The LastCommandRestartStatus value &apos;{0}&apos; specified in the configuration file is not a valid string..
         /// </summary>
         internal static string ConfigurationLastCommandRestartStatusNotValidMessage {
             get {
@@ -493,7 +491,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The LastCommandId value specified in the configuration file is not a valid..
+        ///   Looks up a localized string similar to The LastCommandId value &apos;{0}&apos; specified in the configuration file is not a valid..
         /// </summary>
         internal static string ConfigurationLasttCommandIdNotValidMessage {
             get {
@@ -511,7 +509,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ping interval: .
+        ///   Looks up a localized string similar to Ping interval: {0}.
         /// </summary>
         internal static string ConfigurationPingInterval {
             get {
@@ -520,7 +518,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Executed command of type {0} with Id = {1}.
+        ///   Looks up a localized string similar to Executed command of type {1} with Id = {0}, status {2}.
         /// </summary>
         internal static string ExecutedCommand {
             get {
@@ -538,7 +536,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Certificate used by Management Agent could not be found..
+        ///   Looks up a localized string similar to Certificate &apos;{1}&apos; used by Management Agent {0} could not be found..
         /// </summary>
         internal static string ManagementAgentCertificateLookupFailed {
             get {
@@ -556,7 +554,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Predecessor Management Agent could not be deregistered..
+        ///   Looks up a localized string similar to Predecessor {0} could not be deregistered. {1}.
         /// </summary>
         internal static string ManagementAgentCloneRegistrationFailed {
             get {
@@ -565,7 +563,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Predecessor Management Agent deregistered successfully..
+        ///   Looks up a localized string similar to Predecessor {0} deregistered successfully; this agent is &apos;{2}&apos; ({1})..
         /// </summary>
         internal static string ManagementAgentCloneRegistrationSuccess {
             get {
@@ -574,7 +572,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to read action interval option from Management Agent configuration file..
+        ///   Looks up a localized string similar to Failed to read action interval option from Management Agent configuration file. {0}.
         /// </summary>
         internal static string ManagementAgentPeriodicActionIntervalFailed {
             get {
@@ -583,7 +581,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Management endpoint list is saved into settings file..
+        ///   Looks up a localized string similar to Management endpoint list ({0}) is saved into settings file..
         /// </summary>
         internal static string ManagementEndpointListIsSavedIntoSettings {
             get {
@@ -637,7 +635,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Task: {0} has started….
+        ///   Looks up a localized string similar to Task: {0} {1} has started….
         /// </summary>
         internal static string TaskHasStarted {
             get {
@@ -691,7 +689,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to delete module directory &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Unable to delete module directory &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string UnableToDeleteFile {
             get {
@@ -700,7 +698,7 @@ namespace EvteTo.RaldaVik.Management.Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to update the status of command with Id {0}..
+        ///   Looks up a localized string similar to Unable to update the status of command with Id {0} to {1}..
         /// </summary>
         internal static string UnableToUpdateCommandStatus {
             get {

@@ -61,7 +61,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to determine the installed RaldaVik service name..
+        ///   Looks up a localized string similar to Failed to determine the installed RaldaVik service name for {0} '{1}'..
         /// </summary>
         internal static string FailedToDetermineServiceName {
             get {
@@ -70,7 +70,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to find any registered EvteTo RaldaVik componets..
+        ///   Looks up a localized string similar to Failed to find any registered EvteTo RaldaVik componets of type {0}..
         /// </summary>
         internal static string FailedToFindMatchingComponents {
             get {
@@ -79,7 +79,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to find website..
+        ///   Looks up a localized string similar to Failed to find website '{0}'..
         /// </summary>
         internal static string FailedToFindWebsite {
             get {
@@ -97,7 +97,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Host Type not supported..
+        ///   Looks up a localized string similar to Host Type {0} not supported..
         /// </summary>
         internal static string UnsupportedComponentType {
             get {

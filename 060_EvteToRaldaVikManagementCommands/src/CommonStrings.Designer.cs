@@ -48,7 +48,7 @@ namespace EvteTo.RaldaVik.Management.Commands.Upgrade {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No valid management endpoints could be determined from command alternative Ip and the chosen credential. Make sure that the command alternative Ip is pointing to a valid server, or check if you are using the correct credentials..
+        ///   Looks up a localized string similar to No valid management endpoints could be determined from command alternative Ip and the chosen credential. Make sure that the command alternative Ip is pointing to a valid server, or check if you are using the correct credentials. {0}.
         /// </summary>
         internal static string NoValidEndpointsFoundMessage {
             get {

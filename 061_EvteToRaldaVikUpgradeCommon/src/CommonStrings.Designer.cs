@@ -51,7 +51,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skipping full services upgrade. Service none &apos;{0}&apos; name has more than {1} character.
+        ///   Looks up a localized string similar to Skipping full services upgrade. Service none &apos;{0}&apos; name has more than {2} character{1}.
         /// </summary>
         internal static string AgentServiceNameTooLongMessage {
             get {
@@ -60,7 +60,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} Agent version &apos;{1}&apos; cannot be lower than management agent version &apos;{2}&apos;..
+        ///   Looks up a localized string similar to Agent version &apos;{0}&apos; cannot be lower than management agent version &apos;{1}&apos;..
         /// </summary>
         internal static string AgentVersionNotMatchManagementAgentVersion {
             get {
@@ -87,7 +87,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed updating web application &apos;{0}&apos; authentication configuration, website &apos;{1}&apos; not exists..
+        ///   Looks up a localized string similar to Failed updating web application authentication configuration, website &apos;{0}&apos; not exists..
         /// </summary>
         internal static string ApplicationFailedUpdateAuthenticationWebSiteNotFound {
             get {
@@ -141,7 +141,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to File &apos;{0}&apos; not copied: target file is already exists..
+        ///   Looks up a localized string similar to File &apos;{0}&apos; not copied: target file &apos;{1}&apos; is already exists..
         /// </summary>
         internal static string CopyFileTargetFileExists {
             get {
@@ -150,7 +150,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while executing Database schema upgrade.
+        ///   Looks up a localized string similar to Error while executing Database schema upgrade: {0}.
         /// </summary>
         internal static string DBUpgradeFailed {
             get {
@@ -159,7 +159,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skipping full services upgrade. Service dem &apos;{0}&apos; name has more than {1} character.
+        ///   Looks up a localized string similar to Skipping full services upgrade. Service dem &apos;{0}&apos; name has more than {2} character{1}.
         /// </summary>
         internal static string DemServiceNameTooLongMessage {
             get {
@@ -168,7 +168,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} version &apos;{1}&apos; cannot be lower than management agent version &apos;{2}&apos;..
+        ///   Looks up a localized string similar to Version &apos;{0}&apos; cannot be lower than management agent version &apos;{1}&apos;..
         /// </summary>
         internal static string DemVersionNotMatchManagementAgentVersion {
             get {
@@ -177,7 +177,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Environment is in inconsistent state.
+        ///   Looks up a localized string similar to Environment is in inconsistent state: {0}.
         /// </summary>
         internal static string EnvironmentInInconsistentState {
             get {
@@ -204,7 +204,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error copying file &apos;{0}&apos; to path &apos;{1}&apos;..
+        ///   Looks up a localized string similar to Error copying file &apos;{0}&apos; to path &apos;{1}&apos;. {2}.
         /// </summary>
         internal static string ErrorCopyFile {
             get {
@@ -222,7 +222,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while creating a back up of file &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Error while creating a back up of file &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string ErrorCreateBackupFile {
             get {
@@ -240,7 +240,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while deleting file &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Error while deleting file &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string ErrorDeletingFile {
             get {
@@ -258,7 +258,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while installing agent.
+        ///   Looks up a localized string similar to Error while installing agent &apos;{0}&apos;.
         /// </summary>
         internal static string ErrorInstallingAgent {
             get {
@@ -267,7 +267,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while installing proxy agent.
+        ///   Looks up a localized string similar to Error while installing proxy agent &apos;{0}&apos;.
         /// </summary>
         internal static string ErrorInstallingDem {
             get {
@@ -276,7 +276,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while installing DEO.
+        ///   Looks up a localized string similar to Error while installing DEO &apos;{0}&apos;.
         /// </summary>
         internal static string ErrorInstallingDeo {
             get {
@@ -312,7 +312,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while upgrading MS SQL instance..
+        ///   Looks up a localized string similar to Error while upgrading database &apos;{0}&apos; on MS SQL instance &apos;{1}&apos;. {2}.
         /// </summary>
         internal static string ErrorMsSqlServerUpgrade {
             get {
@@ -330,7 +330,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while uninstalling agent.
+        ///   Looks up a localized string similar to Error while uninstalling agent &apos;{0}&apos;.
         /// </summary>
         internal static string ErrorUninstallingAgent {
             get {
@@ -339,7 +339,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while uninstalling DEM.
+        ///   Looks up a localized string similar to Error while uninstalling DEM &apos;{0}&apos;.
         /// </summary>
         internal static string ErrorUninstallingDem {
             get {
@@ -348,7 +348,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while uninstalling DEO.
+        ///   Looks up a localized string similar to Error while uninstalling DEO &apos;{0}&apos;.
         /// </summary>
         internal static string ErrorUninstallingDeo {
             get {
@@ -357,7 +357,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while updating manager service settings.
+        ///   Looks up a localized string similar to Error while updating manager service settings: {0}.
         /// </summary>
         internal static string ErrorUpdatingManagerServiceConfig {
             get {
@@ -366,7 +366,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while updating Model Manager Web settings.
+        ///   Looks up a localized string similar to Error while updating Model Manager Web settings: {0}.
         /// </summary>
         internal static string ErrorUpdatingModelManagerWebConfig {
             get {
@@ -375,7 +375,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while updating Solution User certificate thumprint.
+        ///   Looks up a localized string similar to Error while updating Solution User certificate thumprint: {0}.
         /// </summary>
         internal static string ErrorUpdatingSolutionUserCertificate {
             get {
@@ -384,7 +384,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while updating website configuration..
+        ///   Looks up a localized string similar to Error while updating website configuration. {0}.
         /// </summary>
         internal static string ErrorUpdatingWebsiteConfig {
             get {
@@ -420,7 +420,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Executing Database schema upgrade (this may take a few minutes)..
+        ///   Looks up a localized string similar to Executing Database schema upgrade (this may take a few minutes): {0} {1}.
         /// </summary>
         internal static string ExecutingDBUpgrade {
             get {
@@ -438,7 +438,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to There are inconsistencies between the virtual appliance component versions. Please contact EvteTo support..
+        ///   Looks up a localized string similar to There are inconsistencies between the virtual appliance component versions. Please contact EvteTo support. {0}.
         /// </summary>
         internal static string InconsistentComponentVersionsWarning {
             get {
@@ -456,7 +456,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RaldaVik Management Agent logs are located in &apos;{0}&apos;{2}Catalina logs are located in &apos;{1}&apos;.
+        ///   Looks up a localized string similar to See the RaldaVik Management Agent logs and the Catalina logs..
         /// </summary>
         internal static string ManagementAgentAndCatalinaLogDetailsMessage {
             get {
@@ -465,7 +465,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RaldaVik Management Agent logs are located in &apos;{0}&apos;.
+        ///   Looks up a localized string similar to See the RaldaVik Management Agent logs..
         /// </summary>
         internal static string ManagementAgentLogDetailsMessage {
             get {
@@ -474,7 +474,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Model Manager Data previous upgrade was failed.
+        ///   Looks up a localized string similar to Model Manager Data previous upgrade to {0} was failed.
         /// </summary>
         internal static string ManagerDataPreviousUpgradeFailed {
             get {
@@ -492,7 +492,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to File &apos;{0}&apos; not moved: target file is already exists..
+        ///   Looks up a localized string similar to File &apos;{0}&apos; not moved: target file &apos;{1}&apos; is already exists..
         /// </summary>
         internal static string MovingFileTargetFileExists {
             get {
@@ -537,7 +537,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Skipping configuration. Previous version upgrade is not successfully finished.
+        ///   Looks up a localized string similar to Skipping configuration. Previous version {0} upgrade is not successfully finished. {1}.
         /// </summary>
         internal static string PreviousUpgradeFailed {
             get {
@@ -555,7 +555,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {2}: retry {0}/{1}..
+        ///   Looks up a localized string similar to {0}: retry {1}..
         /// </summary>
         internal static string RetryActionError {
             get {
@@ -564,7 +564,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Retry {0}/{1} {2}..
+        ///   Looks up a localized string similar to Retry {1} {0}..
         /// </summary>
         internal static string RetryOperation {
             get {
@@ -582,7 +582,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} Agent version &apos;{1}&apos; cannot be lower than management agent version &apos;{2}&apos;..
+        ///   Looks up a localized string similar to Agent version &apos;{0}&apos; cannot be lower than management agent version &apos;{1}&apos;..
         /// </summary>
         internal static string ServerVersionNotMatchManagementAgentVersion {
             get {
@@ -591,7 +591,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error synchronizing reservations..
+        ///   Looks up a localized string similar to Error synchronizing reservations. {0}.
         /// </summary>
         internal static string SynchronizeReservationsErrorMessage {
             get {
@@ -600,7 +600,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed starting component &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Failed starting component &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string ThirdPartyComponentFailedToStart {
             get {
@@ -609,7 +609,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while stopping &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Error while stopping &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string ThirdPartyComponentFailedToStop {
             get {
@@ -636,7 +636,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed turning upgrade flag off..
+        ///   Looks up a localized string similar to Failed turning upgrade flag off. {0}.
         /// </summary>
         internal static string TurnUpgradeFlagOffFailed {
             get {
@@ -672,7 +672,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Impacted by the &apos;Entitlements and Approvals&apos; renaming (only for TP2 and before releases) and a schema upgrade of the assemblies/workflows persisted data and projects..
+        ///   Looks up a localized string similar to Impacted by the &apos;Entitlements and Approvals&apos; renaming (only for TP2 and before releases) and a schema upgrade of the assemblies/workflows persisted data and projects. {0}.
         /// </summary>
         internal static string UpgradeApprovalsAndEntitlementsFailed {
             get {
@@ -681,7 +681,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Schema upgrades the ArchiveDays configuration parameter on Reservation and ReservationPolicy models..
+        ///   Looks up a localized string similar to Schema upgrades the ArchiveDays configuration parameter on Reservation and ReservationPolicy models. {0}.
         /// </summary>
         internal static string UpgradeArchiveDaysFailed {
             get {
@@ -690,7 +690,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Schema upgrade of blueprint data..
+        ///   Looks up a localized string similar to Schema upgrade of blueprint data. {0}.
         /// </summary>
         internal static string UpgradeBlueprintsFailed {
             get {
@@ -699,7 +699,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cancelled - the WAPI service is not found. DEM workers must be installed/running before update.
+        ///   Looks up a localized string similar to Cancelled - the WAPI service is not found. DEM workers must be installed/running before update: {0}.
         /// </summary>
         internal static string UpgradeCatalogTypesCancelledWapiCheckFailed {
             get {
@@ -708,7 +708,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Impacted the with upgrade of the machine reservation parameters, workflows and xaml files..
+        ///   Looks up a localized string similar to Impacted the with upgrade of the machine reservation parameters, workflows and xaml files. {0}.
         /// </summary>
         internal static string UpgradeCatalogTypesFailed {
             get {
@@ -717,7 +717,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Most often it is caused by invalid machine reservation parameters defined in reservation policies, workflows or xaml files..
+        ///   Looks up a localized string similar to Most often it is caused by invalid machine reservation parameters defined in reservation policies, workflows or xaml files. {0} {1}.
         /// </summary>
         internal static string UpgradeCatalogTypesFailedDetails {
             get {
@@ -726,7 +726,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Impacted by the &apos;Entitlements and Approvals&apos; renaming (only for TP2 and before releases) and a schema upgrade of the core repository models..
+        ///   Looks up a localized string similar to Impacted by the &apos;Entitlements and Approvals&apos; renaming (only for TP2 and before releases) and a schema upgrade of the core repository models. {0}.
         /// </summary>
         internal static string UpgradeCoreRepositoryModelsFailed {
             get {
@@ -753,7 +753,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Model Manager data upgrade was not successful. Check the corresponding log for more details..
+        ///   Looks up a localized string similar to Model Manager data upgrade was not successful. Check the corresponding log for more details. {0}.
         /// </summary>
         internal static string UpgradeModelManagerDataFailed {
             get {
@@ -807,7 +807,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error upgrading model(s)..
+        ///   Looks up a localized string similar to Error upgrading model(s). {0}.
         /// </summary>
         internal static string UpgradeModelsFailed {
             get {
@@ -816,7 +816,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while rolling back CDK workflows..
+        ///   Looks up a localized string similar to Error while rolling back CDK workflows. {0}.
         /// </summary>
         internal static string UpgradeRollbackCDKWorkflowsFailed {
             get {
@@ -825,7 +825,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Backing up website &apos;{0}&apos; from path &apos;{1}&apos;..
+        ///   Looks up a localized string similar to Backing up website..
         /// </summary>
         internal static string UpgradeServerBackingUpWebsite {
             get {
@@ -843,7 +843,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Modifying website configuration &apos;{0}&apos;..
+        ///   Looks up a localized string similar to Modifying website configuration..
         /// </summary>
         internal static string UpgradeServerModifyingWebsiteConfig {
             get {
@@ -879,7 +879,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to re-register RaldaVik VA with PSC..
+        ///   Looks up a localized string similar to Failed to re-register RaldaVik VA with PSC. {0}.
         /// </summary>
         internal static string UpgradeVARegistrationFailed {
             get {
@@ -888,7 +888,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Upgrade of WAPI was not successful. Check the corresponding log for more details. DEM workers must be installed/running before update (this applies to simple installations as well)..
+        ///   Looks up a localized string similar to Upgrade of WAPI was not successful. Check the corresponding log for more details. DEM workers must be installed/running before update (this applies to simple installations as well). {0}.
         /// </summary>
         internal static string UpgradeWapiFailed {
             get {
@@ -897,7 +897,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Upgrading workflows and assemblies to 7.1.0-TP2..
+        ///   Looks up a localized string similar to Upgrading workflows and assemblies to 7.1.0-TP2. {0}.
         /// </summary>
         internal static string UpgradeWorkflowsAndAssembliesFailed {
             get {
@@ -915,7 +915,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} Service name `{1}` is longer than {2} character. Service cannot be registered with chosen name..
+        ///   Looks up a localized string similar to Service name `{0}` is longer than {1} character. Service cannot be registered with chosen name..
         /// </summary>
         internal static string WindowsServiceNameTooLongMessage {
             get {
@@ -924,7 +924,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Worker upgrade failed, agent could not be restored. 
+        ///   Looks up a localized string similar to {0} worker upgrade failed, agent could not be restored. {1}
         ///Fix potential problems and then re-install the agent manually. Check the log for manual agent installation steps..
         /// </summary>
         internal static string WorkerComponentUpgradeFailedAfterUninstall {

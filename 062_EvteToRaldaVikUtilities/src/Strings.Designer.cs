@@ -57,7 +57,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The command &apos;{0}&apos; failed with exit code {1}..
+        ///   Looks up a localized string similar to The command &apos;{1}&apos; failed with exit code {2}.{0}{3}.
         /// </summary>
         public static string CommandExecutionFailedWithExitCodeMessage {
             get {
@@ -66,7 +66,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The restart operation for the &apos;{0}&apos; failed.
+        ///   Looks up a localized string similar to The {0} operation for the &apos;{1}&apos; failed.
         /// </summary>
         public static string ComponentRestartOperationFailedMessage {
             get {
@@ -75,7 +75,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Retry the restart operation.
+        ///   Looks up a localized string similar to Retry the {0} operation for the &apos;{1}&apos;.
         /// </summary>
         public static string ComponentRestartOperationRetryFailed {
             get {
@@ -192,7 +192,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The function failed, because the expression parameter is not of type MemberExpression..
+        ///   Looks up a localized string similar to The function failed, because the expression parameter {0} is not of type MemberExpression..
         /// </summary>
         public static string InvalidMemberExpressionMessage {
             get {
@@ -426,7 +426,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to [Fix Me].
+        ///   Looks up a localized string similar to [Fix Me] {0}.
         /// </summary>
         public static string ResourcePowerShellFixMe {
             get {
@@ -489,7 +489,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting component services.  Please wait, the operation will take a few minutes..
+        ///   Looks up a localized string similar to Starting component services {0}.  Please wait, the operation will take a few minutes..
         /// </summary>
         public static string StartingServiceMessage {
             get {
@@ -507,7 +507,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Stopping component services.  Please wait, the operation will take a few minutes..
+        ///   Looks up a localized string similar to Stopping component services {0}.  Please wait, the operation will take a few minutes..
         /// </summary>
         public static string StoppingServiceMessage {
             get {
@@ -516,7 +516,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The component services were successfully started..
+        ///   Looks up a localized string similar to The component services {0} were successfully started..
         /// </summary>
         public static string SuccessfullyStartedServiceMessage {
             get {
@@ -525,7 +525,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The component services were successfully stopped..
+        ///   Looks up a localized string similar to The component services {0} were successfully stopped..
         /// </summary>
         public static string SuccessfullyStoppedServiceMessage {
             get {
@@ -552,7 +552,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A validation error occured while executing the validation script..
+        ///   Looks up a localized string similar to A validation error occured while executing the validation script. {0}.
         /// </summary>
         public static string ValidationExecutionFailed {
             get {
@@ -579,7 +579,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to All the {0} Windows processes have been successfully killed..
+        ///   Looks up a localized string similar to All the {0} Windows processes ({1}) have been successfully killed..
         /// </summary>
         public static string WindowsServiceKilledSuccessfully {
             get {
@@ -606,7 +606,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Problems were encountered while starting the &apos;{0}&apos; service. Please wait until the service starts or run the command again..
+        ///   Looks up a localized string similar to Problems were encountered while starting the &apos;{0}&apos; service (retry {1}). Please wait until the service starts or run the command again..
         /// </summary>
         public static string WindowsServiceStartRetry {
             get {
@@ -642,7 +642,7 @@ namespace EvteTo.RaldaVik.Utilities {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Problems were encountered while stopping the &apos;{0}&apos; service. Please wait until the service stops or remove the &quot;-nowait&quot; flag..
+        ///   Looks up a localized string similar to Problems were encountered while stopping the &apos;{0}&apos; service (retry {1}). Please wait until the service stops or remove the &quot;-nowait&quot; flag..
         /// </summary>
         public static string WindowsServiceStopRetry {
             get {

@@ -75,7 +75,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to add component-machine &apos;{0}&apos; to app-service &apos;{1}&apos; because it is under a different template.
+        ///   Looks up a localized string similar to Failed to add component-machine &apos;{1}&apos; to app-service &apos;{0}&apos; because it is under a different template &apos;{2}&apos; (component &apos;{3}&apos; uses &apos;{4}&apos;)..
         /// </summary>
         public static string AddComponentFailureTemplateMismatch {
             get {
@@ -93,7 +93,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to  Unable to add component machines, application service &apos;{0}&apos; has reached its maximum component limit of {1}.
+        ///   Looks up a localized string similar to  Unable to add {1} component machines, application service &apos;{0}&apos; has reached its maximum component limit of {4} for &apos;{2}&apos; ({3} existing)..
         /// </summary>
         public static string AddFailedTooManyComponents {
             get {
@@ -111,7 +111,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Adding component from existing machine &apos;{0}&apos;.
+        ///   Looks up a localized string similar to Adding component from existing machine &apos;{1}&apos; to &apos;{0}&apos;..
         /// </summary>
         public static string AddingComponentFromExistingMachine {
             get {
@@ -165,7 +165,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application Service manages a new set of component-machines.
+        ///   Looks up a localized string similar to Application Service &apos;{0}&apos; manages a new set of component-machines &apos;{1}&apos; of &apos;{2}&apos;; all: {3}..
         /// </summary>
         public static string AuditLogAddComponents {
             get {
@@ -327,7 +327,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Script can not be run on machine.
+        ///   Looks up a localized string similar to Script &apos;{0}&apos; can not be run on machine..
         /// </summary>
         public static string InvalidScript {
             get {
@@ -336,7 +336,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Script file name must start with &apos;{0}&apos; or &apos;{1}&apos;.
+        ///   Looks up a localized string similar to Script file name &apos;{0}&apos; is not valid..
         /// </summary>
         public static string InvalidScriptFileName {
             get {
@@ -345,7 +345,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Script workflow name can not be null.
+        ///   Looks up a localized string similar to Script workflow name &apos;{0}&apos; can not be null..
         /// </summary>
         public static string InvalidWorkflowName {
             get {
@@ -390,7 +390,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Machines with state &apos;{0}&apos;.
+        ///   Looks up a localized string similar to Machines with state &apos;{0}&apos;: {2} of {1}..
         /// </summary>
         public static string NotProvisionedComponents {
             get {
@@ -462,7 +462,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to remove component machines, application service &apos;{0}&apos; must have at least {1} provisioned components.
+        ///   Looks up a localized string similar to Unable to remove {1} component machines, application service &apos;{0}&apos; must have at least {4} provisioned components of &apos;{2}&apos; ({3} existing)..
         /// </summary>
         public static string RemoveFailedTooFewComponents {
             get {
@@ -597,7 +597,7 @@ namespace WellaNor.AppServiceModel.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Using machine &apos;{0}&apos; with cost {1} as {2}.
+        ///   Looks up a localized string similar to Using machine &apos;{0}&apos;: {1}.
         /// </summary>
         public static string UserLogMachineMessage {
             get {

@@ -48,7 +48,7 @@ namespace WellaNor.Common.Tasks {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The task execution agent was timed out or marked as expired..
+        ///   Looks up a localized string similar to The task execution agent {0} was timed out or marked as expired..
         /// </summary>
         internal static string TaskExecutionAgentExpired {
             get {
@@ -57,7 +57,7 @@ namespace WellaNor.Common.Tasks {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A task execution exception occurred..
+        ///   Looks up a localized string similar to A task execution exception occurred in task {0}..
         /// </summary>
         internal static string TaskExecutionException {
             get {
@@ -66,7 +66,7 @@ namespace WellaNor.Common.Tasks {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The task timed out without completing..
+        ///   Looks up a localized string similar to The task {0} timed out without completing ({1})..
         /// </summary>
         internal static string TaskTimedOut {
             get {

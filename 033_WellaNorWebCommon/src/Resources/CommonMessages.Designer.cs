@@ -84,7 +84,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot connect to the machine&apos;s console: {0}.
+        ///   Looks up a localized string similar to Cannot connect to the machine&apos;s console..
         /// </summary>
         public static string VmrcConnectErrorMessage {
             get {
@@ -93,7 +93,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Machine &quot;{0}&quot; must be powered on to connect to its console..
+        ///   Looks up a localized string similar to Machine must be powered on to connect to its console..
         /// </summary>
         public static string VmrcMachineNotPoweredOnMessage {
             get {

@@ -52,7 +52,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This address is already in use by another network configuration named {0}..
+        ///   Looks up a localized string similar to This address is already in use by another network configuration..
         /// </summary>
         public static string AddressAlreadyInUse {
             get {
@@ -79,7 +79,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This credential is associated with an existing Endpoint. Force delete to remove ..
+        ///   Looks up a localized string similar to This credential is associated with an existing Endpoint. Force delete to remove {0}..
         /// </summary>
         public static string CannotDeleteCredential {
             get {
@@ -88,7 +88,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This Endpoint is associated with an Application Template or  Inventory.  ..
+        ///   Looks up a localized string similar to This Endpoint is associated with an Application Template or {0} Inventory, {1} storage..
         /// </summary>
         public static string CannotDeleteEndpoint {
             get {
@@ -97,7 +97,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This Endpoint is associated with a Physical Reservation.  .
+        ///   Looks up a localized string similar to This Endpoint is associated with {0} Physical Reservation..
         /// </summary>
         public static string CannotDeleteEndpointReservations {
             get {
@@ -106,7 +106,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This virtual machine size is associated with an existing Endpoint. Force delete to remove ..
+        ///   Looks up a localized string similar to This virtual machine size is associated with an existing Endpoint. Force delete to remove {0}..
         /// </summary>
         public static string CannotDeleteInstanceType {
             get {
@@ -115,7 +115,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This Key Pair is associated with an active resource reservation.  Machines currently deployed with this Key Pair  will not be affected, but you will not be able to deploy new machines  with this Key Pair until the reservation is modified..
+        ///   Looks up a localized string similar to This Key Pair is associated with an active resource reservation: {0}.  Machines currently deployed with this Key Pair  will not be affected, but you will not be able to deploy new machines  with this Key Pair until the reservation is modified..
         /// </summary>
         public static string CannotDeleteKeyPair {
             get {
@@ -124,7 +124,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This prefix is associated with an active resource reservation.  .
+        ///   Looks up a localized string similar to This prefix is associated with {0} active resource reservation..
         /// </summary>
         public static string CannotDeleteMachinePrefix {
             get {
@@ -133,7 +133,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Agent cannot be found for the machine{0}.
+        ///   Looks up a localized string similar to Agent cannot be found for the machine.
         /// </summary>
         public static string CannotFindAgent {
             get {
@@ -142,7 +142,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the admin group {0}..
+        ///   Looks up a localized string similar to Cannot find the admin group..
         /// </summary>
         public static string CannotFindAppAdminGroup {
             get {
@@ -151,7 +151,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the approval group with id {0}..
+        ///   Looks up a localized string similar to Cannot find the approval group..
         /// </summary>
         public static string CannotFindApprovalGroup {
             get {
@@ -160,7 +160,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the approval policy with id {0}..
+        ///   Looks up a localized string similar to Cannot find the approval policy..
         /// </summary>
         public static string CannotFindApprovalPolicy {
             get {
@@ -169,7 +169,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the application blueprint with {0}..
+        ///   Looks up a localized string similar to Cannot find the application blueprint..
         /// </summary>
         public static string CannotFindBlueprint {
             get {
@@ -178,7 +178,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the credential with id {0}..
+        ///   Looks up a localized string similar to Cannot find the credential..
         /// </summary>
         public static string CannotFindCredential {
             get {
@@ -187,7 +187,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find endpoint with id {0}..
+        ///   Looks up a localized string similar to Cannot find endpoint..
         /// </summary>
         public static string CannotFindEndpoint {
             get {
@@ -196,7 +196,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the enterprise group {0}..
+        ///   Looks up a localized string similar to Cannot find the enterprise group..
         /// </summary>
         public static string CannotFindEnterpriseGroup {
             get {
@@ -205,7 +205,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the profile with id {0}..
+        ///   Looks up a localized string similar to Cannot find the profile..
         /// </summary>
         public static string CannotFindGlobalProfile {
             get {
@@ -214,7 +214,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find host{0}.
+        ///   Looks up a localized string similar to Cannot find host.
         /// </summary>
         public static string CannotFindHost {
             get {
@@ -223,7 +223,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the instance type with id {0}..
+        ///   Looks up a localized string similar to Cannot find the instance type..
         /// </summary>
         public static string CannotFindInstanceType {
             get {
@@ -232,7 +232,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the key pair with id {0}..
+        ///   Looks up a localized string similar to Cannot find the key pair..
         /// </summary>
         public static string CannotFindKeyPair {
             get {
@@ -241,7 +241,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the prefix with id {0}..
+        ///   Looks up a localized string similar to Cannot find the prefix..
         /// </summary>
         public static string CannotFindPrefix {
             get {
@@ -250,7 +250,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to find the provisioning group with {0}.
+        ///   Looks up a localized string similar to Unable to find the provisioning group.
         /// </summary>
         public static string CannotFindProvisioningGroup {
             get {
@@ -259,7 +259,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot find the application template with {0}..
+        ///   Looks up a localized string similar to Cannot find the application template..
         /// </summary>
         public static string CannotFindTemplate {
             get {
@@ -286,7 +286,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Approval group is being used and cannot be deleted..
+        ///   Looks up a localized string similar to Error occurred: Approval group {0} is being used ({1}) and cannot be deleted..
         /// </summary>
         public static string ErrorDeletingApprovalGroup {
             get {
@@ -295,7 +295,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Approval policy is being used and cannot be deleted..
+        ///   Looks up a localized string similar to Error occurred: Approval policy {0} is being used ({1}) and cannot be deleted..
         /// </summary>
         public static string ErrorDeletingApprovalPolicy {
             get {
@@ -304,7 +304,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Endpoint is being used and cannot be deleted..
+        ///   Looks up a localized string similar to Error occurred: Endpoint {0} is being used ({1}) and cannot be deleted..
         /// </summary>
         public static string ErrorDeletingEndpoint {
             get {
@@ -313,7 +313,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Profile is being used and cannot be deleted..
+        ///   Looks up a localized string similar to Error occurred: Profile {0} is being used ({1}) and cannot be deleted..
         /// </summary>
         public static string ErrorDeletingGlobalProfile {
             get {
@@ -322,7 +322,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Unable to delete group..
+        ///   Looks up a localized string similar to Error occurred: Unable to delete group {0} ({1} reservations, {2} templates)..
         /// </summary>
         public static string ErrorDeletingGroup {
             get {
@@ -331,7 +331,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Host is being used and cannot be deleted..
+        ///   Looks up a localized string similar to Error occurred: Host {0} is being used ({1}) and cannot be deleted..
         /// </summary>
         public static string ErrorDeletingHost {
             get {
@@ -340,7 +340,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred: Template is being used and cannot be deleted..
+        ///   Looks up a localized string similar to Error occurred: Template {0} is being used ({1}) and cannot be deleted..
         /// </summary>
         public static string ErrorDeletingTemplate {
             get {
@@ -376,7 +376,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An error occurred logging the request..
+        ///   Looks up a localized string similar to An error occurred logging the request. {0}: {1}.
         /// </summary>
         public static string LoggingError {
             get {
@@ -385,7 +385,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You do not have sufficient privileges to manage application template {0}. Please modify group membership of groups you administer for user {1} before managing application template {2}..
+        ///   Looks up a localized string similar to You do not have sufficient privileges to manage application template. Please modify group membership of groups you administer before managing application template..
         /// </summary>
         public static string MachineTemplateInsufficientPrivilegesToManage {
             get {
@@ -502,7 +502,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The number of networks that will be set as a result of this reconfigure operation exceed the maximum allowed..
+        ///   Looks up a localized string similar to The number of networks that will be set as a result of this reconfigure operation exceed the maximum allowed ({0})..
         /// </summary>
         public static string ReconfigureMaxNetworksExceeded {
             get {
@@ -529,7 +529,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to  .
+        ///   Looks up a localized string similar to  {0}.
         /// </summary>
         public static string RegexFieldErrorText {
             get {
@@ -574,7 +574,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to One or more hosts has a Key Pair assigned that does not exist on Distributed Provisioner Server {0}. Please assign all host un-assigned Key Pairs from the Key Pair screen.
+        ///   Looks up a localized string similar to One or more hosts has a Key Pair assigned that does not exist on Distributed Provisioner Server. Please assign all host un-assigned Key Pairs from the Key Pair screen.
         /// </summary>
         public static string ReservationMissingKeyPair {
             get {
@@ -646,7 +646,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Max disk size {0} must be greater than minimum disk size {1}.
+        ///   Looks up a localized string similar to Max disk size must be greater than minimum disk size.
         /// </summary>
         public static string TemplateDiskSizeInvalid {
             get {
@@ -673,7 +673,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Max memory {0} must be greater than or equal to min memory {1}.
+        ///   Looks up a localized string similar to Max memory must be greater than or equal to min memory.
         /// </summary>
         public static string TemplateMemoryInvalid {
             get {
@@ -700,7 +700,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to load layout..
+        ///   Looks up a localized string similar to Unable to load layout {0}..
         /// </summary>
         public static string UnableToLoadLayout {
             get {
@@ -718,7 +718,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User not allowed to order virtual machines from this application request.
+        ///   Looks up a localized string similar to User {0} not allowed to order virtual machines from this application request.
         /// </summary>
         public static string UserNotAllowedMachineFromTemplate {
             get {
@@ -727,7 +727,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This user is not a part of any group..
+        ///   Looks up a localized string similar to This user {0} is not a part of any group..
         /// </summary>
         public static string UserNotInGroup {
             get {
@@ -745,7 +745,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The users do not exist..
+        ///   Looks up a localized string similar to The users {0} do not exist..
         /// </summary>
         public static string UsersDoNotExist {
             get {
@@ -763,7 +763,7 @@ namespace WellaNor.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You have {0} pending and active requests for blueprint {1}.  Submitting this request will exceed your limit of {2} requests..
+        ///   Looks up a localized string similar to You have pending and active requests for blueprint {0}.  Submitting this request will exceed your limit of requests..
         /// </summary>
         public static string VMRequestCountExceededForBlueprint {
             get {
