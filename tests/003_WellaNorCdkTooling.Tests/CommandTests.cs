@@ -197,6 +197,17 @@ namespace WellaNor.Cdk.Tooling.Tests
         }
 
         [Fact]
+        public void OperationCreateReportsAFileTheSchemaRejects()
+        {
+            var definition = Path.Combine(Tool.WorkDirectory(), "operation.xml");
+            File.WriteAllText(definition, "<customOperations xmlns=\"http://www.wellanor.com/schemas/2009/CustomOperationConfig/\"><unknown /></customOperations>");
+            string output;
+
+            Assert.Equal(1, Tool.Run(out output, "Operation-Create", "-c", definition));
+            Assert.Contains("Invalid operation configuration file.", output);
+        }
+
+        [Fact]
         public void PackageExportWritesAssembliesWorkflowsAndFiles()
         {
             var directory = Tool.WorkDirectory();
