@@ -74,7 +74,7 @@ namespace WellaNor.AppServiceModel.Tests
             Assert.Equal(first.VirtualMachineID, component.VirtualMachine.VirtualMachineID);
             var log = check.UserLogs.ToList().Single();
             Assert.Equal((byte)UserLogSeverity.Info, log.Type);
-            Assert.Equal("Adding component from existing machine 'master'.", log.Message);
+            Assert.Equal("Adding component from existing machine 'web1' to 'master'.", log.Message);
         }
     }
 }
