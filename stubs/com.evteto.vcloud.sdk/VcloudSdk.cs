@@ -1,6 +1,6 @@
 // Stand-in for the vCloud Director SDK and the director behind it, which cannot be had here. The
 // director is an in-memory inventory (VcloudInventory): per server address its organisation users,
-// vApps and their VMs. The client logs in against it, finds a vApp by id, lists its VMs, reads their
+// vApps and their VMs, filled from the inventory file of InventoryFile.cs. The client logs in against it, finds a vApp by id, lists its VMs, reads their
 // power state and acquires a console ticket (a new one each time).
 namespace com.evteto.vcloud.sdk.constants
 {
@@ -34,7 +34,7 @@ namespace com.evteto.vcloud.sdk.utility
     /// <summary>
     /// The directors the client can reach, by server address.
     /// </summary>
-    public static class VcloudInventory
+    public static partial class VcloudInventory
     {
         private static readonly Dictionary<string, Director> directors = new Dictionary<string, Director>(StringComparer.OrdinalIgnoreCase);
 
@@ -54,6 +54,7 @@ namespace com.evteto.vcloud.sdk.utility
 
         internal static Director Find(string server)
         {
+            LoadInventoryFile();
             lock (directors)
             {
                 Director director;

@@ -37,7 +37,8 @@ namespace WellaNor.Web.SelfService.Tests
             foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
                 Copy(file, Path.Combine(web, file.Substring(source.Length + 1)));
             File.WriteAllText(Path.Combine(web, "web.config"), Regex.Replace(File.ReadAllText(Path.Combine(source, "web.config")),
-                "key=\"repositoryAddress\" value=\"[^\"]*\"", "key=\"repositoryAddress\" value=\"" + new Uri(Repository.BaseAddress, "repository/") + "\""));
+                "key=\"repositoryAddress\" value=\"[^\"]*\"", "key=\"repositoryAddress\" value=\"" + new Uri(Repository.BaseAddress, "repository/") + "\"")
+                .Replace("key=\"com.evteto.vcloud.sdk.Inventory\" value=\"\"", "key=\"com.evteto.vcloud.sdk.Inventory\" value=\"" + Path.Combine(tests, "vcloud-inventory.xml") + "\""));
             // bin: the portal's assemblies as built beside these tests, and this one (the host), without the test runner's.
             foreach (var file in Directory.GetFiles(tests, "*.dll").Where(f => !Regex.IsMatch(Path.GetFileName(f), "^(xunit|Microsoft\\.TestPlatform|Microsoft\\.VisualStudio|testhost)")))
                 Copy(file, Path.Combine(web, "bin", Path.GetFileName(file)));
@@ -120,14 +121,6 @@ namespace WellaNor.Web.SelfService.Tests
             request.Done.WaitOne(TimeSpan.FromMinutes(2));
             request.Response.Body = Encoding.UTF8.GetString(body.ToArray());
             return request.Response;
-        }
-
-        /// <summary>Puts a vApp with a powered-on VM and a user into the vCloud stand-in's director, which lives in this domain.</summary>
-        public void AddVcloudMachine(string server, string user, string password, string vappId, string vmId)
-        {
-            var director = com.evteto.vcloud.sdk.utility.VcloudInventory.GetDirector(server);
-            director.Users[user] = password;
-            director.Vapps[vappId] = new List<com.evteto.vcloud.sdk.utility.VmEntry> { new com.evteto.vcloud.sdk.utility.VmEntry { Id = vmId, Name = vmId, PoweredOn = true } };
         }
 
         private sealed class Request : SimpleWorkerRequest

@@ -71,9 +71,6 @@ namespace WellaNor.Web.SelfService.Tests
         [Fact]
         public void VmrcConsoleGetsATicketFromTheDirectorOfTheMachinesEndpoint()
         {
-            Portal.SignIn(Portal.Alice);
-            Portal.Host.AddVcloudMachine("vcd.corp.local", "svc@Dev", "secret", "vapp-1", "vm-1");
-
             var console = Portal.SignIn(Portal.Alice).Get("/Machine/ConnectViaVmrc?itemIds=00000000-0000-0000-0000-000000000014").Body;
 
             Assert.Contains("Installer: https://vcd.corp.local/cloud/vmrc/", console);
