@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using WellaNor.Common.Entity;
 using WellaNor.Common.Parsing;
 using EvteTo.VcacConfig.ComponentRegistryCommands;
 using EvteTo.VcacConfig.ManagementEndpointCommands;
@@ -14,6 +15,7 @@ namespace EvteTo.VcacConfig
         [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
         public static int Main(string[] args)
         {
+            EntityResources.Register();
             int returnValue;
             // Each subcommand supplies its own name, help text, arguments and handler; adding a
             // command means listing its CommandDefinition here.

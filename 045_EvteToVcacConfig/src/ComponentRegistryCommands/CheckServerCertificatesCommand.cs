@@ -71,34 +71,36 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                     // Look up the internal s_LoggingEnabled field and Web trace source    
                     Type type = typeof(HttpWebRequest).Assembly.GetType("System.Net.Logging");
                     // System.Net.Logging is internal to the framework, so its members are reached
-                    // by reflection by name. If a name is not found, a null result causes a
-                    // NullReferenceException that the catch below reports as a failure.
-                    FieldInfo field = type.GetField(
+                    // by reflection by name. Mono's has no such switch: there the check runs without the trace.
+                    FieldInfo field = type?.GetField(
                         "s_LoggingEnabled",
                         BindingFlags.NonPublic | BindingFlags.Static);
-                    PropertyInfo property = type.GetProperty(
-                        "Web",
-                        BindingFlags.NonPublic | BindingFlags.Static);
-                    TraceSource webTraceSource = property.GetValue(null, null) as TraceSource;
+                    if (field != null)
+                    {
+                        PropertyInfo property = type.GetProperty(
+                            "Web",
+                            BindingFlags.NonPublic | BindingFlags.Static);
+                        TraceSource webTraceSource = property.GetValue(null, null) as TraceSource;
                     
-                    // Set the static field s_LoggingEnabled = true
-                    field.SetValue(null, true); 
-                    // The trace source is read again after logging is switched on, so the listener
-                    // is attached to the instance that logging actually uses.
-                    webTraceSource = property.GetValue(null, null) as TraceSource;
+                        // Set the static field s_LoggingEnabled = true
+                        field.SetValue(null, true); 
+                        // The trace source is read again after logging is switched on, so the listener
+                        // is attached to the instance that logging actually uses.
+                        webTraceSource = property.GetValue(null, null) as TraceSource;
 
-                    // Verbose mode records every message from the Web trace source. Otherwise only
-                    // Information and above are kept, which still shows certificate trust errors.
-                    if (parser.IsArgumentSet(Arguments.VerboseIndex))
-                    {
-                        webTraceSource.Switch.Level = SourceLevels.Verbose;
-                    }
-                    else
-                    {
-                        webTraceSource.Switch.Level = SourceLevels.Information;
-                    }
+                        // Verbose mode records every message from the Web trace source. Otherwise only
+                        // Information and above are kept, which still shows certificate trust errors.
+                        if (parser.IsArgumentSet(Arguments.VerboseIndex))
+                        {
+                            webTraceSource.Switch.Level = SourceLevels.Verbose;
+                        }
+                        else
+                        {
+                            webTraceSource.Switch.Level = SourceLevels.Information;
+                        }
 
-                    webTraceSource.Listeners.Add(textWriterTraceListener);
+                        webTraceSource.Listeners.Add(textWriterTraceListener);
+                    }
 
                     // Code that causes our trace to be fired.
                     string server = parser.GetArgument(Arguments.SqlServerIndex);
