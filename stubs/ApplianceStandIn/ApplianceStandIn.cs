@@ -84,7 +84,7 @@ namespace EvteTo.Appliance.StandIn
         public static int Main(string[] args)
         {
             int port = 0, tlsPort = 0;
-            string installerFolder = null;
+            string installerFolder = null, authorizationFile = null;
             X509Certificate2 tlsCertificate = null;
             var queued = new List<Tuple<string, string>>();
             var cafeUsers = new List<string[]>();
@@ -95,6 +95,7 @@ namespace EvteTo.Appliance.StandIn
                 else if (args[i] == "--tls" && i + 2 < args.Length) { tlsCertificate = new X509Certificate2(args[i + 1], args[i + 2]); i += 2; }
                 else if (args[i] == "--tls-port" && i + 1 < args.Length && int.TryParse(args[i + 1], out tlsPort)) { i++; }
                 else if (args[i] == "--installer" && i + 1 < args.Length) { installerFolder = Path.GetFullPath(args[++i]); }
+                else if (args[i] == "--authorization" && i + 1 < args.Length) { authorizationFile = args[++i]; }
                 else if (args[i] != "-v" && !int.TryParse(args[i], out port))
                 {
                     Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password [--tls-port port]] [--installer folder] [--queue nodeId commandJson]...");
@@ -107,6 +108,7 @@ namespace EvteTo.Appliance.StandIn
                 Console.WriteLine("Queued " + server.QueueCommand(item.Item1, (JObject)ParseJson(item.Item2))["cmdId"] + " for " + item.Item1);
             }
             foreach (var user in cafeUsers) server.AddUser(user[0], user[1], user[2]);
+            if (authorizationFile != null) server.AddRoleExtensions(authorizationFile);
             server.Start();
             Console.WriteLine(server.BaseAddress);
             if (tlsCertificate != null)

@@ -4,7 +4,8 @@
 // sync, the catalog's provider resources, the composition service's blueprint documents and the IaaS proxy provider's
 // callbacks. Everything it answers comes from what clients registered or what the user gave (--user, AddUser,
 // AddBlueprintDocument): services and their endpoints, solution users and their secrets, issued tokens, plug-ins,
-// notification scenarios, subtenants, catalog resources and catalog-registration tasks. The registry also lists the appliance's own services (the ones below), at the address
+// notification scenarios, subtenants, catalog resources and catalog-registration tasks, and the authorization service's
+// role extensions with their assigned permissions as the user lists them (--authorization file, AddRoleExtension). The registry also lists the appliance's own services (the ones below), at the address
 // the request came in on; their endpoints are not stored.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,7 @@ namespace EvteTo.Appliance.StandIn
         {
             { "sso", "SAAS/" },
             { "com.evteto.csp.cafe.authentication.api", "identity/api/" },
+            { "com.evteto.csp.cafe.authorization.api", "authorization/api/" },
             { "com.evteto.csp.core.plugin.service.api", "plugin-service/api/" },
             { "com.evteto.csp.cafe.notification.api", "notification-service/api/" },
             { "com.evteto.csp.component.raldavik.proxy.provider.api", "iaas-proxy-provider/api/" },
@@ -42,12 +44,43 @@ namespace EvteTo.Appliance.StandIn
         private readonly Dictionary<string, JObject> catalogResources = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> syncedReservations = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, List<JObject>> subtenants = new Dictionary<string, List<JObject>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, JObject> roleExtensions = new Dictionary<string, JObject>();
+        private readonly Dictionary<string, JObject> permissions = new Dictionary<string, JObject>();
 
         /// <summary>A user of the identity service: system login with this name and password in this tenant.</summary>
         public void AddUser(string tenant, string name, string password)
         {
             lock (sync) users[tenant + "\\" + name] = password;
         }
+
+        /// <summary>
+        /// A role extension of the authorization service with the permissions assigned to it (ids as the service names
+        /// them, e.g. COM_EVTETO_RALDAVIK_VRM_SUPPORT); the permissions become known to the service too.
+        /// </summary>
+        public void AddRoleExtension(string id, params string[] permissionIds)
+        {
+            lock (sync)
+            {
+                foreach (var permissionId in permissionIds) permissions[permissionId] = new JObject { ["id"] = permissionId, ["name"] = permissionId };
+                roleExtensions[id] = new JObject
+                {
+                    ["@type"] = "RoleExtension", ["id"] = id, ["name"] = id,
+                    ["assignedPermissions"] = new JArray(permissionIds.Select(p => permissions[p].DeepClone())),
+                };
+            }
+        }
+
+        /// <summary>Role extensions from a file of lines "&lt;role extension id&gt; &lt;permission id&gt;...".</summary>
+        public void AddRoleExtensions(string file)
+        {
+            foreach (var line in System.IO.File.ReadAllLines(file).Select(l => l.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)).Where(l => l.Length > 0))
+            {
+                AddRoleExtension(line[0], line.Skip(1).ToArray());
+            }
+        }
+
+        /// <summary>The role extensions (RoleExtension JSON) by id.</summary>
+        public IDictionary<string, JObject> RoleExtensions { get { lock (sync) return roleExtensions.ToDictionary(p => p.Key, p => (JObject)p.Value.DeepClone()); } }
 
         /// <summary>A blueprint document of the composition service (BlueprintDocument JSON: id.id, id.tenantId, publishStatus…).</summary>
         public void AddBlueprintDocument(JObject document)
@@ -89,6 +122,7 @@ namespace EvteTo.Appliance.StandIn
                 var route = method + " " + string.Join("/", s.Select((part, i) => i % 2 == 1 ? "{}" : part));
                 return own.Key.Contains("plugin") ? Plugin(route, s, body)
                     : own.Key.Contains("notification") ? Notification(route, s, body)
+                    : own.Key.Contains("authorization") ? Authorization(method, s)
                     : own.Key.Contains("authentication") ? Authentication(route, url, "/" + own.Value, s, principal, body)
                     : own.Key.Contains("reservation") ? Reservation(method, s)
                     : own.Key.Contains("catalog") ? Catalog(method, s, body)
@@ -292,6 +326,32 @@ namespace EvteTo.Appliance.StandIn
             if (!solutionSecrets.ContainsKey(key)) return Error(404, "No solution user " + (string)solution["solutionName"]);
             solutionSecrets[key] = (string)solution["secret"];
             return Json(204, null);
+        }
+
+        /// <summary>
+        /// Authorization service: GET roles/extensions/{id}, GET permissions/{id}, DELETE
+        /// roles/extensions/{id}/permissions/assigned/{permission id} (the permission is no longer assigned to the extension).
+        /// </summary>
+        private Reply Authorization(string method, string[] s)
+        {
+            var extension = s.Length > 2 && s[0] == "roles" && s[1] == "extensions" && roleExtensions.TryGetValue(s[2], out var found) ? found : null;
+            if (method == "GET" && s.Length == 3 && s[0] == "roles" && s[1] == "extensions")
+            {
+                return extension == null ? Error(404, "No role extension " + s[2]) : Json(200, extension);
+            }
+            if (method == "GET" && s.Length == 2 && s[0] == "permissions")
+            {
+                return permissions.TryGetValue(s[1], out var permission) ? Json(200, permission) : Error(404, "No permission " + s[1]);
+            }
+            if (method == "DELETE" && s.Length == 6 && s[3] == "permissions" && s[4] == "assigned" && extension != null)
+            {
+                var assigned = (JArray)extension["assignedPermissions"];
+                var permission = assigned.FirstOrDefault(p => (string)p["id"] == s[5]);
+                if (permission == null) return Error(404, "Permission " + s[5] + " is not assigned to " + s[2]);
+                assigned.Remove(permission);
+                return Json(204, null);
+            }
+            return Error(404, "No route " + method + " " + string.Join("/", s));
         }
 
         /// <summary>
