@@ -70,7 +70,9 @@ namespace EvteTo.Cafe.Client
 
       public static bool UpdateAppConfigFile(string fileToBeUpdated, RegistrationData regData, X509Certificate2 secret)
       {
-         var friendlyName = secret != null ? secret.FriendlyName : regData.SolutionUserCertificate.FriendlyName;
+         // The certificate's friendly name is its common name (Certificates.CreateSelfSignedCertificate gives it both);
+         // read from the subject, which every runtime keeps (Mono does not carry friendly names).
+         var friendlyName = Certificates.GetCertificateCommonName(secret ?? regData.SolutionUserCertificate);
 
          var configMap = new ExeConfigurationFileMap();
 
