@@ -1,8 +1,12 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Threading.Tasks;
 using EvteTo.VcacConfig;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Generators;
@@ -242,6 +246,37 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
 
         Ok("UpgradeAdministrators");
         Assert.Contains(cafe.Appliance.Requests, r => r.Method == "POST" && r.PathAndQuery.EndsWith("/upgrade/administrators") && r.Status == 201);
+
+        // The bug fixes take one permission each from the support and shared-access role extensions.
+        cafe.Appliance.AddRoleExtension("COM_EVTETO_RALDAVIK_VRM_SUPPORT", "COM_EVTETO_RALDAVIK_MANAGE_ANY_GROUP_VIRTUAL_MACHINE", "COM_EVTETO_RALDAVIK_READ");
+        cafe.Appliance.AddRoleExtension("COM_EVTETO_RALDAVIK_VRM_CONSUMER_WITH_SHARED_ACCESS", "COM_EVTETO_RALDAVIK_EDIT_STORAGE_RESERVATION_POLICIES_AT_REQUEST_TIME");
+        Ok("UpgradeBugFixes");
+        var extensions = cafe.Appliance.RoleExtensions;
+        Assert.Equal("COM_EVTETO_RALDAVIK_READ", (string)Assert.Single(extensions["COM_EVTETO_RALDAVIK_VRM_SUPPORT"]["assignedPermissions"])["id"]);
+        Assert.Empty(extensions["COM_EVTETO_RALDAVIK_VRM_CONSUMER_WITH_SHARED_ACCESS"]["assignedPermissions"]);
+    }
+
+    [Fact]
+    public void DatabaseCommandsReachSqlServer()
+    {
+        // A server that takes connections and closes them: the command gets as far as SQL Server's pre-login.
+        var sql = new TcpListener(IPAddress.Loopback, 0);
+        sql.Start();
+        int connections = 0;
+        Task.Run(() => { while (true) using (sql.AcceptTcpClient()) Interlocked.Increment(ref connections); });
+        // A domain of its own: under Mono the model metadata leaves its domain's appSettings unread.
+        var domain = AppDomain.CreateDomain("sql", null, AppDomain.CurrentDomain.SetupInformation);
+        try
+        {
+            var server = "127.0.0.1," + ((IPEndPoint)sql.LocalEndpoint).Port;
+            Assert.Equal(1, domain.ExecuteAssembly(typeof(Program).Assembly.Location, new[] { "MoveRegistrationDataToFile", "-s", server, "-d", "vcac", "-su", "sa", "-sp", "x", "-f", "none.xml" }));
+            Assert.NotEqual(0, connections);
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+            sql.Stop();
+        }
     }
 
     private static X509Certificate2 CreateCertificate(string commonName)
