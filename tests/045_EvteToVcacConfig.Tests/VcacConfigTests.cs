@@ -14,6 +14,7 @@ using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
+using WellaNor.Common;
 using WellaNor.Common.Utils;
 using GlobalProfile = WellaNor.ManagementModel.GlobalProfile;
 using GlobalProfileProperty = WellaNor.ManagementModel.GlobalProfileProperty;
@@ -187,6 +188,30 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         var plugins = cafe.Appliance.Plugins;
         Assert.Equal("{\"view\":\"com.evteto.csp.raldavik.ui/forms\"}", (string)plugins["com.evteto.csp.components.raldavik-proxy-provider"]["metadata"]);
         Assert.Equal("{\"view\":\"{UIEndpointTypeID}/forms\"}", (string)plugins["com.evteto.csp.components.raldavik-ui.forms"]["metadata"]);
+    }
+
+    [Fact]
+    public void HttpsBindingIsAddedToTheSiteWithACertificateForTheAddress()
+    {
+        var ip = "127.45." + new Random().Next(1, 255) + "." + new Random().Next(1, 255);
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "<configuration><system.applicationHost><sites><site name=\"portal\" id=\"1\"><bindings>" +
+            "<binding protocol=\"http\" bindingInformation=\"*:80:\" /></bindings></site></sites></system.applicationHost></configuration>");
+        Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", file);
+        try
+        {
+            Ok("SetHttpsBinding", "-web", "portal", "-ip", ip);
+            var certificate = Assert.Single(Certificates.GetCertificates(ip, StoreName.TrustedPeople, StoreLocation.LocalMachine).Cast<X509Certificate2>());
+            var binding = System.Xml.Linq.XDocument.Load(file).Descendants("binding").Single(b => (string)b.Attribute("bindingInformation") == "*:443:");
+            Assert.Equal(certificate.Thumbprint, (string)binding.Attribute("certificateHash"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", null);
+            File.Delete(file);
+            Certificates.RemoveCertificates(ip, StoreName.My, StoreLocation.LocalMachine);
+            Certificates.RemoveCertificates(ip, StoreName.TrustedPeople, StoreLocation.LocalMachine);
+        }
     }
 
     [Fact]
