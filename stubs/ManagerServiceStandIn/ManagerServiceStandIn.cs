@@ -79,19 +79,32 @@ namespace WellaNor.Manager.StandIn
             return 0;
         }
 
-        public void Start(int port)
+        public void Start(int requestedPort)
         {
-            if (port == 0)
+            // A probed port is free only until it is released: another process may take it first.
+            for (int attempt = 0; ; attempt++)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                int port = requestedPort;
+                if (port == 0)
+                {
+                    var probe = new TcpListener(IPAddress.Loopback, 0);
+                    probe.Start();
+                    port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
+                }
+                Address = new Uri("http://127.0.0.1:" + port + "/TaskDispatcher");
+                host = new TaskDispatcherServiceHost(dispatcher, Address);
+                host.AddServiceEndpoint(typeof(ITaskDispatcher), new BasicHttpBinding(), "");
+                try
+                {
+                    host.Open();
+                    return;
+                }
+                catch (Exception e) when (requestedPort == 0 && attempt < 5 && (e is SocketException || e is AddressAlreadyInUseException))
+                {
+                    host.Abort();
+                }
             }
-            Address = new Uri("http://127.0.0.1:" + port + "/TaskDispatcher");
-            host = new TaskDispatcherServiceHost(dispatcher, Address);
-            host.AddServiceEndpoint(typeof(ITaskDispatcher), new BasicHttpBinding(), "");
-            host.Open();
         }
 
         /// <summary>

@@ -30,17 +30,30 @@ namespace WellaNor.Common.Tests
         /// <summary>A loopback server on a free port; each request is answered by the handler.</summary>
         private sealed class LoopbackServer : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
+            private HttpListener listener;
 
             public LoopbackServer(Func<HttpListenerRequest, string, Tuple<int, string, string>> handler)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                BaseUri = new Uri("http://127.0.0.1:" + port + "/");
-                listener.Prefixes.Add(BaseUri.ToString());
-                listener.Start();
+                // The probed port is free only until it is released: another process may take it first.
+                for (var attempt = 0; listener == null; attempt++)
+                {
+                    var probe = new TcpListener(IPAddress.Loopback, 0);
+                    probe.Start();
+                    var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
+                    BaseUri = new Uri("http://127.0.0.1:" + port + "/");
+                    var candidate = new HttpListener();
+                    candidate.Prefixes.Add(BaseUri.ToString());
+                    try
+                    {
+                        candidate.Start();
+                        listener = candidate;
+                    }
+                    catch (Exception e) when (attempt < 5 && (e is SocketException || e is HttpListenerException))
+                    {
+                        candidate.Close();
+                    }
+                }
                 Task.Run(() =>
                 {
                     while (listener.IsListening)

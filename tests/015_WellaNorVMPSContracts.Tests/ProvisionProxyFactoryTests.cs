@@ -15,11 +15,29 @@ namespace WellaNor.VMPS.Contracts.Tests
         [Fact]
         public void FactoryProxyCallsTheConfiguredProvisionService()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            string address = "http://127.0.0.1:" + port + "/Provision";
+            var service = new RecordingProvision();
+            ServiceHost host = null;
+            string address = null;
+            // The probed port is free only until it is released: another process may take it first.
+            for (int attempt = 0; host == null; attempt++)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                address = "http://127.0.0.1:" + port + "/Provision";
+                var candidate = new ServiceHost(service);
+                candidate.AddServiceEndpoint(typeof(IProvision), new BasicHttpBinding(), address);
+                try
+                {
+                    candidate.Open();
+                    host = candidate;
+                }
+                catch (Exception e) when (attempt < 5 && (e is SocketException || e is AddressAlreadyInUseException))
+                {
+                    candidate.Abort();
+                }
+            }
 
             // The factory takes its endpoint from the application configuration, so the client runs in
             // an application domain whose configuration names the port chosen here.
@@ -35,10 +53,6 @@ namespace WellaNor.VMPS.Contracts.Tests
             };
             AppDomain clientDomain = AppDomain.CreateDomain("ProvisionClient", null, setup);
 
-            var service = new RecordingProvision();
-            var host = new ServiceHost(service);
-            host.AddServiceEndpoint(typeof(IProvision), new BasicHttpBinding(), address);
-            host.Open();
             try
             {
                 var client = (ProvisionClient)clientDomain.CreateInstanceAndUnwrap(

@@ -137,12 +137,25 @@ namespace WellaNor.Common.Tests
 
         private static TaskDispatcherServiceHost OpenHost(TaskDispatcher dispatcher, out EndpointAddress address)
         {
-            var uri = new Uri("http://127.0.0.1:" + FreePort() + "/TaskDispatcher");
-            var host = new TaskDispatcherServiceHost(dispatcher, uri);
-            host.AddServiceEndpoint(typeof(ITaskDispatcher), Binding, "");
-            host.Open();
-            address = new EndpointAddress(uri);
-            return host;
+            // The free port is released before the host binds it, so another process can take it
+            // in between: then the host is opened again on another one.
+            for (var attempt = 0; ; attempt++)
+            {
+                var uri = new Uri("http://127.0.0.1:" + FreePort() + "/TaskDispatcher");
+                var host = new TaskDispatcherServiceHost(dispatcher, uri);
+                host.AddServiceEndpoint(typeof(ITaskDispatcher), Binding, "");
+                try
+                {
+                    host.Open();
+                }
+                catch (Exception e) when (attempt < 5 && (e is SocketException || e is AddressAlreadyInUseException))
+                {
+                    host.Abort();
+                    continue;
+                }
+                address = new EndpointAddress(uri);
+                return host;
+            }
         }
 
         private static int FreePort()

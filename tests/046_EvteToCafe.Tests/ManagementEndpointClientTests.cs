@@ -121,18 +121,31 @@ namespace EvteTo.Cafe.Tests
         /// </summary>
         private sealed class LoopbackServer : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
+            private HttpListener listener;
 
             public LoopbackServer()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                // The probed port is free only until it is released: another process may take it first.
+                for (var attempt = 0; this.listener == null; attempt++)
+                {
+                    var probe = new TcpListener(IPAddress.Loopback, 0);
+                    probe.Start();
+                    var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
 
-                this.BaseAddress = new Uri("http://127.0.0.1:" + port + "/");
-                this.listener.Prefixes.Add(this.BaseAddress.ToString());
-                this.listener.Start();
+                    this.BaseAddress = new Uri("http://127.0.0.1:" + port + "/");
+                    var candidate = new HttpListener();
+                    candidate.Prefixes.Add(this.BaseAddress.ToString());
+                    try
+                    {
+                        candidate.Start();
+                        this.listener = candidate;
+                    }
+                    catch (Exception e) when (attempt < 5 && (e is SocketException || e is HttpListenerException))
+                    {
+                        candidate.Close();
+                    }
+                }
                 Task.Run(() => this.Serve());
             }
 

@@ -90,14 +90,29 @@ public class HotfixCommandTests
     {
         byte[] patch = Zip("a.txt", "new"), hostile = Zip("../evil.txt", "bad");
         byte[] served = patch;
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        using (var listener = new HttpListener())
+        int port = 0;
+        HttpListener started = null;
+        // The probed port is free only until it is released: another process may take it first.
+        for (int attempt = 0; started == null; attempt++)
         {
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var candidate = new HttpListener();
+            candidate.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            try
+            {
+                candidate.Start();
+                started = candidate;
+            }
+            catch (Exception e) when (attempt < 5 && (e is SocketException || e is HttpListenerException))
+            {
+                candidate.Close();
+            }
+        }
+        using (var listener = started)
+        {
             Task.Run(() =>
             {
                 while (listener.IsListening)
