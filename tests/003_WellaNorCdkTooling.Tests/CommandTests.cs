@@ -206,7 +206,10 @@ namespace WellaNor.Cdk.Tooling.Tests
             var notes = Path.Combine(directory, "notes.txt");
             File.WriteAllText(notes, "notes");
             var definition = Path.Combine(directory, "package.xml");
-            File.WriteAllText(definition, "<packageExport name=\"Pack\" xmlns=\"http://www.wellanor.com/schemas/2009/PackageExportConfig/\"><packagedAssemblies><assembly>" + Path.GetFileName(assembly) + "</assembly></packagedAssemblies>"
+            // The tool builds the package in the temp directory named after it, shared by every run on
+            // this machine (other clones' tests too): a name of this run's own keeps them apart.
+            var name = "Pack" + System.Guid.NewGuid().ToString("N");
+            File.WriteAllText(definition, "<packageExport name=\"" + name + "\" xmlns=\"http://www.wellanor.com/schemas/2009/PackageExportConfig/\"><packagedAssemblies><assembly>" + Path.GetFileName(assembly) + "</assembly></packagedAssemblies>"
                 + "<packagedWorkflows includeSkills=\"true\" includeEvents=\"true\" includeSchedules=\"true\"><workflow>PackFlow</workflow></packagedWorkflows><packagedFiles><file>PackNotes</file></packagedFiles></packageExport>");
             string output;
             Assert.Equal(0, Tool.Run(out output, "Assembly-Install", "-f", assembly));
@@ -214,10 +217,10 @@ namespace WellaNor.Cdk.Tooling.Tests
             Assert.Equal(0, Tool.Run(out output, "File-Import", "-f", notes, "-n", "PackNotes"));
 
             Assert.Equal(0, Tool.Run(out output, "Package-Export", "-f", definition, "-o", directory));
-            using (var package = new ZipArchive(File.OpenRead(Path.Combine(directory, "Pack.model"))))
+            using (var package = new ZipArchive(File.OpenRead(Path.Combine(directory, name + ".model"))))
             {
                 Assert.Equal(
-                    new[] { Path.GetFileName(assembly), "Pack-ImportConfig.xml", "PackFlow.xaml", "PackNotes" },
+                    new[] { Path.GetFileName(assembly), name + "-ImportConfig.xml", "PackFlow.xaml", "PackNotes" }.OrderBy(n => n, System.StringComparer.Ordinal).ToArray(),
                     package.Entries.Select(e => e.FullName).OrderBy(n => n, System.StringComparer.Ordinal).ToArray());
             }
         }
