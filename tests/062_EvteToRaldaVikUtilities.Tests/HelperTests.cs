@@ -2,6 +2,11 @@ using System.Collections.Generic;
 using EvteTo.RaldaVik.Utilities;
 using Xunit;
 
+// Mono 6.8 (arm64) can crash (SIGSEGV in mono_assembly_load_reference) when the test classes, all
+// started at once on their own threads, load this part's references at the same moment: they run
+// one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class HelperTests
 {
     private class Steps
