@@ -4,6 +4,10 @@ using WellaNor.Repository;
 using WellaNor.Repository.StandIn;
 using Xunit;
 
+// Mono 6.8 (arm64) can crash (SIGSEGV while loading types or references) when the test classes,
+// all started at once on their own threads, load them at the same moment: they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WellaNor.ManagementModel.Tests
 {
     public class StateOperationTests : IDisposable

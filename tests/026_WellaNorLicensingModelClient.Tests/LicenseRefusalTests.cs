@@ -3,6 +3,10 @@ using System.IO;
 using System.Text;
 using Xunit;
 
+// Mono 6.8 (arm64) can crash (SIGSEGV while loading types or references) when the test classes,
+// all started at once on their own threads, load them at the same moment: they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WellaNor.Licensing.Model.Client.Tests
 {
     public class LicenseRefusalTests

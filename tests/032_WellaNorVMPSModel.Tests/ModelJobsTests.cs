@@ -9,6 +9,10 @@ using WellaNor.Common.Tracking;
 using WellaNor.Common.Utils;
 using Xunit;
 
+// Mono 6.8 (arm64) can crash (SIGSEGV while loading types or references) when the test classes,
+// all started at once on their own threads, load them at the same moment: they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WellaNor.VMPS.Model.Tests
 {
     public class ModelJobsTests

@@ -5,6 +5,10 @@ using System.Text.RegularExpressions;
 using EvteTo.RaldaVik.Installation.Common;
 using Xunit;
 
+// Mono 6.8 (arm64) can crash (SIGSEGV while loading types or references) when the test classes,
+// all started at once on their own threads, load them at the same moment: they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 public class InstallerTests
 {
     [Fact]
