@@ -8,6 +8,10 @@ using System.Threading;
 using WellaNor.Common.Tasks;
 using Xunit;
 
+// Mono 6.8 (arm64) can crash (SIGSEGV while loading types or references) when the test classes,
+// all started at once on their own threads, load them at the same moment: they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WellaNor.Common.Tests
 {
     public class TaskDispatcherTests
@@ -137,12 +141,25 @@ namespace WellaNor.Common.Tests
 
         private static TaskDispatcherServiceHost OpenHost(TaskDispatcher dispatcher, out EndpointAddress address)
         {
-            var uri = new Uri("http://127.0.0.1:" + FreePort() + "/TaskDispatcher");
-            var host = new TaskDispatcherServiceHost(dispatcher, uri);
-            host.AddServiceEndpoint(typeof(ITaskDispatcher), Binding, "");
-            host.Open();
-            address = new EndpointAddress(uri);
-            return host;
+            // The free port is released before the host binds it, so another process can take it
+            // in between: then the host is opened again on another one.
+            for (var attempt = 0; ; attempt++)
+            {
+                var uri = new Uri("http://127.0.0.1:" + FreePort() + "/TaskDispatcher");
+                var host = new TaskDispatcherServiceHost(dispatcher, uri);
+                host.AddServiceEndpoint(typeof(ITaskDispatcher), Binding, "");
+                try
+                {
+                    host.Open();
+                }
+                catch (Exception e) when (attempt < 5 && (e is SocketException || e is AddressAlreadyInUseException))
+                {
+                    host.Abort();
+                    continue;
+                }
+                address = new EndpointAddress(uri);
+                return host;
+            }
         }
 
         private static int FreePort()
