@@ -635,7 +635,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot use both JSON and SQL/DB options to synchronize..
+        ///   Looks up a localized string similar to Cannot use both {0} and {1} to synchronize..
         /// </summary>
         internal static string DatabaseSyncArgumentCombinationError {
             get {
@@ -653,8 +653,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Arguments are required for SQL database operations.
-        ///Two arguments must be set: /SqlServer and /SqlDatabase..
+        ///   Looks up a localized string similar to Argument /{0} is required..
         /// </summary>
         internal static string DatabaseSyncArgumentMissingError {
             get {
@@ -717,7 +716,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to There was a error locating certificat by thumbprint, this is likely a programming error..
+        ///   Looks up a localized string similar to There was a error locating certificat by thumbprint {0}, this is likely a programming error..
         /// </summary>
         internal static string ErrorLocatingCertificateByThumbprint {
             get {
@@ -745,9 +744,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Certificate expiration date,
-        ///conflicts with option /duration.
-        ///You may not specify both options..
+        ///   Looks up a localized string similar to Certificate expiration date: {0}.
         /// </summary>
         internal static string ExpirationMessage {
             get {
@@ -783,7 +780,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Notification scenario config file is null, cannot register..
+        ///   Looks up a localized string similar to Notification scenario config file {0} is null, cannot register..
         /// </summary>
         internal static string NotificationScenariosConfigNotLoaded {
             get {
@@ -918,7 +915,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Deploying updated build profiles complete..
+        ///   Looks up a localized string similar to Deploying updated build profile {1} ({0}) complete..
         /// </summary>
         internal static string UpgradeBuildProfilesCommand_Log_Complete {
             get {
@@ -927,7 +924,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting to deploy updated build profiles..
+        ///   Looks up a localized string similar to Starting to deploy updated build profile {1} ({0})..
         /// </summary>
         internal static string UpgradeBuildProfilesCommand_Log_Start {
             get {
@@ -945,7 +942,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The vCAC 6.0 supported endpoint types have been upgraded to the new vCAC 6.1 endpoint types ..
+        ///   Looks up a localized string similar to The vCAC 6.0 supported endpoint type of {1} ({0}) has been upgraded to the new vCAC 6.1 endpoint type..
         /// </summary>
         internal static string UpgradeEndpointsCommand_Log_Complete {
             get {
@@ -954,7 +951,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Upgrading the vCAC 6.0 supported endpoint types to the new vCAC 6.1 endpoint types ..
+        ///   Looks up a localized string similar to Upgrading the vCAC 6.0 supported endpoint type of {1} ({0}) to the new vCAC 6.1 endpoint type..
         /// </summary>
         internal static string UpgradeEndpointsCommand_Log_Start {
             get {
@@ -1008,7 +1005,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Updating machine blueprints complete..
+        ///   Looks up a localized string similar to Updating machine blueprint {1} ({0}) complete..
         /// </summary>
         internal static string UpgradeMachineBlueprintsCommand_Log_Complete {
             get {
@@ -1017,7 +1014,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting to update machine blueprints..
+        ///   Looks up a localized string similar to Updating machine blueprint {1} ({0}) failed..
         /// </summary>
         internal static string UpgradeMachineBlueprintsCommand_Log_Error {
             get {
@@ -1026,7 +1023,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An exception occured while updating machine blueprints .
+        ///   Looks up a localized string similar to An exception occured while updating machine blueprint {1} ({0}).
         /// </summary>
         internal static string UpgradeMachineBlueprintsCommand_Log_Exception {
             get {
@@ -1035,7 +1032,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting to update machine blueprints..
+        ///   Looks up a localized string similar to Starting to update machine blueprint {1} ({0})..
         /// </summary>
         internal static string UpgradeMachineBlueprintsCommand_Log_Start {
             get {
@@ -1053,7 +1050,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Create new property issue..
+        ///   Looks up a localized string similar to Create new property {1} ({0})..
         /// </summary>
         internal static string UpgradePropertyDefinitionsCommand_Log_Complete {
             get {
@@ -1062,7 +1059,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Create new property issue Error: {0}..
+        ///   Looks up a localized string similar to Create new property issue Error: {1} ({0})..
         /// </summary>
         internal static string UpgradePropertyDefinitionsCommand_Log_Error {
             get {
@@ -1071,7 +1068,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Check Exist property .
+        ///   Looks up a localized string similar to Check Exist property {1} ({0}).
         /// </summary>
         internal static string UpgradePropertyDefinitionsCommand_Log_Start {
             get {
@@ -1089,7 +1086,7 @@ namespace EvteTo.VcacConfig {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Property definition id contains invalid character, it will be removed..
+        ///   Looks up a localized string similar to Property definition id contains invalid character {0}: {1}..
         /// </summary>
         internal static string UpgradePropertyDefinitionsInvalidCharactersMessage {
             get {

@@ -48,7 +48,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating application {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error creating application {0}.
         /// </summary>
         internal static string ApplicationCreateError {
             get {
@@ -57,7 +57,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error deleting application {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error deleting application {0}.
         /// </summary>
         internal static string ApplicationDeleteError {
             get {
@@ -66,7 +66,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Processing complete for events of subscription {0}.
+        ///   Looks up a localized string similar to Processing complete for events of subscription {0} in {1} ms, iteration {2}.
         /// </summary>
         internal static string EventBrokerCompletedProcessingSubCallback {
             get {
@@ -75,7 +75,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred in event broker handling callback for subscription {0}.
+        ///   Looks up a localized string similar to Error occurred in event broker handling callback for event {0} of topic {1}, correlation {2}, iteration {3}.
         /// </summary>
         internal static string EventBrokerErrorHandlingEvent {
             get {
@@ -93,7 +93,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An exception occurred while obtaining events for subscription, {0}.
+        ///   Looks up a localized string similar to An exception occurred while obtaining events for subscription, {0}, iteration {1}.
         /// </summary>
         internal static string EventBrokerExceptionObtainingEventsForSubscription {
             get {
@@ -102,7 +102,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No events to set to the subscription, {0}.
+        ///   Looks up a localized string similar to No events to set to the subscription, {0}, iteration {1}.
         /// </summary>
         internal static string EventBrokerNoEventsReturnedForSubscription {
             get {
@@ -111,7 +111,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Started processing events &quot;{0}&quot;..
+        ///   Looks up a localized string similar to Finished processing events in {0} ms, iteration {1}..
         /// </summary>
         internal static string EventBrokerStartedProcessingEvents {
             get {
@@ -120,13 +120,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting processing events...
-        ///Stop processing invoked...
-        ///Starting processing events .
-        ///.
-        ///.
-        ///Stopping processing events...
-        ///Finished processing events&quot;.
+        ///   Looks up a localized string similar to Starting processing events, iteration {0}....
         /// </summary>
         internal static string EventBrokerStartProcessingEvents {
             get {
@@ -135,7 +129,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invoking event callback of subscription {0}.
+        ///   Looks up a localized string similar to Invoking event callback of subscription {0}, iteration {1}.
         /// </summary>
         internal static string EventBrokerStartProcessingSubCallback {
             get {
@@ -144,7 +138,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating permission {0} for role {1} on tenant {2}.
+        ///   Looks up a localized string similar to Error creating permission {0}.
         /// </summary>
         internal static string PermissionCreateError {
             get {
@@ -153,7 +147,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error deleting permission {0} for role {1} on tenant {2}.
+        ///   Looks up a localized string similar to Error deleting permission {0}.
         /// </summary>
         internal static string PermissionDeleteError {
             get {
@@ -162,7 +156,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating principal {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error creating principal {0}.
         /// </summary>
         internal static string PrincipalCreateError {
             get {
@@ -171,7 +165,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error Creating role {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error Creating role {0}.
         /// </summary>
         internal static string RoleCreateError {
             get {
@@ -180,7 +174,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error Deleting role {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error Deleting role {0}.
         /// </summary>
         internal static string RoleDeleteError {
             get {
@@ -198,7 +192,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Role {0} not found on tenant {1}.
+        ///   Looks up a localized string similar to Role {0} not found.
         /// </summary>
         internal static string RoleNotFoundError {
             get {
@@ -207,7 +201,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating role permission {0} for role {1} on tenant {2}.
+        ///   Looks up a localized string similar to Error creating role permission {1} for role {0}.
         /// </summary>
         internal static string RolePermissionCreateError {
             get {
@@ -216,7 +210,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error deleting role permission {0} for role {1} on tenant {2}.
+        ///   Looks up a localized string similar to Error deleting role permission {1} for role {0}.
         /// </summary>
         internal static string RolePermissionDeleteError {
             get {
@@ -225,7 +219,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating role principal {0} for role {1} on tenant {2}.
+        ///   Looks up a localized string similar to Error creating role principal {1} for role {0}.
         /// </summary>
         internal static string RolePrincipalCreateError {
             get {
@@ -234,7 +228,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RoleType must be specified when creating a role.
+        ///   Looks up a localized string similar to RoleType must be specified for role {0}.
         /// </summary>
         internal static string RoleWithNoType {
             get {
@@ -243,7 +237,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error Creating scope {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error Creating scope {0}.
         /// </summary>
         internal static string ScopeCreateError {
             get {
@@ -252,7 +246,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error Deleting scope {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error Deleting scope {0}.
         /// </summary>
         internal static string ScopeDeleteError {
             get {
@@ -261,7 +255,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating ScopeRoleBuilder for role {0} on tenant {1}.
+        ///   Looks up a localized string similar to Error creating ScopeRoleBuilder for role {0}.
         /// </summary>
         internal static string ScopeRoleCreateError {
             get {
@@ -270,7 +264,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error creating scope role principal {0} for role {1} of resource {2} on tenant {3}.
+        ///   Looks up a localized string similar to Error creating scope role principal {2} for role {0} of resource {1}.
         /// </summary>
         internal static string ScopeRolePrincipalCreateError {
             get {
@@ -279,7 +273,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error deleting scope role principal {0} for role {1} of resource {2} on tenant {3}.
+        ///   Looks up a localized string similar to Error deleting scope role principal {0} for role {2} of resource {1}.
         /// </summary>
         internal static string ScopeRolePrincipalDeleteError {
             get {
@@ -288,7 +282,7 @@ namespace EvteTo.Cafe {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to string is too long to use contextual error message.
+        ///   Looks up a localized string similar to {0}....
         /// </summary>
         internal static string TruncatedString {
             get {

@@ -51,7 +51,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Archive day is not updated correctly..
+        ///   Looks up a localized string similar to Archive day is not updated correctly for machine {0}: {{0}}.
         /// </summary>
         internal static string ArchiveDayIsNotUpdated {
             get {
@@ -60,7 +60,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A PLR policy is added to business group {0} by Connector for AppDirector and one or more applications are deployed to it. The business group cannot be deleted at this moment..
+        ///   Looks up a localized string similar to A PLR policy is added to the business group by Connector for AppDirector and one or more applications are deployed to it. The business group cannot be deleted at this moment..
         /// </summary>
         internal static string BusinessGroupInUseByAppDirector {
             get {
@@ -129,7 +129,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to retrieve the current management agent certificate, retries..
+        ///   Looks up a localized string similar to Failed to retrieve the current management agent certificate {1} for node {0}..
         /// </summary>
         internal static string ManagementAgentCertificateLookupFailed {
             get {
@@ -171,7 +171,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The certificate update done.
+        ///   Looks up a localized string similar to The {0} update done at {1}.
         /// </summary>
         internal static string MsgSynchronizationEnd {
             get {
@@ -180,7 +180,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Begin to update the certificate.
+        ///   Looks up a localized string similar to Begin to update the {0} at {1}.
         /// </summary>
         internal static string MsgSynchronizationStart {
             get {
@@ -270,7 +270,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Expected catalog item types to have their names retrieved from the ServiceCatalog component..
+        ///   Looks up a localized string similar to Expected catalog item types to have their names retrieved from the ServiceCatalog component: {0}..
         /// </summary>
         internal static string ServiceCatalogCatalogItemTypeNotFound {
             get {
@@ -288,7 +288,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to id.
+        ///   Looks up a localized string similar to CatalogItemType.{0}.
         /// </summary>
         internal static string ServiceCatalogItemTypeId {
             get {
@@ -306,7 +306,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Resource Type.
+        ///   Looks up a localized string similar to ResourceType.{0}.
         /// </summary>
         internal static string ServiceCatalogResourceType {
             get {
@@ -315,7 +315,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Expected resource types to have their name retrieve from the ServiceCatalog component..
+        ///   Looks up a localized string similar to Expected resource types to have their name retrieve from the ServiceCatalog component: {0}..
         /// </summary>
         internal static string ServiceCatalogResourceTypeNotFound {
             get {
@@ -324,7 +324,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to sync reservation policy &apos;{0}&apos; in batch; attempting to sync individually..
+        ///   Looks up a localized string similar to Failed to sync reservation policy &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string SingleReservationPolicySyncFailed {
             get {
@@ -333,7 +333,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to sync reservation &apos;{0}&apos; in batch; attempting to sync individually..
+        ///   Looks up a localized string similar to Failed to sync reservation &apos;{0}&apos;. {1}.
         /// </summary>
         internal static string SingleReservationSyncFailed {
             get {
@@ -369,7 +369,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Could not upgrade the following {0} blueprints:.
+        ///   Looks up a localized string similar to Could not upgrade the following machines of blueprint {0}: {1}.
         /// </summary>
         internal static string UpdateRaldaVikMachinesInBatch_FailedToProcessBatchMessage {
             get {
@@ -396,7 +396,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Updating VM Template properties..
+        ///   Looks up a localized string similar to Updating VM Template properties of machines {0} in blueprint {1} (offset {2}, batch {3}, total {4})..
         /// </summary>
         internal static string UpdateRaldavikMachinesList {
             get {
@@ -414,7 +414,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Could not upgrade one or more machines in the following {0} blueprints:.
+        ///   Looks up a localized string similar to Could not upgrade one or more machines in blueprint {0}: {1}.
         /// </summary>
         internal static string UpgradeBlueprintMachinesInBatch_Failed {
             get {
@@ -432,7 +432,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error while trying to upgrade endpoint connection {0} {1} {2}..
+        ///   Looks up a localized string similar to Error while trying to upgrade endpoint connection {0} {1} {2} {3}..
         /// </summary>
         internal static string UpgradeEndpointsCommand_Log_Error {
             get {
@@ -441,7 +441,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to There was a type error when trying to upgrade endpoint connection {0} {1} {2}..
+        ///   Looks up a localized string similar to There was a type error when trying to upgrade endpoint connection {0} {1} {2} {3}..
         /// </summary>
         internal static string UpgradeEndpointsCommand_Log_TypeError {
             get {
@@ -477,7 +477,7 @@ namespace EvteTo.Cafe.Client {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Port reservations that have PLR edges for a private network will not be converted. They will have to be manually converted..
+        ///   Looks up a localized string similar to Port reservations that have PLR edges for a private network will not be converted: {0}. They will have to be manually converted..
         /// </summary>
         internal static string UpgradePLREdgeReservationsWarning {
             get {
