@@ -9,10 +9,15 @@
 //     </cluster>
 //     <host name="esx9" cpus="1" memoryGB="16" />                      (a standalone host)
 //     <datastore name="ds1" type="VMFS" capacityGB="500" usedGB="100" hosts="esx1" />
+//     <datastore name="nfs1" type="NFS" ... nfsHost="filer1.lab" nfsPath="/vol/vol1" />   (a filer's NFS export)
+//     <file datastore="ds1" path="iso/win.iso" sizeMB="600" />           (a file, e.g. an ISO image)
 //     <network name="VM Network" hosts="esx1" />
 //     <template name="tmpl-win" host="esx1" folder="Templates" cpus="1" memoryMB="2048"
-//               datastore="ds1" diskGB="40" guestId="windows7_64Guest" networks="VM Network" />
+//               datastore="ds1" diskGB="40" guestId="windows7_64Guest" networks="VM Network">
+//       <snapshot id="1" name="base" />
+//     </template>
 //     <machine ... />                                                   (as a template)
+//     <machine ... registered="false" />   (in no inventory: only its files, the .vmx and disk, on the datastore)
 //   </datacenter>
 //   <customizationSpec name="win-spec" type="Windows" />
 // </vcenter>
@@ -90,14 +95,30 @@ namespace EvteTo.vSphere
                 .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => hosts[n.Trim()]).ToArray();
             var datastores = element.Elements("datastore").ToDictionary(d => Text(d, "name"), d => AddDatastore(datacenter, Text(d, "name"),
                 (string)d.Attribute("type") ?? "VMFS", Number(d, "capacityGB") << 30, Number(d, "usedGB") << 30, named(d, "hosts")));
+            foreach (var datastore in element.Elements("datastore").Where(d => d.Attribute("nfsPath") != null))
+            {
+                SetNfsExport(datastores[Text(datastore, "name")], Text(datastore, "nfsHost"), Text(datastore, "nfsPath"));
+            }
+            foreach (var file in element.Elements("file"))
+            {
+                AddFile(datastores[Text(file, "datastore")], Text(file, "path"), Number(file, "sizeMB") << 20);
+            }
             var networks = element.Elements("network").ToDictionary(n => Text(n, "name"), n => AddNetwork(datacenter, Text(n, "name"), named(n, "hosts")));
             foreach (var machine in element.Elements().Where(e => e.Name == "template" || e.Name == "machine"))
             {
                 var machineNetworks = ((string)machine.Attribute("networks") ?? string.Empty)
                     .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => networks[n.Trim()]).ToArray();
-                AddVirtualMachine(hosts[Text(machine, "host")], (string)machine.Attribute("folder") ?? string.Empty, Text(machine, "name"),
+                var vm = AddVirtualMachine(hosts[Text(machine, "host")], (string)machine.Attribute("folder") ?? string.Empty, Text(machine, "name"),
                     (int)Number(machine, "cpus"), (int)Number(machine, "memoryMB"), datastores[Text(machine, "datastore")],
                     Number(machine, "diskGB") << 20, machine.Name == "template", (string)machine.Attribute("guestId") ?? "otherGuest", machineNetworks);
+                foreach (var snapshot in machine.Elements("snapshot"))
+                {
+                    AddSnapshot(vm, (int)Number(snapshot, "id"), Text(snapshot, "name"));
+                }
+                if ((bool?)machine.Attribute("registered") == false)
+                {
+                    UnregisterVirtualMachine(vm);
+                }
             }
         }
 

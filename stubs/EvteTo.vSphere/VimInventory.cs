@@ -27,7 +27,6 @@ namespace EvteTo.vSphere
         internal readonly Dictionary<string, CustomizationSpecItem> CustomizationSpecs = new Dictionary<string, CustomizationSpecItem>();
         private readonly List<Event> events = new List<Event>();
         private int nextId = 1;
-        private int nextKey = 100;
         private readonly Random random = new Random();
         internal readonly ServiceContent Content;
         private readonly FolderMo root;
@@ -366,6 +365,19 @@ namespace EvteTo.vSphere
             }
         }
 
+        /// <summary>Takes a machine out of the inventory; its files (the .vmx and its disks) stay on the datastore.</summary>
+        public void UnregisterVirtualMachine(ManagedObjectReference vm)
+        {
+            lock (Sync)
+            {
+                var vmMo = Get<VirtualMachineMo>(vm);
+                Get<FolderMo>(vmMo.parent).Children.Remove(vmMo.Self);
+                Get<ResourcePoolMo>(vmMo.resourcePool).Vms.Remove(vmMo.Self);
+                Get<HostMo>(vmMo.runtime.host).Vms.Remove(vmMo.Self);
+                Remove(vmMo);
+            }
+        }
+
         public void AddCustomizationSpec(string name, string type, CustomizationSpec spec)
         {
             lock (Sync)
@@ -432,7 +444,7 @@ namespace EvteTo.vSphere
 
         private T Add<T>(T mo, string prefix) where T : Mo
         {
-            var id = prefix.EndsWith("-", StringComparison.Ordinal) || prefix.StartsWith("group-", StringComparison.Ordinal)
+            var id = prefix.EndsWith("-", StringComparison.Ordinal) || prefix.StartsWith("group-", StringComparison.Ordinal) || prefix.StartsWith("domain-", StringComparison.Ordinal)
                 ? prefix + nextId++.ToString(CultureInfo.InvariantCulture)
                 : prefix;
             mo.Self = new ManagedObjectReference { type = mo.Type, Value = id };
@@ -900,9 +912,20 @@ namespace EvteTo.vSphere
             datastore.Files[path] = file;
         }
 
-        private int NewKey()
+        /// <summary>
+        /// The first free key of the device's range in the machine, as vCenter numbers them: IDE
+        /// controllers from 200, SCSI controllers from 1000, disks from 2000, CD drives from 3000,
+        /// network adapters from 4000, other devices from 100.
+        /// </summary>
+        private static int NewKey(VirtualDevice device, IEnumerable<VirtualDevice> taken)
         {
-            return nextKey++;
+            var key = device is VirtualIDEController ? 200 : device is VirtualSCSIController ? 1000 : device is VirtualDisk ? 2000
+                : device is VirtualCdrom ? 3000 : device is VirtualEthernetCard ? 4000 : 100;
+            while (taken.Any(d => d.key == key))
+            {
+                key++;
+            }
+            return key;
         }
 
         private string NewMacAddress()

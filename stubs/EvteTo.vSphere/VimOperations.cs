@@ -290,7 +290,7 @@ namespace EvteTo.vSphere
                 var device = Copy(change.device);
                 if (device.key <= 0 || devices.Any(d => d.key == device.key))
                 {
-                    var key = NewKey();
+                    var key = NewKey(device, devices.Concat(added.Values));
                     keyMap[device.key] = key;
                     device.key = key;
                 }

@@ -2,7 +2,7 @@
 // file that the user writes, named by the "XenAPI.Inventory" app setting of the agent's process.
 // Nothing is built in: without the setting every address is unreachable.
 //
-// <server address="xen01.lab" username="root" password="..." pool="pool1">
+// <server address="xen01.lab" username="root" password="..." pool="pool1">   (without pool=: a standalone server)
 //   <host name="xen01" address="xen01.lab" cpus="8" memoryMB="32768" freeMemoryMB="24576" />
 //   <storage name="Local storage" description="..." type="lvm" sizeGB="200" shared="false" host="xen01">
 //     <disk name="xs-tools.iso" sizeMB="50" readOnly="true" />      (a disk of its own, e.g. an ISO)
@@ -67,10 +67,8 @@ namespace XenAPI
             var server = Register(address, Text(element, "username"), Text(element, "password"));
             var hosts = element.Elements("host").ToDictionary(h => Text(h, "name"), h => server.AddHost(Text(h, "name"), Text(h, "address"),
                 (int)Number(h, "cpus"), Number(h, "memoryMB") << 20, Number(h, "freeMemoryMB") << 20));
-            if (element.Attribute("pool") != null)
-            {
-                server.AddPool(Text(element, "pool"), hosts.Values.First());
-            }
+            // A standalone server (no pool= given) is the master of a pool of its own, with no name.
+            server.AddPool((string)element.Attribute("pool") ?? string.Empty, hosts.Values.First());
 
             var session = new Session(address, 443);
             session.login_with_password(Text(element, "username"), Text(element, "password"));
