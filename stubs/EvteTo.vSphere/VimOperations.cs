@@ -104,6 +104,27 @@ namespace EvteTo.vSphere
             return folder;
         }
 
+        /// <summary>
+        /// A disk file that the filer behind an NFS datastore holds (written there, e.g. a file
+        /// clone): listed on the datastore, taking no space of its own (a file clone shares its
+        /// blocks), its capacity read from the descriptor's extent line ("RW sectors ...").
+        /// </summary>
+        private static bool FindOnNfsExport(DatastoreMo datastore, string relative, VirtualDisk disk)
+        {
+            var descriptor = datastore.NfsRemoteHost == null ? null : NetApp.Manage.NaFiler.ReadExportedFile(datastore.NfsRemoteHost, datastore.NfsRemotePath, relative);
+            if (descriptor == null)
+            {
+                return false;
+            }
+            var extent = Regex.Match(descriptor, @"^RW (\d+) ", RegexOptions.Multiline);
+            if (disk.capacityInKB == 0 && extent.Success)
+            {
+                disk.capacityInKB = long.Parse(extent.Groups[1].Value, CultureInfo.InvariantCulture) / 2;
+            }
+            PutFile(datastore, relative, new DatastoreFile());
+            return true;
+        }
+
         private static string NextDiskFile(DatastoreMo datastore, string folder, string machineName)
         {
             var path = string.Format(CultureInfo.InvariantCulture, "{0}/{1}.vmdk", folder, machineName);
@@ -408,7 +429,7 @@ namespace EvteTo.vSphere
                     PutFile(datastore, relative, new DatastoreFile { Size = size });
                     createdFiles.Add(new KeyValuePair<DatastoreMo, string>(datastore, relative));
                 }
-                else if (!datastore.Files.ContainsKey(relative))
+                else if (!datastore.Files.ContainsKey(relative) && !FindOnNfsExport(datastore, relative, disk))
                 {
                     throw Fault(new InvalidArgument { invalidProperty = "deviceChange.device.backing.fileName" }, string.Format(CultureInfo.InvariantCulture, "File [{0}] {1} was not found", datastore.name, relative));
                 }
@@ -987,7 +1008,8 @@ namespace EvteTo.vSphere
                     file = MatchFiles(datastore, folder, spec)
                 });
             }
-            return results.ToArray();
+            // Folders where nothing matches are not reported.
+            return results.Where(r => r.file != null).ToArray();
         }
 
         internal void MakeDirectory(string name, bool createParents)

@@ -97,6 +97,26 @@ namespace NetApp.Manage
             }
         }
 
+        /// <summary>
+        /// The content of a file below an NFS export of the filer at the host (the export's mount
+        /// point and the path below it), as a datastore mounted from that export shows it; null
+        /// when there is none.
+        /// </summary>
+        public static string ReadExportedFile(string host, string mountPoint, string relativePath)
+        {
+            var filer = Find(host);
+            string physicalPath;
+            if (filer == null || !filer.exports.TryGetValue(mountPoint, out physicalPath))
+            {
+                return null;
+            }
+            lock (filer.files)
+            {
+                byte[] data;
+                return filer.files.TryGetValue(physicalPath.TrimEnd('/') + "/" + relativePath, out data) ? Encoding.UTF8.GetString(data) : null;
+            }
+        }
+
         public void License(string service)
         {
             licensedServices.Add(service);
