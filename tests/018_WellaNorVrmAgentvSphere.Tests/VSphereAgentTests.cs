@@ -157,6 +157,71 @@ namespace WellaNor.Vrm.Agent.vSphere.Tests
         }
 
         [Fact]
+        public void LinkedCloneWorkItemClonesFromTheTemplatesSnapshot()
+        {
+            inventory.AddSnapshot(Machine("tmpl-win"), 1, "base");
+
+            var response = Run("CloneVM", "VirtualMachine.Admin.Name", "web04", "CloneFrom", "tmpl-win", "Clone_Type", "Linked",
+                "Clone_SnapshotId", "1", "Clone_SnapshotName", "base", "VirtualMachine.Storage.Name", "ds1", "VirtualMachine.Disk0.Size", "40");
+
+            var disk = ((VirtualHardware)Property(Machine("web04"), "config.hardware")).device.OfType<VirtualDisk>().Single();
+            Assert.NotNull(((VirtualDiskFlatVer2BackingInfo)disk.backing).parent);
+            Assert.Equal("SCSI (0:0)", response.Properties["VirtualMachine.Disk0.DeviceID"]);
+        }
+
+        [Fact]
+        public void FlexCloneWorkItemClonesTheTemplatesDisksOnTheFiler()
+        {
+            var nfs = inventory.AddDatastore(inventory.FindByName("Datacenter", "DC1"), "nfs1", "NFS", 500 * GB, 0, esx1, esx2);
+            inventory.SetNfsExport(nfs, "filer1.test", "/vol/vol1");
+            inventory.AddVirtualMachine(esx1, "Templates", "tmpl-nfs", 1, 1024, nfs, 20 * 1024 * 1024, true, "rhel6_64Guest", network);
+            var filer = global::NetApp.Manage.NaFiler.Register("filer1.test", "root", "filer-pass", "NetApp Release 8.2", 1, 19);
+            filer.License("flex_clone");
+            filer.Export("/vol/vol1", "/vol/vol1");
+            filer.PutFile("/vol/vol1/tmpl-nfs/tmpl-nfs.vmdk", "RW 41943040 VMFS \"tmpl-nfs-flat.vmdk\"\n");
+            filer.PutFile("/vol/vol1/tmpl-nfs/tmpl-nfs-flat.vmdk", "blocks");
+            var context = ModelContextFactory.CreateModelContext<ManagementModelEntities>(Repository.Value.GetServiceUri("ManagementModel"));
+            var credential = new ConnectionCredential { CredentialID = Guid.NewGuid(), UserName = "root", Password = ScramblerHelpersClient.Scramble("filer-pass") };
+            var endpoint = new WellaNor.ManagementModel.ManagementEndpoint { ManagementEndpointID = Guid.NewGuid(), ManagementEndpointName = "filer1", ManagementUri = "filer1.test", InterfaceType = "NetAppOnTapp" };
+            context.AddToConnectionCredentials(credential);
+            context.AddToManagementEndpoints(endpoint);
+            context.SetLink(endpoint, "Credential", credential);
+            context.SaveChanges();
+
+            Run("CloneVM", "VirtualMachine.Admin.Name", "web05", "CloneFrom", "tmpl-nfs", "VirtualMachine.Storage.Name", "nfs1",
+                "NetApp.ManagementEndpoint.Identity", endpoint.ManagementEndpointID.ToString(), "VirtualMachine.Memory.Size", "1024", "VirtualMachine.Disk0.Size", "20");
+
+            var disk = ((VirtualHardware)Property(Machine("web05"), "config.hardware")).device.OfType<VirtualDisk>().Single();
+            Assert.Equal("[nfs1] web05/web05-001.vmdk", ((VirtualDeviceFileBackingInfo)disk.backing).fileName);
+            Assert.Equal(20L * 1024 * 1024, disk.capacityInKB);
+        }
+
+        [Fact]
+        public void RegisterVmxWorkItemRegistersTheMachineWhoseFilesLieOnTheDatastore()
+        {
+            var vm = inventory.AddVirtualMachine(esx1, "VRM", "old02", 1, 1024, datastore, 10 * 1024 * 1024, false, "rhel6_64Guest", network);
+            inventory.UnregisterVirtualMachine(vm);
+
+            Run("RegisterVmx", "VirtualMachine.Admin.Name", "new02", "VirtualMachine.Storage.Name", "ds1",
+                "__VirtualMachine.Clone0.VmxName", "old02.vmx", "__VirtualMachine.Clone0.VmName", "new02");
+
+            Assert.Equal("[ds1] old02/old02.vmx", Property(Machine("new02"), "config.files.vmPathName"));
+        }
+
+        [Fact]
+        public void MountCDWorkItemInsertsTheIsoIntoTheMachinesDrive()
+        {
+            inventory.AddFile(datastore, "iso/win.iso", 600 << 20);
+            var uuid = Run("CreateVM", "VirtualMachine.Admin.Name", "db02", "VirtualMachine.Storage.Name", "ds1", "VirtualMachine.Disk0.Size", "10",
+                "VirtualMachine.Memory.Size", "1024", "EvteTo.VirtualCenter.OperatingSystem", "rhel6_64").Properties["VirtualMachine.Admin.UUID"];
+
+            Run("MountCD", "VirtualMachine.Admin.Name", "db02", "VirtualMachine.Admin.UUID", uuid, "Image.ISO.Location", "ds1", "Image.ISO.Name", "iso/win.iso");
+
+            var cdrom = ((VirtualHardware)Property(Machine("db02"), "config.hardware")).device.OfType<VirtualCdrom>().Single();
+            Assert.Equal("[ds1] iso/win.iso", ((VirtualCdromIsoBackingInfo)cdrom.backing).fileName);
+        }
+
+        [Fact]
         public void CloneWorkItemOfAMissingTemplateFails()
         {
             var response = agent.ProcessWorkitem(NewWorkItem("CloneVM", "VirtualMachine.Admin.Name", "web02", "CloneFrom", "no-such-template", "VirtualMachine.Storage.Name", "ds1"));
