@@ -61,7 +61,7 @@ namespace WellaNor.Repository.Runtime.ServiceModel.Activation
             this.WriteLine("        {");
             this.WriteLine("            config.SetEntitySetAccessRule(\"*\", global::System.Data.Services.EntitySetRights.{0});", this.readOnly ? "AllRead" : "All");
             this.WriteLine("            config.SetServiceOperationAccessRule(\"*\", global::System.Data.Services.ServiceOperationRights.All);");
-            this.WriteLine("            config.DataServiceBehavior.MaxProtocolVersion = global::System.Data.Services.Common.DataServiceProtocolVersion.V3;");
+            this.WriteLine("            config.DataServiceBehavior.MaxProtocolVersion = global::System.Data.Services.Common.DataServiceProtocolVersion.V2;");
             this.WriteLine("        }");
 
             foreach (var entity in this.model.Entities.OrderBy(e => e.Id))
