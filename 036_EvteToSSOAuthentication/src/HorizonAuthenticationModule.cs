@@ -67,7 +67,8 @@ namespace EvteTo.SSOAuthentication
 
                 return securityTokenService.DownloadPublicCertificates(tenantId);
             }).Result;
-            var rsaKey = new RSACryptoServiceProvider();
+            // PROV_RSA_AES: the token library checks RS256 with this provider as it is (Mono cannot reopen another one on its container).
+            var rsaKey = new RSACryptoServiceProvider(new CspParameters(24));
             var x = BigInteger.Parse(jwkKey.Modulus, CultureInfo.InvariantCulture);
             var y = BigInteger.Parse(jwkKey.Exponent, CultureInfo.InvariantCulture);
             rsaKey.ImportParameters(
@@ -152,7 +153,14 @@ namespace EvteTo.SSOAuthentication
                 {
                     return validators[tenant];
                 }
-                CreateValidationKeys(tenant);
+                try
+                {
+                    CreateValidationKeys(tenant);
+                }
+                catch (Exception)
+                {
+                    // No key of the tenant's own: the default tenant's key is tried below.
+                }
                 if (validators.ContainsKey(tenant))
                 {
                     return validators[tenant];
@@ -160,7 +168,7 @@ namespace EvteTo.SSOAuthentication
                 var tenantSSPS = IxneTor.ComponentRegistryClientFactory.Factory.DefaultUserTenant;
                 if(validators.ContainsKey(tenantSSPS))
                 {
-                    return validators[tenant];
+                    return validators[tenantSSPS];
                 }
                 return null;
             }

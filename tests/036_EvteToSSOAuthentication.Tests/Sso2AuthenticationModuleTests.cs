@@ -39,7 +39,7 @@ namespace EvteTo.SSOAuthentication.Tests
             return "SIGN token=\"AAAA\", nonce=\"" + nonce + "\", bodyhash=\"AAAA\", signature_alg=\"RSA-SHA512\", signature=\"AAAA\"";
         }
 
-        private static void SetRequest(string authorization)
+        internal static void SetRequest(string authorization)
         {
             // The application root, as a web host sets it; configuration is looked up under it.
             AppDomain.CurrentDomain.SetData(".appVPath", "/Repository");
