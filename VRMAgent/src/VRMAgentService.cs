@@ -8,6 +8,7 @@ using System.Timers;
 using System.Xml.Linq;
 using WellaNor.Common.Tasks;
 using WellaNor.Common.WorkItems;
+using WellaNor.Generic.Messaging.Model;
 using WellaNor.Repository.Tracking;
 using WellaNor.Vrm.Agent.Common.Configuration;
 using WellaNor.Vrm.Agent.Common.Contracts;
@@ -158,9 +159,33 @@ namespace WellaNor.Vrm.Agent.Core
         {
             foreach (var node in agent.GetHostClusterList())
             {
-                var report = agent.ValidateStateReport(new StateReport { HostOrClusterName = node.Name, VirtualMachineStateReportList = new List<StateReportInstance>() });
+                var report = agent.ValidateStateReport(new StateReport { HostOrClusterName = node.Name, VirtualMachineStateReportList = GetMachineStates(agent, node) });
                 Logs.WriteInfo(StateReportSerializer.Serialize(report));
             }
+        }
+
+        /// <summary>
+        /// The machines of the host or cluster as the agent's state work item for that node reads them.
+        /// </summary>
+        private static List<StateReportInstance> GetMachineStates(IVRMProxyAgent agent, PhysicalNode node)
+        {
+            var workItem = new WorkItem { WorkItemID = Guid.NewGuid(), TaskType = DataCollectionTaskNames.State };
+            workItem.Properties[PropertyBagKeys.ManagementEndpointName] = agent.GetEndpointName();
+            workItem.Properties[PropertyBagKeys.ManagementEndpointIdentity] = node.Identity;
+            var response = agent.ProcessWorkitem(workItem);
+            if (!response.Succeeded)
+            {
+                throw new InvalidOperationException(string.Format("State of {0} failed: {1}", node.Name, response.Message));
+            }
+            return DataCollection.Deserialize(response.Message).Children.Where(o => o.Type == CollectedObjectType.VirtualMachine)
+                .Select(o => new StateReportInstance
+                {
+                    VirtualMachineName = o[PropertyNames.Name],
+                    VirtualMachineUUID = new Guid(o.ID),
+                    PowerState = o[PropertyNames.State] == "On" ? PowerState.poweredOn : o[PropertyNames.State] == "Off" ? PowerState.poweredOff : PowerState.unknown,
+                    PhysicalMachineLocation = node.Name,
+                    SetPhysicalMachineSpecified = true
+                }).ToList();
         }
 
         /// <summary>

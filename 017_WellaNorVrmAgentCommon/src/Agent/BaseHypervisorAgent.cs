@@ -153,6 +153,8 @@ namespace WellaNor.Vrm.Agent
                 case DataCollectionTaskNames.State:
                 case "collectstate":
                     return CollectState(workItem, propertyBag);
+                case DataCollectionTaskNames.Performance:
+                    return CollectPerformance(workItem, propertyBag);
                 case "testconnection":
                     return TestConnection(workItem, propertyBag);
                 default:
@@ -272,6 +274,12 @@ namespace WellaNor.Vrm.Agent
         protected virtual WorkItemResponse CollectState(WorkItem workItem, PropertyBagHelper propertyBagHelper)
         {
             var collector = new CollectState<TMachine, TDisk, TNetworkInterfaceCard>(GetManagementEndpoint(propertyBagHelper), Hypervisor);
+            return EnumerateHypervisorResources(collector, workItem, propertyBagHelper);
+        }
+
+        protected virtual WorkItemResponse CollectPerformance(WorkItem workItem, PropertyBagHelper propertyBagHelper)
+        {
+            var collector = new CollectPerformance<TMachine, TDisk, TNetworkInterfaceCard>(GetManagementEndpoint(propertyBagHelper), Hypervisor);
             return EnumerateHypervisorResources(collector, workItem, propertyBagHelper);
         }
 

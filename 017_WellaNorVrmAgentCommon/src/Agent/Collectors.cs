@@ -118,6 +118,36 @@ namespace WellaNor.Vrm.Agent
     }
 
     /// <summary>
+    /// The averaged performance counters (cpu.usage.average, ...) of every machine of the endpoint.
+    /// </summary>
+    public class CollectPerformance<TMachine, TDisk, TNetworkInterfaceCard> : Collector<TMachine, TDisk, TNetworkInterfaceCard>
+        where TMachine : Machine<TDisk, TNetworkInterfaceCard>
+        where TDisk : Disk
+        where TNetworkInterfaceCard : NetworkInterfaceCard
+    {
+        public CollectPerformance(ManagementEndpoint managementEndpoint, IHypervisor<TMachine, TDisk, TNetworkInterfaceCard> hypervisor)
+            : base(managementEndpoint, hypervisor)
+        {
+        }
+
+        public override void Collect()
+        {
+            foreach (var machine in Hypervisor.GetBasicMachinePerfMetrics(ManagementEndpoint))
+            {
+                var collectedMachine = new CollectedObject(machine.Identity, CollectedObjectType.VMPerformance);
+                collectedMachine.AddProperty(VMPropertyNames.VMName, machine.Name);
+                collectedMachine.AddProperty(VMPropertyNames.UUID, machine.Identity);
+                foreach (var metric in machine.PerfMetrics)
+                {
+                    collectedMachine.AddProperty(metric.CounterName, metric.Value);
+                    collectedMachine.AddProperty(PropertyNames.Timestamp, metric.TimeStamp);
+                }
+                DataCollection.AddObject(collectedMachine);
+            }
+        }
+    }
+
+    /// <summary>
     /// Hosts, clusters, storage pools, networks, machines with their disks and network cards, and
     /// templates of the endpoint.
     /// </summary>
