@@ -455,7 +455,11 @@ namespace WellaNor.Vrm.Agent.Xen
         public ManagementObjectCollection<BasicMachinePerfMetrics> GetBasicMachinePerfMetrics(
             ManagementEndpoint managementEndpoint)
         {
-            throw new NotImplementedException();
+            var requestData = new XenGetMachinePerfMetricsRequestData(managementEndpoint);
+            var request = new XenGetMachinePerfMetricsRequest(requestData, GetHypervisorData());
+            request.Execute();
+
+            return request.PerfMetrics;
         }
 
         #endregion

@@ -9,6 +9,7 @@
 //   </storage>
 //   <network name="Network 0" host="xen01" device="eth0" />
 //   <template name="w2k8" cpus="1" memoryMB="1024">                  (or <machine ... power="Running">)
+//                                 (a machine's metrics: vcpuUtilisation="0.25 0.75" per VCPU, memoryActualMB="768")
 //     <disk name="w2k8-disk" storage="Local storage" sizeGB="20" />
 //     <nic network="Network 0" />
 //   </template>
@@ -110,6 +111,14 @@ namespace XenAPI
                 {
                     VM.start(session, vm, false, false);
                 }
+                var metrics = server.Stored<VM_metrics>(server.Stored<VM>(vm).metrics);
+                var utilisation = ((string)machine.Attribute("vcpuUtilisation") ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                for (var i = 0; i < utilisation.Length; i++)
+                {
+                    metrics.VCPUs_utilisation[i] = double.Parse(utilisation[i], CultureInfo.InvariantCulture);
+                }
+                metrics.memory_actual = machine.Attribute("memoryActualMB") != null ? Number(machine, "memoryActualMB") << 20 : 0;
+                metrics.last_updated = DateTime.UtcNow;
             }
         }
 

@@ -260,6 +260,14 @@ namespace XenAPI
 
         public DateTime install_time;
         public DateTime start_time;
+        public DateTime last_updated;
+        public long memory_actual;
+        public Dictionary<long, double> VCPUs_utilisation = new Dictionary<long, double>();
+
+        public static VM_metrics get_record(Session session, string vm_metrics)
+        {
+            return session.Server.Get<VM_metrics>(vm_metrics);
+        }
 
         public static DateTime get_install_time(Session session, string vm_metrics)
         {

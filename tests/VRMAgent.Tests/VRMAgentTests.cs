@@ -60,6 +60,19 @@ namespace WellaNor.Vrm.Agent.Core.Tests
             Assert.Equal("Config value 'CloneFrom' is empty or missing", (string)result.Element("message"));
         }
 
+        [Fact]
+        public void PerformanceComesBackWithEachMachinesCountersFromItsXenMetrics()
+        {
+            var result = host.Run("performance", string.Empty);
+
+            Assert.True((bool)result.Attribute("succeeded"), (string)result.Element("message"));
+            var web01 = XElement.Parse((string)result.Element("message")).Elements("obj")
+                .Single(o => (string)o.Attribute("type") == "VMPerformance" && o.Elements("attr").Any(a => (string)a.Attribute("value") == "web01"));
+            Func<string, string> counter = name => web01.Elements("attr").Where(a => (string)a.Attribute("name") == name).Select(a => (string)a.Attribute("value")).Single();
+            Assert.Equal("50", counter("cpu.usage.average"));
+            Assert.Equal("75", counter("mem.usage.average"));
+        }
+
         private static string Parameter(XElement result, string name)
         {
             return result.Elements("parameter").Single(p => (string)p.Attribute("name") == name).Value;
@@ -82,6 +95,7 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                     "<storage name='Local storage' type='lvm' sizeGB='100' host='xen01' />" +
                     "<network name='Network 0' host='xen01' device='eth0' />" +
                     "<template name='w2k8' cpus='1' memoryMB='1024'><disk name='w2k8-disk' storage='Local storage' sizeGB='20' /></template>" +
+                    "<machine name='web01' cpus='2' memoryMB='2048' power='Running' vcpuUtilisation='0.25 0.75' memoryActualMB='1536' />" +
                     "</server>");
                 var configDirectory = Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
                 new XElement("appSettings", new XElement("add", new XAttribute("key", InMemoryServer.InventorySetting), new XAttribute("value", inventory)))
