@@ -11,10 +11,10 @@ namespace WellaNor.Cdk.Tooling
 	/// </summary>
 	public static class PreInstalled
 	{
-		/// <summary>Assembly files the installers put into the repository (002's activities, 044's profile model).</summary>
+		/// <summary>Assembly files the installers put into the repository (044's profile model); 002's activities
+		/// assembly is not among them, as its installer uninstalls the older copy through this tool to upgrade it.</summary>
 		public static readonly ReadOnlyCollection<string> Assemblies = new ReadOnlyCollection<string>(new[]
 		{
-			"WellaNor.Cdk.Activities.dll",
 			"WellaNor.ProfileModel.dll",
 			"WellaNor.ProfileModel.Client.dll"
 		});

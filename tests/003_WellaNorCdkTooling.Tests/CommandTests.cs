@@ -63,7 +63,12 @@ namespace WellaNor.Cdk.Tooling.Tests
             Assert.NotNull(Tool.Context<RepositoryModelEntities>().RepositoryAssemblies.Where(a => a.FileName == "RepositoryStandIn.exe").ToList().Single().Content);
 
             // A core assembly is refused before the repository is asked.
-            Assert.Equal(1, Tool.Run(out output, "Assembly-Uninstall", "-f", "WellaNor.Cdk.Activities.dll"));
+            Assert.Equal(1, Tool.Run(out output, "Assembly-Uninstall", "-f", "WellaNor.ProfileModel.dll"));
+            // 002's installer upgrades its activities assembly by uninstalling the older copy through the tool.
+            var context = Tool.Context<RepositoryModelEntities>();
+            context.AddToRepositoryAssemblies(new RepositoryAssembly { FileName = "WellaNor.Cdk.Activities.dll", FullyQualifiedName = "WellaNor.Cdk.Activities", Content = new byte[] { 1 } });
+            context.SaveChanges();
+            Assert.Equal(0, Tool.Run(out output, "Assembly-Uninstall", "-f", "WellaNor.Cdk.Activities.dll"));
             Assert.Equal(0, Tool.Run(out output, "Assembly-Uninstall", "-f", "RepositoryStandIn.exe"));
             Tool.Run(out output, "Assembly-List");
             Assert.DoesNotContain("RepositoryStandIn.exe", output);
