@@ -84,7 +84,7 @@ namespace EvteTo.Appliance.StandIn
         public static int Main(string[] args)
         {
             int port = 0, tlsPort = 0;
-            string installerFolder = null, authorizationFile = null;
+            string installerFolder = null, authorizationFile = null, blueprintsFile = null, propertiesFile = null;
             X509Certificate2 tlsCertificate = null;
             var queued = new List<Tuple<string, string>>();
             var cafeUsers = new List<string[]>();
@@ -96,6 +96,8 @@ namespace EvteTo.Appliance.StandIn
                 else if (args[i] == "--tls-port" && i + 1 < args.Length && int.TryParse(args[i + 1], out tlsPort)) { i++; }
                 else if (args[i] == "--installer" && i + 1 < args.Length) { installerFolder = Path.GetFullPath(args[++i]); }
                 else if (args[i] == "--authorization" && i + 1 < args.Length) { authorizationFile = args[++i]; }
+                else if (args[i] == "--blueprints" && i + 1 < args.Length) { blueprintsFile = args[++i]; }
+                else if (args[i] == "--property-definitions" && i + 1 < args.Length) { propertiesFile = args[++i]; }
                 else if (args[i] != "-v" && !int.TryParse(args[i], out port))
                 {
                     Console.Error.WriteLine("Usage: ApplianceStandIn.exe [port] [-v] [--tls pfxFile password [--tls-port port]] [--installer folder] [--queue nodeId commandJson]...");
@@ -109,6 +111,8 @@ namespace EvteTo.Appliance.StandIn
             }
             foreach (var user in cafeUsers) server.AddUser(user[0], user[1], user[2]);
             if (authorizationFile != null) server.AddRoleExtensions(authorizationFile);
+            foreach (var document in blueprintsFile == null ? new JObject[0] : ReadObjects(blueprintsFile)) server.AddBlueprintDocument(document);
+            foreach (var definition in propertiesFile == null ? new JObject[0] : ReadObjects(propertiesFile)) server.AddPropertyDefinition(definition);
             server.Start();
             Console.WriteLine(server.BaseAddress);
             if (tlsCertificate != null)

@@ -1,10 +1,12 @@
 // Stands in for the appliance's component registry, its identity service and the appliance services that the
 // configuration tool (045, through 046's clients and 047's Registration/Upgrade/Synchronization) calls: the plug-in and
 // notification services, the authentication service (solution users, tenants, subtenants), the reservation service's
-// sync, the catalog's provider resources, the composition service's blueprint documents and the IaaS proxy provider's
-// callbacks. Everything it answers comes from what clients registered or what the user gave (--user, AddUser,
-// AddBlueprintDocument): services and their endpoints, solution users and their secrets, issued tokens, plug-ins,
-// notification scenarios, subtenants, catalog resources and catalog-registration tasks, and the authorization service's
+// sync, the catalog's provider resources, the composition service's blueprint documents, the properties service's
+// property definitions and the IaaS proxy provider's callbacks. Everything it answers comes from what clients registered
+// or what the user gave (--user, AddUser): services and their endpoints, solution users and their secrets, issued tokens,
+// plug-ins, notification scenarios, subtenants, catalog resources and catalog-registration tasks, blueprint documents
+// (--blueprints file, AddBlueprintDocument; an upgraded blueprint's document is added by its upgrade callback), property
+// definitions (--property-definitions file, AddPropertyDefinition), and the authorization service's
 // role extensions with their assigned permissions as the user lists them (--authorization file, AddRoleExtension). The registry also lists the appliance's own services (the ones below), at the address
 // the request came in on; their endpoints are not stored.
 using System;
@@ -29,6 +31,7 @@ namespace EvteTo.Appliance.StandIn
             { "com.evteto.vcac.core.cafe.reservation.api", "reservation-service/api/" },
             { "com.evteto.csp.core.cafe.catalog.api", "catalog-service/api/" },
             { "com.evteto.csp.component.cafe.composition.api", "composition-service/api/" },
+            { "com.evteto.csp.core.properties.service.api", "properties-service/api/" },
         };
 
         private readonly Guid applianceServiceId = Guid.NewGuid();
@@ -41,6 +44,7 @@ namespace EvteTo.Appliance.StandIn
         private readonly Dictionary<string, JObject> scenarios = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<Guid, JArray> registrationTasks = new Dictionary<Guid, JArray>();
         private readonly List<JObject> blueprintDocuments = new List<JObject>();
+        private readonly List<JObject> propertyDefinitions = new List<JObject>();
         private readonly Dictionary<string, JObject> catalogResources = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> syncedReservations = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, List<JObject>> subtenants = new Dictionary<string, List<JObject>>(StringComparer.OrdinalIgnoreCase);
@@ -82,11 +86,28 @@ namespace EvteTo.Appliance.StandIn
         /// <summary>The role extensions (RoleExtension JSON) by id.</summary>
         public IDictionary<string, JObject> RoleExtensions { get { lock (sync) return roleExtensions.ToDictionary(p => p.Key, p => (JObject)p.Value.DeepClone()); } }
 
-        /// <summary>A blueprint document of the composition service (BlueprintDocument JSON: id.id, id.tenantId, publishStatus…).</summary>
+        /// <summary>A blueprint document of the composition service (BlueprintDocument JSON: id, name, tenant_id, publishStatus…).</summary>
         public void AddBlueprintDocument(JObject document)
         {
             lock (sync) blueprintDocuments.Add((JObject)document.DeepClone());
         }
+
+        /// <summary>A property definition of the properties service (PropertyDefinition JSON: id, tenantId, label).</summary>
+        public void AddPropertyDefinition(JObject definition)
+        {
+            lock (sync) propertyDefinitions.Add((JObject)definition.DeepClone());
+        }
+
+        /// <summary>The objects of a file holding a JSON array (blueprint documents or property definitions).</summary>
+        public static IEnumerable<JObject> ReadObjects(string file)
+        {
+            var array = ParseJson(System.IO.File.ReadAllText(file)) as JArray;
+            if (array == null) throw new FormatException(file + ": a JSON array of objects is expected");
+            return array.Cast<JObject>();
+        }
+
+        /// <summary>The blueprint documents (BlueprintDocument JSON).</summary>
+        public IList<JObject> BlueprintDocuments { get { lock (sync) return blueprintDocuments.Select(d => (JObject)d.DeepClone()).ToList(); } }
 
         /// <summary>The services registered so far (ServiceInfo JSON).</summary>
         public IList<JObject> Services
@@ -126,8 +147,9 @@ namespace EvteTo.Appliance.StandIn
                     : own.Key.Contains("authentication") ? Authentication(route, url, "/" + own.Value, s, principal, body)
                     : own.Key.Contains("reservation") ? Reservation(method, s)
                     : own.Key.Contains("catalog") ? Catalog(method, s, body)
-                    : own.Key.Contains("composition") ? Composition(route, url)
-                    : ProxyProvider(route, url, "/" + own.Value, s);
+                    : own.Key.Contains("composition") ? Composition(route, url, s, principal)
+                    : own.Key.Contains("properties") ? Properties(route, s, principal)
+                    : ProxyProvider(route, url, "/" + own.Value, s, principal, body);
             }
             return null;
         }
@@ -304,7 +326,7 @@ namespace EvteTo.Appliance.StandIn
                         return Page(list);
                     case "POST tenants/{}/subtenants":
                         var created = ParseObject(body);
-                        created["id"] = Guid.NewGuid().ToString();
+                        if (string.IsNullOrEmpty((string)created["id"])) created["id"] = Guid.NewGuid().ToString();
                         list.Add(created);
                         return Created(url, root + "tenants/" + s[1] + "/subtenants/" + (string)created["id"]);
                     case "GET tenants/{}/subtenants/{}":
@@ -356,12 +378,27 @@ namespace EvteTo.Appliance.StandIn
 
         /// <summary>
         /// The IaaS proxy provider's callbacks: POST services/{id}[?task=true] registers a registered service's catalog
-        /// types (a task whose history GET services/{id}/status/{task} reads), POST upgrade/... runs an upgrade step (201;
-        /// the request is recorded).
+        /// types (a task whose history GET services/{id}/status/{task} reads); POST upgrade/... runs an upgrade step (201;
+        /// the request is recorded), except: upgrade/blueprint/{id} with the machine ids (a JSON array) makes the blueprint's
+        /// document in the caller's tenant (when it has none) and answers 200 with each machine id and the properties it
+        /// now carries (VirtualMachine.Cafe.Blueprint.Id: the blueprint), and upgrade/complete answers 200.
         /// </summary>
-        private Reply ProxyProvider(string route, Uri url, string root, string[] s)
+        private Reply ProxyProvider(string route, Uri url, string root, string[] s, string principal, string body)
         {
-            if (route.StartsWith("POST upgrade", StringComparison.Ordinal)) return Created(url, root + "upgrade/" + Guid.NewGuid());
+            bool upgrade = route.StartsWith("POST upgrade", StringComparison.Ordinal);
+            if (upgrade && s.Length == 3 && s[1] == "blueprint")
+            {
+                var tenant = principal.Split('\\')[0];
+                if (!blueprintDocuments.Any(d => (string)d["id"] == s[2] && (string)d["tenant_id"] == tenant))
+                {
+                    blueprintDocuments.Add(new JObject { ["id"] = s[2], ["tenant_id"] = tenant });
+                }
+                var machines = ParseJson(body) as JArray ?? new JArray();
+                var property = new JObject { ["key"] = "VirtualMachine.Cafe.Blueprint.Id", ["value"] = new JObject { ["value"] = s[2], ["type"] = "string" } };
+                return Page(machines.Select(m => new JObject { ["key"] = (string)m, ["value"] = new JArray(property) }));
+            }
+            if (upgrade && s.Length == 2 && s[1] == "complete") return Json(200, null);
+            if (upgrade) return Created(url, root + "upgrade/" + Guid.NewGuid());
             if (s.Length < 2 || s[0] != "services" || !Guid.TryParse(s[1], out var serviceId)) return Error(404, "No route " + route);
             switch (route)
             {
@@ -411,15 +448,32 @@ namespace EvteTo.Appliance.StandIn
             }
         }
 
-        /// <summary>Composition service: GET blueprintdocuments, filtered by the tenant and publish status the $filter names.</summary>
-        private Reply Composition(string route, Uri url)
+        /// <summary>
+        /// Composition service: GET blueprintdocuments, filtered by the tenant (the documents' tenant_id) and publish status
+        /// the $filter names; GET blueprintdocuments/{id}, a document of the caller's tenant.
+        /// </summary>
+        private Reply Composition(string route, Uri url, string[] s, string principal)
         {
+            if (route == "GET blueprintdocuments/{}")
+            {
+                var document = blueprintDocuments.FirstOrDefault(d => (string)d["id"] == s[1] && (string)d["tenant_id"] == principal.Split('\\')[0]);
+                return document == null ? Error(404, "No blueprint document " + s[1]) : Json(200, document);
+            }
             if (route != "GET blueprintdocuments") return Error(404, "No route " + route);
             var filter = Uri.UnescapeDataString(url.Query);
             string value(string name) => System.Text.RegularExpressions.Regex.Match(filter, name + " eq '([^']*)'").Groups[1].Value;
             var tenant = value("id/tenantId");
             var status = value("publishStatus");
-            return Page(blueprintDocuments.Where(d => (tenant.Length == 0 || (string)d["id"]?["tenantId"] == tenant) && (status.Length == 0 || (string)d["publishStatus"] == status)));
+            return Page(blueprintDocuments.Where(d => (tenant.Length == 0 || (string)d["tenant_id"] == tenant) && (status.Length == 0 || (string)d["publishStatus"] == status)));
+        }
+
+        /// <summary>Properties service: GET propertydefinitions/{id}, a definition of the caller's tenant (or of none).</summary>
+        private Reply Properties(string route, string[] s, string principal)
+        {
+            if (route != "GET propertydefinitions/{}") return Error(404, "No route " + route);
+            var tenant = principal.Split('\\')[0];
+            var definition = propertyDefinitions.FirstOrDefault(d => (string)d["id"] == s[1] && ((string)d["tenantId"] == null || (string)d["tenantId"] == tenant));
+            return definition == null ? Error(404, "No property definition " + s[1]) : Json(200, definition);
         }
 
         /// <summary>Registered endpoints, then the appliance's own at the scheme, host and port the request came in on.</summary>
