@@ -19,6 +19,8 @@ using WellaNor.Common.Utils;
 using GlobalProfile = WellaNor.ManagementModel.GlobalProfile;
 using GlobalProfileProperty = WellaNor.ManagementModel.GlobalProfileProperty;
 using ManagementModelEntities = WellaNor.ManagementModel.ManagementModelEntities;
+using MM = WellaNor.ManagementModel;
+using Newtonsoft.Json.Linq;
 using WellaNor.Repository;
 using WellaNor.Repository.Core;
 using Xunit;
@@ -279,6 +281,89 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         var extensions = cafe.Appliance.RoleExtensions;
         Assert.Equal("COM_EVTETO_RALDAVIK_READ", (string)Assert.Single(extensions["COM_EVTETO_RALDAVIK_VRM_SUPPORT"]["assignedPermissions"])["id"]);
         Assert.Empty(extensions["COM_EVTETO_RALDAVIK_VRM_CONSUMER_WITH_SHARED_ACCESS"]["assignedPermissions"]);
+    }
+
+    [Fact]
+    public void SynchronizeDatabasesCreatesEachGroupsSubtenantOnce()
+    {
+        var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+        var groups = new[] { "h045-dev", "h045-test" }.Select(n => new MM.ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = n, TenantID = CafeAppliance.Tenant, GroupType = 0 }).ToList();
+        groups.ForEach(management.AddToProvisioningGroups);
+        management.SaveChanges();
+
+        Ok("SynchronizeDatabases", "-dst", "ProvisioningGroup");
+        Ok("SynchronizeDatabases", "-dst", "ProvisioningGroup");
+        var created = cafe.Appliance.Requests.Where(r => r.Method == "POST" && r.PathAndQuery.EndsWith("/subtenants")).ToList();
+        Assert.All(groups, g => Assert.Single(created, r => r.Body.Contains(g.GroupID.ToString())));
+    }
+
+    [Fact]
+    public void MachineBlueprintsAreUpgradedAndMachinesFixedFromTheBlueprintDocuments()
+    {
+        var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+        var template = new MM.VirtualMachineTemplate { VirtualMachineTemplateID = Guid.NewGuid(), VirtualMachineTemplateName = "h045-web", TenantID = CafeAppliance.Tenant };
+        var group = new MM.ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = "h045-fix", TenantID = CafeAppliance.Tenant };
+        var reservation = new MM.HostReservation { HostReservationID = Guid.NewGuid(), HostReservationName = "h045-fix" };
+        management.AddToVirtualMachineTemplates(template);
+        management.AddToProvisioningGroups(group);
+        management.AddToHostReservations(reservation);
+        management.SetLink(reservation, "ProvisioningGroup", group);
+        var machines = Enumerable.Range(0, 4).Select(i => new MM.VirtualMachine { VirtualMachineID = Guid.NewGuid(), VirtualMachineName = "h045-vm" + i, IsManaged = true }).ToList();
+        foreach (var machine in machines)
+        {
+            management.AddToVirtualMachines(machine);
+            management.SetLink(machine, "HostReservation", reservation);
+        }
+
+        // Two machines of the old blueprint, upgraded one batch each; two made from blueprint documents (component "db").
+        foreach (var machine in machines.Take(2))
+        {
+            machine.VirtualMachineTemplateID = template.VirtualMachineTemplateID;
+            management.SetLink(machine, "VirtualMachineTemplate", template);
+        }
+
+        foreach (var machine in machines.Skip(2))
+        {
+            cafe.Appliance.AddBlueprintDocument(new JObject { ["id"] = machine.VirtualMachineName, ["name"] = "doc-" + machine.VirtualMachineName, ["tenant_id"] = CafeAppliance.Tenant, ["publishStatus"] = "PUBLISHED" });
+            foreach (var property in new[] { new MM.VirtualMachineProperty { PropertyName = "VirtualMachine.Cafe.Blueprint.Id", PropertyValue = machine.VirtualMachineName }, new MM.VirtualMachineProperty { PropertyName = "VirtualMachine.Cafe.Blueprint.Component.Id", PropertyValue = "db" } })
+            {
+                management.AddToVirtualMachineProperties(property);
+                management.SetLink(property, "VirtualMachine", machine);
+            }
+        }
+
+        management.SaveChanges();
+
+        // A domain of its own (see below), trusting the appliance as this one does.
+        var domain = AppDomain.CreateDomain("upgrade", null, AppDomain.CurrentDomain.SetupInformation);
+        domain.SetData("appliance", cafe.ApplianceCertificate.Thumbprint);
+        domain.DoCallBack(() => ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == (string)AppDomain.CurrentDomain.GetData("appliance"));
+        Assert.Equal(0, domain.ExecuteAssembly(typeof(Program).Assembly.Location, new[] { "UpgradeMachineBlueprints", "-b", "1", "-s", "127.0.0.1,1", "-d", "vcac" }));
+        AppDomain.Unload(domain);
+        management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+        Assert.DoesNotContain(management.VirtualMachineTemplates.ToList(), t => t.VirtualMachineTemplateID == template.VirtualMachineTemplateID);
+
+        Ok("FixVirtualMachines");
+        foreach (var machine in machines.Skip(2))
+        {
+            var fixedMachine = management.VirtualMachines.Where(m => m.VirtualMachineID == machine.VirtualMachineID).ToList().Single();
+            Assert.Equal(("doc-" + machine.VirtualMachineName, "db"), (fixedMachine.BlueprintName, fixedMachine.ComponentName));
+        }
+    }
+
+    [Fact]
+    public void PropertyDefinitionsAreMigratedToThePropertiesServiceAndRemoved()
+    {
+        var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+        foreach (var (id, name) in new[] { (1, "h045.Owner"), (2, "h045.CostCenter") })
+        {
+            management.AddToPropertyDefinitions(new MM.PropertyDefinition { Id = id, PropertyName = name });
+            cafe.Appliance.AddPropertyDefinition(new JObject { ["id"] = name, ["tenantId"] = CafeAppliance.Tenant });
+        }
+
+        management.SaveChanges();
+        Ok("UpgradePropertyDefinitions");
+        Assert.Empty(ModelContextFactory.CreateModelContext<ManagementModelEntities>().PropertyDefinitions.ToList());
     }
 
     [Fact]
