@@ -17,6 +17,8 @@
 //       <snapshot id="1" name="base" />
 //     </template>
 //     <machine ... />                                                   (as a template)
+//       <sample counter="cpu.usage.average" value="4000" interval="300" timestamp="2024-05-01T12:00:00Z" />
+//                     (a performance sample; interval in seconds, 300 if absent; timestamp UTC, if absent the load time, one for all)
 //     <machine ... registered="false" />   (in no inventory: only its files, the .vmx and disk, on the datastore)
 //   </datacenter>
 //   <customizationSpec name="win-spec" type="Windows" />
@@ -76,6 +78,7 @@ namespace EvteTo.vSphere
         private void LoadDatacenter(XElement element)
         {
             var datacenter = AddDatacenter(Text(element, "name"));
+            var loaded = DateTime.UtcNow;
             var hosts = new Dictionary<string, ManagedObjectReference>();
             Action<ManagedObjectReference, XElement> addHost = (parent, host) =>
                 hosts[Text(host, "name")] = AddHost(parent, Text(host, "name"), (short)Number(host, "cpus"), Number(host, "memoryGB") << 30);
@@ -114,6 +117,11 @@ namespace EvteTo.vSphere
                 foreach (var snapshot in machine.Elements("snapshot"))
                 {
                     AddSnapshot(vm, (int)Number(snapshot, "id"), Text(snapshot, "name"));
+                }
+                foreach (var sample in machine.Elements("sample"))
+                {
+                    AddPerformanceSample(vm, Text(sample, "counter"), (int?)sample.Attribute("interval") ?? 300,
+                        sample.Attribute("timestamp") == null ? loaded : ((DateTime)sample.Attribute("timestamp")).ToUniversalTime(), Number(sample, "value"));
                 }
                 if ((bool?)machine.Attribute("registered") == false)
                 {
