@@ -207,11 +207,11 @@ namespace EvteTo.RaldaVik.Component.Metrics
          {
             switch (component.ComponentType)
             {
-               case ComponentTypes.Orchestrator:
+               case ComponentTypes.DemOrchestrator:
                   component.ProcessId = WindowsServiceHelper.GetServiceProcessId(CommandConstants.DemServiceNameTemplate.FormatString(CommandConstants.DemRoleOrchestrator, component.Name));
                   break;
 
-               case ComponentTypes.Worker:
+               case ComponentTypes.DemWorker:
                   component.ProcessId = WindowsServiceHelper.GetServiceProcessId(CommandConstants.DemServiceNameTemplate.FormatString(CommandConstants.DemRoleWorker, component.Name));
                   break;
 
@@ -227,22 +227,22 @@ namespace EvteTo.RaldaVik.Component.Metrics
                   component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "vcac");
                   break;
 
-               case ComponentTypes.ManagerWebServices:
+               case ComponentTypes.WAPI:
                   component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "WAPI");
                   break;
 
-               case ComponentTypes.Repository:
+               case ComponentTypes.ModelManagerWeb:
                   component.ProcessId = InternetInformationServiceHelper.GetAppPoolFirstWorkerProcessId(component.Name, "Repository");
                   break;
 
                case ComponentTypes.Proxy:
-               case ComponentTypes.Hyperv:
+               case ComponentTypes.HyperVAgent:
                case ComponentTypes.VCloud:
                case ComponentTypes.VCac:
-               case ComponentTypes.Xen:
-               case ComponentTypes.VSphere:
+               case ComponentTypes.XenAgent:
+               case ComponentTypes.vSphereAgent:
                case ComponentTypes.Physical:
-               case ComponentTypes.Any:
+               case ComponentTypes.AllAgents:
                   component.ProcessId = WindowsServiceHelper.GetServiceProcessId(CommandConstants.AgentServiceNameTemplate.FormatString(component.Name));
                   break;
             }

@@ -35,18 +35,6 @@ namespace EvteTo.RaldaVik.ComponentHelper
             return component is ThirdPartyComponent || component.ComponentType.IsThirdPartyComponent();
         }
 
-        /// <summary>
-        /// Gets the first declared name of the component type, which is the member's own name
-        /// rather than one of the other names callers use for it.
-        /// </summary>
-        /// <param name="componentType">The component type.</param>
-        /// <returns>The name, or the flags text for a combination.</returns>
-        public static string GetDeclaredName(this ComponentTypes componentType)
-        {
-            var field = Members(componentType).OrderBy(member => member.MetadataToken).FirstOrDefault();
-            return field != null ? field.Name : componentType.ToString();
-        }
-
         private static IEnumerable<FieldInfo> Members(ComponentTypes componentType)
         {
             return typeof(ComponentTypes).GetFields(BindingFlags.Public | BindingFlags.Static)

@@ -178,52 +178,6 @@ namespace EvteTo.RaldaVik.ComponentHelper
         /// <summary>
         /// The database server
         /// </summary>
-        DatabaseServer = 0x40000000,
-
-        // Other names the callers use for the members above. They come after the members they
-        // stand for, so the first declared name of a value is the member's own name.
-        DistributedExecutionManager = Dem,
-        Dems = Dem,
-        DistributedExecutionManagerOrchestrator = DemOrchestrator,
-        Orchestrator = DemOrchestrator,
-        DistributedExecutionManagerWorker = DemWorker,
-        Worker = DemWorker,
-        Agents = Agent,
-        HyperV = HyperVAgent,
-        Hyperv = HyperVAgent,
-        Xen = XenAgent,
-        XenServer = XenAgent,
-        Vdi = VdiPowerShellAgent,
-        VdiAgent = VdiPowerShellAgent,
-        EpiAgent = EpiPowerShellAgent,
-        WmiAgent = WMIAgent,
-        VSphereAgent = vSphereAgent,
-        VSphere = vSphereAgent,
-        VSphereProxyAgent = vSphereAgent,
-        VCenter = vSphereAgent,
-        MSSQLServer = Database,
-        WebSite = Website,
-        AdminWebApp = Website,
-        WebCafe = Website,
-        ManagerServerXAML = Website,
-        ModelData = ModelManagerData,
-        ManagementModelData = ModelManagerData,
-        ModelWeb = ModelManagerWeb,
-        ManagementModelWebService = ModelManagerWeb,
-        ManagementService = ModelManagerWeb,
-        Repository = ModelManagerWeb,
-        REPO = ModelManagerWeb,
-        ManagerServerRepository = ModelManagerWeb,
-        Manager = ManagerService,
-        MgmtService = ManagerService,
-        ManagerServerManager = ManagerService,
-        Management = ManagementAgent,
-        Wapi = WAPI,
-        WebPortalApi = WAPI,
-        ManagerWebServices = WAPI,
-        ManagerServerTransport = WAPI,
-        VCloudApi = VCloud,
-        VcacServer = VCac,
-        Any = AllAgents
+        DatabaseServer = 0x40000000
     }
 }

@@ -496,7 +496,7 @@ namespace EvteTo.RaldaVik.ComponentHelper
             }
             else
             {
-                displayName = componentType.GetDeclaredName();
+                displayName = componentType.ToString();
             }
 
             // Registry key names are full, such as "HKEY_LOCAL_MACHINE\SOFTWARE\...". Stripping

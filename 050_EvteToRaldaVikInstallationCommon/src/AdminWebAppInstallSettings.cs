@@ -24,7 +24,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         /// </summary>
         public AdminWebAppInstallSettings()
         {
-            this.ComponentType = ComponentTypes.AdminWebApp;
+            this.ComponentType = ComponentTypes.Website;
             this.Servers = new List<InstallBasicServerSettings>();
         }
 

@@ -20,7 +20,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public AgentInstallSettings()
         {
-            ComponentType = ComponentTypes.Agents;
+            ComponentType = ComponentTypes.Agent;
         }
 
         public AgentInstallSettings(ComponentInfo component)

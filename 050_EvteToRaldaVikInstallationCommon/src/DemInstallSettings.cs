@@ -19,7 +19,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public DemInstallSettings()
         {
-            ComponentType = ComponentTypes.Dems;
+            ComponentType = ComponentTypes.Dem;
         }
 
         public DemInstallSettings(ComponentInfo component)

@@ -526,8 +526,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                             executeStatus.AppendLine(
                                 string.Format(CultureInfo.CurrentCulture, "Executing:{0} {1}", pr.StartInfo.FileName, passwordCleanedArgs));
                             // Standard output is drained before ExitCode is read, which keeps the
-                            // child from blocking on a full output buffer and ensures it has
-                            // finished.
+                            // child from blocking on a full output buffer; the exit is waited for
+                            // before ExitCode is read.
                             while (!pr.StandardOutput.EndOfStream)
                             {
                                 string line = pr.StandardOutput.ReadLine();
@@ -542,6 +542,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                                                           RegexOptions.Singleline);
 
                             result.ExecuteStatusInfo = filteredExecStatus;
+                            pr.WaitForExit();
                             var exitCode = pr.ExitCode;
                             // Success depends only on a zero exit code, not on the output.
                             if (exitCode != 0)

@@ -43,18 +43,18 @@ namespace EvteTo.RaldaVik.Installation.Common
             // then skips the component.
             switch (componentInfo.ComponentType)
             {
-                case ComponentTypes.MSSQLServer:
+                case ComponentTypes.Database:
                     // While the MSSQL Server setting is not directly needed by the Installer
                     // UI, the presence of this compontent affects whether or not the MSSQL
                     // Server UI is presented.
                     componentInstallSettings = new MssqlServerInstallSettings(componentInfo);
                     break;
-                case ComponentTypes.VSphereAgent:
+                case ComponentTypes.vSphereAgent:
                 case ComponentTypes.XenAgent:
                 case ComponentTypes.HyperVAgent:
-                case ComponentTypes.VdiAgent:
-                case ComponentTypes.EpiAgent:
-                case ComponentTypes.WmiAgent:
+                case ComponentTypes.VdiPowerShellAgent:
+                case ComponentTypes.EpiPowerShellAgent:
+                case ComponentTypes.WMIAgent:
                 case ComponentTypes.TestAgent:
                 case ComponentTypes.Agent:
                     componentInstallSettings = new AgentInstallSettings(componentInfo);
@@ -64,13 +64,13 @@ namespace EvteTo.RaldaVik.Installation.Common
                 case ComponentTypes.Dem:
                     componentInstallSettings = new DemInstallSettings(componentInfo);
                     break;
-                case ComponentTypes.AdminWebApp:
+                case ComponentTypes.Website:
                     componentInstallSettings = new AdminWebAppInstallSettings(componentInfo);
                     break;
-                case ComponentTypes.ManagementModelWebService:
+                case ComponentTypes.ModelManagerWeb:
                     componentInstallSettings = new ManagementModelWebServiceInstallSettings(componentInfo);
                     break;
-                case ComponentTypes.ManagementModelData:
+                case ComponentTypes.ModelManagerData:
                     componentInstallSettings = new ManagementModelDataInstallSettings(componentInfo);
                     break;
                 case ComponentTypes.ManagerService:
@@ -79,7 +79,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 case ComponentTypes.ManagementAgent:
                     componentInstallSettings = new ManagementAgentInstallSettings(componentInfo);
                     break;
-                case ComponentTypes.WebPortalApi:
+                case ComponentTypes.WAPI:
                     componentInstallSettings = new WapiInstallSettings(componentInfo);
                     break;
             }

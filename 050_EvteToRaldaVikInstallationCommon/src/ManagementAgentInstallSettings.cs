@@ -13,7 +13,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public ManagementAgentInstallSettings()
         {
-            ComponentType = ComponentTypes.Management;
+            ComponentType = ComponentTypes.ManagementAgent;
         }
 
         public ManagementAgentInstallSettings(ComponentInfo component)

@@ -13,7 +13,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         public ManagementModelDataInstallSettings()
         {
             this.LicenseKeys = new List<string>();
-            ComponentType = ComponentTypes.ModelData;
+            ComponentType = ComponentTypes.ModelManagerData;
         }
 
         public ManagementModelDataInstallSettings(ComponentInfo component)

@@ -14,7 +14,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public ManagementModelWebServiceInstallSettings()
         {
-            ComponentType = ComponentTypes.ModelWeb;
+            ComponentType = ComponentTypes.ModelManagerWeb;
         }
 
         public ManagementModelWebServiceInstallSettings(ComponentInfo component)

@@ -14,7 +14,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public ManagerServiceInstallSettings()
         {
-            ComponentType = ComponentTypes.Manager;
+            ComponentType = ComponentTypes.ManagerService;
         }
 
         public ManagerServiceInstallSettings(ComponentInfo component)

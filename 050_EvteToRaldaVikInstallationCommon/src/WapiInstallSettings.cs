@@ -20,7 +20,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
         public WapiInstallSettings()
         {
-            ComponentType = ComponentTypes.Wapi;
+            ComponentType = ComponentTypes.WAPI;
         }
 
         public WapiInstallSettings(ComponentInfo component)

@@ -364,7 +364,7 @@ namespace EvteTo.RaldaVik.Management.Agent
         private ComponentInfo ConvertComponentInfo(EvteTo.RaldaVik.ComponentHelper.ComponentInfo installedComponent)
         {
             ComponentInfo componentInfo = new ComponentInfo();
-            componentInfo.ComponentType = installedComponent.ComponentType.GetDeclaredName();
+            componentInfo.ComponentType = installedComponent.ComponentType.ToString();
             componentInfo.Name = installedComponent.Name;
             // A missing version is reported as "N/A" rather than as null.
             componentInfo.Version = (installedComponent.Version != null) ? installedComponent.Version.ToString() : NotAvailable;
@@ -378,20 +378,20 @@ namespace EvteTo.RaldaVik.Management.Agent
             {
                 // Both of these component types look up the service name built with the
                 // orchestrator role.
-                case ComponentTypes.DistributedExecutionManagerOrchestrator:
-                case ComponentTypes.DistributedExecutionManager:
+                case ComponentTypes.DemOrchestrator:
+                case ComponentTypes.Dem:
                     componentInfo.State = Enum.GetName(typeof(ComponentState), InstallationHelper.GetServiceComponentState(CommandConstants.DemServiceNameTemplate.FormatString(CommandConstants.DemRoleOrchestrator, componentInfo.Name)));
                     break;
-                case ComponentTypes.DistributedExecutionManagerWorker:
+                case ComponentTypes.DemWorker:
                     componentInfo.State = Enum.GetName(typeof(ComponentState), InstallationHelper.GetServiceComponentState(CommandConstants.DemServiceNameTemplate.FormatString(CommandConstants.DemRoleWorker, componentInfo.Name)));
                     break;
                 case ComponentTypes.Agent:
-                case ComponentTypes.VCenter:
+                case ComponentTypes.vSphereAgent:
                 case ComponentTypes.SqlServer:
                 case ComponentTypes.VCenterServer:
-                case ComponentTypes.HyperV:
-                case ComponentTypes.XenServer:
-                case ComponentTypes.Vdi:
+                case ComponentTypes.HyperVAgent:
+                case ComponentTypes.XenAgent:
+                case ComponentTypes.VdiPowerShellAgent:
                 // All of these agent types share one service name template, filled in with the
                 // component name.
                 case ComponentTypes.AllAgents:
@@ -404,19 +404,19 @@ namespace EvteTo.RaldaVik.Management.Agent
                     // a port binding.
                     this.SetManagementAgentPingInfoCertificateData(componentInfo);
                     break;
-                case ComponentTypes.ManagerServerManager:
+                case ComponentTypes.ManagerService:
                     // The manager service state can be overridden by its failover node state, as
                     // shown in GetManagerServiceComponentState.
                     componentInfo.State = this.GetManagerServiceComponentState(installedComponent);
                     SetServerComponentPingInfoCertificateData(installedComponent, componentInfo);
                     break;
-                case ComponentTypes.ManagerServerRepository:
+                case ComponentTypes.ModelManagerWeb:
                     componentInfo.State = Enum.GetName(typeof(ComponentState), InternetInformationServiceHelper.GetWebsiteApplicationComponentState(componentInfo.Name, "Repository"));
                     break;
-                case ComponentTypes.ManagerServerTransport:
+                case ComponentTypes.WAPI:
                     componentInfo.State = Enum.GetName(typeof(ComponentState), InternetInformationServiceHelper.GetWebsiteApplicationComponentState(componentInfo.Name, "WAPI"));
                     break;
-                case ComponentTypes.ManagerServerXAML:
+                case ComponentTypes.Website:
                     componentInfo.State = Enum.GetName(typeof(ComponentState), InternetInformationServiceHelper.GetWebsiteApplicationComponentState(componentInfo.Name, "vcac"));
                     SetServerComponentPingInfoCertificateData(installedComponent, componentInfo);
                     break;

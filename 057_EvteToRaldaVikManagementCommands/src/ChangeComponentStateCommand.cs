@@ -43,16 +43,16 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation
                                                                    ComponentTypes.WapAgent.ToString(), 
                                                                    ComponentTypes.Proxy.ToString(),
                                                                    ComponentTypes.WebAgent.ToString(), 
-                                                                   ComponentTypes.WmiAgent.ToString(), 
+                                                                   ComponentTypes.WMIAgent.ToString(), 
                                                                    ComponentTypes.XenAgent.ToString(), 
-                                                                   ComponentTypes.VdiAgent.ToString(),
+                                                                   ComponentTypes.VdiPowerShellAgent.ToString(),
                                                                    ComponentTypes.DemOrchestrator.ToString(), 
                                                                    ComponentTypes.DemWorker.ToString(), 
                                                                    ComponentTypes.ManagementAgent.ToString(), 
                                                                    ComponentTypes.ManagerService.ToString(),
                                                                    ComponentTypes.ModelManagerWeb.ToString(),
                                                                    ComponentTypes.VdiSite.ToString(),
-                                                                   ComponentTypes.WebSite.ToString()
+                                                                   ComponentTypes.Website.ToString()
                                                                };
 
         /// <summary>
@@ -106,17 +106,17 @@ namespace EvteTo.RaldaVik.Management.Commands.Installation
                 case ComponentTypes.DemOrchestrator:
                 case ComponentTypes.Dem:
                 case ComponentTypes.Proxy:
-                case ComponentTypes.VdiAgent:
+                case ComponentTypes.VdiPowerShellAgent:
                 case ComponentTypes.WapAgent:
                 case ComponentTypes.WebAgent:
                 case ComponentTypes.HyperVAgent:
                 case ComponentTypes.XenAgent:
-                case ComponentTypes.WmiAgent:
+                case ComponentTypes.WMIAgent:
                 case ComponentTypes.Agent:
                 case ComponentTypes.ManagerService:
                 case ComponentTypes.ManagementAgent:
                     return ChangeServiceState(components, operationOption);
-                case ComponentTypes.WebSite:
+                case ComponentTypes.Website:
                 case ComponentTypes.ModelManagerWeb:
                 case ComponentTypes.VdiSite:
                     return ChangeWebsiteState(components, operationOption);

@@ -148,8 +148,8 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             // manager service components is present on this machine. A host with a single such
             // component keeps its path.
             if (installedComponents.Count(
-                cmp => cmp.ComponentType.Equals(ComponentTypes.WebCafe) ||
-                        cmp.ComponentType.Equals(ComponentTypes.ManagementService) ||
+                cmp => cmp.ComponentType.Equals(ComponentTypes.Website) ||
+                        cmp.ComponentType.Equals(ComponentTypes.ModelManagerWeb) ||
                         cmp.ComponentType.Equals(ComponentTypes.ManagerService)) > 1)
             {
                 ServerUpgradeHelper.ChangeComponentSettingsInstallationPath(repositoryDataInstallSettings,

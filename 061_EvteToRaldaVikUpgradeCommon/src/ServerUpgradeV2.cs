@@ -132,7 +132,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             public static CatalogTypeComponent Initialize(Version version)
             {
                 var type = new ComponentInfo("UpgradeCatalogTypes",
-                    ComponentTypes.VcacServer,
+                    ComponentTypes.VCac,
                     version,
                     null,
                     Path.Combine(ServerRegistryKey, "UpgradeCatalogTypes"));
@@ -154,7 +154,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             public static ArchiveComponent Initialize(Version version)
             {
                 var type = new ComponentInfo("UpgradeArchiveDays",
-                    ComponentTypes.VcacServer,
+                    ComponentTypes.VCac,
                     version,
                     null,
                     Path.Combine(ServerRegistryKey, "UpgradeArchiveDays"));
@@ -177,7 +177,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             public static BlueprintComponent Initialize(Version version)
             {
                 var type = new ComponentInfo("UpgradeBlueprints",
-                    ComponentTypes.VcacServer,
+                    ComponentTypes.VCac,
                     version,
                     null,
                     Path.Combine(ServerRegistryKey, "UpgradeBlueprints"));
@@ -199,7 +199,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             public static ReservationComponent Initialize(Version version)
             {
                 var type = new ComponentInfo("UpgradeReservations",
-                    ComponentTypes.VcacServer,
+                    ComponentTypes.VCac,
                     version,
                     null,
                     Path.Combine(ServerRegistryKey, "UpgradeReservations"));
@@ -222,7 +222,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             public static EntitlementsComponent Initialize(Version version)
             {
                 var type = new ComponentInfo("UpgradeEntitlements",
-                    ComponentTypes.VcacServer,
+                    ComponentTypes.VCac,
                     version,
                     null,
                     Path.Combine(ServerRegistryKey, "UpgradeEntitlements"));

@@ -288,7 +288,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             // Components property.
             var errorCode = isRetryAllowed
                                 ? UpgradeErrorCode.UpgradeWithReinstallAction
-                                : this.installedComponents.Value.Any(cmp => cmp.ComponentType.Equals(ComponentTypes.VCloudApi))
+                                : this.installedComponents.Value.Any(cmp => cmp.ComponentType.Equals(ComponentTypes.VCloud))
                                       ? UpgradeErrorCode.UpgradeWithRollback
                                       : UpgradeErrorCode.UpgradeWithReinstallSource;
 

@@ -54,7 +54,7 @@ namespace WellaNor.Repository.StandIn
         public static int Main(string[] args)
         {
             int data = Array.IndexOf(args, "--data") + 1;
-            int port = args.Where((a, i) => i != data).Select(a => { int n; return int.TryParse(a, out n) ? n : 0; }).FirstOrDefault(n => n > 0);
+            int port = args.Where((a, i) => data == 0 || i != data).Select(a => { int n; return int.TryParse(a, out n) ? n : 0; }).FirstOrDefault(n => n > 0);
             var server = new RepositoryStandIn(port) { Log = args.Contains("-v") ? Console.Error : null };
             server.Start();
             Console.WriteLine(server.BaseAddress);

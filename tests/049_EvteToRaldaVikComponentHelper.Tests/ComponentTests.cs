@@ -38,7 +38,7 @@ public class ComponentTests
 
         Assert.Equal(ComponentCondition.Installing, copy.Condition);
         Assert.Equal("ManagerService", copy.Name);
-        Assert.Equal(ComponentTypes.MgmtService, copy.ComponentType);
+        Assert.Equal(ComponentTypes.ManagerService, copy.ComponentType);
         Assert.Equal(@"SOFTWARE\x", copy.RegistryKey);
     }
 

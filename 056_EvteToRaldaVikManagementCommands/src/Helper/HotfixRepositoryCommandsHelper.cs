@@ -107,7 +107,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
 
             try
             {
-                if (!HotfixRepositoryCommandsHelper.IsComponentInstalled(ComponentTypes.REPO))
+                if (!HotfixRepositoryCommandsHelper.IsComponentInstalled(ComponentTypes.ModelManagerWeb))
                 {
                     return true;
                 }
@@ -138,6 +138,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
                             string line = process.StandardOutput.ReadLine();
                         }
 
+                        process.WaitForExit();
                         var result = process.ExitCode;
                         
                         if (result != 0)

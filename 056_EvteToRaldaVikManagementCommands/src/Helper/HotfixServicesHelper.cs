@@ -40,7 +40,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
         public static void AgentServicesOperation(RestartOption restartOption, StringBuilder output)
         {
             ICollection<ComponentInfo> components = Utility.GetInstalledComponents();
-            List<ComponentInfo> agentComponents = components.Where(c => c.ComponentType == ComponentTypes.VSphereProxyAgent).ToList();
+            List<ComponentInfo> agentComponents = components.Where(c => c.ComponentType == ComponentTypes.vSphereAgent).ToList();
             string serviceName = string.Empty;
             foreach (ComponentInfo agentComponent in agentComponents)
             {
@@ -56,7 +56,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
         public static void ManagerServiceOperation(RestartOption restartOption, StringBuilder output)
         {
             ICollection<ComponentInfo> components = Utility.GetInstalledComponents();
-            List<ComponentInfo> managerComponents = components.Where(c => c.ComponentType == ComponentTypes.MgmtService).ToList();
+            List<ComponentInfo> managerComponents = components.Where(c => c.ComponentType == ComponentTypes.ManagerService).ToList();
             foreach (ComponentInfo managerComponent in managerComponents)
             {
                 string serviceName = string.Format(CultureInfo.InvariantCulture, "EvteTo vCloud Automation Center Service");
