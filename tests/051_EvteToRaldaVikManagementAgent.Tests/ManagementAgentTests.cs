@@ -70,6 +70,19 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
         }
 
         [Fact]
+        public void ChangeComponentStateListsTheComponentTypesItTakes()
+        {
+            Func<string, string> changeState = type => agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "change-component-state",
+                new Dictionary<string, string> { ["COMPONENT_TYPE"] = type, ["OPERATION"] = "Stop" })).ToString();
+
+            // The bare Dem is not in the list; the refusal names the list.
+            Assert.Contains("must be Agent, HyperVAgent, WapAgent, Proxy, WebAgent, WMIAgent, XenAgent, VdiPowerShellAgent, DemOrchestrator, " +
+                "DemWorker, ManagementAgent, ManagerService, ModelManagerWeb, VdiSite, Website.", changeState("Dem"));
+            Assert.Contains("componets of type ModelManagerWeb.", changeState("ModelManagerWeb"));
+            Assert.Contains("componets of type Website.", changeState("website"));
+        }
+
+        [Fact]
         public void PingCarriesTheMachineMetrics()
         {
             var ping = agent.WaitFor(() => agent.Appliance.GetPings(agent.Id).FirstOrDefault());
