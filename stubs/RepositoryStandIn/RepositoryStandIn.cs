@@ -648,6 +648,7 @@ namespace WellaNor.Repository.StandIn
                     return Error(403, "The licence is refused: no licence verifying key is present.");
             }
             if (name.Equals("SubmitVirtualMachineRequest", IgnoreCase)) return SubmitVirtualMachineRequest(model, body);
+            if (name.Equals("AllocateReservationRequest", IgnoreCase)) return AllocateReservationRequest(model, body);
             return Error(501, "The service operation '" + name + "' is not provided by the repository stand-in.");
         }
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using Xunit;
 
@@ -126,6 +127,30 @@ namespace WellaNor.Web.SelfService.Tests
             var details = Portal.SignIn(Portal.Alice).Get("/Machine/UserMachineCompleteDetails?machineId=" + Web01).Body;
             Assert.Contains("<dt>Status</dt><dd>On</dd>", details);
             Assert.DoesNotContain("<dt>Owner</dt>", details);
+        }
+
+        [Fact]
+        public void CustomPropertyAddedWithThePageFieldsShowsInItsGrid()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            var page = browser.Get("/Machine/EditMachine?itemIds=" + Web01).Body;
+            var form = Regex.Match(page, "<form action=\"(/Machine/AddMachineCustomPropertyJson[^\"]*)\"(.*?)</form>", RegexOptions.Singleline);
+            var fields = Regex.Matches(form.Groups[2].Value, "name=\"(\\w+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(200, browser.Post(form.Groups[1].Value, fields[0] + "=Backup.Policy&" + fields[1] + "=nightly").Status);
+
+            var grid = Regex.Match(page, "grid\\('[^']*', '([^']*)', \\['(\\w+)', '(\\w+)'");
+            var row = ((IEnumerable)Json(browser.Get(grid.Groups[1].Value + "&page=1&pageSize=100"))["Data"]).Cast<Dictionary<string, object>>()
+                .Single(r => (string)r[grid.Groups[2].Value] == "Backup.Policy");
+            Assert.Equal("nightly", row[grid.Groups[3].Value]);
+        }
+
+        [Fact]
+        public void PendingReconfigureApprovalLinksItsInfo()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            Assert.Contains("/Request/ReconfigureApprovalInfo?requestId=", browser.Get("/Request/PendingRequests").Body);
+            var id = Field(Json(browser.Get("/Request/PendingRequestsJson?page=1&pageSize=10"))["Data"], "Id").Single(i => !i.Contains("-"));
+            Assert.Contains("<dt>Id</dt><dd>" + id + "</dd>", browser.Get("/Request/ReconfigureApprovalInfo?requestId=" + id).Body);
         }
 
         [Fact]

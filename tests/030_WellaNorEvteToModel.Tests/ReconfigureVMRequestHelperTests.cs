@@ -23,14 +23,14 @@ namespace WellaNor.EvteToModel.Tests
         private const short TrackingSourceId = 1;
 
         [Fact]
-        public void ReconfigureRequestIsBuiltFromTheResourceRequest()
+        public void ReconfigureRequestIsBuiltFromTheResourceRequestAndCheckedAgainstTheReservation()
         {
-            // A machine with two 40 GB disks (the second labelled D) on a reservation of a group, owned by its requester.
+            // A machine with two 40 GB disks (the second labelled D) on a reservation of 3 GB memory of a group, owned by its requester.
             var machineId = Guid.NewGuid();
             var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
             var user = new User { UserID = 7, UserName = "alice" };
             var group = new ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = "Development" };
-            var reservation = new HostReservation { HostReservationID = Guid.NewGuid() };
+            var reservation = new HostReservation { HostReservationID = Guid.NewGuid(), HostReservationName = "Dev", ReservationMemorySizeMB = 3072 };
             var template = new VirtualMachineTemplate { VirtualMachineTemplateID = Guid.NewGuid() };
             var machine = new VirtualMachine { VirtualMachineID = machineId, VirtualMachineName = "vm-1", VMCPUs = 2, VMTotalMemoryMB = 2048, VMTotalStorageGB = 80 };
             management.AddToUsers(user);
@@ -76,9 +76,8 @@ namespace WellaNor.EvteToModel.Tests
 
             string error = ReconfigureVMRequestHelper.CreateRequest(request);
 
-            // The stand-in serves no reservation allocation (a service operation of the ManagementModel server), so the
-            // request stops at the storage check and returns that refusal, with the request already built and stored.
-            Assert.Contains("AllocateReservationRequest", error);
+            // The reservation's check refuses the memory: the request stops with that refusal, already built and stored.
+            Assert.Contains("3072 MB of memory left for this machine; 4096 is asked for", error);
             var stored = ModelContextFactory.CreateModelContext<EvteToModelEntities>().ReconfigureRequests
                 .Expand(r => r.ReconfigureRequestStorages).Expand(r => r.ReconfigureRequestNetworks)
                 .Where(r => r.EntityId == machineId).ToList().Single();
