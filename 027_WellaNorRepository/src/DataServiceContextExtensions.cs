@@ -85,7 +85,7 @@ namespace WellaNor.Repository
             String result = context.ExecuteInvoke(requestUri, serializedRequest);
             // The response body is HTML-decoded before deserializing, because the returned inner
             // XML arrives entity-encoded.
-            var serializedResponse = HttpUtility.HtmlDecode(result);
+            var serializedResponse = WebUtility.HtmlDecode(result);
             if (useDataContractSerializer)
             {
                 return SerializeUtils.DeserializeEntity<TResponse>(serializedResponse);
