@@ -967,8 +967,10 @@ namespace WellaNor.Repository.StandIn
             }
 
             /// <summary>
-            /// Removes an entry and, as the server's cascading keys do, what depends on it: the entries that refer to it
-            /// by a reference (a ClrType to its assembly, a model to its ClrType) or name it by its key properties.
+            /// Removes an entry and what cannot exist without it: the entries that name it by their key properties, and
+            /// those whose only reference was to it (a ClrType to its assembly, a model to its ClrType, a template's
+            /// property to the template). An entry that still refers to another stays, its reference to the removed one
+            /// cleared (a machine of a deleted blueprint keeps its reservation).
             /// </summary>
             public void Remove(Entry entry)
             {
@@ -976,8 +978,10 @@ namespace WellaNor.Repository.StandIn
                 var dependents = new List<Entry>();
                 foreach (var other in Sets.Values.SelectMany(s => s.Items))
                 {
+                    bool held = false;
                     foreach (var link in other.Links)
-                        if (link.Value.Remove(entry) && !Many(other, link.Key)) dependents.Add(other);
+                        held |= link.Value.Remove(entry) && !Many(other, link.Key);
+                    if (held && other.Links.All(l => l.Value.Count == 0 || Many(other, l.Key))) dependents.Add(other);
                     if (NamesByKey(other, entry)) dependents.Add(other);
                 }
                 foreach (var dependent in dependents.Distinct().ToList()) Remove(dependent);

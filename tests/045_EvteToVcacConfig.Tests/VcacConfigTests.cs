@@ -344,11 +344,9 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         Assert.DoesNotContain(management.VirtualMachineTemplates.ToList(), t => t.VirtualMachineTemplateID == template.VirtualMachineTemplateID);
 
         Ok("FixVirtualMachines");
-        foreach (var machine in machines.Skip(2))
-        {
-            var fixedMachine = management.VirtualMachines.Where(m => m.VirtualMachineID == machine.VirtualMachineID).ToList().Single();
-            Assert.Equal(("doc-" + machine.VirtualMachineName, "db"), (fixedMachine.BlueprintName, fixedMachine.ComponentName));
-        }
+        // The upgraded machines outlive their deleted blueprint, named by the upgrade; the others take their documents' names.
+        var named = machines.Select(machine => management.VirtualMachines.Where(m => m.VirtualMachineID == machine.VirtualMachineID).ToList().Single());
+        Assert.Equal(new[] { ("h045-web", "Machine"), ("h045-web", "Machine"), ("doc-h045-vm2", "db"), ("doc-h045-vm3", "db") }, named.Select(m => (m.BlueprintName, m.ComponentName)));
     }
 
     [Fact]
