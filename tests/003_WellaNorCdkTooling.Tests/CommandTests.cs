@@ -64,10 +64,9 @@ namespace WellaNor.Cdk.Tooling.Tests
 
             // A core assembly is refused before the repository is asked.
             Assert.Equal(1, Tool.Run(out output, "Assembly-Uninstall", "-f", "WellaNor.ProfileModel.dll"));
-            // 002's installer upgrades its activities assembly by uninstalling the older copy through the tool.
-            var context = Tool.Context<RepositoryModelEntities>();
-            context.AddToRepositoryAssemblies(new RepositoryAssembly { FileName = "WellaNor.Cdk.Activities.dll", FullyQualifiedName = "WellaNor.Cdk.Activities", Content = new byte[] { 1 } });
-            context.SaveChanges();
+            // 002's installer installs 031's activities assembly (its types list through the WF4 and designer stand-ins)
+            // and upgrades it by uninstalling the older copy through the tool.
+            Assert.Equal(0, Tool.Run(out output, "Assembly-Install", "-f", Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "WellaNor.Cdk.Activities.dll")));
             Assert.Equal(0, Tool.Run(out output, "Assembly-Uninstall", "-f", "WellaNor.Cdk.Activities.dll"));
             Assert.Equal(0, Tool.Run(out output, "Assembly-Uninstall", "-f", "RepositoryStandIn.exe"));
             Tool.Run(out output, "Assembly-List");
