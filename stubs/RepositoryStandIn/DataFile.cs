@@ -1,5 +1,6 @@
 // Part of the repository stand-in: fills a started stand-in with the data a user writes in a file (`--data <file>`),
-// sent to it as a client would send it (an Atom POST per entry, then the links). The stand-in holds nothing else.
+// sent to it as a client would send it (an Atom POST per entry, then the links), handed to the stand-in in this process
+// rather than over its loopback connection. The stand-in holds nothing else.
 //
 //   <repository>
 //     <model name="ManagementModel">
@@ -21,7 +22,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Xml.Linq;
 
@@ -47,8 +47,7 @@ namespace WellaNor.Repository.StandIn
                     foreach (var entry in set.Elements())
                     {
                         XElement atom = entry.Name == A + "entry" ? entry : ToAtom(entry, (string)entry.Attribute("type") ?? (string)set.Attribute("type"));
-                        var reply = Send(server, "POST", modelName, setName, "application/atom+xml", atom.ToString(SaveOptions.DisableFormatting));
-                        string location = reply.Headers["Location"];
+                        string location = Send(server, "POST", modelName, setName, "application/atom+xml", atom.ToString(SaveOptions.DisableFormatting));
                         string created = location.Substring(location.IndexOf(".svc/", StringComparison.OrdinalIgnoreCase) + 5);
                         foreach (var link in entry.Elements("link"))
                         {
@@ -88,24 +87,9 @@ namespace WellaNor.Repository.StandIn
             return prop;
         }
 
-        private static HttpWebResponse Send(RepositoryStandIn server, string method, string model, string path, string type, string body)
+        private static string Send(RepositoryStandIn server, string method, string model, string path, string type, string body)
         {
-            var request = (HttpWebRequest)WebRequest.Create(new Uri(server.GetServiceUri(model), path));
-            request.Method = method;
-            request.ContentType = type;
-            var bytes = Encoding.UTF8.GetBytes(body);
-            using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
-            try
-            {
-                var response = (HttpWebResponse)request.GetResponse();
-                response.Close();
-                return response;
-            }
-            catch (WebException ex) when (ex.Response != null)
-            {
-                string text = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                throw new InvalidDataException(method + " " + model + "/" + path + ": " + text);
-            }
+            return server.Send(method, new Uri(server.GetServiceUri(model), path), type, body);
         }
 
         private static string Required(XElement element, string name)

@@ -153,6 +153,16 @@ namespace WellaNor.Repository.StandIn
             }
         }
 
+        /// <summary>Handles a request of DataFile as Handle does one from the network; returns its Location header.</summary>
+        internal string Send(string method, Uri url, string type, string body)
+        {
+            Reply reply;
+            lock (sync) reply = Dispatch(method, url, name => name == "Content-Type" ? type : null, Encoding.UTF8.GetBytes(body), null);
+            if (reply.Status >= 300) throw new InvalidDataException(method + " " + url.PathAndQuery + ": " + Encoding.UTF8.GetString(reply.Body));
+            string location;
+            return reply.Headers.TryGetValue("Location", out location) ? location : null;
+        }
+
         // ---------------------------------------------------------------- requests
 
         private Reply Dispatch(string method, Uri url, Func<string, string> header, byte[] body, Dictionary<string, Entry> ids)
