@@ -376,7 +376,7 @@ namespace EvteTo.RaldaVik.Management.Agent
                             // below carries Running.
                             cmdInfo.Status = CommandStatus.Running;
 
-                            loggingService.WriteDebugFormatted(ManagementAgentResources.StartedCommand, cmdInfo.Id, cmdInfo.CommandType);
+                            loggingService.WriteDebugFormatted(ManagementAgentResources.StartedCommand, cmdInfo.CommandType, cmdInfo.Id);
 
                             while (!pendingCommandTask.IsCompleted)
                             {

@@ -741,9 +741,9 @@ namespace EvteTo.Cafe.Client.Setup
             {
                 using (var client = CafeClientAbstractFactory.ClientFactory.CreateAsync<CallbackProxyClient>().Result)
                 {
-                    Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_BeginBatchUpdatingMessage, blueprintId, 0);
+                    Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_BeginBatchUpdatingMessage, 0, blueprintId);
                     await client.UpgradeBlueprintAsync(blueprintId, new Collection<string>());
-                    Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_FinishBatchUpdatingMessage, blueprintId, 0);
+                    Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_FinishBatchUpdatingMessage, 0, blueprintId);
                 }
 
                 return true;
@@ -769,7 +769,7 @@ namespace EvteTo.Cafe.Client.Setup
                 }
                 using (var subClient = CafeClientAbstractFactory.ClientFactory.CreateAsync<CallbackProxyClient>().Result)
                 {
-                    Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_BeginBatchUpdatingMessage, blueprintId, vmList.Count);
+                    Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_BeginBatchUpdatingMessage, vmList.Count, blueprintId);
                     var result = await subClient.UpgradeBlueprintAsync(blueprintId, vmList);
                     // A null result means nothing is written for this batch, and machinesUpgraded
                     // is left unchanged.
@@ -787,7 +787,7 @@ namespace EvteTo.Cafe.Client.Setup
                         try
                         {
                             batchContext.SaveChanges();
-                            Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_FinishBatchUpdatingMessage, blueprintId, vmList.Count);
+                            Logs.WriteDebugFormatted(CafeClientStrings.UpdateRaldaVikMachinesInBatch_FinishBatchUpdatingMessage, vmList.Count, blueprintId);
                         }
                         catch (Exception e)
                         {
