@@ -943,6 +943,7 @@ namespace WellaNor.Repository.StandIn
             /// X names (plural or singular, or as its ending, e.g. Components for AppServiceComponents) that link to B.
             /// Where A's set links to B's set under several names, the partner is the one that names B the same way
             /// X names A (VirtualMachine with AppServiceComponent; AppServiceVirtualMachine with Components).
+            /// On B's own set the partner is never X itself (a child's ParentVirtualMachine is not its parent's).
             /// Yields (A, the name of A's link).
             /// </summary>
             private IEnumerable<KeyValuePair<Entry, string>> Inverse(Entry entry, string nav)
@@ -951,7 +952,7 @@ namespace WellaNor.Repository.StandIn
                 {
                     var sources = set.Items.Where(e => Names(nav, e) > 0).ToList();
                     if (sources.Count == 0) continue;
-                    var partners = sources.SelectMany(e => e.Links).Where(l => l.Value.Any(t => t.Set == entry.Set)).Select(l => l.Key).Distinct().ToList();
+                    var partners = sources.SelectMany(e => e.Links).Where(l => l.Value.Any(t => t.Set == entry.Set) && (set != entry.Set || l.Key != nav)).Select(l => l.Key).Distinct().ToList();
                     if (partners.Count > 1) partners = partners.Where(n => Names(n, entry) == Names(nav, sources[0])).ToList();
                     foreach (var source in sources)
                         foreach (var name in partners)

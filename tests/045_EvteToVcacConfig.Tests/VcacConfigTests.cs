@@ -315,6 +315,8 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
             management.SetLink(machine, "HostReservation", reservation);
         }
 
+        management.SetLink(machines[1], "ParentVirtualMachine", machines[0]);
+
         // Two machines of the old blueprint, upgraded one batch each; two made from blueprint documents (component "db").
         foreach (var machine in machines.Take(2))
         {
@@ -347,6 +349,10 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         // The upgraded machines outlive their deleted blueprint, named by the upgrade; the others take their documents' names.
         var named = machines.Select(machine => management.VirtualMachines.Where(m => m.VirtualMachineID == machine.VirtualMachineID).ToList().Single());
         Assert.Equal(new[] { ("h045-web", "Machine"), ("h045-web", "Machine"), ("doc-h045-vm2", "db"), ("doc-h045-vm3", "db") }, named.Select(m => (m.BlueprintName, m.ComponentName)));
+        // The child names its parent; the parent, which the child names, has none.
+        var parents = ModelContextFactory.CreateModelContext<ManagementModelEntities>().VirtualMachines.Expand(m => m.ParentVirtualMachine).ToList();
+        Assert.Equal(machines[0].VirtualMachineID, parents.Single(m => m.VirtualMachineID == machines[1].VirtualMachineID).ParentVirtualMachine.VirtualMachineID);
+        Assert.Null(parents.Single(m => m.VirtualMachineID == machines[0].VirtualMachineID).ParentVirtualMachine);
     }
 
     [Fact]
