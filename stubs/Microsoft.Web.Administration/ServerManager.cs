@@ -1,9 +1,11 @@
 // Stand-in for Microsoft.Web.Administration (the IIS 7+ management API). There is no IIS on this
 // machine. As IIS keeps its sites in applicationHost.config, this one keeps its sites (with their
-// applications, virtual directories, bindings and log folder) and application pools in one file in
-// that file's form, at the path the environment variable APPLICATIONHOST_CONFIG names. The user
-// writes the sites there; nothing is built in. Each ServerManager reads the file when it is made and
-// CommitChanges writes it back, so separate managers share what was committed. With no variable set,
+// applications, virtual directories, bindings and log folder) and application pools, each with its
+// state (Started or Stopped as the user writes it; Stopped when absent), in one file in that file's
+// form, at the path the environment variable APPLICATIONHOST_CONFIG names. The user writes the sites
+// there; nothing is built in. Each ServerManager reads the file when it is made and CommitChanges
+// writes it back, so separate managers share what was committed; as in IIS, a site's Start and Stop
+// take effect at once, writing its state to the file without CommitChanges. With no variable set,
 // a ServerManager starts empty and CommitChanges writes nothing. Configuration sections live in that
 // instance only.
 namespace Microsoft.Web.Administration
@@ -105,11 +107,13 @@ namespace Microsoft.Web.Administration
                 Attribute("managedRuntimeVersion", p.ManagedRuntimeVersion),
                 new XAttribute("managedPipelineMode", p.ManagedPipelineMode),
                 new XAttribute("autoStart", p.AutoStart),
+                new XAttribute("state", p.State),
                 new XElement("processModel", new XAttribute("identityType", p.ProcessModel.IdentityType),
                     Attribute("userName", p.ProcessModel.UserName), Attribute("password", p.ProcessModel.Password)))));
             var sites = new XElement("sites", this.Sites.Select((site, index) => new XElement("site",
                 new XAttribute("name", site.Name ?? string.Empty),
                 new XAttribute("id", index + 1),
+                new XAttribute("state", site.State),
                 site.Applications.Select(a => new XElement("application",
                     new XAttribute("path", a.Path ?? string.Empty),
                     Attribute("applicationPool", a.ApplicationPoolName),
@@ -125,6 +129,29 @@ namespace Microsoft.Web.Administration
 
         public void Dispose()
         {
+        }
+
+        /// <summary>Writes a site's state into the file, leaving the rest of the file as it is.</summary>
+        internal static void SaveSiteState(string name, ObjectState state)
+        {
+            string path = ConfigurationFilePath;
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return;
+            }
+
+            var document = XDocument.Load(path);
+            foreach (var site in document.Root.Elements("system.applicationHost").Elements("sites").Elements("site").Where(s => string.Equals(Value(s, "name"), name, StringComparison.OrdinalIgnoreCase)))
+            {
+                site.SetAttributeValue("state", state);
+            }
+
+            document.Save(path);
+        }
+
+        private static ObjectState State(XElement element)
+        {
+            return (ObjectState)Enum.Parse(typeof(ObjectState), Value(element, "state") ?? "Stopped", true);
         }
 
         private static XAttribute Attribute(string name, string value)
@@ -150,6 +177,7 @@ namespace Microsoft.Web.Administration
                 pool.ManagedRuntimeVersion = Value(add, "managedRuntimeVersion");
                 pool.ManagedPipelineMode = (ManagedPipelineMode)Enum.Parse(typeof(ManagedPipelineMode), Value(add, "managedPipelineMode") ?? "Integrated", true);
                 pool.AutoStart = !"false".Equals(Value(add, "autoStart"), StringComparison.OrdinalIgnoreCase);
+                pool.State = State(add);
                 var processModel = add.Element("processModel");
                 if (processModel != null)
                 {
@@ -161,7 +189,7 @@ namespace Microsoft.Web.Administration
 
             foreach (var element in host.Elements("sites").Elements("site"))
             {
-                var site = this.Sites.AddItem(new Site { Name = Value(element, "name") });
+                var site = this.Sites.AddItem(new Site { Name = Value(element, "name"), State = State(element) });
                 foreach (var app in element.Elements("application"))
                 {
                     var application = site.Applications.AddItem(new Application { Path = Value(app, "path"), ApplicationPoolName = Value(app, "applicationPool") });
@@ -257,7 +285,7 @@ namespace Microsoft.Web.Administration
 
         public string Name { get; set; }
 
-        public ObjectState State { get; private set; }
+        public ObjectState State { get; internal set; }
 
         public BindingCollection Bindings { get; private set; }
 
@@ -267,12 +295,14 @@ namespace Microsoft.Web.Administration
 
         public ObjectState Start()
         {
-            return this.State = ObjectState.Started;
+            ServerManager.SaveSiteState(this.Name, this.State = ObjectState.Started);
+            return this.State;
         }
 
         public ObjectState Stop()
         {
-            return this.State = ObjectState.Stopped;
+            ServerManager.SaveSiteState(this.Name, this.State = ObjectState.Stopped);
+            return this.State;
         }
     }
 
@@ -406,7 +436,7 @@ namespace Microsoft.Web.Administration
 
         public string Name { get; set; }
 
-        public ObjectState State { get; private set; }
+        public ObjectState State { get; internal set; }
 
         public string ManagedRuntimeVersion { get; set; }
 

@@ -83,6 +83,33 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
         }
 
         [Fact]
+        public void WebsiteStartedByOneCommandIsStoppedByTheNext()
+        {
+            var file = System.IO.Path.Combine(agent.CreateFolder(), "applicationHost.config");
+            System.IO.File.WriteAllText(file, "<configuration><system.applicationHost><sites><site name='portal' /></sites></system.applicationHost></configuration>");
+            Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", file);
+            const string WebsiteKey = @"SOFTWARE\Wow6432Node\EvteTo, Inc.\EvteTo vCloud Automation Center Server\Website";
+            using (var key = Registry.LocalMachine.CreateSubKey(WebsiteKey))
+            {
+                key.SetValue("WebsiteName", "portal");
+            }
+
+            try
+            {
+                Func<string, string> changeState = operation => (string)agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "change-component-state",
+                    new Dictionary<string, string> { ["COMPONENT_TYPE"] = "Website", ["OPERATION"] = operation }))["output"]["executionOutput"];
+
+                Assert.Contains("portal were successfully started", changeState("Start"));
+                Assert.Contains("portal were successfully stopped", changeState("Stop"));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(WebsiteKey);
+                Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", null);
+            }
+        }
+
+        [Fact]
         public void PingCarriesTheMachineMetrics()
         {
             var ping = agent.WaitFor(() => agent.Appliance.GetPings(agent.Id).FirstOrDefault());
