@@ -70,6 +70,9 @@ namespace EvteTo.SSOAuthentication
                                     IxneTorFactory.authenticationModule = new SSO2AuthenticationModule();
                                 }
                             }
+
+                            // The chosen module fetches its validation keys before its first request.
+                            IxneTorFactory.authenticationModule.CreateValidationKeys();
                         }
                     }
                 }

@@ -20,11 +20,11 @@ namespace EvteTo.SSOAuthentication.Tests
         private Uri cafeUri;
 
         /// <summary>
-        /// A Bearer token of a tenant whose key the token service does not give is checked with the
-        /// default tenant's Horizon key, fetched once before.
+        /// On a fresh start, the first request's Bearer token of a tenant whose key the token service
+        /// does not give is checked with the default tenant's Horizon key.
         /// </summary>
         [Fact]
-        public void TokenOfTenantWithoutKeyIsCheckedWithDefaultTenantKey()
+        public void FirstTokenOfTenantWithoutKeyIsCheckedWithDefaultTenantKey()
         {
             using (var rsa = new RSACryptoServiceProvider(2048, new CspParameters(24)))
             using (var listener = Listen())
@@ -34,15 +34,13 @@ namespace EvteTo.SSOAuthentication.Tests
                 IxneTor.ComponentRegistryClientFactory = new ComponentRegistryClientFactory(this);
                 try
                 {
-                    var module = new HorizonAuthenticationModule();
-                    module.CreateValidationKeys();
                     var token = new JwtSecurityTokenHandler().CreateEncodedJwt(new SecurityTokenDescriptor
                     {
                         Subject = new ClaimsIdentity(new[] { new Claim("prn", "jane@" + Guid.NewGuid().ToString("N")) }),
                         SigningCredentials = new SigningCredentials(new RsaSecurityKey(rsa), SecurityAlgorithms.RsaSha256),
                     });
                     Sso2AuthenticationModuleTests.SetRequest("Bearer " + token);
-                    Assert.True(module.AuthenticateRequest());
+                    Assert.True(IxneTorFactory.AuthenticationModule.AuthenticateRequest());
                 }
                 finally
                 {
