@@ -10,6 +10,8 @@ namespace WellaNor.Repository.Runtime.Configuration
     {
         protected void Application_Start(object sender, EventArgs e)
         {
+            WellaNor.Common.Entity.EntityResources.Register();
+
             // The runtime must be initialized before Instance is read; otherwise Instance is null.
             WellaNor.Repository.Runtime.Common.RepositoryRuntime.Initialize();
 
