@@ -1,54 +1,49 @@
 // Stands in for the manager service, which hands work items to the agents and takes their
-// responses (a server that commands other machines, not rebuilt here). It serves 025's
-// ITaskDispatcher through 025's own TaskDispatcher on a loopback port, over an in-memory task
-// store and resource manager (InMemoryTaskStore.cs) in place of SQL Server. The work items are the
-// ones a user gives it, in 017's work-item message form; each response is printed as it comes.
+// responses, pings and host updates (a server that commands other machines, not rebuilt here). It
+// serves 015's IVMPSProxyAgent on a loopback port, in memory only: GetWorkItem hands out, once
+// each, the work items a user gives it (017's work-item message form) to the agent they are for;
+// each response, ping and host update is reported as it comes; GetHostStatus answers the last
+// state a host sent and GetHostsManagedByAgent the nodes of that agent's last ping.
 using System;
-using System.IO;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
-using WellaNor.Common.BaseModel;
-using WellaNor.Common.Tasks;
-using WellaNor.Common.WorkItems;
-using WellaNor.Vrm.Agent.Common.Serializers;
-using WellaNor.Vrm.Agent.Common.Utils;
+using WellaNor.VMPS.Contracts;
 
 namespace WellaNor.Manager.StandIn
 {
-    public sealed class ManagerServiceStandIn : IDisposable
+    // One instance takes calls side by side, so an agent's fetch does not hold back its reports.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public sealed class ManagerServiceStandIn : IVMPSProxyAgent, IDisposable
     {
-        private readonly TaskDispatcher dispatcher;
         private readonly string agentName;
-        private TaskDispatcherServiceHost host;
+        private readonly ConcurrentQueue<string> workItems = new ConcurrentQueue<string>();
+        private readonly ConcurrentDictionary<string, string> hostStates = new ConcurrentDictionary<string, string>();
+        private readonly ConcurrentDictionary<string, string[]> agentNodes = new ConcurrentDictionary<string, string[]>();
+        private ServiceHost host;
 
         /// <summary>
-        /// Work items go to the agent registered under this name.
+        /// Work items go to the agent that asks under this name.
         /// </summary>
         public ManagerServiceStandIn(string agentName)
         {
             this.agentName = agentName;
-            var store = new InMemoryTaskStore();
-            // A fetch finding no task returns after a second (the manager waits 30 s): Mono's WCF
-            // server takes one call at a time, so a waiting fetch holds back the agent's reports.
-            dispatcher = new TaskDispatcher(store, store) { GetTaskTimeoutInterval = TimeSpan.FromSeconds(1) };
-            dispatcher.TaskCompleted += (sender, e) =>
-            {
-                var response = ((WorkItemTask)e.Task).WorkItemResponse;
-                var text = e.Exception != null || response == null
-                    ? string.Format("{0}: {1}", ((WorkItemTask)e.Task).WorkItem.WorkItemID, e.Exception)
-                    : WorkItemResponseSerializer.Serialize(response);
-                ResponseReported?.Invoke(this, text);
-            };
         }
 
-        /// <summary>Each response in 017's response form, or the work item's id and its exception.</summary>
+        /// <summary>Each WorkItemComplete message (017's response form).</summary>
         public event EventHandler<string> ResponseReported;
 
-        /// <summary>The dispatcher's address, for the agent's vrmUrl.</summary>
+        /// <summary>Each SendPingResponse message (017's ping report form).</summary>
+        public event EventHandler<string> PingReported;
+
+        /// <summary>Each SendHostUpdate message (017's state report form).</summary>
+        public event EventHandler<string> HostUpdateReported;
+
+        /// <summary>The service's address, for the agent's vrmUrl.</summary>
         public Uri Address { get; private set; }
 
         public static int Main(string[] args)
@@ -62,7 +57,9 @@ namespace WellaNor.Manager.StandIn
             int port;
             using (var manager = new ManagerServiceStandIn(args[0]))
             {
-                manager.ResponseReported += (sender, text) => Console.WriteLine(text);
+                manager.ResponseReported += (sender, text) => Console.WriteLine("response: " + text);
+                manager.PingReported += (sender, text) => Console.WriteLine("ping: " + text);
+                manager.HostUpdateReported += (sender, text) => Console.WriteLine("host update: " + text);
                 manager.Start(args.Length > 2 && int.TryParse(args[2], out port) ? port : 0);
                 Console.WriteLine(manager.Address);
                 Console.WriteLine("{0} work item(s) queued for {1}", manager.SubmitFile(args[1]), args[0]);
@@ -92,9 +89,9 @@ namespace WellaNor.Manager.StandIn
                     port = ((IPEndPoint)probe.LocalEndpoint).Port;
                     probe.Stop();
                 }
-                Address = new Uri("http://127.0.0.1:" + port + "/TaskDispatcher");
-                host = new TaskDispatcherServiceHost(dispatcher, Address);
-                host.AddServiceEndpoint(typeof(ITaskDispatcher), new BasicHttpBinding(), "");
+                Address = new Uri("http://127.0.0.1:" + port + "/VMPSProxyAgent");
+                host = new ServiceHost(this, Address);
+                host.AddServiceEndpoint(typeof(IVMPSProxyAgent), new BasicHttpBinding(), "");
                 try
                 {
                     host.Open();
@@ -116,16 +113,50 @@ namespace WellaNor.Manager.StandIn
             var messages = root.Name == "workItem" ? new[] { root } : root.Elements("workItem").ToArray();
             foreach (var message in messages)
             {
-                WorkItem workItem = null;
-                WorkItemMessageSerializer.Deserialize(ref workItem, message.ToString());
-                workItem.AgentID = agentName;
-                dispatcher.SubmitTask(new WorkItemTask
-                {
-                    WorkItem = workItem,
-                    RequestedResources = new[] { new ResourceRequest(ResourceNames.AgentName, agentName, 0, 0, true) }
-                });
+                workItems.Enqueue(message.ToString());
             }
             return messages.Length;
+        }
+
+        string IVMPSProxyAgent.GetWorkItem(string agentID)
+        {
+            string message;
+            return agentID == agentName && workItems.TryDequeue(out message) ? message : null;
+        }
+
+        void IVMPSProxyAgent.WorkItemComplete(string response)
+        {
+            ResponseReported?.Invoke(this, response);
+        }
+
+        string IVMPSProxyAgent.GetHostStatus(string hostName)
+        {
+            string message;
+            return hostStates.TryGetValue(hostName, out message) ? message : null;
+        }
+
+        void IVMPSProxyAgent.SendHostUpdate(string message)
+        {
+            HostUpdateReported?.Invoke(this, message);
+            hostStates[(string)XDocument.Parse(message).Root.Attribute("host")] = message;
+        }
+
+        void IVMPSProxyAgent.SendPingResponse(string message)
+        {
+            PingReported?.Invoke(this, message);
+            var report = XDocument.Parse(message).Root;
+            agentNodes[(string)report.Attribute("agentName")] = report.Elements("Nodes").Elements("Node").Select(n => (string)n.Attribute("name")).ToArray();
+        }
+
+        void IVMPSProxyAgent.SendCustomResponse(Guid id, object customResponse)
+        {
+            Console.WriteLine("custom response {0}: {1}", id, customResponse);
+        }
+
+        string[] IVMPSProxyAgent.GetHostsManagedByAgent(string proxyAgentId)
+        {
+            string[] nodes;
+            return agentNodes.TryGetValue(proxyAgentId, out nodes) ? nodes : new string[0];
         }
 
         public void Dispose()
