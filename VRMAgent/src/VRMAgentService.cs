@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
 using System.Linq;
-using System.ServiceModel;
 using System.ServiceProcess;
-using System.Timers;
+using System.Threading;
 using System.Xml.Linq;
-using WellaNor.Common.Tasks;
 using WellaNor.Common.WorkItems;
-using WellaNor.Generic.Messaging.Model;
 using WellaNor.Repository.Tracking;
 using WellaNor.Vrm.Agent.Common.Configuration;
 using WellaNor.Vrm.Agent.Common.Contracts;
@@ -19,15 +17,17 @@ using WellaNor.Vrm.Agent.Core.Configuration;
 namespace WellaNor.Vrm.Agent.Core
 {
     /// <summary>
-    /// The agent host service: creates the configured agent, takes its work items from the
-    /// manager's task dispatcher (vrmUrl) and, for a proxy agent, writes its ping and state reports
-    /// on their timers.
+    /// The agent host service: creates the configured agent and, each job on its own timer, takes
+    /// its work items from the manager's proxy-agent service (vrmUrl) and sends back their
+    /// responses and, for a proxy agent, its ping and state reports.
     /// </summary>
     public class VRMAgentService : ServiceBase
     {
         private readonly string[] _args;
         private readonly List<AgentPollingService> _pollingServices = new List<AgentPollingService>();
-        private TaskExecutionAgent _taskExecutionAgent;
+        private readonly IWorkitemCache _cache = new WorkitemSerializer();
+        private IVRMCommunication _communication;
+        private SemaphoreSlim _workitemThreads;
 
         public VRMAgentService(string[] args)
         {
@@ -68,19 +68,26 @@ namespace WellaNor.Vrm.Agent.Core
                 throw new ConfigurationErrorsException(string.Format("The configuration of agent {0} is not usable.", core.AgentName));
             }
 
+            _communication = new VRMCommunication(core.VRMUrl);
             if (core.ExecuteWorkitemRetrieval)
             {
-                StartTaskExecutionAgent(core.VRMUrl);
+                // A work item still in the cache was not answered before the service stopped: it runs again.
+                _workitemThreads = new SemaphoreSlim(core.WorkitemThreadCount);
+                if (File.Exists(core.WorkItemCacheFile))
+                {
+                    _cache.GetWorkitems(core.WorkItemCacheFile).ForEach(RunWorkitem);
+                }
+                StartPolling(VRMAgentServices.WorkItemService, core.WorkItemTimerInterval, RetrieveWorkitems);
             }
 
             var proxyAgent = Agent as IVRMProxyAgent;
             if (proxyAgent != null && core.ExecutePing)
             {
-                StartPolling(VRMAgentServices.PingService, core.PingTimerInterval, () => WritePingReport(proxyAgent));
+                StartPolling(VRMAgentServices.PingService, core.PingTimerInterval, () => SendPingReport(proxyAgent));
             }
             if (proxyAgent != null && core.ExecuteState)
             {
-                StartPolling(VRMAgentServices.HostStateReportService, core.StateTimerInterval, () => WriteStateReports(proxyAgent));
+                StartPolling(VRMAgentServices.HostStateReportService, core.StateTimerInterval, () => SendStateReports(proxyAgent));
             }
             Logs.WriteInfo(string.Format("Agent {0} started", Agent.AgentId));
         }
@@ -93,23 +100,48 @@ namespace WellaNor.Vrm.Agent.Core
                 pollingService.Timer.Dispose();
             }
             _pollingServices.Clear();
-            if (_taskExecutionAgent != null)
+        }
+
+        /// <summary>
+        /// Takes up to workitemRetrievalCount work items, while fewer than activeQueueSize are unanswered.
+        /// </summary>
+        private void RetrieveWorkitems()
+        {
+            var core = CommonSettings.Core;
+            WorkItem workItem;
+            for (var i = 0; i < core.WorkitemRetrievalCount && _cache.Count() < core.ActiveQueueSize && (workItem = _communication.GetWorkitem(Agent.AgentId)) != null; i++)
             {
-                _taskExecutionAgent.Stop();
-                _taskExecutionAgent = null;
+                _cache.AddWorkitem(workItem, core.WorkItemCacheFile);
+                RunWorkitem(workItem);
             }
         }
 
-        private void StartTaskExecutionAgent(string vrmUrl)
+        /// <summary>
+        /// Runs the work item on one of workitemThreadCount threads; it leaves the cache once its
+        /// response is sent.
+        /// </summary>
+        private void RunWorkitem(WorkItem workItem)
         {
-            var address = new EndpointAddress(vrmUrl);
-            var binding = new BasicHttpBinding(address.Uri.Scheme == Uri.UriSchemeHttps ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
-            _taskExecutionAgent = new TaskExecutionAgent(new TaskDispatcherChannels(binding, address));
-            var resources = new List<Resource>();
-            Agent.AddResources(resources);
-            resources.ForEach(_taskExecutionAgent.AddResource);
-            _taskExecutionAgent.AddService(typeof(IWorkItemProcessor), new WorkItemProcessor(Agent));
-            _taskExecutionAgent.Start();
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                _workitemThreads.Wait();
+                try
+                {
+                    Logs.WriteInfo(string.Format("Processing work item {0} [{1}]", workItem.WorkItemID, workItem.TaskType));
+                    var response = Agent.ProcessWorkitem(workItem);
+                    _communication.SendWorkitemResponse(response);
+                    _cache.RemoveWorkitem(workItem.WorkItemID, CommonSettings.Core.WorkItemCacheFile);
+                    Logs.WriteInfo(string.Format("Work item {0} [{1}] done, succeeded: {2}", workItem.WorkItemID, workItem.TaskType, response.Succeeded));
+                }
+                catch (Exception ex)
+                {
+                    Logs.WriteException(string.Format("Work item {0} [{1}] failed", workItem.WorkItemID, workItem.TaskType), ex);
+                }
+                finally
+                {
+                    _workitemThreads.Release();
+                }
+            });
         }
 
         private void StartPolling(VRMAgentServices agentType, TimeSpan interval, Action report)
@@ -119,7 +151,7 @@ namespace WellaNor.Vrm.Agent.Core
                 AgentType = agentType,
                 TotalMilliseconds = (int)interval.TotalMilliseconds,
                 Status = AgentServiceStatus.Started,
-                Timer = new Timer(interval.TotalMilliseconds)
+                Timer = new System.Timers.Timer(interval.TotalMilliseconds) { AutoReset = false }
             };
             pollingService.Timer.Elapsed += (sender, e) =>
             {
@@ -135,12 +167,18 @@ namespace WellaNor.Vrm.Agent.Core
                 {
                     Logs.WriteException(string.Format("{0} failed", agentType), ex);
                 }
+                // The next round starts an interval after this one ends: rounds of a slow manager do
+                // not pile up on the thread pool.
+                if (pollingService.Status == AgentServiceStatus.Started)
+                {
+                    pollingService.Timer.Start();
+                }
             };
             _pollingServices.Add(pollingService);
             pollingService.Timer.Start();
         }
 
-        private static void WritePingReport(IVRMProxyAgent agent)
+        private void SendPingReport(IVRMProxyAgent agent)
         {
             PingReport report;
             try
@@ -153,39 +191,22 @@ namespace WellaNor.Vrm.Agent.Core
                 report = agent.ProcessPingReportOnFailure();
             }
             Logs.WriteInfo(PingReportSerializer.Serialize(report));
-        }
-
-        private static void WriteStateReports(IVRMProxyAgent agent)
-        {
-            foreach (var node in agent.GetHostClusterList())
-            {
-                var report = agent.ValidateStateReport(new StateReport { HostOrClusterName = node.Name, VirtualMachineStateReportList = GetMachineStates(agent, node) });
-                Logs.WriteInfo(StateReportSerializer.Serialize(report));
-            }
+            _communication.SendPingResponse(report);
         }
 
         /// <summary>
-        /// The machines of the host or cluster as the agent's state work item for that node reads them.
+        /// For each host or cluster, the manager's view (none at first) checked against the hypervisor
+        /// and sent back.
         /// </summary>
-        private static List<StateReportInstance> GetMachineStates(IVRMProxyAgent agent, PhysicalNode node)
+        private void SendStateReports(IVRMProxyAgent agent)
         {
-            var workItem = new WorkItem { WorkItemID = Guid.NewGuid(), TaskType = DataCollectionTaskNames.State };
-            workItem.Properties[PropertyBagKeys.ManagementEndpointName] = agent.GetEndpointName();
-            workItem.Properties[PropertyBagKeys.ManagementEndpointIdentity] = node.Identity;
-            var response = agent.ProcessWorkitem(workItem);
-            if (!response.Succeeded)
+            foreach (var node in agent.GetHostClusterList())
             {
-                throw new InvalidOperationException(string.Format("State of {0} failed: {1}", node.Name, response.Message));
+                var report = agent.ValidateStateReport(_communication.GetStateReport(node.Name)
+                    ?? new StateReport { HostOrClusterName = node.Name, VirtualMachineStateReportList = new List<StateReportInstance>() });
+                Logs.WriteInfo(StateReportSerializer.Serialize(report));
+                _communication.SendStateReport(report);
             }
-            return DataCollection.Deserialize(response.Message).Children.Where(o => o.Type == CollectedObjectType.VirtualMachine)
-                .Select(o => new StateReportInstance
-                {
-                    VirtualMachineName = o[PropertyNames.Name],
-                    VirtualMachineUUID = new Guid(o.ID),
-                    PowerState = o[PropertyNames.State] == "On" ? PowerState.poweredOn : o[PropertyNames.State] == "Off" ? PowerState.poweredOff : PowerState.unknown,
-                    PhysicalMachineLocation = node.Name,
-                    SetPhysicalMachineSpecified = true
-                }).ToList();
         }
 
         /// <summary>

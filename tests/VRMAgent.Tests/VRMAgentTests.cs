@@ -2,8 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
+using WellaNor.Common.WorkItems;
 using WellaNor.Manager.StandIn;
+using WellaNor.Vrm.Agent.Common.Utils;
 using XenAPI;
 using Xunit;
 
@@ -11,8 +14,8 @@ namespace WellaNor.Vrm.Agent.Core.Tests
 {
     /// <summary>
     /// The host service started as the service starts it, against the manager service stand-in on a
-    /// run-time port: work items given to the manager come back as the Xen agent's responses,
-    /// computed from the XenServer inventory file.
+    /// run-time port: work items given to the manager come back over the proxy-agent link as the Xen
+    /// agent's responses, computed from the XenServer inventory file.
     /// </summary>
     public class VRMAgentTests : IClassFixture<VRMAgentTests.RunningHost>
     {
@@ -73,6 +76,14 @@ namespace WellaNor.Vrm.Agent.Core.Tests
             Assert.Equal("75", counter("mem.usage.average"));
         }
 
+        [Fact]
+        public void WorkItemLeftInTheCacheRunsAgainWhenTheServiceStarts()
+        {
+            var result = host.Response(host.CachedWorkItem);
+
+            Assert.True((bool)result.Attribute("succeeded"), (string)result.Element("message"));
+        }
+
         private static string Parameter(XElement result, string name)
         {
             return result.Elements("parameter").Single(p => (string)p.Attribute("name") == name).Value;
@@ -81,7 +92,7 @@ namespace WellaNor.Vrm.Agent.Core.Tests
         public sealed class RunningHost : IDisposable
         {
             private readonly string directory = Path.Combine(Path.GetTempPath(), "vrmagent-" + Guid.NewGuid().ToString("N"));
-            private readonly BlockingCollection<string> responses = new BlockingCollection<string>();
+            private readonly ConcurrentDictionary<Guid, string> responses = new ConcurrentDictionary<Guid, string>();
             private readonly ManagerServiceStandIn manager = new ManagerServiceStandIn("Xen-Agent");
             private readonly VRMAgentService service = new VRMAgentService(new string[0]);
 
@@ -101,32 +112,44 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                 new XElement("appSettings", new XElement("add", new XAttribute("key", InMemoryServer.InventorySetting), new XAttribute("value", inventory)))
                     .Save(Path.Combine(configDirectory, "agent.config"));
 
-                manager.ResponseReported += (sender, text) => responses.Add(text);
+                manager.ResponseReported += (sender, text) => responses[(Guid)XElement.Parse(text).Attribute("id")] = text;
                 manager.Start(0);
+                var cache = Path.Combine(directory, "WorkItemCache.dat");
+                new WorkitemSerializer().AddWorkitem(new WorkItem { WorkItemID = CachedWorkItem, TaskType = "TestConnection", Properties = { { "VirtualMachine.ManagementEndpoint.Name", "xen" }, { "VirtualMachine.ManagementEndpoint.Endpoint0", "xen01.test" } } }, cache);
                 new XElement("serviceConfiguration", new XAttribute("agentName", "Xen-Agent"), new XAttribute("vrmUrl", manager.Address),
-                        new XAttribute("executeWorkitemRetrieval", "true"), new XAttribute("workitemTimerInterval", "00:00:10"),
+                        new XAttribute("executeWorkitemRetrieval", "true"), new XAttribute("workitemTimerInterval", "00:00:01"),
                         new XAttribute("workitemRetrievalCount", "1"), new XAttribute("workitemThreadCount", "1"),
                         new XAttribute("executePing", "false"), new XAttribute("pingTimerInterval", "00:01:00"),
                         new XAttribute("executeState", "false"), new XAttribute("stateTimerInterval", "00:05:00"),
-                        new XAttribute("WorkItemCacheFile", Path.Combine(directory, "WorkItemCache.dat")))
+                        new XAttribute("WorkItemCacheFile", cache))
                     .Save(Path.Combine(configDirectory, "service.config"));
                 service.StartAgent(new string[0]);
             }
+
+            /// <summary>The work item in the cache file when the service starts.</summary>
+            public readonly Guid CachedWorkItem = Guid.NewGuid();
 
             /// <summary>
             /// Gives the manager one work item and returns the result element of the response.
             /// </summary>
             public XElement Run(string task, string parameters)
             {
-                var file = Path.Combine(directory, Guid.NewGuid() + ".xml");
-                File.WriteAllText(file, "<workItem id='" + Guid.NewGuid() + "'><task type='" + task + "'>" + Endpoint + parameters + "</task></workItem>");
-                lock (responses)
+                var id = Guid.NewGuid();
+                var file = Path.Combine(directory, id + ".xml");
+                File.WriteAllText(file, "<workItem id='" + id + "'><task type='" + task + "'>" + Endpoint + parameters + "</task></workItem>");
+                manager.SubmitFile(file);
+                return Response(id);
+            }
+
+            public XElement Response(Guid id)
+            {
+                string response;
+                for (var i = 0; i < 600 && !responses.TryGetValue(id, out response); i++)
                 {
-                    manager.SubmitFile(file);
-                    string response;
-                    Assert.True(responses.TryTake(out response, TimeSpan.FromSeconds(60)), "no response to " + task);
-                    return XElement.Parse(response).Element("task").Element("result");
+                    Thread.Sleep(100);
                 }
+                Assert.True(responses.TryGetValue(id, out response), "no response to " + id);
+                return XElement.Parse(response).Element("task").Element("result");
             }
 
             public void Dispose()

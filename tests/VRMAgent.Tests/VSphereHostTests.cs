@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
 using EvteTo.vSphere;
 using WellaNor.Manager.StandIn;
@@ -13,15 +12,15 @@ namespace WellaNor.Vrm.Agent.Core.Tests
 {
     /// <summary>
     /// The host running the vSphere agent, in an application domain of its own whose configuration
-    /// names that agent (endpoint "vc1" in the repository stand-in, work items from the manager
-    /// stand-in, the log in a file): a cluster and a standalone host with their machines.
+    /// names that agent (endpoint "vc1" in the repository stand-in, the manager stand-in at vrmUrl, the
+    /// log in a file): a cluster and a standalone host with their machines.
     /// </summary>
     public class VSphereHostTests
     {
         private const string Url = "https://vc1.test/sdk";
 
         [Fact]
-        public void PerformanceGivesTheMachinesCountersAndStateReportsListTheMachinesOfEachNode()
+        public void PerformanceGivesTheMachinesCountersAndPingAndStateReportsOfEachNodeReachTheManager()
         {
             var directory = Path.Combine(Path.GetTempPath(), "vrmagent-vs-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
@@ -34,6 +33,8 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                 "<TrustAllCertificate type='Boolean'>true</TrustAllCertificate><link name='Credential' to=\"ConnectionCredentials(guid'{0}')\" many='false' /></entry></set></model></repository>",
                 credential, Guid.NewGuid(), Url));
             var responses = new BlockingCollection<string>();
+            var pings = new BlockingCollection<string>();
+            var updates = new BlockingCollection<string>();
             AppDomain domain = null;
             using (var repository = new RepositoryStandIn())
             using (var manager = new ManagerServiceStandIn("vc1-agent"))
@@ -41,6 +42,8 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                 repository.Start();
                 DataFile.Load(repository, Path.Combine(directory, "data.xml"));
                 manager.ResponseReported += (sender, text) => responses.Add(text);
+                manager.PingReported += (sender, text) => pings.Add(text);
+                manager.HostUpdateReported += (sender, text) => updates.Add(text);
                 manager.Start(0);
                 var log = Path.Combine(directory, "VRMAgent.log");
                 var config = Path.Combine(directory, "VRMAgent.exe.config");
@@ -50,8 +53,8 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                     "<section name='loggingConfiguration' type='Microsoft.Practices.EnterpriseLibrary.Logging.Configuration.LoggingSettings, Microsoft.Practices.EnterpriseLibrary.Logging' />" +
                     "<section name='WellaNor.Vrm.Agent.vSphere' type='WellaNor.Vrm.Configuration.VSphereSection, WellaNor.Vrm.Agent.vSphere' /></configSections>" +
                     "<appSettings><add key='InstanceName' value='VSphereHostTests' /><add key='TrackingSourceId' value='1' /><add key='repositoryAddress' value='" + new Uri(repository.BaseAddress, "repository/") + "' /></appSettings>" +
-                    "<serviceConfiguration agentName='vc1-agent' vrmUrl='" + manager.Address + "' executeWorkitemRetrieval='true' workitemTimerInterval='00:00:10' " +
-                    "workitemRetrievalCount='1' workitemThreadCount='1' executePing='false' pingTimerInterval='00:01:00' executeState='true' stateTimerInterval='00:00:02' " +
+                    "<serviceConfiguration agentName='vc1-agent' vrmUrl='" + manager.Address + "' executeWorkitemRetrieval='true' workitemTimerInterval='00:00:01' " +
+                    "workitemRetrievalCount='1' workitemThreadCount='1' executePing='true' pingTimerInterval='00:00:02' executeState='true' stateTimerInterval='00:00:02' " +
                     "WorkItemCacheFile='" + Path.Combine(directory, "WorkItemCache.dat") + "' />" +
                     "<WellaNor.Vrm.Agent.vSphere managementEndpointName='vc1' />" +
                     "<loggingConfiguration defaultCategory='Info' tracingEnabled='true'><listeners><add name='AgentLog' " +
@@ -76,17 +79,22 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                     var web01 = XElement.Parse((string)result.Element("message")).Elements("obj").Single(o => (string)o.Attribute("type") == "VMPerformance" && Attr(o, "Name") == "web01");
                     Assert.Equal("42.5", Attr(web01, "cpu.usage.average"));
 
-                    // The state reports, one per node, each listing the machines of that node.
-                    var text = string.Empty;
-                    for (var i = 0; i < 60 && !(text.Contains("host=\"Cluster1\"") && text.Contains("host=\"esx9\"")); i++)
-                    {
-                        Thread.Sleep(1000);
-                        text = File.Exists(log) ? new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd() : string.Empty;
-                    }
-                    var reports = text.Split('\n').Where(l => l.Contains("<statusUpdate")).Select(l => XElement.Parse(l.Substring(l.IndexOf("<statusUpdate", StringComparison.Ordinal))))
-                        .GroupBy(r => (string)r.Attribute("host")).ToDictionary(g => g.Key, g => g.First());
+                    string ping;
+                    Assert.True(pings.TryTake(out ping, TimeSpan.FromSeconds(60)), "no ping");
+                    Assert.Equal(new[] { "Cluster1", "esx9" }, XElement.Parse(ping).Descendants("Node").Select(n => (string)n.Attribute("name")).OrderBy(n => n));
+
+                    // A host update per node lists its machines; once web02 is gone from the vCenter,
+                    // the manager's view of Cluster1 still has it and the next update marks it not found.
+                    var reports = new[] { Update(updates), Update(updates) }.ToDictionary(r => (string)r.Attribute("host"));
                     Assert.Equal(new[] { "web01:poweredOff:Cluster1", "web02:poweredOff:Cluster1" }, Machines(reports["Cluster1"]));
                     Assert.Equal(new[] { "db01:poweredOff:esx9" }, Machines(reports["esx9"]));
+                    host.Unregister("web02");
+                    XElement missing = null;
+                    while (missing == null)
+                    {
+                        missing = Update(updates).Descendants("virtualMachine").FirstOrDefault(m => (string)m.Attribute("vmNotFound") == "true");
+                    }
+                    Assert.Equal("web02", (string)missing.Attribute("VirtualMachine.Admin.Name"));
                     host.Stop();
                 }
                 finally
@@ -105,6 +113,13 @@ namespace WellaNor.Vrm.Agent.Core.Tests
             return obj.Elements("attr").Where(a => (string)a.Attribute("name") == name).Select(a => (string)a.Attribute("value")).SingleOrDefault();
         }
 
+        private static XElement Update(BlockingCollection<string> updates)
+        {
+            string update;
+            Assert.True(updates.TryTake(out update, TimeSpan.FromSeconds(60)), "no host update");
+            return XElement.Parse(update);
+        }
+
         private static string[] Machines(XElement report)
         {
             return report.Descendants("virtualMachine").Select(m => (string)m.Attribute("VirtualMachine.Admin.Name") + ":" + (string)m.Attribute("powerState") + ":" + (string)m.Attribute("setPhysicalHost"))
@@ -117,10 +132,11 @@ namespace WellaNor.Vrm.Agent.Core.Tests
         public sealed class VSphereHost : MarshalByRefObject
         {
             private readonly VRMAgentService service = new VRMAgentService(new string[0]);
+            private VimInventory inventory;
 
             public void Start()
             {
-                var inventory = VimInventory.Register(Url, "administrator@vsphere.local", "secret");
+                inventory = VimInventory.Register(Url, "administrator@vsphere.local", "secret");
                 var datacenter = inventory.AddDatacenter("DC1");
                 var esx1 = inventory.AddHost(inventory.AddCluster(datacenter, "Cluster1", false, true), "esx1", 2, 64L << 30);
                 var esx9 = inventory.AddHost(datacenter, "esx9", 2, 16L << 30);
@@ -131,6 +147,11 @@ namespace WellaNor.Vrm.Agent.Core.Tests
                 inventory.AddVirtualMachine(esx9, "VRM", "db01", 1, 1024, datastore, 10 << 20, false, "otherGuest", network);
                 inventory.AddPerformanceSample(web01, "cpu.usage.average", 86400, DateTime.UtcNow.AddHours(-1), 4250);
                 service.StartAgent(new string[0]);
+            }
+
+            public void Unregister(string machine)
+            {
+                inventory.UnregisterVirtualMachine(inventory.FindByName("VirtualMachine", machine));
             }
 
             public void Stop()

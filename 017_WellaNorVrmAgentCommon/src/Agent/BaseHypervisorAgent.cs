@@ -456,9 +456,37 @@ namespace WellaNor.Vrm.Agent
 
         #region IVRMProxyAgent
 
+        /// <summary>
+        /// The manager's view of a host or cluster checked against the hypervisor: the node's machines
+        /// as the agent's state work item for that node reads them, and those of the manager's view
+        /// that the node no longer has, marked missing.
+        /// </summary>
         public virtual StateReport ValidateStateReport(StateReport report)
         {
-            return report;
+            var node = GetHostClusterList().Single(n => n.Name == report.HostOrClusterName);
+            var workItem = new WorkItem { WorkItemID = Guid.NewGuid(), TaskType = DataCollectionTaskNames.State };
+            workItem.Properties[PropertyBagKeys.ManagementEndpointName] = GetEndpointName();
+            workItem.Properties[PropertyBagKeys.ManagementEndpointIdentity] = node.Identity;
+            var response = CollectState(workItem, new PropertyBagHelper(workItem, _arguments));
+            if (!response.Succeeded)
+            {
+                throw new InvalidOperationException(string.Format("State of {0} failed: {1}", node.Name, response.Message));
+            }
+            var machines = DataCollection.Deserialize(response.Message).Children.Where(o => o.Type == CollectedObjectType.VirtualMachine)
+                .Select(o => new StateReportInstance
+                {
+                    VirtualMachineName = o[PropertyNames.Name],
+                    VirtualMachineUUID = new Guid(o.ID),
+                    PowerState = o[PropertyNames.State] == "On" ? PowerState.poweredOn : o[PropertyNames.State] == "Off" ? PowerState.poweredOff : PowerState.unknown,
+                    PhysicalMachineLocation = node.Name,
+                    SetPhysicalMachineSpecified = true
+                }).ToList();
+            foreach (var missing in report.VirtualMachineStateReportList.Where(m => machines.All(h => h.VirtualMachineUUID != m.VirtualMachineUUID)))
+            {
+                missing.Missing = true;
+                machines.Add(missing);
+            }
+            return new StateReport { HostOrClusterName = node.Name, VirtualMachineStateReportList = machines };
         }
 
         /// <summary>
