@@ -97,7 +97,7 @@ namespace WellaNor.Manager.StandIn
                     host.Open();
                     return;
                 }
-                catch (Exception e) when (requestedPort == 0 && attempt < 5 && (e is SocketException || e is AddressAlreadyInUseException))
+                catch (Exception e) when (requestedPort == 0 && attempt < 5 && (e is SocketException || e is AddressAlreadyInUseException || e is HttpListenerException))
                 {
                     host.Abort();
                 }
