@@ -1,7 +1,6 @@
 // Stand-in for Enterprise Library Common (Microsoft.Practices.EnterpriseLibrary.Common.Configuration):
 // configuration sources, the block container and the configuration element bases that the blocks build on.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Xml;
@@ -66,9 +65,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
     {
         /// <summary>The section names of the blocks, as registered by default.</summary>
         private static readonly string[] BlockSectionNames = { "loggingConfiguration" };
+        private static readonly object CurrentLock = new object();
         private static volatile EnterpriseLibraryContainer current;
         private readonly IConfigurationSource configurationSource;
-        private readonly ConcurrentDictionary<Type, object> instances = new ConcurrentDictionary<Type, object>();
+        private readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
 
         private EnterpriseLibraryContainer(IConfigurationSource configurationSource)
         {
@@ -78,7 +78,21 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
         /// <summary>The container in use; by default one over the application's configuration file.</summary>
         public static EnterpriseLibraryContainer Current
         {
-            get { return current ?? (current = CreateDefaultContainer()); }
+            get
+            {
+                if (current == null)
+                {
+                    lock (CurrentLock)
+                    {
+                        if (current == null)
+                        {
+                            current = CreateDefaultContainer();
+                        }
+                    }
+                }
+
+                return current;
+            }
             set { current = value; }
         }
 
@@ -100,20 +114,26 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
         /// <summary>Gives the one instance of the type, built on first request by the block whose section is configured.</summary>
         public object GetInstance(Type serviceType)
         {
-            return instances.GetOrAdd(serviceType, type =>
+            lock (instances)
             {
+                object instance;
+                if (instances.TryGetValue(serviceType, out instance))
+                {
+                    return instance;
+                }
+
                 foreach (var sectionName in BlockSectionNames)
                 {
                     var provider = configurationSource.GetSection(sectionName) as ITypeRegistrationsProvider;
-                    var instance = provider == null ? null : provider.CreateInstance(type, configurationSource);
+                    instance = provider == null ? null : provider.CreateInstance(serviceType, configurationSource);
                     if (instance != null)
                     {
-                        return instance;
+                        return instances[serviceType] = instance;
                     }
                 }
 
-                throw new ConfigurationErrorsException("No configuration section provides an instance of " + type.FullName);
-            });
+                throw new ConfigurationErrorsException("No configuration section provides an instance of " + serviceType.FullName);
+            }
         }
     }
 
