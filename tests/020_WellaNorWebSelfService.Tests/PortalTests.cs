@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
+using System.Xml.Linq;
 using Xunit;
 
 namespace WellaNor.Web.SelfService.Tests
@@ -13,6 +14,7 @@ namespace WellaNor.Web.SelfService.Tests
         private const string Web01 = "00000000-0000-0000-0000-000000000011";
         private const string OwnerApprovalRequest = "00000000-0000-0000-0000-0000000000c1";
         private const string Reclamation = "00000000-0000-0000-0000-0000000000c2";
+        private const string AppServiceMachine = "00000000-0000-0000-0000-0000000b0011";
 
         private static Dictionary<string, object> Json(PortalResponse response)
         {
@@ -46,7 +48,7 @@ namespace WellaNor.Web.SelfService.Tests
         {
             var home = Portal.SignIn(Portal.Alice).Get("/Home/Home").Body;
 
-            Assert.Contains("<span id=\"total\">2</span> (running 1, stopped 1)", home);
+            Assert.Contains("<span id=\"total\">3</span> (running 2, stopped 1)", home);
             Assert.Contains("Reclamation requests</a>: 1", home);
             Assert.Contains("User logs</a>: 2", home);
         }
@@ -56,7 +58,7 @@ namespace WellaNor.Web.SelfService.Tests
         {
             var browser = Portal.SignIn(Portal.Alice);
             var json = Json(browser.Get("/Machine/UserMachinesJson?page=1&pageSize=10"));
-            Assert.Equal(new[] { "dev-db01", "dev-web01" }, Field(json["Machines"], "Name").OrderBy(n => n));
+            Assert.Equal(new[] { "dev-app01", "dev-db01", "dev-web01" }, Field(json["Machines"], "Name").OrderBy(n => n));
             var actions = ((IEnumerable)((Dictionary<string, object>)json["ItemActions"])[Web01]).Cast<string>().ToList();
             Assert.Contains("Standard_EditMachine", actions);
             Assert.Contains("Standard_ConnectViaRdp", actions);
@@ -98,7 +100,7 @@ namespace WellaNor.Web.SelfService.Tests
         public void NewRequestFromABlueprintIsSubmittedAndThenPending()
         {
             var browser = Portal.SignIn(Portal.Alice);
-            var blueprint = (Dictionary<string, object>)((IEnumerable)Json(browser.Get("/Blueprint/BlueprintsJson?page=1&pageSize=10"))["Data"]).Cast<object>().Single();
+            var blueprint = (Dictionary<string, object>)((IEnumerable)Json(browser.Get("/Blueprint/BlueprintsJson?page=1&pageSize=10"))["Data"]).Cast<Dictionary<string, object>>().Single(b => (string)b["Name"] == "Windows 2012");
             Assert.False((bool)blueprint["IsAvailableForUse"]); // no licence: the blueprint is not offered for use
 
             var form = browser.Get("/Request/NewRequest?templateId=" + blueprint["Id"] + "&groupId=" + blueprint["GroupId"] + "&appServiceId=0").Body;
@@ -163,6 +165,29 @@ namespace WellaNor.Web.SelfService.Tests
             Assert.Contains("\"Size\":20", browser.Post("/StorageVolume/AddStorageVolumeJson" + key, "Name=data&Size=20").Body);
             Assert.Contains("\"Size\":20", browser.Get("/StorageVolume/StorageVolumesJson" + key).Body);
             Assert.Contains("must be greater than zero", browser.Post("/StorageVolume/ValidateStorageVolume" + key, "Name=&Size=0").Body);
+        }
+
+        [Fact]
+        public void AppServiceMachineMenuOffersAddComponentsAndTheyAreAdded()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            var json = Json(browser.Get("/Machine/UserMachinesJson?page=1&pageSize=10"));
+            Assert.Contains("Standard_AddComponents", ((IEnumerable)((Dictionary<string, object>)json["ItemActions"])[AppServiceMachine]).Cast<string>());
+            var route = (string)((IEnumerable)json["Actions"]).Cast<Dictionary<string, object>>().Single(a => (string)a["UserActionId"] == "Standard_AddComponents")["ActionRoute"];
+
+            var page = browser.Get(route + "?itemIds=" + AppServiceMachine + "&userActionId=Standard_AddComponents").Body;
+            var form = Regex.Match(page, "<form action=\"([^\"]*)\"(.*?)</form>", RegexOptions.Singleline);
+            var web = Regex.Match(form.Groups[2].Value, "Web \\(up to 3\\) <input[^>]* name=\"([^\"]+)\"").Groups[1].Value;
+            Assert.Equal("", browser.Post(form.Groups[1].Value, System.Uri.EscapeDataString(web) + "=1").Body);
+
+            // the stand-in holds the operation that provisions the new component machine
+            var operations = XDocument.Load(Portal.Repository.GetServiceUri("ManagementModel") + "WorkflowOperations?$expand=WorkflowOperationArguments");
+            XNamespace d = "http://schemas.microsoft.com/ado/2007/08/dataservices";
+            var arguments = operations.Descendants(d + "OperationName").Where(n => n.Value == "ProvisionNewComponentMachine")
+                .Select(n => n.Ancestors().First(e => e.Name.LocalName == "entry").Descendants(d + "Name").ToDictionary(a => a.Value, a => a.ElementsAfterSelf(d + "Value").First().Value))
+                .Single(a => a["MasterMachineId"] == AppServiceMachine);
+            Assert.Equal("3211", arguments["ComponentTemplateId"]);
+            Assert.Equal("1", arguments["NumberRequested"]);
         }
     }
 }

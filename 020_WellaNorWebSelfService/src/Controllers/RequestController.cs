@@ -900,6 +900,10 @@ namespace WellaNor.Web.SelfService.Controllers
                     customProperties = model.NewAppServiceRequest.NewRequestCustomProperties;
                 }
 
+                // The callbacks bind the session's NewAppServiceRequestModel: a component's templateId would replace the service's TemplateId.
+                customProperties.EditableCustomPropertiesCallbackParameters.Remove("templateId");
+                customProperties.EditableCustomPropertiesCallbackParameters.Remove("groupId");
+
                 customProperties.CallbackAction = ActionNames.NewAppServiceRequestCustomPropertiesJson;
                 customProperties.CallbackAddAction = ActionNames.AddNewAppServiceRequestCustomPropertyJson;
                 customProperties.CallbackEditAction = ActionNames.EditNewAppServiceRequestCustomPropertyJson;

@@ -8,7 +8,7 @@ namespace WellaNor.Common.Enums
         AppService = 3,
         vApp = 4,
         Proxy = 5,
-        AppManager = 6,
+        AppManager = AppService,
         Amazon = Cloud,
         AmazonVM = Cloud,
         VCloud = vApp
