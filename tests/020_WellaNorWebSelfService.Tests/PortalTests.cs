@@ -1,8 +1,10 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
+using System.Xml.Linq;
 using Xunit;
 
 namespace WellaNor.Web.SelfService.Tests
@@ -98,7 +100,7 @@ namespace WellaNor.Web.SelfService.Tests
         public void NewRequestFromABlueprintIsSubmittedAndThenPending()
         {
             var browser = Portal.SignIn(Portal.Alice);
-            var blueprint = (Dictionary<string, object>)((IEnumerable)Json(browser.Get("/Blueprint/BlueprintsJson?page=1&pageSize=10"))["Data"]).Cast<object>().Single();
+            var blueprint = (Dictionary<string, object>)((IEnumerable)Json(browser.Get("/Blueprint/BlueprintsJson?page=1&pageSize=10"))["Data"]).Cast<Dictionary<string, object>>().Single(b => (string)b["Name"] == "Windows 2012");
             Assert.False((bool)blueprint["IsAvailableForUse"]); // no licence: the blueprint is not offered for use
 
             var form = browser.Get("/Request/NewRequest?templateId=" + blueprint["Id"] + "&groupId=" + blueprint["GroupId"] + "&appServiceId=0").Body;
@@ -163,6 +165,47 @@ namespace WellaNor.Web.SelfService.Tests
             Assert.Contains("\"Size\":20", browser.Post("/StorageVolume/AddStorageVolumeJson" + key, "Name=data&Size=20").Body);
             Assert.Contains("\"Size\":20", browser.Get("/StorageVolume/StorageVolumesJson" + key).Body);
             Assert.Contains("must be greater than zero", browser.Post("/StorageVolume/ValidateStorageVolume" + key, "Name=&Size=0").Body);
+        }
+
+        // "name=value" of the option shown as text in the page's select that offers it.
+        private static string Choose(string html, string text)
+        {
+            var select = Regex.Matches(html, "<select[^>]* name=\"([^\"]+)\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Cast<Match>()
+                .Single(m => m.Groups[2].Value.Contains(">" + text + "<"));
+            return select.Groups[1].Value + "=" + Regex.Match(select.Groups[2].Value, "value=\"([^\"]*)\"[^>]*>" + Regex.Escape(text) + "<").Groups[1].Value;
+        }
+
+        [Fact]
+        public void AmazonRequestIsSubmittedWithTheInstanceTypeSubnetAndSecurityGroupChosenOnItsPage()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            var page = browser.Get("/Request/NewRequest?templateId=00000000-0000-0000-0000-0000000a0003&groupId=00000000-0000-0000-0000-0000000000d1&appServiceId=0").Body;
+            Assert.Contains("New request: Amazon Linux", page);
+            var form = Regex.Match(page, "<form action=\"([^\"]*)\"[^>]*>(.*?)</form>", RegexOptions.Singleline).Groups;
+
+            // the page's scripts: the chosen instance type goes to SelectInstanceType, a network choice shows the network fields again
+            var selectInstanceType = Regex.Match(page, "'([^']*/SelectInstanceType)\\?").Groups[1].Value;
+            var network = Regex.Match(page, "'([^']*/NewRequestAmazonNetwork)\\?'").Groups[1].Value;
+            var details = Json(browser.Get(selectInstanceType + "?" + Choose(form[2].Value, "m1.large")));
+            Assert.Equal(new object[] { 2, 7680, 850 }, new[] { details["Cpu"], details["Memory"], details["Storage"] });
+
+            var provisionInto = Choose(form[2].Value, "Specific Subnet");
+            var subnet = Choose(browser.Get(network + "?" + provisionInto).Body, "subnet-0a32000b");
+            var fields = browser.Get(network + "?" + provisionInto + "&" + subnet).Body;
+            Assert.DoesNotContain("classic-default", fields); // the groups of the subnet's VPC only
+            var securityGroup = Choose(fields, "vpc-ssh");
+
+            var reason = "amazon+" + System.Guid.NewGuid().ToString("N");
+            Assert.Equal("", browser.Post(form[1].Value, "MachineRequest.NumberOfMachines=1&MachineRequest.Reason=" + reason + "&" + provisionInto + "&" + subnet + "&" + securityGroup).Body);
+
+            // what reached the repository: the provisioning operation with the request's properties as its arguments
+            XNamespace d = "http://schemas.microsoft.com/ado/2007/08/dataservices", m = "http://schemas.microsoft.com/ado/2007/08/dataservices/metadata";
+            var operations = XDocument.Load(new Uri(Portal.Repository.GetServiceUri("ManagementModel"), "WorkflowOperations?$expand=WorkflowOperationArguments").ToString());
+            var arguments = operations.Root.Elements().Select(op => op.Descendants(m + "properties").Where(p => p.Element(d + "Name") != null)
+                .ToDictionary(p => (string)p.Element(d + "Name"), p => (string)p.Element(d + "Value"))).Single(a => a.ContainsKey("Reason") && a["Reason"] == reason.Replace('+', ' '));
+            Assert.Equal("m1.large", arguments["__amazon.instanceType"]);
+            Assert.Equal(subnet.Split('=')[1], arguments["__amazon.subnetId"]);
+            Assert.Equal(securityGroup.Split('=')[1], arguments["__amazon.securityGroups"]);
         }
     }
 }

@@ -410,7 +410,7 @@ namespace WellaNor.Web.SelfService.Models
 
         public bool IsSubnetFieldsVisible
         {
-            get { return AmazonMachineRequest != null && AmazonMachineRequest.ProvisionInto == ProvisionInto.VPC; }
+            get { return AmazonMachineRequest != null && AmazonMachineRequest.ProvisionInto == ProvisionInto.Subnet; }
         }
 
         public bool IsGroupAdmin

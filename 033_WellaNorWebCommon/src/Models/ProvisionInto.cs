@@ -10,7 +10,6 @@ namespace WellaNor.Web.Common.Models
         All,
         Subnet,
         [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Vpc", Justification = "There is no way to spell L-O-C this word.")]
-        NonVpc,
-        VPC
+        NonVpc
     }
 }
