@@ -901,13 +901,14 @@ namespace WellaNor.Repository.StandIn
             /// An entry's navigation as read: the links it holds under that name, then the entries that hold a link
             /// to it under the partner name (a link is stored on the side the client wrote it from; see Inverse),
             /// and the entries of that navigation that name it by a property, e.g. TaskDefinition.ApplicationName
-            /// for Application('x').TaskDefinitions.
+            /// for Application('x').TaskDefinitions. Reading stores nothing (an $expand of a plain property leaves no link).
             /// </summary>
             public List<Entry> Read(Entry entry, string nav)
             {
                 var found = Inverse(entry, nav).Select(p => p.Key).ToList();
                 found.AddRange(Sets.Values.SelectMany(s => s.Items).Where(e => Names(nav, e) > 0 && NamesByKey(e, entry)));
-                return entry.Linked(nav).Union(found).ToList();
+                List<Entry> own;
+                return (entry.Links.TryGetValue(nav, out own) ? own : new List<Entry>()).Union(found).ToList();
             }
 
             /// <summary>

@@ -46,7 +46,7 @@ namespace WellaNor.Web.SelfService.Tests
         {
             var home = Portal.SignIn(Portal.Alice).Get("/Home/Home").Body;
 
-            Assert.Contains("<span id=\"total\">2</span> (running 1, stopped 1)", home);
+            Assert.Contains("<span id=\"total\">3</span> (running 2, stopped 1)", home);
             Assert.Contains("Reclamation requests</a>: 1", home);
             Assert.Contains("User logs</a>: 2", home);
         }
@@ -56,7 +56,7 @@ namespace WellaNor.Web.SelfService.Tests
         {
             var browser = Portal.SignIn(Portal.Alice);
             var json = Json(browser.Get("/Machine/UserMachinesJson?page=1&pageSize=10"));
-            Assert.Equal(new[] { "dev-db01", "dev-web01" }, Field(json["Machines"], "Name").OrderBy(n => n));
+            Assert.Equal(new[] { "dev-db01", "dev-web01", "ops-aws01" }, Field(json["Machines"], "Name").OrderBy(n => n));
             var actions = ((IEnumerable)((Dictionary<string, object>)json["ItemActions"])[Web01]).Cast<string>().ToList();
             Assert.Contains("Standard_EditMachine", actions);
             Assert.Contains("Standard_ConnectViaRdp", actions);
