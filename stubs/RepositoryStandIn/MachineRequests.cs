@@ -1,6 +1,6 @@
 // Part of the repository stand-in: the management model's SubmitVirtualMachineRequest invoke (a MachineRequest,
-// XML-serialized). The repository records the request for the blueprint, group and requesting user and hands back
-// its id; no provisioning workflow runs behind the stand-in, so the request stays "Submitted".
+// XML-serialized). The repository records the request, with its properties, for the blueprint, group and requesting user
+// and hands back its id; no provisioning workflow runs behind the stand-in, so the request stays "Submitted".
 using System;
 using System.Globalization;
 using System.Text;
@@ -38,6 +38,18 @@ namespace WellaNor.Repository.StandIn
             model.Link(entry, "ProvisioningGroup", group, false);
             var user = find("Users", "UserName", field("RequestingUser"));
             if (user != null) model.Link(entry, "RequestUser", user, false);
+            // The request's properties (NameValue Name/Value) are kept as its RequestProperties.
+            var properties = model.GetSet("RequestProperties", true);
+            foreach (var property in request.Elements().Where(e => e.Name.LocalName == "Properties").Elements())
+            {
+                Func<string, string> part = name => property.Elements().Where(e => e.Name.LocalName == name).Select(e => e.Value).FirstOrDefault();
+                var item = new Entry { Set = properties };
+                item.Props.Add(new XElement(D + "Id", new XAttribute(M + "type", "Edm.Int32"), 0));
+                item.Props.Add(new XElement(D + "PropertyName", part("Name")));
+                item.Props.Add(new XElement(D + "PropertyValue", part("Value")));
+                model.Add(item, null);
+                model.Link(entry, "RequestProperties", item, true);
+            }
             return Xml(new XElement(D + "SubmitVirtualMachineRequest", "<guid>" + id.ToString("D", CultureInfo.InvariantCulture) + "</guid>"), "application/xml");
         }
     }

@@ -49,7 +49,7 @@ namespace WellaNor.Web.SelfService.Tests
         {
             var home = Portal.SignIn(Portal.Alice).Get("/Home/Home").Body;
 
-            Assert.Contains("<span id=\"total\">3</span> (running 2, stopped 1)", home);
+            Assert.Contains("<span id=\"total\">4</span> (running 3, stopped 1)", home);
             Assert.Contains("Reclamation requests</a>: 1", home);
             Assert.Contains("User logs</a>: 2", home);
         }
@@ -59,7 +59,7 @@ namespace WellaNor.Web.SelfService.Tests
         {
             var browser = Portal.SignIn(Portal.Alice);
             var json = Json(browser.Get("/Machine/UserMachinesJson?page=1&pageSize=10"));
-            Assert.Equal(new[] { "dev-app01", "dev-db01", "dev-web01" }, Field(json["Machines"], "Name").OrderBy(n => n));
+            Assert.Equal(new[] { "dev-app01", "dev-db01", "dev-web01", "ops-aws01" }, Field(json["Machines"], "Name").OrderBy(n => n));
             var actions = ((IEnumerable)((Dictionary<string, object>)json["ItemActions"])[Web01]).Cast<string>().ToList();
             Assert.Contains("Standard_EditMachine", actions);
             Assert.Contains("Standard_ConnectViaRdp", actions);
@@ -222,11 +222,11 @@ namespace WellaNor.Web.SelfService.Tests
             var reason = "amazon+" + System.Guid.NewGuid().ToString("N");
             Assert.Equal("", browser.Post(form[1].Value, "MachineRequest.NumberOfMachines=1&MachineRequest.Reason=" + reason + "&" + provisionInto + "&" + subnet + "&" + securityGroup).Body);
 
-            // what reached the repository: the provisioning operation with the request's properties as its arguments
+            // what reached the repository: the request with its properties
             XNamespace d = "http://schemas.microsoft.com/ado/2007/08/dataservices", m = "http://schemas.microsoft.com/ado/2007/08/dataservices/metadata";
-            var operations = XDocument.Load(new Uri(Portal.Repository.GetServiceUri("ManagementModel"), "WorkflowOperations?$expand=WorkflowOperationArguments").ToString());
-            var arguments = operations.Root.Elements().Select(op => op.Descendants(m + "properties").Where(p => p.Element(d + "Name") != null)
-                .ToDictionary(p => (string)p.Element(d + "Name"), p => (string)p.Element(d + "Value"))).Single(a => a.ContainsKey("Reason") && a["Reason"] == reason.Replace('+', ' '));
+            var requests = XDocument.Load(new Uri(Portal.Repository.GetServiceUri("ManagementModel"), "Requests?$expand=RequestProperties").ToString());
+            var arguments = requests.Root.Elements().Single(r => r.Descendants(d + "RequestDescription").Any(e => e.Value == reason.Replace('+', ' ')))
+                .Descendants(m + "properties").Where(p => p.Element(d + "PropertyName") != null).ToDictionary(p => (string)p.Element(d + "PropertyName"), p => (string)p.Element(d + "PropertyValue"));
             Assert.Equal("m1.large", arguments["__amazon.instanceType"]);
             Assert.Equal(subnet.Split('=')[1], arguments["__amazon.subnetId"]);
             Assert.Equal(securityGroup.Split('=')[1], arguments["__amazon.securityGroups"]);
