@@ -53,7 +53,7 @@ namespace WellaNor.Cdk.Tooling.Commands
 
         /// <summary>
         /// Exceptions are written as warnings, in full when verbose and as a message otherwise. The
-        /// return value is 0 on both paths.
+        /// return value is 0 on success and 1 when an exception was caught.
         /// </summary>
         private int Execute(CommandLineParser parser)
         {
@@ -93,6 +93,8 @@ namespace WellaNor.Cdk.Tooling.Commands
                 {
                     parser.WriteWarning(exception.Message);
                 }
+
+                return 1;
             }
 
             return 0;
