@@ -79,8 +79,9 @@ namespace WellaNor.Cdk.Tooling.Model
 				if (description != value)
 				{
 					description = value;
-					// Unlike the other setters this one does not call SetDirty, so a description
-					// change alone leaves IsDirty false.
+					// Like the other setters this one calls SetDirty, so a description
+					// change alone marks the item dirty.
+					SetDirty();
 					RaisePropertyChanged(() => Description);
 				}
 			}
