@@ -56,15 +56,20 @@ namespace WellaNor.Cdk.Tooling
 			}
 			else
 			{
-				// Throws if the property value of x is null.
-				return propertyInfo.GetValue(x, null).Equals(propertyInfo.GetValue(y, null));
+				// Null property values are compared without dereferencing them.
+				return object.Equals(propertyInfo.GetValue(x, null), propertyInfo.GetValue(y, null));
 			}
 		}
 
 		public override int GetHashCode(T obj)
 		{
-			// The hash comes from ToString, not from the compared property, so two items equal by
-			// property can land in different hash buckets.
+			if (propertyInfo != null)
+			{
+				var value = propertyInfo.GetValue(obj, null);
+				return value != null ? value.GetHashCode() : 0;
+			}
+
+			// With a comparison function the hash comes from ToString.
 			return obj.ToString()
 				.GetHashCode();
 		}
