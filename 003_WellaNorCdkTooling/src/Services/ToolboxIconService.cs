@@ -201,7 +201,11 @@ namespace WellaNor.Cdk.Tooling.Services
 
                 // The stream must be rewound after saving or the Bitmap would read from its end.
                 memoryStream.Position = 0;
-                bitmap = new Bitmap(memoryStream);
+                using (var streamBitmap = new Bitmap(memoryStream))
+                {
+                    // Copy the pixels so the returned bitmap does not depend on the stream.
+                    bitmap = new Bitmap(streamBitmap);
+                }
             }
             return bitmap;
         }
