@@ -228,8 +228,9 @@ namespace WellaNor.Cdk.Tooling.ViewModel
 
         /// <summary>
         /// Asks whether to keep unsaved changes before the current workflow is replaced or closed.
-        /// It returns false only when the user cancels, or chooses Yes for a repository workflow
-        /// that still has entries in Errors. Warnings count here too. A No answer returns true and
+        /// It returns false when the user cancels, chooses Yes for a repository workflow that
+        /// still has entries in Errors, or chooses Yes but the changes are not saved or sent.
+        /// Warnings count here too. A No answer returns true and
         /// the changes are dropped. With no dirty workflow or no designer, it returns true without
         /// asking.
         /// </summary>
@@ -266,7 +267,7 @@ namespace WellaNor.Cdk.Tooling.ViewModel
                                 Save(null, null);
                             }
                         }
-                        break;
+                        return !ActiveWorkflow.IsDirty;
                 }
             }
 
