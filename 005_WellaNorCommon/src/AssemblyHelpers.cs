@@ -22,7 +22,7 @@ namespace WellaNor.Common
             {
                 var interfaceType = typeof(T);
                 var currentAssembly = AppDomain.CurrentDomain.Load(assemblyName);
-                var types = currentAssembly.GetTypes().Where(t => interfaceType.IsAssignableFrom(t)).ToArray();
+                var types = currentAssembly.GetTypes().Where(t => interfaceType.IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface).ToArray();
                 if (!types.Any())
                 {
                     throw new ArgumentException(
