@@ -75,11 +75,11 @@ namespace WellaNor.Common.Client
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             // Base data is written first so the message, inner exception and stack trace travel
-            // with the response object.
+            // with the exception.
             base.GetObjectData(info, context);
-            // The response is stored under the same key the serialization constructor reads, so
-            // the two must change together.
-            info.AddValue("HttpResponseMessage", HttpResponseMessage);
+            // The key matches the one the serialization constructor reads, so the two must change
+            // together. The response type is not serializable, so only a null value is written.
+            info.AddValue("HttpResponseMessage", null, typeof(HttpResponseMessage));
         }
     }
 }
