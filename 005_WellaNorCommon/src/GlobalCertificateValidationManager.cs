@@ -111,7 +111,9 @@ namespace WellaNor.Common
             }
 
             // Accept thumbprint
-            if (strategyCopy == AuthenticationStrategy.AcceptThumbprint && predicateCopy != null && predicateCopy(certificate))
+            if ((strategyCopy == AuthenticationStrategy.AcceptThumbprint ||
+                (strategyCopy == AuthenticationStrategy.RequireThumbprint && sslPolicyErrors == System.Net.Security.SslPolicyErrors.None)) &&
+                predicateCopy != null && predicateCopy(certificate))
             {
                 Logs.WriteDebugFormatted("Thumbprint matches.");
                 return true;
