@@ -123,7 +123,7 @@ namespace WellaNor.Common.Tracking
         /// The timestamp pattern.
         /// <value>The string containing the timestamp pattern to be used for the archived/rolled over file.</value>
         /// </summary>
-        [ConfigurationProperty(TimestampPatternProperty)]
+        [ConfigurationProperty(TimestampPatternProperty, DefaultValue = "yyyy-MM-dd")]
         [DefaultSettingValue("yyyy-MM-dd")]
         public string TimestampPattern
         {
