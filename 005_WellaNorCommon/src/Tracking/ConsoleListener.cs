@@ -16,12 +16,12 @@ namespace WellaNor.Common.Tracking
     {
         public override void TraceData(TraceEventCache eventCache, string source, TraceEventType eventType, int id, object data)
         {
-            // Log entries go through the configured Formatter, other non-null data is written with
-            // ToString, and null data writes nothing.
+            // Log entries go through the configured Formatter (ToString if none is set), other
+            // non-null data is written with ToString, and null data writes nothing.
             var entry = data as LogEntry;
             if (entry != null)
             {
-                string text = Formatter.Format(entry);
+                string text = Formatter != null ? Formatter.Format(entry) : entry.ToString();
                 WriteLine(text);
             }
             else if (data != null)
