@@ -121,11 +121,11 @@ namespace WellaNor.Common.Utils
         {
             IPAddress incomingIpAddress = null;
             outputAddress = null;
-            bool parsedAddress = IPAddress.TryParse(address, out incomingIpAddress);
+            bool parsedAddress = IPAddress.TryParse(address, out incomingIpAddress)
+                && incomingIpAddress.AddressFamily == AddressFamily.InterNetwork;
             if (parsedAddress == true)
             {
-                // A valid IPv6 string makes IPAddress.TryParse succeed, so this constructor throws
-                // instead of the method returning false.
+                // Only IPv4 text reaches this constructor, so it does not throw here.
                 outputAddress = new Ipv4Address(incomingIpAddress);
             }
 
