@@ -34,9 +34,10 @@ namespace WellaNor.Common.Utils
         /// </summary>
         public void Start()
         {
-            if (null == timer)
+            if ((null == timer) || timerStopped)
             {
                 Initialize();
+                timerStopped = false;
             }
             // Arms a single shot in milliseconds with period Infinite. Only the callback re-arms
             // it, so runs of the action never overlap.
