@@ -378,8 +378,8 @@ namespace WellaNor.Common.Utils
         /// <returns>Returns the deserialized entity</returns>
         public static object JsonDeserializeEntity(string serializedValue, Type type)
         {
-            // Input that fails the schema check, or that is not a JSON object, such as an array,
-            // gives null instead of an exception.
+            // Input that fails the schema check, or that is not valid JSON, gives null instead of
+            // an exception.
             if (!IsValidJson(serializedValue, type)) return null;
             // When T is a value type, the null result from the schema check makes the generic
             // overload's unboxing cast throw.
@@ -404,12 +404,12 @@ namespace WellaNor.Common.Utils
 
             try
             {
-                // JObject.Parse accepts only a top-level object. An array, a bare value or
-                // malformed text throws JsonReaderException and gives false.
-                JObject jObject = JObject.Parse(jsonValue);
-                // A JSON object that does not match the schema generated from the type gives
+                // JToken.Parse accepts an object, an array or a bare value. Malformed text
+                // throws JsonReaderException and gives false.
+                JToken jToken = JToken.Parse(jsonValue);
+                // A JSON value that does not match the schema generated from the type gives
                 // false.
-                isValid = jObject.IsValid(schema);
+                isValid = jToken.IsValid(schema);
             }
             catch (JsonReaderException)
             {
