@@ -51,9 +51,13 @@ namespace WellaNor.Common.Utils
                 };
 
                 process.Start();
-                // If the wait times out, ExitCode throws InvalidOperationException, because the
-                // process has not exited.
-                process.WaitForExit(waitMilliseconds);
+                // If the wait times out, the process has not exited and has no exit code yet, so
+                // the result is reported as a failure.
+                if (!process.WaitForExit(waitMilliseconds))
+                {
+                    return false;
+                }
+
                 exitCode = process.ExitCode;
             }
 
