@@ -63,10 +63,10 @@ namespace WellaNor.Common.Utils
                     int? enabled = protocolKey.GetValue(EnabledRegistryEntryName) as int?;
                     int? disabledByDefault = protocolKey.GetValue(DisabledByDefaultRegistryEntryName) as int?;
 
-                    // Enabled=0 or DisabledByDefault=1 is enough to count as disabled; the null
-                    // checks only restate that a null never equals a number.
+                    // Enabled=0, or DisabledByDefault=1 with no Enabled value, counts as disabled;
+                    // the first null check only restates that a null never equals a number.
                     if ((enabled == 0 && enabled != null)
-                        || (disabledByDefault == 1 && disabledByDefault != null))
+                        || (disabledByDefault == 1 && enabled == null))
                     {
                         return true;
                     }
