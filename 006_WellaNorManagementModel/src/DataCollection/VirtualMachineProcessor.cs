@@ -498,7 +498,7 @@ namespace WellaNor.ManagementModel.DataCollection
           dataContext,
           machine,
           string.Format(CultureInfo.InvariantCulture, "VirtualMachine.Disk{0}.Storage", iterator),
-          diskHardware.HostToStorage.StoragePath);
+          diskHardware.HostToStorage != null ? diskHardware.HostToStorage.StoragePath : null);
 
         // Extra properties of a disk, beyond the four rebuilt above, are carried over under the
         // disk's new index.
