@@ -1200,40 +1200,46 @@ namespace WellaNor.ManagementModel
 
             System.Collections.Generic.List<CustomProperty> mergeList;
 
-            // Find the global profiles
-            CustomProperty order = VirtualMachineTemplate.
-                VirtualMachineTemplateProperties.
-                Select(p => p as CustomProperty).
-                Where(p => p.PropertyName == "__buildprofile_order").
-                FirstOrDefault();
-
-            System.Collections.Generic.List<Guid> globalProfileIds = CustomProperty.GetGuidList(order);
-
-            foreach (Guid id in globalProfileIds)
+            if (VirtualMachineTemplate != null)
             {
-                GlobalProfile gp = VirtualMachineTemplate.GlobalProfiles.Where(gpx => gpx.GlobalProfileID == id).FirstOrDefault();
+                // Find the global profiles
+                CustomProperty order = VirtualMachineTemplate.
+                    VirtualMachineTemplateProperties.
+                    Select(p => p as CustomProperty).
+                    Where(p => p.PropertyName == "__buildprofile_order").
+                    FirstOrDefault();
 
-                if (gp != null)
+                System.Collections.Generic.List<Guid> globalProfileIds = CustomProperty.GetGuidList(order);
+
+                foreach (Guid id in globalProfileIds)
                 {
-                    mergeList = gp.GlobalProfileProperties.Select(x => x as CustomProperty).Where(x => x.IsPropertyOfType(propertyType)).ToList();
-                    CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
+                    GlobalProfile gp = VirtualMachineTemplate.GlobalProfiles.Where(gpx => gpx.GlobalProfileID == id).FirstOrDefault();
+
+                    if (gp != null)
+                    {
+                        mergeList = gp.GlobalProfileProperties.Select(x => x as CustomProperty).Where(x => x.IsPropertyOfType(propertyType)).ToList();
+                        CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
+                    }
                 }
+
+                mergeList = this.VirtualMachineTemplate.
+                    VirtualMachineTemplateProperties.
+                    Select(x => x as CustomProperty).
+                    Where(x => x.IsPropertyOfType(propertyType)).
+                    ToList();
+
+                CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
             }
 
-            mergeList = this.VirtualMachineTemplate.
-                VirtualMachineTemplateProperties.
-                Select(x => x as CustomProperty).
-                Where(x => x.IsPropertyOfType(propertyType)).
-                ToList();
+            if (this.HostReservation != null && this.HostReservation.ProvisioningGroup != null)
+            {
+                mergeList = this.HostReservation.ProvisioningGroup.ProvisioningGroupProperties.
+                    Select(x => x as CustomProperty).
+                    Where(x => x.IsPropertyOfType(propertyType)).
+                    ToList();
 
-            CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
-
-            mergeList = this.HostReservation.ProvisioningGroup.ProvisioningGroupProperties.
-                Select(x => x as CustomProperty).
-                Where(x => x.IsPropertyOfType(propertyType)).
-                ToList();
-
-            CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
+                CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
+            }
 
             if (Host != null)
             {
@@ -1244,12 +1250,15 @@ namespace WellaNor.ManagementModel
                 CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
             }
 
-            mergeList = this.HostReservation.HostReservationProperties.
-                Select(x => x as CustomProperty).
-                Where(x => x.IsPropertyOfType(propertyType)).
-                ToList();
+            if (this.HostReservation != null)
+            {
+                mergeList = this.HostReservation.HostReservationProperties.
+                    Select(x => x as CustomProperty).
+                    Where(x => x.IsPropertyOfType(propertyType)).
+                    ToList();
 
-            CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
+                CustomProperty.MergeProperties(customProperties, mergeList, propertyType);
+            }
 
             if (Host != null && Host.ManagementEndpoint != null)
             {
