@@ -666,8 +666,8 @@ namespace WellaNor.ManagementModel
             //Now,lets queue up the workflow to run the cleanup workflow
             string workflowName = GetCompleteWorkflowName(dataContext, operation);
             // The Complete workflow later sets the state to Complete, and CompleteCleanup then
-            // removes the operation. If its definition is missing, CreateDEMInstance calls back
-            // into this method, which would repeat without end.
+            // removes the operation. If its definition is missing, CreateDEMInstance only logs an
+            // error and does not call back into this method.
             CreateDEMInstance(dataContext, operation, workflowName);
         }
 
@@ -857,7 +857,10 @@ namespace WellaNor.ManagementModel
             if (workflowDefinition == null)
             {
                 Logs.WriteErrorFormatted("Reconfigure Request failed - workflow definition '{0}' not found.", workflowName);
-                InitiateCleanup(dataContext, operation, false);
+                if (workflowName != GetCompleteWorkflowName(dataContext, operation))
+                {
+                    InitiateCleanup(dataContext, operation, false);
+                }
                 return;
             }
 
