@@ -134,12 +134,15 @@ namespace WellaNor.ManagementModel
             }
             catch (Exception)
             {
-                // Any failure rejects the instance without sending mail, and the exception is
-                // still rethrown to the caller.
+                // A failure while the instance is still pending rejects it without sending mail,
+                // and the exception is still rethrown to the caller.
                 try
                 {
                     // Don't log the error as it will be logged by the caller
-                    CompleteApproval(false, false, dataContext, instance, null);
+                    if (instance != null && instance.ApprovalResult == Constants.BpmApprovalResults.Pending)
+                    {
+                        CompleteApproval(false, false, dataContext, instance, null);
+                    }
                 }
                 catch (Exception ex)
                 {
