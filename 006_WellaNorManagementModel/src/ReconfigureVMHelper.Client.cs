@@ -250,9 +250,13 @@ namespace WellaNor.ManagementModel
             .FirstOrDefault();
          if (existingSchedule == null)
          {
-            // A missing schedule throws even though the caller may have set
-            // IgnoreResourceNotFoundException, so the null check in the cancel path is never
-            // reached through this method.
+            // A missing schedule returns null when the caller has set
+            // IgnoreResourceNotFoundException, and throws otherwise.
+            if (repoContext.IgnoreResourceNotFoundException)
+            {
+               return null;
+            }
+
             throw new InvalidOperationException(ManagementStrings.ReconfigureScheduleNotFound + errorMessage);
          }
 
