@@ -38,7 +38,7 @@ namespace WellaNor.ManagementModel {
 			ApprovalDefinition query = null;
 			if (expandProperties)
 			{
-				query = dataContext.ApprovalDefinitions.Where(d => d.Name == definitionName).FirstOrDefault();
+				query = dataContext.ApprovalDefinitions.Expand("ApprovalInstances").Where(d => d.Name == definitionName).FirstOrDefault();
 			}
 			else
 			{
