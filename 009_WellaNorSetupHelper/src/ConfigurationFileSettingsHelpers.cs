@@ -127,7 +127,13 @@ namespace WellaNor.Setup.Helper
                 XmlNode newNode = xmlDoc.SelectSingleNode(nodePath);
                 // Set its Value property 
                 // by assigning it the value from the other attribute object.
-                newNode.Attributes[updateAttributeName].Value = updateAttributeNameValue;
+                XmlAttribute updateAttribute = newNode.Attributes[updateAttributeName];
+                if (updateAttribute == null)
+                {
+                    configMessage = string.Format(CultureInfo.CurrentCulture, ConfigurationHelperResource.ResourceManager.GetString("ConfigurationToolApplicationConfigurationNodeAndAttributeNotFoundTemplate"), nodePath, updateAttributeName);
+                    return false;
+                }
+                updateAttribute.Value = updateAttributeNameValue;
                 xmlDoc.Save(configFullPathFileName);
             }
             catch (VcacConfigurationException vcacConfigException)
@@ -645,7 +651,7 @@ namespace WellaNor.Setup.Helper
                 {
 
                     //check for the existence of the node do not add a duplicate
-                    if (NodeExists(xmlDoc, string.Format(CultureInfo.InvariantCulture, "{0}/{1}", childNode, nodeName), attNameValue.Key, attNameValue.Value))
+                    if (NodeExists(xmlDoc, string.Format(CultureInfo.InvariantCulture, "(//{0})[1]/{1}", nodeWithAttributeNameValue, nodeName), attNameValue.Key, attNameValue.Value))
                     {
                         configMessage = string.Format(CultureInfo.CurrentCulture, ConfigurationHelperResource.ResourceManager.GetString("ConfigurationToolApplicationConfigurationWarningNodeAndAttributeValueExistsTemplate"), nodeName, attNameValue.Key, attNameValue.Value);
                         return true;
@@ -940,7 +946,7 @@ namespace WellaNor.Setup.Helper
                     return false;
                 }
                 // If the node has no attribute with this name, the indexer returns null.
-                if (newNode.Attributes[attributeName].Value == attributeNameValue)
+                if (newNode.Attributes[attributeName] != null && newNode.Attributes[attributeName].Value == attributeNameValue)
                 {
                     return true;
                 }
@@ -982,7 +988,7 @@ namespace WellaNor.Setup.Helper
                 }
                 // When the indexer finds an attribute, its Name equals attributeName, so this test
                 // holds whenever the attribute is present.
-                if (newNode.Attributes[attributeName].Name == attributeName)
+                if (newNode.Attributes[attributeName] != null && newNode.Attributes[attributeName].Name == attributeName)
                 {
                     return true;
                 }
