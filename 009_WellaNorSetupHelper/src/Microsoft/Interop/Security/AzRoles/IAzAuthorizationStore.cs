@@ -7,6 +7,8 @@ namespace Microsoft.Interop.Security.AzRoles
     [TypeIdentifierAttribute()]
     public interface IAzAuthorizationStore
     {
+        void _VtblGap1_23();
+
         /// <summary>
         /// The dispatch ID must match the COM interface layout; the reserved argument is optional
         /// and may be left out.
