@@ -180,6 +180,7 @@ namespace WellaNor.Setup.Helper
 
                     // Any non-zero exit code counts as failure. In that case deployMessage stays
                     // empty and no error is written to the log here.
+                    createAzmanNInitDBProcess.WaitForExit();
                     int processExitCode = createAzmanNInitDBProcess.ExitCode;
 
                     if (processExitCode != 0)
@@ -341,6 +342,7 @@ namespace WellaNor.Setup.Helper
                         logger.LogConfigurationMessage(stdOutline);
                     }
 
+                    repositoryAssemblyModelInstallerProcess.WaitForExit();
                     int processExitCode = repositoryAssemblyModelInstallerProcess.ExitCode;
 
                     if (processExitCode != 0)
@@ -540,6 +542,7 @@ namespace WellaNor.Setup.Helper
                         logger.LogConfigurationMessage(stdOutline);
                     }
 
+                    repositoryAssemblyWorkflowInstallerProcess.WaitForExit();
                     int processExitCode = repositoryAssemblyWorkflowInstallerProcess.ExitCode;
 
                     if (processExitCode != 0)
@@ -598,8 +601,8 @@ namespace WellaNor.Setup.Helper
 
             try
             {
-                // A malformed host makes WebRequest.Create throw UriFormatException, which none of
-                // the catch blocks below handles.
+                // A malformed host makes WebRequest.Create throw UriFormatException, which is
+                // caught below and returned as the validation message.
                 HttpWebRequest webRequest = WebRequest.Create(requestUrl) as HttpWebRequest;
                 webRequest.Method = WebRequestMethods.Http.Get;
                 webRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -662,6 +665,11 @@ namespace WellaNor.Setup.Helper
                 // Failures that are not protocol errors, such as DNS, connection or TLS failures,
                 // return the WebException message unchanged.
                 validateMessage = webExcep.Message;
+                return false;
+            }
+            catch (UriFormatException uriExcep)
+            {
+                validateMessage = uriExcep.Message;
                 return false;
             }
             catch(VcacConfigurationException vcacConfigExcep)
@@ -819,6 +827,7 @@ namespace WellaNor.Setup.Helper
                         logger.LogConfigurationMessage(stdOutline);
                     }
 
+                    removeRepositoryAssembly.WaitForExit();
                     int processExitCode = removeRepositoryAssembly.ExitCode;
 
                     if (processExitCode != 0)
