@@ -204,6 +204,10 @@ namespace WellaNor.Setup.Helper
                         service.WaitForStatus(ServiceControllerStatus.Running, timeout);
                     }
                 }
+                catch (System.ServiceProcess.TimeoutException)
+                {
+                    return false;
+                }
                 catch (Win32Exception)
                 {
                     return false;
@@ -234,6 +238,10 @@ namespace WellaNor.Setup.Helper
                         service.Stop();
                         service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
                     }
+                }
+                catch (System.ServiceProcess.TimeoutException)
+                {
+                    return false;
                 }
                 catch (Win32Exception)
                 {
