@@ -352,7 +352,8 @@ namespace WellaNor.Tools.Common
                 throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, ToolStrings.TypeAlreadyExists, contextType.AssemblyQualifiedName));
             }
 
-            if (dataContext.Models.Where(m => m.Name == container.Name).Count() > 0)
+            var modelName = container.Name.Replace("Context", string.Empty);
+            if (dataContext.Models.Where(m => m.Name == modelName).Count() > 0)
             {
                 throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, ToolStrings.ModelAlreadyExists, container.Name));
             }
