@@ -237,6 +237,7 @@ namespace WellaNor.Tools.Common
             //look for the workflow requested
             var workflows = from ot in dataContext.OrchestratorTasks
                             where ot.Name == workflowName
+                            orderby ot.Revision
                             select ot;
             int workflowCount;
             workflowCount = workflows.Count();
@@ -251,10 +252,11 @@ namespace WellaNor.Tools.Common
                 throw Diagnostics.InvalidOperationException(ToolStrings.NoRevisionsOfWorkflowToRollBack, workflowName);
             }
 
-            // Takes the second-to-last row in the order the service returns it. With three
+            // Takes the second-to-last row in ascending revision order. With three
             // revisions the count is 3 and the index is 1. The two checks above guarantee at least
-            // two rows, so the index is never negative.
-            var previousWorkflow = workflows.ElementAt(workflowCount - 2);
+            // two rows, so the index is never negative. The row is picked from the fetched rows,
+            // because a data-service query has no ElementAt.
+            var previousWorkflow = workflows.AsEnumerable().ElementAt(workflowCount - 2);
             Rollback(workflowName, previousWorkflow.Revision, httpRootRepository);
         }
 
