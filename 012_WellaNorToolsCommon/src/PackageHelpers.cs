@@ -121,9 +121,13 @@ namespace WellaNor.Tools.Common {
             var pkgAssemblies = new List<packageImportAssembly>();
             
             foreach (var pkgAssembly in definition.packagedAssemblies) {
-                // GetAssembly may return null for an unknown file name. Unlike workflows and
-                // files, no null check happens here before reading Content.
+                // GetAssembly may return null for an unknown file name.
                 var assembly = GetAssembly(pkgAssembly.Value, httpRootRepository);
+
+                if (assembly == null) {
+                    throw Diagnostics.InvalidOperationException(ToolStrings.FileNotFound, pkgAssembly.Value);
+                }
+
                 File.WriteAllBytes(Path.Combine(pkgDir.FullName, pkgAssembly.Value), assembly.Content);
 
                 // Add to the import config list.
