@@ -673,9 +673,16 @@ namespace WellaNor.Tools.Common
                     {
                         foreach (var permission in configTask.permission)
                         {
-                            // A new EntityPermission is added on every install, even when the task
-                            // already existed, so installing the same config twice stores each
-                            // permission twice.
+                            // A permission already stored on the entity for this task and type is
+                            // kept as it is, so installing the same config twice stores each
+                            // permission once.
+                            if (modelEntities[permission.entity].EntityPermissions.Any(p =>
+                                p.TaskName == configTask.name &&
+                                string.Equals(p.PermissionType, permission.type.ToString(),
+                                    StringComparison.OrdinalIgnoreCase)))
+                            {
+                                continue;
+                            }
                             var entityPermission = new EntityPermission()
                                 {
                                     Entity = modelEntities[permission.entity],
