@@ -104,14 +104,15 @@ namespace WellaNor.Tools.Common
             }
 
             // The new revision number is one above the highest existing one, so installing at 0
-            // and saving twice gives revisions 1 and 2. IsRunOneOnly is not copied and stays at
-            // its default.
+            // and saving twice gives revisions 1 and 2. IsRunOneOnly is copied from the latest
+            // revision.
             WorkflowDefinition newRevision = new WorkflowDefinition()
             {
                 Name = latestRevision.Name,
                 Description = description,
                 EntityEventDefinitions = latestRevision.EntityEventDefinitions,
                 IsProtected = latestRevision.IsProtected,
+                IsRunOneOnly = latestRevision.IsRunOneOnly,
                 CreatedDatetime = DateTime.UtcNow,
                 WorkflowSchedules = latestRevision.WorkflowSchedules,
                 XamlDefinition = xamlDefinition,
@@ -195,6 +196,7 @@ namespace WellaNor.Tools.Common
             var wfVersions = 
                 (from wf in entities.WorkflowDefinitions
                  where wf.Name == workflowName
+                 orderby wf.Revision
                  select wf);
 
             // Zero revisions means the name is unknown; a single revision leaves nothing earlier
@@ -210,8 +212,8 @@ namespace WellaNor.Tools.Common
                 throw Diagnostics.InvalidOperationException(ToolStrings.NoRevisionsOfWorkflowToRollBack, workflowName);
             }
 
-            // Relies on the server returning revisions of one name in the same order on each
-            // query; with revisions 0,1,2 (count 3) this picks the element at index 1, the one
+            // Revisions are ordered ascending by number; with revisions 0,1,2 (count 3) this
+            // picks the element at index 1, the one
             // before the newest. Count and the fetch are two separate round trips; the element is
             // picked from the fetched revisions (a data-service query has no ElementAt).
             var previousWorkflow = wfVersions.AsEnumerable().ElementAt(count - 2);
