@@ -103,7 +103,7 @@ namespace WellaNor.Vrm.Agent.Common.Model
         /// <summary>
         /// Size of the 0th disk
         /// </summary>
-        public const string disksize0 = "VirtualMachine.Disk#.Size";
+        public const string disksize0 = "VirtualMachine.Disk0.Size";
         
         
         /// <summary>
