@@ -260,10 +260,10 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                 {
                     //Set Defaults
 
-                    string tempID = disk.Key.Replace("disk", string.Empty);                    
-                    // Throws if the suffix after "disk" is not an integer. The replace is
-                    // case-sensitive, so a section key not written in lowercase keeps its "Disk"
-                    // text and fails here.
+                    string tempID = disk.Key.ToLower().Replace("disk", string.Empty);                    
+                    // Throws if the suffix after "disk" is not an integer. The key is
+                    // lowercased before the replace, so the "disk" prefix is removed in any
+                    // letter case.
                     int DiskID = int.Parse(tempID);
 
                     GuestDisk guestdisk = guestAgentDisks.Find((_disk) => { return _disk.ID == DiskID; });
