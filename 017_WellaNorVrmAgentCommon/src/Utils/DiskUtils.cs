@@ -169,9 +169,10 @@ namespace WellaNor.Vrm.Agent.Common.Utils
             // This prevents enumerating the same values more than once
             for (int i = 0; i < DiskLetters.Length; i++)
             {
-                // Every letter starts free, in enum order, so the lowest free value is picked
-                // first.
-                DiskDriveLetterStatus.Add((DiskDriveLetter)DiskLetters.GetValue(i), false);
+                // Letters held by existing volumes and the no-letter value start taken; the rest
+                // start free, in enum order, so the lowest free value is picked first.
+                DiskDriveLetter letter = (DiskDriveLetter)DiskLetters.GetValue(i);
+                DiskDriveLetterStatus.Add(letter, letter == DiskDriveLetter.NotSet || UsedLettersDict.ContainsKey(letter));
             }
 
             // This contains the drive letter
@@ -294,9 +295,9 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                 {
                     DiskPartScript.WriteLine(string.Format("Format fs=\"{0}\" label=\"{1}\" quick", Disk.Filesystem, Disk.Label));
                 }
-                // A disk set to NO is still written as a letter assignment here, unlike in
-                // CreateDiskAssignmentScript.
-                DiskPartScript.WriteLine(string.Format("Assign Letter={0}:", Disk.DriveLetter));
+                // A disk set to NotSet gets no letter assignment, as in CreateDiskAssignmentScript.
+                if (Disk.DriveLetter != DiskDriveLetter.NotSet)
+                    DiskPartScript.WriteLine(string.Format("Assign Letter={0}:", Disk.DriveLetter));
 
                 if (Disk.Active)
                 {
