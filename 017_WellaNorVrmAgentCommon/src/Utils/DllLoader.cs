@@ -61,6 +61,14 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                     {
                         Logs.WriteInfo(string.Format("Skipping invalid assembly {0}", AssemblyFileItem));
                     }
+                    catch(ReflectionTypeLoadException)
+                    {
+                        Logs.WriteInfo(string.Format("Skipping assembly with unloadable types {0}", AssemblyFileItem));
+                    }
+                    catch(TypeLoadException)
+                    {
+                        Logs.WriteInfo(string.Format("Skipping assembly with unloadable types {0}", AssemblyFileItem));
+                    }
                 }
             }
 
