@@ -66,9 +66,10 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                     group.Invoke("Add", new object[] { newMember });
                 }
                 catch {
+                    return false;
                 }
             }
-            // Always returns true; errors from Find or Add are swallowed.
+            // Returns false when Find or Add fails.
             return true;
         }
 
@@ -87,9 +88,9 @@ namespace WellaNor.Vrm.Agent.Common.Utils
 
         public static bool _RemoveObjectToLocalGroup(string ObjectName, string Domain, string GroupName)
         {
-            // Uses a fresh entry under the current process identity, so the credentials given to
-            // the overload are not applied here.
-            using (DirectoryEntry LocalDirectory = new DirectoryEntry(String.Format("WinNT://{0},computer", Environment.MachineName)))
+            // Uses the root entry created by the public overload, so any credentials given to
+            // the overload are applied here.
+            using (DirectoryEntry LocalDirectory = RootDirectory)
             {
                 try {
                     DirectoryEntry group = LocalDirectory.Children.Find(GroupName, "group");
@@ -98,9 +99,10 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                 }
                 catch
                 {
+                    return false;
                 }
             }
-            // Always returns true; errors are swallowed.
+            // Returns false when Find or Remove fails.
             return true;
         }
     }
