@@ -176,9 +176,13 @@ namespace WellaNor.Vrm.Agent.Common.Utils
     /// Appends items to a section
     public static bool AppendToSection(string fileName, string section, string[] Value)
     {
-      // Same call as WriteSection but with no delete first, so whether entries are appended
-      // depends on the API replacing the section contents.
-      string strData = string.Join("\r\n", Value) + "\0";
+      // The API replaces the section contents, so the existing entries are read back and
+      // written out ahead of the new ones.
+      string[] existing = ReadSection(fileName, section);
+      string[] combined = new string[existing.Length + Value.Length];
+      existing.CopyTo(combined, 0);
+      Value.CopyTo(combined, existing.Length);
+      string strData = string.Join("\r\n", combined) + "\0";
 
       // write the new section out
       return WritePrivateProfileSection(section, strData, fileName);
