@@ -46,9 +46,10 @@ namespace WellaNor.Vrm.Agent.Common.Utils
             {
                 if (!AddWorkitemPropertiestoRegistry(p.Key, p.Value))
                 {
-                    // After an early unload, the three writes below go to a non-mounted
-                    // "_WellaNorTemp" key under the local HKLM.
-                    RegistryActions.UnMountRegistryHive(TempRegistryLocation); break;
+                    // On a failed write the hive is unloaded and nothing more is written.
+                    Message = "[Registry Action] - Writing property " + p.Key + " failed";
+                    Logs.WriteError(Message);
+                    RegistryActions.UnMountRegistryHive(TempRegistryLocation); return false;
                 }
             }
             RegistryActions.SetRegistryKey(MountPoint, "WorkItemID", workitem.WorkItemID, RegistryValueKind.String);
