@@ -93,7 +93,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                         if (ExitCode != 0)
                         {
                             Output = string.Format("ExitCode {0} from command: {1} {2}", ExitCode, ProgramToExecute, Arguments);
-                            Logs.WriteInfo(string.Format("{0}: {1}, working dir = {2}", ProgramToExecute, Output, WorkingDirectory));
+                            Logs.WriteInfo(string.Format("{0}: ExitCode {1}, working dir = {2}", ProgramToExecute, ExitCode, WorkingDirectory));
                         }
                     }
                     else
@@ -121,12 +121,12 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                 if (ProgramToExecute != comSpec)
                 {
                     string arguments = @"/c " + ProgramToExecute + " " + Arguments;
-                    Logs.WriteInfo(String.Format("Executing {0} in New ComSpec Environment {1}", arguments, comSpec));
+                    Logs.WriteInfo(String.Format("Executing {0} in New ComSpec Environment {1}", ProgramToExecute, comSpec));
                     return RunConsoleApp(Environment.GetEnvironmentVariable("Comspec"), arguments,  WorkingDirectory, timeout, out ExitCode, out Output);
                 }
                 Output = "Failed to Execute Command " + ProgramToExecute;
                 ExitCode = -1;
-                Logs.WriteError(String.Format("{0} {1}, setting ExitCode = {2}", Output, Arguments,  ExitCode));
+                Logs.WriteError(String.Format("{0}, setting ExitCode = {1}", Output, ExitCode));
                 return false;
             }
         }
