@@ -59,9 +59,12 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         /// <param name="workItem"></param>
         public void AddWorkItemToQueue(WorkItem workItem)
         {
-            serialisedWorkItemHash = Deserialise();
-            serialisedWorkItemHash.Add(workItem.WorkItemID, workItem);
-            Serialize(serialisedWorkItemHash);
+            lock (this.GetType())
+            {
+                serialisedWorkItemHash = Deserialise();
+                serialisedWorkItemHash.Add(workItem.WorkItemID, workItem);
+                Serialize(serialisedWorkItemHash);
+            }
         }
 
 
@@ -73,24 +76,27 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         {
             WorkItem workItem = null;
             Guid workItemID = Guid.Empty;
-            serialisedWorkItemHash = Deserialise();
-            if (serialisedWorkItemHash.Count > 0)
+            lock (this.GetType())
             {
-                foreach (DictionaryEntry pair in serialisedWorkItemHash)
+                serialisedWorkItemHash = Deserialise();
+                if (serialisedWorkItemHash.Count > 0)
                 {
-                    workItem = (WorkItem)pair.Value;
-                    workItemID = (Guid)pair.Key;
+                    foreach (DictionaryEntry pair in serialisedWorkItemHash)
+                    {
+                        workItem = (WorkItem)pair.Value;
+                        workItemID = (Guid)pair.Key;
+
+                    }
+                    if (DeleteFromCache)
+                    {
+                        serialisedWorkItemHash.Remove(workItemID);
+
+                    }
 
                 }
-                if (DeleteFromCache)
-                {
-                    serialisedWorkItemHash.Remove(workItemID);
 
-                }
-
+                Serialize(serialisedWorkItemHash);
             }
-
-            Serialize(serialisedWorkItemHash);
             return workItem;
         }
 
@@ -110,7 +116,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                 catch (UnauthorizedAccessException ex)
                 {
                     Console.WriteLine(ex.Message);
-                    Environment.Exit(0);
+                    throw;
                 }
                 catch (SerializationException)
                 {
@@ -141,9 +147,12 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         /// <param name="workItemID">workitem ID</param>
         public void RemoveWorkItemfromQueue(Guid workItemID)
         {
-            serialisedWorkItemHash = Deserialise();
-            serialisedWorkItemHash.Remove(workItemID);
-            Serialize(serialisedWorkItemHash);
+            lock (this.GetType())
+            {
+                serialisedWorkItemHash = Deserialise();
+                serialisedWorkItemHash.Remove(workItemID);
+                Serialize(serialisedWorkItemHash);
+            }
         }
     }
 }
