@@ -157,7 +157,9 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         {
             using (FileStream fileStream = new FileStream(filename, FileMode.OpenOrCreate))
             {
-                _serialisedDictionary = (Dictionary<Guid,WorkItem>)_formatter.Deserialize(fileStream);
+                _serialisedDictionary = fileStream.Length == 0
+                    ? new Dictionary<Guid, WorkItem>()
+                    : (Dictionary<Guid,WorkItem>)_formatter.Deserialize(fileStream);
             }
         }
 
