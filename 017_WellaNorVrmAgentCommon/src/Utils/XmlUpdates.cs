@@ -50,7 +50,8 @@ namespace WellaNor.Vrm.Agent.Common.Utils
 		/// <param name="FileName">Relative path of the file</param>
 		public WorkItem ImportWorkitem(string FileName)
 		{
-			XmlTextReader reader = new XmlTextReader(FileName);
+			using (XmlTextReader reader = new XmlTextReader(FileName))
+			{
 			reader.XmlResolver = null;
 			 WorkItem wi = new WorkItem();
 			 wi.Properties = new Dictionary<string,string>();	
@@ -75,6 +76,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
 			}
 
 			return wi;
+			}
 		}
 	}
 }
