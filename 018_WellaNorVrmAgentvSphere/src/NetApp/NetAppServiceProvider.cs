@@ -344,8 +344,8 @@ namespace WellaNor.Vrm.Agent.vSphere.NetApp
                     return true; //successful
                 case FAILED:
                     // The failed clone is cleared on the array before the error is raised, passing
-                    // the whole status result as the clear request.
-                    SendRequest(GetCloneClearCommand(result));
+                    // the clone id from the status result in the clear request.
+                    SendRequest(GetCloneClearCommand(info.GetChildByName(ELEMENT_CLONE_ID)));
                     string message = string.Format(
                         Resource.ErrorFlexCloneFailedTemplate, info.GetChildContent(ELEMENT_REASON));
                     throw new ApplicationException(message);
@@ -389,19 +389,18 @@ namespace WellaNor.Vrm.Agent.vSphere.NetApp
         #endregion
 
         /// <summary>
-        /// Each pair of hex digits becomes one character, so "4869" gives "Hi"; bytes are not
-        /// combined, so multi-byte UTF-8 text will not round-trip with the encoder. An odd length
-        /// throws.
+        /// Each pair of hex digits becomes one byte and the bytes are decoded as UTF-8, so "4869"
+        /// gives "Hi" and text round-trips with the encoder. An odd length throws.
         /// </summary>
         private string DecodeHexString(string data)
         {
-            StringBuilder builder = new StringBuilder();
+            byte[] bytes = new byte[(data.Length + 1) / 2];
             for (int index = 0; index < data.Length; index += 2)
             {
-                builder.Append(Char.ConvertFromUtf32(Convert.ToInt32(data.Substring(index, 2), 16)));
+                bytes[index / 2] = Convert.ToByte(data.Substring(index, 2), 16);
             }
 
-            return builder.ToString();
+            return Encoding.UTF8.GetString(bytes);
         }
 
         private string EncodeHexString(string data)
