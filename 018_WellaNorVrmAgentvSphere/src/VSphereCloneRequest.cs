@@ -472,11 +472,9 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         private bool IsLinkedCloneRequest()
         {
-            // A linked clone needs both the "Linked" clone type and a positive snapshot id; any
-            // other combination is a full clone. Note that an id of -1 therefore never makes a
-            // linked clone, so the current-snapshot branch in CreateVirtualMachineCloneSpec is
-            // reached only through this rule.
-            return RequestData.CloneType == "Linked" && RequestData.SnapshotId > 0; 
+            // A linked clone needs both the "Linked" clone type and a positive snapshot id, or -1
+            // for the current snapshot; any other combination is a full clone.
+            return RequestData.CloneType == "Linked" && (RequestData.SnapshotId > 0 || RequestData.SnapshotId == -1); 
         }
 
         /// <summary>
@@ -591,8 +589,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             if(IsLinkedCloneRequest())
             {
                 ManagedObjectReference snapshotMoRef = null;
-                // Only reached when IsLinkedCloneRequest is true, which requires SnapshotId > 0,
-                // so with the shown check this branch does not run.
+                // An id of -1 selects the current snapshot of the source machine.
                 if (RequestData.SnapshotId == -1)
                 {
                     snapshotMoRef = GetCurrentSnapshot();
