@@ -47,10 +47,9 @@ namespace WellaNor.Vrm.Agent.vSphere
 
             int correctInterval = 0;
             List<int> intervals = new List<int>();
-            // When the property is absent this gets null, and the Length check below would then
-            // throw.
+            // When the property is absent this gets null, and the interval list then stays empty.
             PerfInterval[] historicalIntervals = GetHistoricalIntervalInfo(ServiceContent.perfManager);
-            if (historicalIntervals.Length > 0)
+            if (historicalIntervals != null && historicalIntervals.Length > 0)
             {
                 foreach (PerfInterval interval in historicalIntervals)
                 {
