@@ -71,7 +71,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         {
             var hostDatastoreBrowserSearchResultses = (HostDatastoreBrowserSearchResults[])taskResult;
             hostDatastoreBrowserSearchResultses
-                .Where(result => RequestData.NameToVmxFileNameMap.ContainsKey(result.file[0].path))
+                .Where(result => result.file != null && result.file.Length > 0 && RequestData.NameToVmxFileNameMap.ContainsKey(result.file[0].path))
                 .ToList()
                 .ForEach(x => RegisterVmxFile(x));
         }
