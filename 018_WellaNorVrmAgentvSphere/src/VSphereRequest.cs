@@ -222,9 +222,8 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         protected ManagedObjectReference FindMoRefByName(ManagedObjectReference startingMoRef, string name)
         {
-            // Searches directly under the root folder rather than under startingMoRef. The
-            // startingMoRef argument is not used.
-            return RetryRequestWrapper.Execute(() => VimService.FindChild(ServiceContent.searchIndex, ServiceContent.rootFolder, name));
+            // Searches directly under startingMoRef.
+            return RetryRequestWrapper.Execute(() => VimService.FindChild(ServiceContent.searchIndex, startingMoRef, name));
         }
 
         protected ManagedObjectReference FindMoRefByInventoryPath(String inventoryPath)
@@ -436,11 +435,13 @@ namespace WellaNor.Vrm.Agent.vSphere
                     OpaqueNetworkSummary networkSummary = null;
                     if (!networkSummaries.TryGetValue(networkMoRef.Value, out networkSummary))
                     {
-                        networkSummary = this.GetManagedObjectReferencePropertyOrDefault<EvteTo.vSphere.OpaqueNetworkSummary>(networkMoRef, ManagedObjectProperty.Network.Summary.Path);
+                        networkSummary = this.GetManagedObjectReferencePropertyOrDefault<object>(networkMoRef, ManagedObjectProperty.Network.Summary.Path) as EvteTo.vSphere.OpaqueNetworkSummary;
                         networkSummaries.Add(networkMoRef.Value, networkSummary);
                     }
-                    // This throws if the summary could not be read, because the default returned
-                    // for it is null.
+                    // Networks whose summary is missing or not an opaque network summary are
+                    // skipped.
+                    if (networkSummary == null)
+                        continue;
                     var name = networkSummary.name;
                     if (!networkNames.ContainsKey(networkMoRef.Value))
                         networkNames.Add(networkMoRef.Value, name);
