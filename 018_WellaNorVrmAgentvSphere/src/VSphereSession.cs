@@ -184,7 +184,8 @@ namespace WellaNor.Vrm.Agent.vSphere
                 return;
             // Logout needs the session manager from the service content, so Session must still be
             // set here.
-            VimService.Logout(Session.sessionManager);
+            if (Session != null)
+                VimService.Logout(Session.sessionManager);
             VimService.Dispose();
             _vimService = null;
             _session = null;
