@@ -56,7 +56,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         var podMoRef = new ManagedObjectReference
         {
           Value = RequestData.Machine.ExternalReferenceId,
-          type = ManagedObjectType.StoragePod.ToString()
+          type = "VirtualMachine"
         };
 
         PrepareMachineForTargetCluster(podMoRef); // copy DiskInfo of machine to request's machine
