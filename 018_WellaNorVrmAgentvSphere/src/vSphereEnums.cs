@@ -138,8 +138,8 @@ namespace WellaNor.Vrm.Agent.vSphere
 		/// Opaque handle fields in native order. The sequential layout keeps the struct matching
 		/// the native structure when marshalled.
 		/// </summary>
-		private uint dwLower;
-		private uint dwUpper;
+		private System.IntPtr dwLower;
+		private System.IntPtr dwUpper;
 	}
 
 	/// <summary>
