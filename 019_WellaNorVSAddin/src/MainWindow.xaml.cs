@@ -264,8 +264,8 @@ namespace WellaNor.VS.Addin
         {
             RenderScriptControls();
 
-            // The lists are filled only while empty. Later calls, such as after a version change,
-            // keep the items already loaded.
+            // The lists are filled only while empty. Version_Checked empties the template list
+            // first, so a version change reloads it.
             if (!listWorkflowTemplates.HasItems)
             {
                 foreach (var item in EnumerateWorkflowTemplates())
@@ -303,7 +303,7 @@ namespace WellaNor.VS.Addin
                 // not raise Version_Checked here. TemplateVersion is set directly just below
                 // instead.
                 versionRadioButton.Checked += this.Version_Checked;
-                if (versionRadioButton.IsChecked.Value)
+                if (versionRadioButton.IsChecked.Value && string.IsNullOrEmpty(this.TemplateVersion))
                 {
                     this.TemplateVersion = version.Name;
                 }
@@ -328,12 +328,20 @@ namespace WellaNor.VS.Addin
         private void Version_Checked(object sender, RoutedEventArgs e)
         {
             TemplateVersion = ((RadioButton)sender).Content.ToString();
+            listWorkflowTemplates.Items.Clear();
             RenderControls();
         }
 
         private void AddMsRefs_Click(object sender, RoutedEventArgs e)
         {
-            AddReferences(GetMsProjectReferences(), ReferenceType.Microsoft, false);
+            try
+            {
+                AddReferences(GetMsProjectReferences(), ReferenceType.Microsoft, false);
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void AddDopsRefs_Click(object sender, RoutedEventArgs e)
