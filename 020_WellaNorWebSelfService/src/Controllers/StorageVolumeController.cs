@@ -426,7 +426,7 @@ namespace WellaNor.Web.SelfService.Controllers
 				}
 			}
 
-			if (!model.IsDeviceSelectable && !string.IsNullOrWhiteSpace(volume.Device))
+			if (!string.IsNullOrWhiteSpace(volume.Device))
 			{
 				//check for duplicates
 				var duplicates = model.Volumes.Any(v => v.Id != volume.Id && string.Equals(v.Device, volume.Device, StringComparison.CurrentCulture));
