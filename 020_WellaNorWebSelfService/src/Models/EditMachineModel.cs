@@ -355,7 +355,7 @@ namespace WellaNor.Web.SelfService.Models
             {
                 // An empty string means no Elastic IP is selected; the setter maps any value that
                 // matches no ID back to null.
-                if (AmazonMachine == null || AmazonMachine.AmazonInstance.ElasticIpAddress == null)
+                if (AmazonMachine == null || AmazonMachine.AmazonInstance == null || AmazonMachine.AmazonInstance.ElasticIpAddress == null)
                 {
                     return string.Empty;
                 }
