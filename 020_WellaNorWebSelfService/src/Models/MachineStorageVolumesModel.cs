@@ -376,11 +376,11 @@ namespace WellaNor.Web.SelfService.Models
         {
             get
             {
-                // The template's maximum disk size decides whether volumes can be added; this
-                // reads Template without a null check, unlike IsStoragePolicyVisible.
+                // The template's maximum disk size decides whether volumes can be added; with no
+                // template, volumes cannot be added.
                 if (MaxVolumes != null && MaxVolumes.Value > 0)
                 {
-                    return reconfigureModel.Template.DiskSizeMaxGB != null;
+                    return reconfigureModel.Template != null && reconfigureModel.Template.DiskSizeMaxGB != null;
                 }
 
                 return false;
