@@ -52,7 +52,7 @@ namespace WellaNor.Web.SelfService.Models
                     machine = value;
                     // MinValue means no limit: nothing is older than it, so nothing is expired.
                     DateTime snapshotAgeLimit = DateTime.MinValue;
-                    if (machine != null && Machine != null && Machine.VirtualMachine.VirtualMachineProperties != null) // machine being reloaded clears properties
+                    if (machine != null && Machine != null && Machine.VirtualMachine != null && Machine.VirtualMachine.VirtualMachineProperties != null) // machine being reloaded clears properties
                     {
                         var prop = Machine.VirtualMachine.VirtualMachineProperties.Where(vmtp => vmtp.PropertyName == "Snapshot.Policy.AgeLimit").FirstOrDefault();
                         if (prop != null)
