@@ -378,7 +378,7 @@ namespace WellaNor.Web.SelfService.Models
 
                     var workflowInfo = MachineRequest.WorkflowInfo;
                     // Always needs the "Operate On Behalf Of User" role as well.
-                    return (!string.IsNullOrEmpty(workflowInfo.WorkflowID.ToString()) || IsGroupAdmin)
+                    return ((workflowInfo != null && !string.IsNullOrEmpty(workflowInfo.WorkflowID.ToString())) || IsGroupAdmin)
                         && userIdentity.IsInRole("Operate On Behalf Of User");
                 }
 
