@@ -1599,9 +1599,9 @@ namespace WellaNor.Web.SelfService.Services
         private static string GetEndpointActionRoute(VirtualMachine machine)
         {
             Uri webUri = null;
-            // This expects a physical machine with a controller. CanConnectToEndpoint only checks
-            // the machine type before this runs.
-            string actionRoute = machine.PhysicalMachine.PhysicalController.ManagementWebUri;
+            // A machine without a physical machine record or controller gives an empty route.
+            // CanConnectToEndpoint only checks the machine type before this runs.
+            string actionRoute = machine.PhysicalMachine == null || machine.PhysicalMachine.PhysicalController == null ? null : machine.PhysicalMachine.PhysicalController.ManagementWebUri;
 
             if (!string.IsNullOrEmpty(actionRoute) && Uri.TryCreate(actionRoute, UriKind.RelativeOrAbsolute, out webUri))
             {
