@@ -79,8 +79,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HostViews
 		public string Thumbprint { get; set; }
 
 		/// <summary>
-		/// Delegates to Equals, so equality is case-insensitive and carries the same non-null
-		/// precondition.
+		/// Delegates to Equals, so equality is case-insensitive and accepts null fields.
 		/// </summary>
 		public static bool operator ==(ManagementEndpoint endpoint1, ManagementEndpoint endpoint2)
 		{
@@ -122,14 +121,13 @@ namespace EvteTo.RaldaVik.Management.Commands.HostViews
 		}
 
 		/// <summary>
-		/// Both fields are compared ordinally, ignoring case. A null Address or Thumbprint on this
-		/// instance throws, while a null on the other endpoint against a non-null value here
-		/// returns false.
+		/// Both fields are compared ordinally, ignoring case. A null Address or Thumbprint on
+		/// either endpoint matches only a null in the same field.
 		/// </summary>
 		public bool Equals(ManagementEndpoint other)
 		{
-			return this.Address.Equals(other.Address, StringComparison.OrdinalIgnoreCase) &&
-				   this.Thumbprint.Equals(other.Thumbprint, StringComparison.OrdinalIgnoreCase);
+			return string.Equals(this.Address, other.Address, StringComparison.OrdinalIgnoreCase) &&
+				   string.Equals(this.Thumbprint, other.Thumbprint, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 
