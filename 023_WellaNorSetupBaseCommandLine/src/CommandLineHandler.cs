@@ -68,7 +68,7 @@ namespace WellaNor.Setup.Base.CommandLine
                             // A bool option is set to true even when a value is given, so
                             // "/s:false" still turns silent mode on.
                             property.SetValue(commandLine, true, null);
-                            returnValue = true;
+                            returnValue = errorMessage == null;
                         }
                         // test to see if the data type is a string, we have
                         // to assign the value to the object.
@@ -91,7 +91,7 @@ namespace WellaNor.Setup.Base.CommandLine
                                 // Splitting on the first ':' only keeps later colons in the value,
                                 // so "/p:C:\a.txt" stores "C:\a.txt".
                                 property.SetValue(commandLine, parts[1], null);
-                                returnValue = true;
+                                returnValue = errorMessage == null;
                             }
                         }
                         else
@@ -117,9 +117,9 @@ namespace WellaNor.Setup.Base.CommandLine
                 }
             }
 
-            // The result reflects only the last option processed: a later valid option resets it
-            // to true even after an earlier error, and an earlier error message is kept or
-            // overwritten by later failures. With no arguments, or none starting with '/', this
+            // The result stays false once any option fails, even if later options are valid, and
+            // an earlier error message is kept or overwritten by later failures. With no
+            // arguments, or none starting with '/', this
             // returns false with a null message.
             return returnValue;
         }
