@@ -34,11 +34,19 @@ namespace WellaNor.Vrm.Agent.Xen
             VM.set_name_description(Session, virtualMachine, RequestData.Machine.Description);
 
             // At-startup and max take the same count, so the machine has a fixed number of CPUs.
+            if (RequestData.Machine.NumberOfProcessors > templateRecord.VCPUs_max)
+            {
+                VM.set_VCPUs_max(Session, virtualMachine, RequestData.Machine.NumberOfProcessors);
+            }
             VM.set_VCPUs_at_startup(Session, virtualMachine, RequestData.Machine.NumberOfProcessors);
             VM.set_VCPUs_max(Session, virtualMachine, RequestData.Machine.NumberOfProcessors);
 
             // All four memory limits get one value. For example, 2147483648 gives a fixed 2 GiB
             // with no range to balloon in.
+            if ((long)RequestData.Machine.MemoryInBytes > templateRecord.memory_static_max)
+            {
+                VM.set_memory_static_max(Session, virtualMachine, (long)RequestData.Machine.MemoryInBytes);
+            }
             VM.set_memory_dynamic_max(Session, virtualMachine, (long)RequestData.Machine.MemoryInBytes);
             VM.set_memory_dynamic_min(Session, virtualMachine, (long)RequestData.Machine.MemoryInBytes);
             VM.set_memory_static_max(Session, virtualMachine, (long)RequestData.Machine.MemoryInBytes);
