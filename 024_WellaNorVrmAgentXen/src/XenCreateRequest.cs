@@ -194,14 +194,14 @@ namespace WellaNor.Vrm.Agent.Xen
 
         /// <summary>
         /// Boot letters: c is CD, d is disk, n is network. For example, disk then network gives
-        /// "dn". A short list falls back to "cdn".
+        /// "dn". An empty list falls back to "cdn".
         /// </summary>
         public void SetBootOrder(VM record)
         {
             record.HVM_boot_policy = "BIOS order";
             var order = "";
 
-            if (RequestData.Machine.BootOrder.Capacity < 2)
+            if (RequestData.Machine.BootOrder.Count == 0)
             {
                 order = "cdn";
             }
@@ -296,8 +296,8 @@ namespace WellaNor.Vrm.Agent.Xen
 
         protected override void ExecuteImpl()
         {
-            // More than four disks is rejected before anything is created on the server.
-            if (RequestData.Machine.Disks.Count > 4)
+            // More than four disks, or four disks together with a CD drive, is rejected before anything is created on the server.
+            if (RequestData.Machine.Disks.Count > 4 || (RequestData.Machine.Disks.Count > _cdromOffset && RequestData.Machine.CdRoms.Count > 0))
             {
                 throw new ArgumentException(Resource.CreateSupportsMaximumFourDisks);
             }
