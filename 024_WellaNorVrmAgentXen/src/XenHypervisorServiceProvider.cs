@@ -112,7 +112,8 @@ namespace WellaNor.Vrm.Agent.Xen
             {
                 // A UUID_INVALID failure means the machine is already gone, so delete counts as
                 // done.
-                if (ex.Message == "UUID_INVALID")
+                if (ex.ErrorDescription != null && ex.ErrorDescription.Count > 0 &&
+                    ex.ErrorDescription[0] == "UUID_INVALID")
                     return;
                 throw;
             }
@@ -147,7 +148,8 @@ namespace WellaNor.Vrm.Agent.Xen
             catch (Failure ex)
             {
                 // The machine no longer exists, so there is nothing to power off.
-                if (ex.Message == "UUID_INVALID")
+                if (ex.ErrorDescription != null && ex.ErrorDescription.Count > 0 &&
+                    ex.ErrorDescription[0] == "UUID_INVALID")
                     return;
                 throw;
             }

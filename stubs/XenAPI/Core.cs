@@ -18,7 +18,13 @@ namespace XenAPI
         public Failure(params string[] errorDescription)
             : base(errorDescription.Length > 0 ? errorDescription[0] : "INTERNAL_ERROR")
         {
+            ErrorDescription = new List<string>(errorDescription);
         }
+
+        /// <summary>
+        /// The error code and its parameters, as the server sent them.
+        /// </summary>
+        public List<string> ErrorDescription { get; private set; }
     }
 
     /// <summary>
