@@ -23,7 +23,7 @@ namespace WellaNor.Vrm.Agent.Xen
             }
             catch (Failure ex)
             {
-                if (ex.Message == "HANDLE_INVALID")
+                if (ex.ErrorDescription != null && ex.ErrorDescription.Count > 0 && ex.ErrorDescription[0] == "HANDLE_INVALID")
                 {
                     return;
                 }
