@@ -39,7 +39,7 @@ namespace WellaNor.Common.ActiveDirectory
     
     private static string GetCurrentDomainAdCompatibleString()
     {
-      string currentDomain = Forest.GetCurrentForest().RootDomain.Name;
+      string currentDomain = Domain.GetCurrentDomain().Name;
       string currentDomainExpanded = "dc=" + currentDomain.Replace(".", ",dc=");
       return currentDomainExpanded;
     }
