@@ -174,7 +174,7 @@ namespace WellaNor.Common.ActiveDirectory
           {
             ouSearch.Filter = string.Format("(&(samAccountType=805306368)(samAccountName={0}))", EscapeLdapFilterValue(samAccountName));
             SearchResult user = ouSearch.FindOne();
-            if (user != null && user.GetDirectoryEntry() != null && (string)user.GetDirectoryEntry().Properties["samAccountName"].Value == samAccountName)
+            if (user != null && user.GetDirectoryEntry() != null && string.Equals((string)user.GetDirectoryEntry().Properties["samAccountName"].Value, samAccountName, StringComparison.OrdinalIgnoreCase))
             {
               isMember = true;
             }
