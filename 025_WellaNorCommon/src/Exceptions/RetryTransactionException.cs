@@ -48,14 +48,14 @@ namespace WellaNor.Common.Exceptions
                 if (_deadlock == sqlException.Number || _timeout == sqlException.Number) return true;
             }
 
-            // Looks only one level deep for TimeoutException, while the summary mentions a series
-            // of inner exceptions.
+            // Checks this level and the next for TimeoutException, then walks the series of inner
+            // exceptions.
             if (e is TimeoutException || (null != e.InnerException && (e.InnerException is TimeoutException)))
             {
                 return true;
             }
 
-            return false;
+            return IsTimeoutOrDeadlock(e.InnerException);
         }
 
         /// <summary>
