@@ -32,7 +32,12 @@ namespace WellaNor.Common.Security
       MemoryStream memoryStream = new MemoryStream(cypherBytes);
       CryptoStream decryptor = new CryptoStream(memoryStream, rijndael.CreateDecryptor(), CryptoStreamMode.Read);
       byte[] plainBytes = new byte[cypherBytes.Length + 1];
-      decryptor.Read(plainBytes, 0, cypherBytes.Length);
+      int total = 0;
+      int read;
+      while ((read = decryptor.Read(plainBytes, total, cypherBytes.Length - total)) > 0)
+      {
+        total += read;
+      }
       GC.Collect();
       GC.WaitForPendingFinalizers();
 
