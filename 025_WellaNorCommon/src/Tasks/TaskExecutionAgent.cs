@@ -98,7 +98,10 @@ namespace WellaNor.Common.Tasks
 		private void InterruptAllRunningTasks()
 		{
 			// Copied because InterruptTask can remove entries while iterating.
-			foreach (var runningTaskKeyValuePair in _runningTasks.ToArray())
+			KeyValuePair<ITask, IAsyncResult>[] runningTasks;
+			lock (SyncRoot)
+				runningTasks = _runningTasks.ToArray();
+			foreach (var runningTaskKeyValuePair in runningTasks)
 				InterruptTask(runningTaskKeyValuePair.Key, runningTaskKeyValuePair.Value);
 		}
 
@@ -214,7 +217,16 @@ namespace WellaNor.Common.Tasks
 				// complete synchronously and remove it.
 				_completedTasks[task] = null;
 
-				result = _taskDispatcher.BeginReportTaskComplete(task, exception, EndReportTaskComplete, task);
+				try
+				{
+					result = _taskDispatcher.BeginReportTaskComplete(task, exception, EndReportTaskComplete, task);
+				}
+				catch (Exception)
+				{
+					_completedTasks.Remove(task);
+					System.Threading.Monitor.Pulse(SyncRoot);
+					return;
+				}
 
 				if (_completedTasks.ContainsKey(task))
 					_completedTasks[task] = result;
