@@ -61,7 +61,8 @@ namespace WellaNor.Common.WorkItems
 
         public override void Dispose()
         {
-            WorkItemProcessor.FinalizeProcessWorkItem(WorkItem, WorkItemResponse);
+            if (WorkItemProcessor != null)
+                WorkItemProcessor.FinalizeProcessWorkItem(WorkItem, WorkItemResponse);
         }
 
         /// <summary>
