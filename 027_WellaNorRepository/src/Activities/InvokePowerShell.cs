@@ -237,8 +237,8 @@ namespace WellaNor.Repository.Activities
                 Parameters = childParameters,
                 PowerShellVariables = childPowerShellVariables,
                 IsScript = this.IsScript,
-                PowerShellFinishedEvent = new InArgument<ManualResetEvent>(context => this.PowerShellFinished.Get(context)),
-                PipelineOutput = new OutArgument<Collection<System.Management.Automation.PSObject>>(context => this.Output.Get(context)),
+                PowerShellFinishedEvent = new System.Activities.Expressions.ArgumentValue<ManualResetEvent> { ArgumentName = "PowerShellFinished" },
+                PipelineOutput = new System.Activities.Expressions.ArgumentReference<Collection<System.Management.Automation.PSObject>>() { ArgumentName = "Output" },
                 Errors = new System.Activities.Expressions.ArgumentReference<Collection<ErrorRecord>>() { ArgumentName = "Errors" }
             };
         }
