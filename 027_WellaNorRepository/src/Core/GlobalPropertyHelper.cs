@@ -277,7 +277,7 @@ namespace WellaNor.Repository.Core
 
             // Dispatch is by the CLR short type name, upper-cased. "SHORT", "LONG" and "INT8"
             // never match a CLR name, so only the Int16, Int64 and Byte forms are reached.
-            switch (typeof (TValue).Name.ToUpper(CultureInfo.InvariantCulture))
+            switch ((Nullable.GetUnderlyingType(typeof (TValue)) ?? typeof (TValue)).Name.ToUpper(CultureInfo.InvariantCulture))
             {
                 case "STRING":
                     return (TValue) (object) strValue;
@@ -293,7 +293,7 @@ namespace WellaNor.Repository.Core
                     return (TValue) (object) short.Parse(strValue, CultureInfo.InvariantCulture);
 
                 case "INT32":
-                    // Any other type not listed here, such as decimal or nullable types, falls to
+                    // Any other type not listed here, such as decimal, falls to
                     // the XML deserializer.
                     return (TValue) (object) int.Parse(strValue, CultureInfo.InvariantCulture);
 
