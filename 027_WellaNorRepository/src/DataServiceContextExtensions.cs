@@ -115,7 +115,10 @@ namespace WellaNor.Repository
             request.Credentials = context.Credentials;
             // The context timeout is in seconds, while HttpWebRequest expects milliseconds, e.g.
             // 30 becomes 30000.
-            request.Timeout = context.Timeout*1000;
+            if (context.Timeout > 0)
+            {
+                request.Timeout = context.Timeout*1000;
+            }
             request.Method = ServiceRequestMethod;
 
 
