@@ -98,10 +98,11 @@ namespace WellaNor.Repository
                     {
                         if (this.factory == null)
                         {
-                            // Initialize replaces the static instance, so the factory being built
-                            // here belongs to this object, not to the new instance.
+                            // Initialize replaces the static instance, so this object is put back
+                            // as the instance to keep the factory built here cached.
                             Initialize();
                             this.factory = new ComponentRegistryClientFactory(this);
+                            instance = this;
                         }
                     }
                 }
