@@ -318,6 +318,8 @@ namespace WellaNor.Repository.Tracking
 			// cache, then the tracking store.
 			if(categoryId <= 0)
 			{
+				lock (cachedCategoryLookup)
+				{
 				// category doesn't exist - need to add it to the tracking model
 				if(cachedCategoryLookup.ContainsKey(categoryName))
 				{
@@ -352,6 +354,7 @@ namespace WellaNor.Repository.Tracking
 					{
 						Common.Tracking.Logs.WriteException("Error occurred writing to the respository tracking log", ex);
 					}	
+				}
 				}
 			}
 			
