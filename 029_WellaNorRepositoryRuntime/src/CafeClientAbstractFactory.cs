@@ -207,10 +207,11 @@ namespace WellaNor.Repository.Runtime
 
         private static Guid LoadComponentRegistryid()
         {
-            // The property is optional, but a null value makes the Guid constructor throw, so
-            // initialization fails if the row is missing.
-            return new Guid(Common.GlobalPropertyHelper.GetGlobalPropertyItemValue(
-                coreModelContext, "Installation.Cafe.ComponentRegistryId", false));
+            // The property is optional; a missing or empty value gives Guid.Empty.
+            var registryId = Common.GlobalPropertyHelper.GetGlobalPropertyItemValue(
+                coreModelContext, "Installation.Cafe.ComponentRegistryId", false);
+
+            return string.IsNullOrEmpty(registryId) ? Guid.Empty : new Guid(registryId);
         }
 
         private static string LoadTenantId()
