@@ -175,22 +175,30 @@ namespace WellaNor.Repository.Runtime.Common
                             CacheDependencyObject dependencyObject =
                                 this.dependencyObjects[dependencyName] as CacheDependencyObject;
 
-                            // With no local copy, the object is attached as if it existed, and
-                            // refreshing it with ClientWins leaves the local values in place.
-                            // Nothing is saved and the table is not updated, so other servers are
-                            // not told.
+                            // With no local copy, the row is read from the database, or added if
+                            // missing, stamped now and saved, so other servers are told.
                             if (dependencyObject == null)
                             {
-                                dependencyObject = new CacheDependencyObject
-                                {
-                                    DependencyName = dependencyName,
-                                    LastUpdateDate = DateTime.UtcNow
-                                };
+                                dependencyObject = repositoryModelContext.CacheDependencyObjects.FirstOrDefault(c => c.DependencyName == dependencyName);
 
-                                repositoryModelContext.CacheDependencyObjects.Attach(dependencyObject);
-                                repositoryModelContext.Refresh(
-                                    System.Data.Objects.RefreshMode.ClientWins, 
-                                    dependencyObject);
+                                if (dependencyObject == null)
+                                {
+                                    dependencyObject = new CacheDependencyObject
+                                    {
+                                        DependencyName = dependencyName,
+                                        LastUpdateDate = DateTime.UtcNow
+                                    };
+
+                                    repositoryModelContext.AddToCacheDependencyObjects(dependencyObject);
+                                }
+                                else
+                                {
+                                    dependencyObject.LastUpdateDate = DateTime.UtcNow;
+                                }
+
+                                repositoryModelContext.SaveChanges(System.Data.Objects.SaveOptions.AcceptAllChangesAfterSave);
+                                repositoryModelContext.Detach(dependencyObject);
+                                this.dependencyObjects[dependencyName] = dependencyObject;
                             }
                             else
                             {
@@ -215,8 +223,9 @@ namespace WellaNor.Repository.Runtime.Common
                                 }
                                 
                                 repositoryModelContext.SaveChanges(System.Data.Objects.SaveOptions.AcceptAllChangesAfterSave);
-                                // The stored object is still attached to a context that is
+                                // The stored object is detached from the context that is
                                 // disposed at the end of the block.
+                                repositoryModelContext.Detach(dependencyObject);
                                 this.dependencyObjects[dependencyName] = dependencyObject;
                             }
                         }
