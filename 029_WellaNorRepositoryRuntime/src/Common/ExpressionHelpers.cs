@@ -239,7 +239,7 @@ namespace WellaNor.Repository.Runtime.Common
                     string.Format(CultureInfo.InvariantCulture, RuntimeStrings.InvalidExpressionValue, value, type.Name));
             }
 
-            return Expression.Constant(converter.ConvertFrom(value), type);
+            return Expression.Constant(converter.ConvertFrom(null, CultureInfo.InvariantCulture, value), type);
         }
 
         private static Expression GenerateCombinedEntityFilterExpression(
