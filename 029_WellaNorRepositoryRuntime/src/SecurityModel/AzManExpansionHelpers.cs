@@ -101,7 +101,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                         propertyInfo.SetValue(item, expandedItem, null);
                     }
                 }
-                else
+                else if (sender != null)
                 {
                     Type senderType = sender.GetType();
                     PropertyInfo propertyInfo = senderType.GetProperty(expandSegment.Name);
