@@ -18,10 +18,9 @@ namespace WellaNor.Repository.Runtime.SecurityModel
         #region Fields
 
         /// <summary>
-        /// This field is static, so constructing a second provider replaces the connection string
-        /// used by every instance when it initialises or reconnects.
+        /// Each provider keeps its own connection string, used when it initialises or reconnects.
         /// </summary>
-        private static string connectionString;
+        private string connectionString;
         private IAzAuthorizationStore authorizationStore;
         private IdentityComparer identityComparer;
 
@@ -114,9 +113,12 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                 {
                     IAzRole roleAssignment = scopeOpen.OpenRole(contextRoleName.ToString(), Type.Missing);
                     // Only the first string entry in the role's task list is used as its role
-                    // definition. Further entries are ignored, and a role with none gives a null
-                    // name to OpenTask.
+                    // definition. Further entries are ignored, and a role with none is skipped.
                     string roleDefinitionName = ((object[])roleAssignment.Tasks).OfType<string>().FirstOrDefault();
+                    if (roleDefinitionName == null)
+                    {
+                        continue;
+                    }
 
                     // Tasks are expanded only one level: each direct child of the role definition
                     // becomes a row, and nested task definitions are not flattened.
@@ -143,6 +145,10 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                 {
                     IAzRole globalScopedRoleAssignment = application.OpenRole(contextRoleName.ToString(), Type.Missing);
                     string roleDefinitionName = ((object[])globalScopedRoleAssignment.Tasks).OfType<string>().FirstOrDefault();
+                    if (roleDefinitionName == null)
+                    {
+                        continue;
+                    }
 
                     foreach (object taskDefinitionName in (object[])application.OpenTask(roleDefinitionName, Type.Missing).Tasks)
                     {
