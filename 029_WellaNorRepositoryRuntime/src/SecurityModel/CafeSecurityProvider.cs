@@ -967,10 +967,10 @@ namespace WellaNor.Repository.Runtime.SecurityModel
         private static string FindPermissionById(string permissionId)
         {
             string result = null;
-            // The first lookup is unlocked. On a miss, the second lookup under the lock waits for
-            // any refresh in progress to finish its Clear and refill before treating the
-            // permission as absent. A miss returns null, and the caller drops that authority.
-            if (!permissionsCache.TryGetValue(permissionId, out result))
+            // The lookup runs under the lock, so it waits for any refresh in progress to finish
+            // its Clear and refill before treating the permission as absent. A miss returns null,
+            // and the caller drops that authority.
+            lock (permissionsCacheLock)
             {
                 lock (permissionsCacheLock)
                 {
@@ -1158,9 +1158,9 @@ namespace WellaNor.Repository.Runtime.SecurityModel
             string strScopeId = scopeId.ToString();
             
             // fallback to refresh scopes cache and check there
-            if (!scopesCache.TryGetValue(strScopeId, out result))
+            lock (scopesCacheLock)
             {
-                // Same two-step lookup as FindPermissionById. A miss returns null, and
+                // Same locked lookup as FindPermissionById. A miss returns null, and
                 // MapPermissionsIntoIdentityTasks then skips every authority under that scope.
                 lock (scopesCacheLock)
                 {
