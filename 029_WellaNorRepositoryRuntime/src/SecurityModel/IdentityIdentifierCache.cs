@@ -223,7 +223,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                         else
                         {
                             string[] dd = userName.Split('\\');
-                            string impersonationToken = dd[1] + "@" + dd[0];
+                            string impersonationToken = dd.Length > 1 ? dd[1] + "@" + dd[0] : userName;
                             user.WindowsIdentity = new WindowsIdentity(impersonationToken);
                         }
                     }
