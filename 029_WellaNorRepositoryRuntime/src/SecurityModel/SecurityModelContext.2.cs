@@ -103,10 +103,9 @@ namespace WellaNor.Repository.Runtime.SecurityModel
       private readonly Dictionary<string, object> identityLocks = new Dictionary<string, object>();
 
       /// <summary>
-      ///    this object is used as a lock for the identity dictionary.  For many read operations
-      ///    no additional locking is required, but for set operations a lock is required because
-      ///    there is a very small window between TryGetValue and set where it is important to 
-      ///    acquire the global lock.
+      ///    this object is used as a lock for the identity dictionary.  Read and set operations
+      ///    both acquire it, because a read that runs alongside a set on the dictionary is not
+      ///    safe.
       /// </summary>
       private readonly object identityDictionaryLock = new object();
 
@@ -850,10 +849,8 @@ namespace WellaNor.Repository.Runtime.SecurityModel
 
          var cacheKey = userIdentity.FindCacheKey();
             
-         // Double-checked creation of the per-identity lock object. The outer TryGetValue runs
-         // without a lock, so the key is checked again under identityDictionaryLock before Add.
-         // Otherwise two threads could both try to add the same key and Add would throw.
-         if (!identityLocks.TryGetValue(cacheKey, out propertyLock))
+         // The per-identity lock object is looked up and, if missing, created under
+         // identityDictionaryLock, so no thread reads the dictionary while another adds to it.
          {
             var lockTaken = false;
             try
@@ -1007,7 +1004,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                    }
                    catch (Exception)
                    {
-                       this.authorizationStore = CreateAuthorizationService(connectionString);
+                       this.authorizationStore = CreateAuthorizationService(string.IsNullOrEmpty(connectionString) ? CafeClientAbstractFactory.Instance.CafeUri.ToString() : connectionString);
                        this.authorizationStore.Initialize();
                    }
                }
