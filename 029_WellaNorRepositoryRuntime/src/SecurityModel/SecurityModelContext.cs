@@ -181,7 +181,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                     // Hit a member (most likely a to-many) expansion
                     case ExpressionType.MemberAccess:
                         MemberExpression member = (MemberExpression)expr;
-                        expandSegmentCollection.Add(new ExpandSegment(member.Member.Name, null));
+                        expandSegmentCollection.Insert(0, new ExpandSegment(member.Member.Name, null));
                         expr = member.Expression;
                         break;
                     // Drill down to an argument -- ex: Include(t=>t.Item.First()), return t.Item;
