@@ -3,6 +3,7 @@ namespace WellaNor.Repository.Runtime.ServiceModel.Data
 {
     using System;
     using System.Collections;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Configuration;
     using System.Data;
@@ -131,7 +132,7 @@ namespace WellaNor.Repository.Runtime.ServiceModel.Data
         /// <summary>
         /// Entity type lookup for EntityFramework Entities.
         /// </summary>
-        private static IDictionary<Type, EntityType> typeEntityLookup = new Dictionary<Type, EntityType>();
+        private static IDictionary<Type, EntityType> typeEntityLookup = new ConcurrentDictionary<Type, EntityType>();
 
         /// <summary>
         /// Cached MetaData Work spaces.
