@@ -81,20 +81,16 @@ namespace WellaNor.EvteToModel
                         if (action.Operation == (int)ReconfigureDeviceOperation.Add)
                         {
                             // The next index is read from the machine properties, which this loop
-                            // does not change. The running count keeps the offset from falling
-                            // below the number of adds already handled.
-                            index = GetNextNetworkIndex();
+                            // does not change, so each add takes it plus the number of adds
+                            // already handled.
+                            index = GetNextNetworkIndex() + currentIndex;
                             currentIndex++;
-                            if (currentIndex >= index)
-                            {
-                                index = currentIndex;
-                            }
                         }
                         else
                         {
                             // For a modify, the offset is the index of the machine property whose
-                            // name matches the requested network.
-                            index = GetNetworkIndexOnCurrentRequest(VirtualMachine.VirtualMachineProperties, networkName);
+                            // name matches the original network.
+                            index = GetNetworkIndexOnCurrentRequest(VirtualMachine.VirtualMachineProperties, action.OriginalNetworkName);
                         }
                         // A network with no profile on the host reservation is skipped. It
                         // reserves no address and still passes validation.
@@ -349,7 +345,14 @@ namespace WellaNor.EvteToModel
             }
         }
 
-        private int GetNextNetworkIndex() { return GetNextIndex(NetworkPropertyPrefix, "Name"); }
+        private int GetNextNetworkIndex()
+        {
+            // GetNextIndex gives 1 also when there is no card, but cards count from 0, so a
+            // machine with no network yet gets 0.
+            int next = GetNextIndex(NetworkPropertyPrefix, "Name");
+            string firstCardName = ReconfigurePropertyBag.FormNetworkInterfaceCardNameKey(0);
+            return next == 1 && !VirtualMachine.VirtualMachineProperties.Any(p => firstCardName.Equals(p.PropertyName, StringComparison.OrdinalIgnoreCase)) ? 0 : next;
+        }
 
         private void ApplyNetworkPropertiesToVirtualMachine(StaticIPv4NetworkProfile networkProfile, string address, 
             string networkName, int deviceNumber)
