@@ -186,6 +186,8 @@ namespace WellaNor.EvteToModel
             string errorMsg = String.Empty;
             MODEL.User user = null;
             ReconfigureRequest newRequest = null;
+            NetworkOperation reservedNetworkOp = null;
+            int reservedRequestId = 0;
 
             try
             {
@@ -228,6 +230,8 @@ namespace WellaNor.EvteToModel
                     }
                     else
                     {
+                        reservedNetworkOp = networkOp;
+                        reservedRequestId = newRequest.Id;
                         StorageOperation storageOp = new StorageOperation(resourceRequest.VirtualMachineId, 
                                                                                         newRequest.Id, 
                                                                                         this.evtetoContext);
@@ -238,6 +242,7 @@ namespace WellaNor.EvteToModel
                             // Networks were already reserved by the successful Validate above, so
                             // they are released before the request row is deleted.
                             networkOp.Commit(false);
+                            reservedNetworkOp = null;
                             DeleteRequest(this.evtetoContext, newRequest.Id);
                             errorMsg = "Could not allocate the storage or memory resources.";
                         }
@@ -282,6 +287,7 @@ namespace WellaNor.EvteToModel
                             // saved; commit later finds the machine and the triggering user
                             // through this id.
                             newRequest.StateOperationUniqueId = operation.UniqueId;
+                            reservedNetworkOp = null;
 
                             this.evtetoContext.UpdateObject(newRequest);
                             this.evtetoContext.SaveChanges();
@@ -315,6 +321,21 @@ namespace WellaNor.EvteToModel
                 this.TempLogger(ex);
                 Logs.WriteException(EvteToModelStrings.ReconfigureErrorCreatingRequest, ex);
                 errorMsg = ex.Message;
+            }
+
+            // Release networks and remove the request row if creation failed after reservation.
+            if (reservedNetworkOp != null)
+            {
+                try
+                {
+                    reservedNetworkOp.Commit(false);
+                    DeleteRequest(ModelContextFactory.CreateModelContext<EvteToModelEntities>(), reservedRequestId);
+                }
+                catch (Exception ex)
+                {
+                    this.TempLogger(ex);
+                    Logs.WriteException(EvteToModelStrings.ReconfigureErrorCreatingRequest, ex);
+                }
             }
 
             // Send a Server Log if there are any errors.
@@ -765,8 +786,7 @@ namespace WellaNor.EvteToModel
                                                 ExternalDiskId = disk.ExternalDiskID,
                                                 Label = diskLabel,
                                                 Operation = 1, //storageDeleted
-                                                OriginalDiskSize = Int32.Parse(disk.Capacity.ToString(),
-                                                                               CultureInfo.InvariantCulture),
+                                                OriginalDiskSize = (int)disk.Capacity.GetValueOrDefault(),
                                                 RequestedDiskSize = 0
                                             };
 

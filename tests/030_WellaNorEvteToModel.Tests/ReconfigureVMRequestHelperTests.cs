@@ -76,11 +76,21 @@ namespace WellaNor.EvteToModel.Tests
 
             string error = ReconfigureVMRequestHelper.CreateRequest(request);
 
-            // The reservation's check refuses the memory: the request stops with that refusal, already built and stored.
+            // The reservation's check refuses the memory: the request stops with that refusal, and its stored row is removed.
             Assert.Contains("3072 MB of memory left for this machine; 4096 is asked for", error);
-            var stored = ModelContextFactory.CreateModelContext<EvteToModelEntities>().ReconfigureRequests
+            Func<ReconfigureRequest[]> storedRequests = () => ModelContextFactory.CreateModelContext<EvteToModelEntities>().ReconfigureRequests
                 .Expand(r => r.ReconfigureRequestStorages).Expand(r => r.ReconfigureRequestNetworks)
-                .Where(r => r.EntityId == machineId).ToList().Single();
+                .Where(r => r.EntityId == machineId).ToList().ToArray();
+            Assert.Empty(storedRequests());
+
+            // With the memory on the reservation, the same request is stored as built.
+            reservation.ReservationMemorySizeMB = 4096;
+            management.UpdateObject(reservation);
+            management.AddToStateOperationDefinitions(new StateOperationDefinition { Id = 1, Name = "ReconfigureVM" });
+            management.AddToStateOperationExecutionStates(new StateOperationExecutionState { Id = 1, Name = "ReconfigureVM.Pending" });
+            management.SaveChanges();
+            Assert.Equal(string.Empty, ReconfigureVMRequestHelper.CreateRequest(request));
+            var stored = storedRequests().Single();
             Assert.Equal(new[] { 2, 4, 2048, 4096 }, new[] { stored.InitialCPU, stored.RequestedCPU, stored.InitialMemoryMB, stored.RequestedMemoryMB });
 
             var storages = stored.ReconfigureRequestStorages.OrderBy(s => s.Operation).ToList();
