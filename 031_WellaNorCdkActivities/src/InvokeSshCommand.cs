@@ -68,9 +68,9 @@ namespace WellaNor.Cdk.Activities
                 client = new SshClient(Host.Get(context), UserName.Get(context), password);
                 client.Connect();
 
-                // Without a trailing newline, ';' separates the script from the suffix. For
+                // Without a trailing newline, ';' or '&', a ';' separates the script from the suffix. For
                 // example, "ls" runs as "ls; export exitStatus=$?; env".
-                if (!command.EndsWith("\n", StringComparison.Ordinal))
+                if (!command.EndsWith("\n", StringComparison.Ordinal) && !command.EndsWith(";", StringComparison.Ordinal) && !command.EndsWith("&", StringComparison.Ordinal))
                 {
                     command += ';';
                 }
@@ -112,7 +112,7 @@ namespace WellaNor.Cdk.Activities
             try
             {
                 // Each output line of the form NAME=value becomes one entry.
-                var environmentVariables = sshState.Command.Result.Split(new[] {"\n"}, StringSplitOptions.None);
+                var environmentVariables = sshState.Command.EndExecute(result).Split(new[] {"\n"}, StringSplitOptions.None);
                 var variables = new Dictionary<string, string>();
 
                 foreach (var variable in environmentVariables)
@@ -122,8 +122,8 @@ namespace WellaNor.Cdk.Activities
                     var pair = variable.Split(new[] {"="}, 2, StringSplitOptions.None);
                     if (pair.Length > 1)
                     {
-                        // A name that appears twice makes Add throw.
-                        variables.Add(pair[0], pair[1]);
+                        // A later line with the same name replaces the earlier one, so the env output wins.
+                        variables[pair[0]] = pair[1];
                     }
                 }
 
