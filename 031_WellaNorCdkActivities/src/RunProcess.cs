@@ -19,15 +19,6 @@ namespace WellaNor.Cdk.Activities
     public class RunProcess : AsyncCodeActivity
     {
         /// <summary>
-        /// Kept in a field so EndExecute can call EndInvoke on the same delegate that BeginExecute
-        /// started.
-        /// </summary>
-        private Func<string, string, string, ProcessResult> runProcessAsyncCall;
-        /// <summary>
-        /// Stored so EndExecute can name the command in its log lines.
-        /// </summary>
-        private string command;
-        /// <summary>
         /// Gets or sets the value that is the executable application, including the path as necessary.
         /// </summary>
         [RequiredArgument]
@@ -51,21 +42,23 @@ namespace WellaNor.Cdk.Activities
         protected override IAsyncResult BeginExecute(AsyncCodeActivityContext context, AsyncCallback callback, object state)
         {
             // Extract the input variables
-            this.command = this.Command.Get(context);
+            string command = this.Command.Get(context);
             string workingDirectory = this.WorkingDirectory.Get(context);
             string arguments = this.Arguments.Get(context);
 
             // The process runs on a thread-pool thread through the delegate, so the workflow
             // thread is not blocked.
-            this.runProcessAsyncCall = new Func<string, string, string, ProcessResult>(this.RunProcessImpl);
-           
+            var runProcessAsyncCall = new Func<string, string, string, ProcessResult>(this.RunProcessImpl);
+            context.UserState = Tuple.Create(runProcessAsyncCall, command);
 
-            return this.runProcessAsyncCall.BeginInvoke(this.command, workingDirectory, arguments, callback, state);
+            return runProcessAsyncCall.BeginInvoke(command, workingDirectory, arguments, callback, state);
         }
 
         protected override void EndExecute(AsyncCodeActivityContext context, IAsyncResult result)
         {
-            ProcessResult processResult = this.runProcessAsyncCall.EndInvoke(result);
+            var userState = (Tuple<Func<string, string, string, ProcessResult>, string>)context.UserState;
+            ProcessResult processResult = userState.Item1.EndInvoke(result);
+            string command = userState.Item2;
             // Without waiting, the result is empty and nothing is logged.
             if (WaitForExit)
             {
@@ -105,12 +98,12 @@ namespace WellaNor.Cdk.Activities
                                                    ? Environment.ExpandEnvironmentVariables(workingDirectory)
                                                    : null;
                 p.StartInfo.Arguments = arguments;
-                // Output and error are both redirected with UseShellExecute false, which the
-                // redirection requires.
-                p.StartInfo.RedirectStandardOutput = true;
-                p.StartInfo.RedirectStandardError = true;
-                // When not waiting, the output pipes are still redirected but never read, and
-                // disposing the Process object does not stop the process.
+                // Output and error are redirected only when waiting, with UseShellExecute false,
+                // which the redirection requires.
+                p.StartInfo.RedirectStandardOutput = WaitForExit;
+                p.StartInfo.RedirectStandardError = WaitForExit;
+                // When not waiting, the output pipes are not redirected, and disposing the
+                // Process object does not stop the process.
                 if (!WaitForExit)
                 {
                     p.Start();
