@@ -102,9 +102,9 @@ namespace WellaNor.Cdk.Activities
 			}
 			else
 			{
-				// Only the value is replaced, scrambled again when the encrypted flag is set; the
+				// Only the value is replaced, scrambled again when the stored encrypted flag is set; the
 				// existing property's stored flags are not touched here.
-				property.PropertyValue = encrypted ? ScramblerHelpersClient.Scramble(propertyValue) : propertyValue;
+				property.PropertyValue = property.IsEncrypted ? ScramblerHelpersClient.Scramble(propertyValue) : propertyValue;
                 // UpdateObject marks the entity as modified so that SaveChanges sends the change.
                 model.UpdateObject(property);
 			}
