@@ -34,7 +34,8 @@ namespace WellaNor.VMPS.Model
         #region EQUALS
         /// <summary>
         /// Equal when both IDs are set and match, or when either side is transient and the hash
-        /// codes match. The method is sealed, so subclasses cannot change this rule.
+        /// codes match (without a ToString override, a transient entity equals only itself).
+        /// The method is sealed, so subclasses cannot change this rule.
         /// </summary>
         public sealed override bool Equals(object obj)
         {
@@ -60,8 +61,8 @@ namespace WellaNor.VMPS.Model
         #region GETHASHCODE
         /// <summary>
         /// The hash comes from ToString, which holds only the type name. Unless ToString is
-        /// overridden, every instance of one type shares a hash, so a transient entity equals any
-        /// entity of that type.
+        /// overridden, every instance of one type shares a hash, so a transient entity then equals
+        /// only itself.
         /// </summary>
         public override int GetHashCode()
         {
@@ -72,6 +73,8 @@ namespace WellaNor.VMPS.Model
         #region HASSAMEBUSINESSSIGNATUREAS
         private bool HasSameBusinessSignatureAs(BaseEntity<T> compareTo)
         {
+            if (GetType().GetMethod("ToString", Type.EmptyTypes).DeclaringType == typeof(BaseEntity<T>))
+                return ReferenceEquals(this, compareTo);
             return GetHashCode().Equals(compareTo.GetHashCode());
         }
         #endregion
