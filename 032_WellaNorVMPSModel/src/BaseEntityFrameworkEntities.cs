@@ -44,7 +44,7 @@ namespace WellaNor.VMPS.Model
             IsHidden = hidden;
         }
 
-        public NameValue(NameValue nameValue) : this(nameValue.Name, nameValue.Value, nameValue.IsEncrypted, nameValue.IsRuntime) { }
+        public NameValue(NameValue nameValue) : this(nameValue.Name, nameValue.Value, nameValue.IsEncrypted, nameValue.IsRuntime, nameValue.IsHidden) { }
 
         [DataMember]
         public string Name
