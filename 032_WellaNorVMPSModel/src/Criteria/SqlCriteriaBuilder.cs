@@ -155,7 +155,7 @@ namespace WellaNor.VMPS.Model.Criteria
                     string name = MakeParameterName();
 
                     _expressionBuff.AppendFormat("{0}{1}", _parameterChar, name);
-                    _parameters.Add(new SqlParameter(name, comparisonValue));
+                    _parameters.Add(new SqlParameter(name, (object)comparisonValue ?? DBNull.Value));
                 }
             }
 
@@ -165,10 +165,15 @@ namespace WellaNor.VMPS.Model.Criteria
         }
 
         /// <summary>
-        /// An empty union appends nothing, unlike an empty intersection, which writes 1=1.
+        /// An empty union at the top level appends nothing; nested, it writes 1=0, which matches no row.
         /// </summary>
         StringBuilder ICriterionVisitor<StringBuilder>.Visit(UnionCriterion criterion)
         {
+            if (criterion.Criteria.Count == 0 && _expressionBuff.Length > 0)
+            {
+                _expressionBuff.Append("1=0");
+            }
+
             Visit(criterion, " OR ");
             return _expressionBuff;
         }
