@@ -35,7 +35,7 @@ namespace WellaNor.VMPS.Model
         {
             this.ID = extensionRequest.ID;
             // GroupID comes from the passed group, not from the extension request.
-            this.GroupID = group.GroupID;
+            this.GroupID = group == null ? Guid.Empty : group.GroupID;
             this.ApproverComments = extensionRequest.Properties[VirtualMachineEx.HiddenProperty_ApprovalReason];
             this.RequestDate = extensionRequest.RequestDate;
             this.RequestType = GenericRequest.LeaseExtensionRequestType;
