@@ -443,12 +443,13 @@ namespace WellaNor.VMPS.Model
         public HostStorage AddHostStorageFromName(string name, string storageUniqueId)
         {
             // A storage matches on either its path or its unique ID, and the first match wins.
-            // storageUniqueId is used only for matching and is never written to a storage.
-            HostStorage storage = storages.Where(s => s.StoragePath == name || s.UniqueID == storageUniqueId).FirstOrDefault();
+            // storageUniqueId is used for matching only when it is not null, and is written to a new storage.
+            HostStorage storage = storages.Where(s => s.StoragePath == name || (storageUniqueId != null && s.UniqueID == storageUniqueId)).FirstOrDefault();
             if (storage == null)
             {
                 storage = new HostStorage();
                 storage.Name = storage.StoragePath = name;
+                storage.UniqueID = storageUniqueId;
                 AddHostStorage(storage);
             }
             else
