@@ -46,6 +46,7 @@ namespace WellaNor.VMPS.Model
 
 
         // VM create quota, if value is -1, means unlimit
+        [DataMember]
         public int CreateVMQuota { get; set; }
 
         //VM create quota, if value is -1, means unlimit
