@@ -43,7 +43,7 @@ namespace WellaNor.VMPS.Model {
             {
                 image.Save(ms, format);
                 ms.Position = 0;
-                this.content = ms.GetBuffer();
+                this.content = ms.ToArray();
             }
 
             // Width and height are read from the source image, not from the saved bytes.
@@ -85,10 +85,9 @@ namespace WellaNor.VMPS.Model {
 
         public Image ToImage()
         {
-            using (MemoryStream ms = new MemoryStream(this.Content))
-            {
-                return Image.FromStream(ms);
-            }
+            // The stream must stay open for the lifetime of the returned image.
+            MemoryStream ms = new MemoryStream(this.Content);
+            return Image.FromStream(ms);
         }
 
         #region MethodsExecutedInTheServer
