@@ -45,6 +45,7 @@ namespace WellaNor.VMPS.Model
         /// <summary>
         /// List of columns available for user to show in grid.
         /// </summary>
+        [DataMember]
         public List<string> AvailableColumns { get; set; }
         
     }
