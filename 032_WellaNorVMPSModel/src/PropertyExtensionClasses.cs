@@ -64,7 +64,7 @@ namespace WellaNor.VMPS.Model {
 
         /// <summary>
         /// The serializer skips this initializer, so after deserialization the list exists only if
-        /// HostNames was in the message.
+        /// HostNames or Hosts was in the message.
         /// </summary>
         List<string> hostNames = new List<string>();
 
@@ -91,6 +91,10 @@ namespace WellaNor.VMPS.Model {
             {
                 // Setting Hosts replaces the whole list. Empty fragments are dropped, so "a;;b;"
                 // parses to ["a","b"], but duplicates are kept, unlike with AddHostName.
+                if (hostNames == null)
+                {
+                    hostNames = new List<string>();
+                }
                 hostNames.Clear();
                 if (!string.IsNullOrEmpty(value))
                 {
