@@ -39,6 +39,11 @@ namespace WellaNor.VMPS.Model
             AvailableColumns.Add("AvgDiskUsageKBPerSec");
             AvailableColumns.Add("AvgNetUsageKBPerSec");
         }
+        [OnDeserializing]
+        private void SetDefaultColumns(StreamingContext context)
+        {
+            AvailableColumns = new VirtualMachineGridDefaultColumns().AvailableColumns;
+        }
         /// <summary>
         /// No DataMember, so only the constructor defaults exist after data contract
         /// deserialization.
