@@ -25,7 +25,10 @@ namespace WellaNor.VMPS.Model
 
         public string DailyCostFormatted {
             get {
-                // Parses Cost's text; a null Cost gives an empty string, and parsing that throws.
+                // Parses Cost's text; a null Cost is shown as "n/a".
+                if (Cost == null) {
+                    return "n/a";
+                }
                 decimal dailyCost = decimal.Parse(Cost.ToString());
                 return String.Format("{0:0.##}", dailyCost);
             }
