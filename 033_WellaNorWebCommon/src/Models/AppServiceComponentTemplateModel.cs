@@ -29,7 +29,8 @@ namespace WellaNor.Web.Common.Models
             if (isCompatibleReservation && componentTemplate.VirtualMachineTemplate.HostReservationPolicy != null)
             {
                 isCompatibleReservation = reservationsList.Any(
-                    hr => hr.HostReservationPolicy != null && hr.HostReservationPolicy.id == componentTemplate.VirtualMachineTemplate.HostReservationPolicy.id);
+                    hr => (int)hr.MachineType == componentTemplate.VirtualMachineTemplate.MachineType
+                        && hr.HostReservationPolicy != null && hr.HostReservationPolicy.id == componentTemplate.VirtualMachineTemplate.HostReservationPolicy.id);
             }
 
             var existingComponentsCount = appServiceMachine.Components.Where(c => c.AppServiceComponentTemplate.Id == componentTemplate.Id).Count();
