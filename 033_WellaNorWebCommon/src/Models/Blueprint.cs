@@ -377,20 +377,20 @@ namespace WellaNor.Web.Common.Models
 		/// <param name="minValue">Minimum range value.</param>
 		/// <param name="maxValue">Maximum range value.</param>
 		/// <returns>Returns <c>string.Format(&quot;{0:C} to {1:C}&quot;, min, max)</c> if they are different;
-		/// otherwise <c>string.Format(&quot;{0:C}&quot;, min)</c>.</returns>
+		/// otherwise <c>string.Format(&quot;{0:C}&quot;, min)</c>. The currency format applies to decimal values only.</returns>
 		private static string BuildRangeLabel<T>(T minValue, T maxValue) 
 		{
 			// A null or equal max gives a single label from min alone. With a null min and
-			// non-null max, Equals throws a NullReferenceException. The "C" format only changes
-			// numeric values, so a nullable int of 2 to 4 still prints as currency in the current
-			// culture.
+			// non-null max, Equals throws a NullReferenceException. Only decimal values use the
+			// "C" format; other numeric values print as plain numbers in the current culture.
+			string fmt = typeof(T) == typeof(decimal) ? "C" : "G";
 			if (maxValue != null && !minValue.Equals(maxValue))
 			{
-				return string.Format(CultureInfo.CurrentCulture, "{0:C} to {1:C}", minValue, maxValue);
+				return string.Format(CultureInfo.CurrentCulture, "{0:" + fmt + "} to {1:" + fmt + "}", minValue, maxValue);
 			}
 			else
 			{
-				return string.Format(CultureInfo.CurrentCulture, "{0:C}", minValue);
+				return string.Format(CultureInfo.CurrentCulture, "{0:" + fmt + "}", minValue);
 			}
 		}
 
