@@ -327,10 +327,9 @@ namespace WellaNor.Web.Common.Models
         /// <returns></returns>
         public VirtualMachineProperty ToVirtualMachineProperty(VirtualMachine machine)
         {
-            // The downcast succeeds only if the CustomProperty built by ToCustomProperty is
-            // actually a VirtualMachineProperty at run time; otherwise it throws
-            // InvalidCastException. The same applies to the other typed conversions below.
-            VirtualMachineProperty vmProperty = (VirtualMachineProperty)this.ToCustomProperty();
+            // The property is built directly as a VirtualMachineProperty carrying the same values
+            // that ToCustomProperty sets. The same applies to the other typed conversions below.
+            VirtualMachineProperty vmProperty = this.CreateCustomProperty<VirtualMachineProperty>();
             vmProperty.Id = this.Id;
             vmProperty.VirtualMachine = machine;
             return vmProperty;
@@ -343,7 +342,7 @@ namespace WellaNor.Web.Common.Models
         public GlobalProfileProperty ToGlobalProfileProperty()
         {
             GlobalProfileProperty globalProfileProperty
-                = (GlobalProfileProperty)this.ToCustomProperty();
+                = this.CreateCustomProperty<GlobalProfileProperty>();
             globalProfileProperty.Id = this.Id;
             return globalProfileProperty;
         }
@@ -355,7 +354,7 @@ namespace WellaNor.Web.Common.Models
         public VirtualMachineTemplateProperty ToVirtualMachineTemplateProperty()
         {
             VirtualMachineTemplateProperty templateProperty
-                = (VirtualMachineTemplateProperty)this.ToCustomProperty();
+                = this.CreateCustomProperty<VirtualMachineTemplateProperty>();
             templateProperty.Id = this.Id;
             return templateProperty;
         }
@@ -385,12 +384,24 @@ namespace WellaNor.Web.Common.Models
         public HostReservationProperty ToHostReservationProperty()
         {
             HostReservationProperty hostReservationProperty
-                = (HostReservationProperty)this.ToCustomProperty();
+                = this.CreateCustomProperty<HostReservationProperty>();
             hostReservationProperty.Id = this.Id;
             return hostReservationProperty;
         }
 
         #region Private Methods
+
+        private T CreateCustomProperty<T>() where T : CustomProperty, new()
+        {
+            return new T
+            {
+                IsEncrypted = this.IsEncrypted ?? false,
+                IsHidden = this.IsHidden,
+                IsRuntime = this.IsRuntime ?? false,
+                PropertyName = this.PropertyName,
+                PropertyValue = this.PropertyValue
+            };
+        }
 
         private void InitializeValues(CustomProperty customProperty)
         {
