@@ -47,7 +47,7 @@ namespace WellaNor.Web.Common.Models
                     locationProperty.PropertyValue = value;
                 else
                 {
-                    if(!string.IsNullOrWhiteSpace(value))
+                    if(HasCostProfile && !string.IsNullOrWhiteSpace(value))
                     {
                         locationProperty = new HostProperty()
                         {
