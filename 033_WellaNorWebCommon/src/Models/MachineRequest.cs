@@ -319,7 +319,7 @@ namespace WellaNor.Web.Common.Models
                     break;
                 case MachineType.Virtual:
                 case (MachineType)VirtualMachineType.DesktopVirtual:
-                    if (blueprint != null)
+                    if (VirtualMachineTemplate != null)
                     {
                         var interfaceTypeId = VirtualMachineTemplate.InterfaceTypeId;
                         var cloneType = FindPropertyValue("__Clone_Type");
