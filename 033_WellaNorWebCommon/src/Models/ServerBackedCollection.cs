@@ -376,8 +376,8 @@ namespace WellaNor.Web.Common.Models
                         else if (filter.Operator == FilterOperator.IsNotEqualTo)
                         {
                             var compositeFilter = new CompositeFilterDescriptor();
-                            // nothing matches with an OR if single operator
-                            compositeFilter.LogicalOperator = FilterCompositionLogicalOperator.And;
+                            // a value outside the day window falls on one side or the other, so OR the two conditions
+                            compositeFilter.LogicalOperator = FilterCompositionLogicalOperator.Or;
                             compositeFilter.FilterDescriptors.Add(new FilterDescriptor(filter.Member, FilterOperator.IsLessThan,       filterDateTime));
                             compositeFilter.FilterDescriptors.Add(new FilterDescriptor(filter.Member, FilterOperator.IsGreaterThanOrEqualTo, filterDateTimeIncrement));
 
