@@ -27,8 +27,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
         /// <summary>
         /// The tasks argument is never read. The projection is built over the repository query
-        /// while the unit of work is still open, so the view models are created whenever the caller
-        /// enumerates the result.
+        /// while the unit of work is still open, and the view models are created before it is disposed.
         /// </summary>
         public IEnumerable<AgentViewModel> GetAll(params string[] tasks)
         {
@@ -38,7 +37,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
                 return agentRepository
                     .GetAll()
-                    .Select(agent => new AgentViewModel(agent));
+                    .Select(agent => new AgentViewModel(agent))
+                    .ToList();
             }
         }
 
