@@ -35,15 +35,14 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
                 var securityContext = uow.GetContext<WellaNor.Repository.SecurityModel.SecurityModelContext>();
 
-                // Select is lazy: each item is built only when the caller enumerates, after this
-                // using block has disposed the unit of work, so the manager lookups run against a
-                // disposed security context.
+                // Each item is built here with ToList, before this using block disposes the unit
+                // of work, so the manager lookups run against an open security context.
                 return groupsList.Select(group =>
                     {
                         var approvalGroupManagers = GetApprovalGroupManagers(securityContext, group.GroupName);
 
                         return new ApprovalGroupViewModel(group, approvalGroupManagers);
-                    });
+                    }).ToList();
             }
         }
 
@@ -115,7 +114,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 // Current properties are loaded so all of them can be deleted and then re-added
                 // from the input; property Ids in the input do not preserve rows.
                 context.LoadProperty(itemToUpdate, e => e.ProvisioningGroupProperties);
-                foreach (var property in itemToUpdate.ProvisioningGroupProperties)
+                foreach (var property in itemToUpdate.ProvisioningGroupProperties.ToList())
                 {
                     context.DeleteObject(property);
                 }
