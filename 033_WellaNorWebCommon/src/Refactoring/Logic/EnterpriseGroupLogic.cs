@@ -37,9 +37,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
 				// Get Security Context for role assignments
 				var securityContext = unitOfWork.GetContext<SecurityModelContext>();
-				// ToList runs the query while the unit of work is still open; the Select after it
-				// is lazy, so the administrator lookups run only when the caller enumerates, after
-				// the using block has disposed the unit of work.
+				// ToList runs the query while the unit of work is still open; the final ToList runs
+				// the administrator lookups before the using block disposes the unit of work.
 				return groupsQuery.ToList().Select(group =>
 	                {
 	                    // One security lookup is made per group, so listing N groups makes N
@@ -47,7 +46,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 	                    var administrators = GetEnterpriseGroupAdministrators(securityContext, group.AdminName);
 
 	                    return new EnterpriseGroupViewModel(group, administrators);
-                    });
+                    }).ToList();
             }
         }
 
@@ -148,12 +147,12 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 // our active directory group, which we won't be deleting.
                 var context = unitOfWork.GetContext<SecurityModelContext>();
                 var name = group.AdminName;
-                // Only four scopes are deleted; the VCloudModel scope made in Create is not
-                // removed here.
+                // All five scopes made in Create are deleted.
                 context.DeleteScope("VMPS", name);
                 context.DeleteScope("UcsModel", name);
                 context.DeleteScope("Amazon", name);
                 context.DeleteScope("ScvmmModel", name);
+                context.DeleteScope("VCloudModel", name);
 
                 // Commit
                 unitOfWork.Commit();
