@@ -58,6 +58,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 // after the card is loaded; both requests must run before the unit of work is
                 // disposed at the end of the block.
                 var hostNetwork = unitOfWork.GetRepository<HostNic>().GetById(id);
+                if (hostNetwork == null)
+                {
+                    return null;
+                }
 
                 var context = unitOfWork.GetContext<ManagementModelEntities>();
                 context.LoadProperty(hostNetwork, nic => nic.Host);
