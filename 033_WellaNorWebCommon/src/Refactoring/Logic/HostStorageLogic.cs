@@ -43,6 +43,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 			using( var unitOfWork = unitOfWorkFactory.CreateUnitOfWork() )
 			{
 				var entity = unitOfWork.GetRepository<HostToStorage>().GetById( id );
+				if( entity == null ) return null;
 				// GetById returns only the entity itself. Each LoadProperty makes its own request
 				// to fill one navigation property, so this loads the same five relations that
 				// GetAll expands.
