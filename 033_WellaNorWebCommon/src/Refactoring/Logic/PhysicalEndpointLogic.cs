@@ -90,6 +90,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 if (controller == null)
                 {
                     controller = new PhysicalController { PhysicalControllerID = Guid.NewGuid() };
+                    context.AddToPhysicalControllers(controller);
                 }
                 UpdatePhysicalController(item, controller);
                 context.SetLink(managementEndpoint, ep => ep.PhysicalController, controller);
