@@ -26,7 +26,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic {
 								.Where(pg => pg.GroupType == 0);
 				var securityContext = unitOfWork.GetContext<SecurityModelContext>();
 				// Expanding HostReservations causes some of the HostReservationStats to not be populated with data, so we do the ToList here to avoid that loss of data
-				return query.ToList().Select(group => ConstructViewModel(securityContext, group));
+				return query.ToList().Select(group => ConstructViewModel(securityContext, group)).ToList();
 			}
 		}
 
