@@ -122,12 +122,12 @@ namespace WellaNor.Web.Common.Refactoring.Models
         private static void SetValueToDefault(object item, PropertyDescriptor propertyDescriptor)
         {
             Type type = propertyDescriptor.PropertyType;
-            // Only non-nullable value types get 0; nullable types and reference types get null.
+            // Only non-nullable value types get their default value; nullable types and reference types get null.
             if (type.IsValueType && Nullable.GetUnderlyingType(type) is Type == false)
             {
-                // Boxed int 0 is passed as is, so this only works when the converter or property
-                // accepts an int for that type.
-                propertyDescriptor.SetValue(item, 0);
+                // The default value is created for the property's own type, so the setter
+                // receives a value of the type it expects.
+                propertyDescriptor.SetValue(item, Activator.CreateInstance(type));
             }
             else
             {
