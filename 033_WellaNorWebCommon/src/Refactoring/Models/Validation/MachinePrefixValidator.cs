@@ -15,14 +15,14 @@ namespace WellaNor.Web.Common.Refactoring.Models.Validation
             if (string.IsNullOrWhiteSpace(item.Prefix))
             {
                 yield return new ValidationResult(
-                    ValidationResources.Credential_Name_Required);
+                    ValidationResources.MachinePrefix_Name_Required);
             }
 
             // Zero is rejected as well as negatives, so at least one digit is required.
             if (item.NumberOfDigits <= 0)
             {
                 yield return new ValidationResult(
-                                ValidationResources.Credential_UserName_Required);
+                                "The number of digits must be greater than zero.");
             }
         }
     }
