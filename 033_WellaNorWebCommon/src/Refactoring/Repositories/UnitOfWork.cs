@@ -74,6 +74,7 @@ namespace WellaNor.Web.Common.Refactoring.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
