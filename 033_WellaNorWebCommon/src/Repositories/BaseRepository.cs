@@ -245,24 +245,22 @@ namespace WellaNor.Web.Common.Repositories
                     object updateItemId = getId(updatedItem);
 
                     // If id is 0 or the other is undefined, assign the default value
-                    if ((updateItemId == null) || (((int)updateItemId.GetType().GetProperty("Value").GetValue(updateItemId, null)) == 0))
+                    if ((updateItemId == null) || (Convert.ToInt32(updateItemId) == 0))
                     {
                         // Items without an id receive a default id and are not added to the
                         // context here.
                         setDefaultListItemId(updatedItem);
                     }
-                    else if (existingList != null)
+                    else
                     {
-                        // If there is not a corresponding item on the remote store, the user has added an item, add the item
-                        var existingItems = existingList.FindAll((existingItem) => { return object.Equals(getId(existingItem), updateItemId); });
-                        if (existingItems.Count == 0)
+                        // If there is not a corresponding item on the remote store (none for a new
+                        // source), the user has added an item, add the item
+                        if (existingList == null || !existingList.Exists((existingItem) => { return object.Equals(getId(existingItem), updateItemId); }))
                         {
-                            // Add the item
-                            this.Context.AttachIfNeeded(listItemEntitySetName, updatedItem);
-                            // The back-link to the parent is set before AddObject, so the child is
-                            // inserted already pointing at the source.
-                            this.Context.SetLink<TListItem>(updatedItem, listSourceProperty, source);
+                            // Add the item; the context tracks it from AddObject on, so the
+                            // back-link to the parent is set after it.
                             this.Context.AddObject(listItemEntitySetName, updatedItem);
+                            this.Context.SetLink<TListItem>(updatedItem, listSourceProperty, source);
                         }
                     }
                 });
