@@ -104,7 +104,7 @@ namespace WellaNor.Web.Common.Repositories
                 // Machines are found by controller id from the service, so the loop issues a
                 // query; each one must be removed before the controller to avoid foreign key
                 // violations.
-                var physicalMachines = Context.PhysicalMachines.Where(pm => pm.PhysicalController.PhysicalControllerID == controller.PhysicalControllerID);
+                var physicalMachines = Context.PhysicalMachines.Expand("VirtualMachine").Where(pm => pm.PhysicalController.PhysicalControllerID == controller.PhysicalControllerID);
                 
                 foreach (var physicalMachine in physicalMachines)
                 {
