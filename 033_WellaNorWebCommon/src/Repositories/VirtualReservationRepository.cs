@@ -154,6 +154,9 @@ namespace WellaNor.Web.Common.Repositories
             if (reservation.HostNicToReservations != null)
             {
                 var updatedNetworks = reservation.HostNicToReservations.ToList();
+                // An incoming link takes its HostNicID from its HostNic when that is set, so both
+                // loops match on the same key and CopyProperties keeps the stored link's key.
+                updatedNetworks.ForEach(un => { if (un.HostNic != null) un.HostNicID = un.HostNic.HostNicID; });
                 var existingNetworks = isNew ? null : Context.LoadProperty<HostReservation>(reservation, r => r.HostNicToReservations).Cast<HostNicToReservation>().ToList();
 
                 if (existingNetworks != null)
@@ -179,16 +182,14 @@ namespace WellaNor.Web.Common.Repositories
                 }
                 updatedNetworks.ForEach(un =>
                 {
-                    // Incoming links are matched on their HostNic's ID rather than on their own
-                    // HostNicID, so an entry whose HostNic is null never matches an existing link
-                    // and is handled as new.
-                    HostNicToReservation existingNetwork = existingNetworks == null ? null : existingNetworks.FirstOrDefault(e => un.HostNic != null && e.HostNicID == un.HostNic.HostNicID);
+                    // Incoming links are matched on their HostNicID, taken from the HostNic when set.
+                    HostNicToReservation existingNetwork = existingNetworks == null ? null : existingNetworks.FirstOrDefault(e => e.HostNicID == un.HostNicID);
                     if (existingNetwork == null)
                     {
                         // Both keys are set explicitly because the new link is added by itself,
                         // without an AddLink call from the reservation.
                         un.HostReservationID = reservation.HostReservationID;
-                        un.HostNicID = un.HostNic.HostNicID;
+                        un.HostNicID = un.HostNic != null ? un.HostNic.HostNicID : un.HostNicID;
                         Context.AddToHostNicToReservations(un);
                         UpdateLink<HostNicToReservation>(un, n => n.StaticIPv4NetworkProfile, un.StaticIPv4NetworkProfile, "StaticIPv4NetworkProfiles", true);
                     }
