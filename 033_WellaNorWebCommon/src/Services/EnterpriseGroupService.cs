@@ -198,6 +198,7 @@ namespace WellaNor.Web.Common.Services
             securityContext.DeleteScope("VMPS", scopeName);
             securityContext.DeleteScope("UcsModel", scopeName);
             securityContext.DeleteScope("Amazon", scopeName);
+            securityContext.DeleteScope("VCNSModel", scopeName);
             securityContext.DeleteScope("ScvmmModel", scopeName);
             securityContext.DeleteScope("EvteToModel", scopeName);
 
