@@ -96,6 +96,11 @@ namespace WellaNor.Web.Common.Services
             var newProperties = new List<GlobalProfileProperty>();
             var errors = new List<string>();
             ICollection<GlobalProfileProperty> profileProperties = profile.GlobalProfileProperties;
+            if (profileProperties == null)
+            {
+                profile.GlobalProfileProperties = new System.Collections.ObjectModel.Collection<GlobalProfileProperty>();
+                profileProperties = profile.GlobalProfileProperties;
+            }
             using (TextReader reader = new StringReader(propertySet.Xml))
             {
                 var doc = (Doc)new XmlSerializer(typeof(Doc)).Deserialize(XmlReader.Create(reader));
