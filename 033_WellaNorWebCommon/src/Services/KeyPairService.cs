@@ -83,7 +83,7 @@ namespace WellaNor.Web.Common.Services
                 if (keyPair != null)
                 {
                     Guid? hostId = keyPair.Region == null ? null : (Guid?)keyPair.Region.HostId;
-                    Host host = GetHostsForKeyPair(hostId).FirstOrDefault();
+                    Host host = hostId == null ? null : GetHostsForKeyPair(hostId).FirstOrDefault();
                     if (host != null)
                     {
                         return new HostKeyPair()
