@@ -1099,13 +1099,14 @@ namespace WellaNor.Web.Common.Services
             WorkflowOperation operation = session.GetRepository<WorkflowOperation>().GetById(operationId);
             // Status depends on what is left. While the operation row still exists, the status is
             // InProgress. Once the row is gone, the status is Success if a snapshot with the same
-            // name exists and Failed if not. If the snapshot or its machine is null, the status
+            // name exists on the same machine and Failed if not. If the snapshot or its machine is null, the status
             // stays InProgress even after the operation is gone.
             if (operation == null && snapshot != null && snapshot.VirtualMachine != null)
             {
+                Guid snapshotMachineId = snapshot.VirtualMachine.VirtualMachineID;
                 VMSnapshot result = 
                     session.GetRepository<VMSnapshot>().GetAll()
-                    .Filter(vm => vm.Name == snapshot.Name)
+                    .Filter(vm => vm.Name == snapshot.Name && vm.VirtualMachine.VirtualMachineID == snapshotMachineId)
                     .FirstOrDefault();
 
                 if (result == null)
