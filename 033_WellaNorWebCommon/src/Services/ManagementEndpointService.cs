@@ -549,7 +549,7 @@ namespace WellaNor.Web.Common.Services
 
                     // Check if there is another endpoint with the same access key
                     var existingEndpoints = session.GetRepository<ManagementEndpoint>().GetAll()
-                                    .Filter(e => string.Compare(e.ManagementUri, address, true) == 0 && string.Compare(e.Credential.UserName, credentialUserName ?? string.Empty, true) == 0 && e.ManagementEndpointID != endpointId);
+                                    .Filter(e => string.Compare(e.ManagementUri, string.Empty, true) == 0 && string.Compare(e.Credential.UserName, credentialUserName ?? string.Empty, true) == 0 && e.ManagementEndpointID != endpointId);
 
                     existingEndpoints.RefreshCount();
                     if (existingEndpoints.TotalCount > 0)
@@ -586,8 +586,8 @@ namespace WellaNor.Web.Common.Services
         private void ValidateAndPrepareEndpoint(ManagementEndpointView endpoint)
         {
             // Validation runs before preparation so that a rejected endpoint is left unmodified.
-            // It also means the uniqueness checks compare the address the caller supplied, before
-            // PrepareEndpoint empties ManagementUri for vCloud endpoints.
+            // The vCloud access key check therefore compares against the empty address that
+            // PrepareEndpoint stores in ManagementUri for vCloud endpoints.
             ValidateEndpoint(endpoint);
 
             PrepareEndpoint(endpoint);
