@@ -155,8 +155,7 @@ namespace WellaNor.Web.Common.Services
         private ProfileDefault GetDefaultProfile(string applicationName)
         {
             var roleAssignment = this.GetRoleAssignment();
-            var groupName = this.GetGroupName(roleAssignment);
-            var defaultProfile = this.GetMatchingDefaultProfile(applicationName, roleAssignment.RoleName, groupName);
+            var defaultProfile = roleAssignment == null ? null : this.GetMatchingDefaultProfile(applicationName, roleAssignment.RoleName, this.GetGroupName(roleAssignment));
 
             if (defaultProfile == null)
             {
@@ -253,7 +252,7 @@ new Tuple<Type, string[]>(typeof(WellaNor.ProfileModel.ProfileModelEntities), ne
 
             // The lowest RoleLevel wins, so a user holding several roles gets defaults for their
             // highest role; null when no "VMPS" identity tasks exist, which makes
-            // GetDefaultProfile throw on RoleName.
+            // GetDefaultProfile use the Default profile.
             return roles.OrderBy(ra => ra.RoleLevel).FirstOrDefault();
         }
 
