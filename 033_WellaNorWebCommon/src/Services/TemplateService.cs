@@ -867,15 +867,25 @@ namespace WellaNor.Web.Common.Services
             machineTemplate.RequiresApproval = template.ApprovalPolicy != null &&
                 template.ApprovalPolicy.PolicyId != BaseTemplate.NoApprovalPolicy.PolicyId;
 
-            machineTemplate.VirtualMachineTemplateProperties.Add(new VirtualMachineTemplateProperty()
+            string buildProfileOrderValue = string.Join(",", machineTemplate.GlobalProfiles
+                .Select(gp => gp.GlobalProfileID).ToArray());
+            VirtualMachineTemplateProperty buildProfileOrder = machineTemplate.VirtualMachineTemplateProperties
+                .FirstOrDefault(p => p.PropertyName == "__buildprofile_order");
+            if (buildProfileOrder != null)
             {
-                PropertyName = "__buildprofile_order",
-                PropertyValue = string.Join(",", machineTemplate.GlobalProfiles
-                    .Select(gp => gp.GlobalProfileID).ToArray()),
-                IsHidden = true,
-                IsRuntime = false,
-                IsEncrypted = false
-            });
+                buildProfileOrder.PropertyValue = buildProfileOrderValue;
+            }
+            else
+            {
+                machineTemplate.VirtualMachineTemplateProperties.Add(new VirtualMachineTemplateProperty()
+                {
+                    PropertyName = "__buildprofile_order",
+                    PropertyValue = buildProfileOrderValue,
+                    IsHidden = true,
+                    IsRuntime = false,
+                    IsEncrypted = false
+                });
+            }
 
             // ToList takes a snapshot of the hidden properties first, so removing items from
             // VirtualMachineTemplateProperties inside ForEach does not change the sequence being
@@ -1045,11 +1055,11 @@ namespace WellaNor.Web.Common.Services
                             .Filter(v => v.VirtualMachineName == cloneTemplateName)
                             .FirstOrDefault();
 
-                        // The snapshot is matched by its external snapshot ID alone, not by the
-                        // machine, and the first match is used.
-                        VMSnapshot snapshot = session.GetRepository<VMSnapshot>()
-                            .GetAll().Filter(s => s.ExternalSnapshotId == cloneId)
-                            .FirstOrDefault();
+                        // The snapshot is matched by its external snapshot ID among the found
+                        // machine's snapshots, and the first match is used.
+                        VMSnapshot snapshot = vm != null && vm.VMSnapshots != null
+                            ? vm.VMSnapshots.FirstOrDefault(s => s.ExternalSnapshotId == cloneId)
+                            : null;
 
                         if (vm != null && snapshot != null)
                         {
@@ -1124,8 +1134,9 @@ namespace WellaNor.Web.Common.Services
         {
             // Preparation runs before the session is opened and before Add or Update, so the
             // generated "__buildprofile_order" property and the pruned hidden properties are part
-            // of what gets persisted. Each save appends one more "__buildprofile_order" entry to
-            // the property collection; only entries with an empty value are pruned afterwards.
+            // of what gets persisted. Each save sets the single "__buildprofile_order" entry in
+            // the property collection, adding it only when missing; hidden entries with an empty
+            // value are pruned afterwards.
             PrepareTemplateForSaving(template);
             IBusinessSession session = SessionFactory.CreateSession(new Tuple<Type, string[]>(
                 typeof(ManagementModelEntities), GetManageTemplatesUserTasks()));
