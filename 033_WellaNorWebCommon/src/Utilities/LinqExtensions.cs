@@ -66,9 +66,9 @@ namespace WellaNor.Web.Common.Utilities
                     // other text.
                     var filter = bool.Parse(filterValue);
                     var value = Expression.Constant(filter, typeof(bool));
-                    // Equals(bool) is declared on bool, so the property is used directly as the
+                    // Equals(bool) is declared on bool, so the property is converted to bool for the
                     // call target; the filter value is always a non-nullable constant.
-                    var call = Expression.Call(expr, typeof(bool).GetMethod("Equals", new[] { typeof(bool) }), value);
+                    var call = Expression.Call(Expression.Convert(expr, typeof(bool)), typeof(bool).GetMethod("Equals", new[] { typeof(bool) }), value);
                     var where = Expression.Lambda<Func<T, bool>>(call, arg);
                     return where;
                 }
@@ -76,7 +76,7 @@ namespace WellaNor.Web.Common.Utilities
                 {
                     var filter = byte.Parse(filterValue, CultureInfo.CurrentCulture);
                     var value = Expression.Constant(filter, typeof(byte));
-                    var call = Expression.Call(expr, typeof(byte).GetMethod("Equals", new[] { typeof(byte) }), value);
+                    var call = Expression.Call(Expression.Convert(expr, typeof(byte)), typeof(byte).GetMethod("Equals", new[] { typeof(byte) }), value);
                     var where = Expression.Lambda<Func<T, bool>>(call, arg);
                     return where;
                 }
