@@ -704,10 +704,9 @@ namespace WellaNor.AmazonWSModel
             }
 
             model.AddToElasticBlockStorageVolumes(elasticBlockStorageVolume);
-            // The instance link is set only when the passed instance is non-null and the volume
-            // already carries an Instance. The link goes to the instance argument, not to the
-            // volume's own value.
-            if (instance != null && elasticBlockStorageVolume.Instance != null)
+            // The instance link is set only when the passed instance is non-null. The link goes
+            // to the instance argument, not to the volume's own value.
+            if (instance != null)
             {
                 model.SetLink(elasticBlockStorageVolume, v => v.Instance, instance);
             }
