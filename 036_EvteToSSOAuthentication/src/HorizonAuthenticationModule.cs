@@ -133,9 +133,21 @@ namespace EvteTo.SSOAuthentication
         /// <returns>Tenant id | null</returns>
         static private string ResolveTenant(string tokenString, EvteToJwtSecurityTokenHandler tokenHandler)
         {
-            var tokenSaml2 = tokenHandler.ReadToken(tokenString) as JwtSecurityToken;
+            JwtSecurityToken tokenSaml2;
+            try
+            {
+                tokenSaml2 = tokenHandler.ReadToken(tokenString) as JwtSecurityToken;
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+            if (tokenSaml2 == null)
+            {
+                return null;
+            }
             var prn = tokenSaml2.Claims.Where(c => c.Type == "prn").LastOrDefault();
-            return prn.Value.Split('@').LastOrDefault();
+            return prn == null ? null : prn.Value.Split('@').LastOrDefault();
         }
 
         /// <summary>
