@@ -30,8 +30,8 @@ namespace EvteTo.SSOAuthentication
         /// </summary>
         public static IxneTorBase AuthenticationModule
         {
-            // The first request decides the module for every later request, so one request's
-            // header fixes the choice for the whole service lifetime.
+            // The configured token service decides the module for every later request; a request's
+            // header affects only that request and never fixes the choice for the service.
             get
             {
                 // Double-checked locking: the unlocked read is cheap once set, and the volatile
@@ -52,7 +52,10 @@ namespace EvteTo.SSOAuthentication
                             // "Bearer" or other casing falls through to the token service lookup.
                             if (!String.IsNullOrEmpty(authz) && authz.StartsWith("Bearer ", StringComparison.Ordinal))
                             {
-                                IxneTorFactory.authenticationModule = new HorizonAuthenticationModule();
+                                // Like a chosen module, it fetches its validation keys first.
+                                var horizonModule = new HorizonAuthenticationModule();
+                                horizonModule.CreateValidationKeys();
+                                return horizonModule;
                             }
                             else
                             {
