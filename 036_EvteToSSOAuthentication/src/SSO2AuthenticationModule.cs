@@ -365,7 +365,7 @@ namespace EvteTo.SSOAuthentication
                 SsoX509CertificateValidator unusedValidator;
 
                 // invalidate cached ssoCertValidator
-                validators.TryRemove(tenant, out unusedValidator);
+                validators.TryRemove(String.IsNullOrEmpty(tenant) ? IxneTor.ComponentRegistryClientFactory.Factory.DefaultUserTenant : tenant, out unusedValidator);
 
                 return null;
             }
