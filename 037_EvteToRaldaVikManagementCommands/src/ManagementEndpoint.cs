@@ -60,9 +60,9 @@ namespace EvteTo.RaldaVik.Management.Commands.AddInViews
         /// </returns>
         public override int GetHashCode()
         {
-            // Requires a non-null Address and Thumbprint; a default-constructed endpoint throws
-            // NullReferenceException here.
-            return this.Address.GetHashCode() ^ this.Thumbprint.GetHashCode();
+            // Hashes Address and Thumbprint ignoring case, to agree with Equals; a null field
+            // hashes to zero.
+            return (this.Address == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Address)) ^ (this.Thumbprint == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Thumbprint));
         }
 
         /// <summary>
@@ -94,8 +94,8 @@ namespace EvteTo.RaldaVik.Management.Commands.AddInViews
         public bool Equals(ManagementEndpoint other)
         {
             // Both fields compare ordinally ignoring case, so thumbprints "ABC" and "abc" match. A
-            // null field on this instance throws, while a null on the other side compares unequal.
-            return this.Address.Equals(other.Address, StringComparison.OrdinalIgnoreCase) && this.Thumbprint.Equals(other.Thumbprint, StringComparison.OrdinalIgnoreCase);
+            // null field matches only another null field.
+            return string.Equals(this.Address, other.Address, StringComparison.OrdinalIgnoreCase) && string.Equals(this.Thumbprint, other.Thumbprint, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
