@@ -54,7 +54,7 @@ namespace EvteTo.RaldaVik.Management.Commands.AddInViews
                     // failure surfaces as PSSecurityException and maps to
                     // PowerShellSecurityException.
                     shell.AddScript("Set-ExecutionPolicy -Scope Process -ExecutionPolicy AllSigned -Force");
-                    shell.AddScript(this.ScriptFilePath);
+                    shell.AddCommand(this.ScriptFilePath);
                     // AddParameter binds to the most recently added command, so each key/value
                     // pair goes to the script, not to Set-ExecutionPolicy.
                     foreach (var parameter in parameters)
