@@ -236,10 +236,10 @@ namespace WellaNor.Vrm.Agent.HyperV
         /// </summary>
         protected override void ExecuteImpl()
         {
-            // Requests with more than four disks are rejected before anything is created on the
-            // host.
+            // Requests with more than four disks, or with a DVD entry and a disk in the DVD slot,
+            // are rejected before anything is created on the host.
             const int MAXIMUM_DISKS = 4;
-            if (RequestData.Machine.Disks.Count > MAXIMUM_DISKS)
+            if (RequestData.Machine.Disks.Count > MAXIMUM_DISKS || (RequestData.Machine.CdRoms.Count > 0 && RequestData.Machine.Disks.Count > _cdromIdeOffset))
             {
                 throw new ArgumentOutOfRangeException();
             }
