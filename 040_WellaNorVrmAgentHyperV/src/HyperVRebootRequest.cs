@@ -43,7 +43,12 @@ namespace WellaNor.Vrm.Agent.HyperV
 
             WaitForShutdownToComplete();
 
-            // Power-on is requested even when the wait timed out with the machine still on.
+            // Power-on is requested only once the machine is off; a wait that timed out is a reboot error.
+            if (IsVirtualMachinePoweredOn())
+            {
+                throw new ArgumentException(string.Format(Resources.RebootFailedTemplate, RequestData.Machine.Name));
+            }
+
             PowerOnVirtualMachine();
         }
 
