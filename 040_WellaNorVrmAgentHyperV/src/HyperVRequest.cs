@@ -143,14 +143,22 @@ namespace WellaNor.Vrm.Agent.HyperV
         }
 
         /// <summary>
-        /// Reading each property here creates any service not yet used, so all three services exist
-        /// at this point and are then disposed.
+        /// Disposes only the services that were created during the life of the request.
         /// </summary>
         public virtual void Dispose()
         {
-            ImageService.Dispose();
-            VirtualNetworkService.Dispose();
-            VirtualSystemService.Dispose();
+            if (_wmiImageManagementService != null)
+            {
+                _wmiImageManagementService.Dispose();
+            }
+            if (_wmiVirtualNetworkManagerService != null)
+            {
+                _wmiVirtualNetworkManagerService.Dispose();
+            }
+            if (_wmiVirtualSystemManagementService != null)
+            {
+                _wmiVirtualSystemManagementService.Dispose();
+            }
         }
         
         /// <summary>
