@@ -29,7 +29,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         /// virtual machines remain.
         /// </summary>
         public static readonly string VirtualMachineQuery = String.Format("SELECT * FROM {0} WHERE __SERVER != Name", WmiClasses.ComputerSystem);
-        public static readonly string HypervisorHostQuery = String.Format("SELECT * FROM {0} WHERE __SERVER != Name", WmiClasses.ComputerSystem);
+        public static readonly string HypervisorHostQuery = String.Format("SELECT * FROM {0} WHERE __SERVER = Name", WmiClasses.ComputerSystem);
     }
 
     public static class WmiDeviceDescriptions
