@@ -199,9 +199,16 @@ namespace WellaNor.ManagementModel.Common.AllocationPolicyService
         public override int IterationSize(List<T> availableChoices)
         {
             int interationSize = 0;
-            // Sums every weight, including negative ones, although GetNext skips items with
+            // Sums the non-negative weights only, since GetNext skips items with
             // negative weight. Weights 30 and 10 give a cycle of 40.
-            availableChoices.ForEach(item => interationSize += WeightGetter.GetWeight(item));
+            availableChoices.ForEach(item =>
+                                     {
+                                         int weight = WeightGetter.GetWeight(item);
+                                         if (weight >= 0)
+                                         {
+                                             interationSize += weight;
+                                         }
+                                     });
             return interationSize;
         }
 
@@ -218,7 +225,7 @@ namespace WellaNor.ManagementModel.Common.AllocationPolicyService
         public override T GetNext(List<T> availableChoices, AllocationPolicyNextIndex getNextIndex)
         {
             var nextIndex = getNextIndex();
-            // A total weight of zero makes this modulo divide by zero. A negative total can give a
+            // A total weight of zero makes this modulo divide by zero. A negative counter can give a
             // negative index, and then the first item with a non-negative weight is chosen at
             // once.
             int currentIndex = nextIndex % this.IterationSize(availableChoices);
@@ -243,8 +250,7 @@ namespace WellaNor.ManagementModel.Common.AllocationPolicyService
                                               }
                                           });
 
-            // Find returns default(T) if no item uses up the index, for example when the cycle
-            // includes negative weights.
+            // Find returns default(T) if no item uses up the index.
             return nextItem;
         }
 
