@@ -1927,13 +1927,12 @@ namespace WellaNor.Tools.PrereqChecker
                 RegistryKey demSubKey;
                 RegistryKey agentSubKey;
 
-                // The key is opened writable, so without write access to it under HKLM OpenSubKey
-                // throws SecurityException, and the catch below does not handle it. A missing key
-                // returns null and counts as no instances.
+                // The key is opened read-only, so only read access to it under HKLM is needed. A
+                // missing key returns null and counts as no instances.
                 demSubKey = Registry.LocalMachine.OpenSubKey(
-                    "SOFTWARE\\Wow6432Node\\EvteTo, Inc.\\EvteTo vCloud Automation Center DEM", true);
+                    "SOFTWARE\\Wow6432Node\\EvteTo, Inc.\\EvteTo vCloud Automation Center DEM", false);
                 agentSubKey = Registry.LocalMachine.OpenSubKey(
-                    "SOFTWARE\\Wow6432Node\\EvteTo, Inc.\\EvteTo vCloud Automation Center Agents", true);
+                    "SOFTWARE\\Wow6432Node\\EvteTo, Inc.\\EvteTo vCloud Automation Center Agents", false);
 
                 if (demSubKey != null)
                 {
