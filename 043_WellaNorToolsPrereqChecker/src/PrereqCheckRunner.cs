@@ -306,9 +306,9 @@ namespace WellaNor.Tools.PrereqChecker
                         case "WindowsAuthenticationStatus":
                         case "WindowsAuthenticationNegotiateProvider":
                         case "WindowsAuthenticationNtlmProvider":
-                        // This name is a check description, not a remediation map key. With no map
-                        // entry it finds no script, so the parameter added here is never used.
-                        case "Check that IIS ASP.NET Impersonation Authentication is disabled":
+                        // This name matches the remediation map key, so its script receives the
+                        // website name added here.
+                        case "IisAspNetImpersonation":
                             powershellParameters.Add(parameters.GetMemberName(x => x.WebsiteName), parameters.WebsiteName);
                             break;
                         case "WindowsAuthentication":
