@@ -46,18 +46,19 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
         public static int Execute(CommandLineParser parser)
         {
-            // The file argument is optional here, but without it the command returns 1 even when
-            // the certificates were retrieved and printed.
+            // The file argument is optional here; without it the certificates are only retrieved
+            // and printed.
             string fileName = parser.GetArgument(Arguments.FileNameIndex); // may be null
             RegistrationData regData = GetServerCertificatesInRegData(parser.IsArgumentSet(Arguments.VerboseIndex), parser.GetArgument(LocalArguments.ComponentRegistryUrlIndex));
             // A null regData means retrieval failed and the error has already been printed.
-            if (null != regData && fileName != null)
-            {
-                regData.StoreRegistrationDataInFile(fileName);
-            }
-            else
+            if (null == regData)
             {
                 return 1;
+            }
+
+            if (fileName != null)
+            {
+                regData.StoreRegistrationDataInFile(fileName);
             }
 
             return 0;
