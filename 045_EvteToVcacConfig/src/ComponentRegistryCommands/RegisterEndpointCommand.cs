@@ -70,7 +70,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                         (certificateThumbprint, StoreName.My, StoreLocation.LocalMachine);
 
                     // Zero matches or more than one match leave cert null. A message is printed,
-                    // but registration still goes ahead without a certificate.
+                    // and the command fails without registering.
                     if (null != certs && certs.Count == 1)
                     {
                         cert = certs[0];
@@ -79,6 +79,7 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                     {
                         Console.WriteLine(String.Format(System.Globalization.CultureInfo.InvariantCulture,
                            ConfigStrings.ErrorLocatingCertificateByThumbprint, certificateThumbprint));
+                        return 1;
                     }
                 }
 
