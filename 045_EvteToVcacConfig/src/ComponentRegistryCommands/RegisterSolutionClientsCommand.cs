@@ -174,9 +174,9 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                                 else if (trustCertsInteractively)
                                 {
                                     // The dialog needs an X509Certificate2, so a plain
-                                    // X509Certificate is converted. Nothing is added to the
-                                    // trusted list here; the next pass fails on the same hash and
-                                    // throws.
+                                    // X509Certificate is converted. The user is then asked whether
+                                    // to trust it; if accepted, the hash is added to the trusted
+                                    // list, otherwise the original exception is passed on.
                                     X509Certificate2 certificate = untrustedCert.Certificate as X509Certificate2;
 
                                     if (certificate == null)
@@ -185,6 +185,14 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                                     }
 
                                     X509Certificate2UI.DisplayCertificate(certificate);
+                                    Console.Write("Trust this certificate? (Y/N): ");
+                                    string answer = Console.ReadLine();
+                                    if (answer == null || !answer.Trim().StartsWith("Y", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        throw;
+                                    }
+
+                                    regData.AddTrustedThumbprint(untrustedCert.CertificateHash);
                                     currentThumbprint = untrustedCert.CertificateHash;
                                 }
                                 else
