@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using WellaNor.Common.Parsing;
@@ -151,7 +152,7 @@ namespace EvteTo.VcacConfig.UpgradeCommands
         {
             // Starts with zero free slots so no task can begin until every task has been queued.
             semaphore = new SemaphoreSlim(0, concurrency);
-            var tasks = new List<Task>();
+            var tasks = new List<Task<bool>>();
 
             foreach (var blueprint in blueprints)
             {
@@ -163,6 +164,10 @@ namespace EvteTo.VcacConfig.UpgradeCommands
             // A task that threw surfaces here as an AggregateException, which reaches the catch in
             // Execute and skips the deletion steps.
             Task.WaitAll(tasks.ToArray());
+            if (tasks.Any(t => !t.Result))
+            {
+                throw new InvalidOperationException("One or more blueprints failed to upgrade.");
+            }
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
