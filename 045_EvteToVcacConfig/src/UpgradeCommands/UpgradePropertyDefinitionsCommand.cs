@@ -59,8 +59,8 @@ namespace EvteTo.VcacConfig.UpgradeCommands
                     {
                         // Upgrades the Property definition
                         var success = false;
-                        // An exception here is logged and the loop continues, while a false result
-                        // returns 1 at once.
+                        // An exception here is logged and returns 1 at once, as does a false
+                        // result.
                         try
                         {
                             success = Upgrade.UpgradePropertyDefinition(propertyDefinition.Item1);
@@ -81,6 +81,9 @@ namespace EvteTo.VcacConfig.UpgradeCommands
                             {
                                 Console.WriteLine(ex.Message);
                             }
+                            Console.WriteLine(ConfigStrings.UpgradePropertyDefinitionsCommand_Log_Error, propertyDefinition.Item1,
+                                propertyDefinition.Item2);
+                            return 1;
                         }
 
                         if (success)
@@ -108,8 +111,7 @@ namespace EvteTo.VcacConfig.UpgradeCommands
                 // Deletes the property definitions that were migrated
                 var migratedNames = string.Join(", ", Upgrade.FindPropertyDefinitionsToDelete().Select(p => p.Item2));
                 Console.WriteLine(ConfigStrings.DeletePropertyDefinitionsCommand_Log_Start, migratedNames);
-                // Reached even if some upgrades threw, because those exceptions were only logged
-                // inside the loop.
+                // Reached only when no upgrade inside the loop failed or threw.
                 Upgrade.DeleteMigratedPropertyDefinitions();
                 Console.WriteLine(ConfigStrings.DeletePropertyDefinitionsCommand_Log_Complete, migratedNames);
             }
