@@ -230,7 +230,7 @@ namespace WellaNor.Repository.Activities
             return new ExecutePowerShell
             {
                 PSModules = new System.Activities.Expressions.ArgumentValue<IEnumerable<string>> { ArgumentName = "PSModules" },
-                Runspace = new InOutArgument<System.Management.Automation.Runspaces.Runspace>(context => this.Runspace.Get(context)),
+                Runspace = new InOutArgument<System.Management.Automation.Runspaces.Runspace>(new System.Activities.Expressions.ArgumentReference<System.Management.Automation.Runspaces.Runspace> { ArgumentName = "Runspace" }),
                 CommandText = new InArgument<string>(context => this.CommandText.Get(context)),
                 Arguments = new System.Activities.Expressions.ArgumentValue<IEnumerable<string>> { ArgumentName = "Arguments" },
                 Input = new System.Activities.Expressions.ArgumentValue<IEnumerable> { ArgumentName = "Input" },
