@@ -299,6 +299,14 @@ namespace WellaNor.Cdk.Tooling.Tests
         }
 
         [Fact]
+        public void WorkflowSkillChangesOnAMissingWorkflowFail()
+        {
+            string output;
+            Assert.Equal(1, Tool.Run(out output, "Workflow-Add-Skills", "-n", "NoSuchFlow", "-s", "Greeting"));
+            Assert.Equal(1, Tool.Run(out output, "Workflow-Remove-Skills", "-n", "NoSuchFlow", "-s", "Greeting"));
+        }
+
+        [Fact]
         public void UnlicensedInstallIsRefusedTheDesignCenter()
         {
             // No licence key is stored in the configured repository: the install is unlicensed,
