@@ -792,8 +792,9 @@ namespace WellaNor.Setup.Helper
                         logger.LogConfigurationMessage(readline, CONFIG_OUTPUT_TYPE.INFO);
                     }
 
-                    // ExitCode throws InvalidOperationException if the process has not exited yet.
-                    // That exception is caught below and turned into a failure result.
+                    // End of output does not mean the process has exited, so it is waited for
+                    // before its exit code is read.
+                    proc.WaitForExit();
                     int exitCode = proc.ExitCode;
 
                     if (exitCode != 0)
@@ -917,8 +918,9 @@ namespace WellaNor.Setup.Helper
                         logger.LogConfigurationMessage(readline, CONFIG_OUTPUT_TYPE.INFO);
                     }
 
-                    // Same ordering as the IIS access grant: all output is drained first, so the
-                    // process has closed its stream before the exit code is read.
+                    // Same ordering as the IIS access grant: all output is drained first, then the
+                    // process is waited for before the exit code is read.
+                    proc.WaitForExit();
                     int exitCode = proc.ExitCode;
 
                     if (exitCode != 0)
@@ -2989,8 +2991,9 @@ namespace WellaNor.Setup.Helper
                         logger.LogConfigurationMessage(readline, CONFIG_OUTPUT_TYPE.INFO);
                     }
 
-                    // The exit code is read only after output reaches end of stream. Any non-zero
-                    // code from appcmd or iisreset counts as failure.
+                    // The exit code is read only after output reaches end of stream and the
+                    // process has exited. Any non-zero code from appcmd or iisreset counts as failure.
+                    proc.WaitForExit();
                     int exitCode = proc.ExitCode;
 
                     if (exitCode != 0)
