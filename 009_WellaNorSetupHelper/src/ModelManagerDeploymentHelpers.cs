@@ -719,6 +719,10 @@ namespace WellaNor.Setup.Helper
             {
                 validateMessage = webExcep.ToString();
             }
+            catch (UriFormatException uriExcep)
+            {
+                validateMessage = uriExcep.ToString();
+            }
             catch (VcacConfigurationException vcacConfigExcep)
             {
                 validateMessage = vcacConfigExcep.ToString();
