@@ -126,7 +126,8 @@ namespace EvteTo.Cafe
                     certificate.Subject);
                 throw new UntrustedCertificateException(sslPolicyErrors, certificate);
             }
-            else if (authenticationConfig == AuthenticationStrategy.AcceptThumbprint &&
+            else if ((authenticationConfig == AuthenticationStrategy.AcceptThumbprint ||
+                (authenticationConfig == AuthenticationStrategy.RequireThumbprint && sslPolicyErrors == SslPolicyErrors.None)) &&
                 (isTrustedCertificate != null) &&
                 isTrustedCertificate(certificate))
             {
