@@ -45,5 +45,15 @@ namespace WellaNor.Common.Tests
             Assert.Throws<System.InvalidOperationException>(() => parser.ExecuteSubCommand());
             Assert.Throws<CommandParseException>(() => parser.Parse(new[] { "Model-Remove" }));
         }
+
+        [Fact]
+        public void Ipv4TryParseGivesFalseForIpv6Text()
+        {
+            Utils.Ipv4Address address;
+
+            Assert.False(Utils.Ipv4Address.TryParse("fe80::1", out address));
+            Assert.Null(address);
+            Assert.True(Utils.Ipv4Address.TryParse("10.0.0.1", out address));
+        }
     }
 }
