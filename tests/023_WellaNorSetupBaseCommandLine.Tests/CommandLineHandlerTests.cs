@@ -30,4 +30,14 @@ public class CommandLineHandlerTests
         Assert.Equal(expected, error);
         Assert.Null(info.P);
     }
+
+    [Fact]
+    public void AnEarlierBadOptionIsNotClearedByALaterGoodOne()
+    {
+        var info = new CommandLineInfo();
+        string error;
+
+        Assert.False(CommandLineHandler.TryParseOptions(new[] { "/x:1", "/s" }, info, out error));
+        Assert.Equal("Error: Option 'x' is not supported.", error);
+    }
 }
