@@ -96,14 +96,13 @@ namespace EvteTo.RaldaVik.Management.Commands.HostViews
 
 		/// <summary>
 		/// Uses the same case-insensitive ordinal comparer as Equals, so endpoints that differ only
-		/// in letter case, such as "HOST" and "host", hash alike and match as dictionary keys. Both
-		/// Address and Thumbprint must be non-null here, or the comparer throws; a
-		/// default-constructed endpoint has both null.
+		/// in letter case, such as "HOST" and "host", hash alike and match as dictionary keys. A
+		/// null Address or Thumbprint, as on a default-constructed endpoint, hashes to zero.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return StringComparer.OrdinalIgnoreCase.GetHashCode(this.Address) ^
-				   StringComparer.OrdinalIgnoreCase.GetHashCode(this.Thumbprint);
+			return (this.Address == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Address)) ^
+				   (this.Thumbprint == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Thumbprint));
 		}
 
 		/// <summary>
