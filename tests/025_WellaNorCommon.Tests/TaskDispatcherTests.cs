@@ -69,6 +69,20 @@ namespace WellaNor.Common.Tests
         }
 
         [Fact]
+        public void AgentStopsWhenTheCompletionReportFails()
+        {
+            var reporting = new FailingReportDispatcher(NewDispatcher(out _));
+            var agent = new TaskExecutionAgent(reporting,
+                new TaskFetcher(reporting, TimerService.Default),
+                new RunningTaskReporter(reporting, TimerService.Default));
+            ((TaskDispatcher)reporting.Inner).SubmitTask(new UpperCaseTask { Input = "hello" });
+            agent.Start();
+
+            Assert.True(reporting.Reported.Wait(TimeSpan.FromSeconds(30)), "no completion was reported");
+            Assert.True(System.Threading.Tasks.Task.Run(() => agent.Stop()).Wait(TimeSpan.FromSeconds(30)), "Stop did not return");
+        }
+
+        [Fact]
         public void FetcherStartedAgainAfterAStopFetchesAgain()
         {
             var dispatcher = new TaskDispatcher(new InMemoryTaskDatabase(), new InMemoryResourceManager())
@@ -169,6 +183,28 @@ namespace WellaNor.Common.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
+        }
+
+        /// <summary>The dispatcher behind a channel that faults when the completion is reported.</summary>
+        private class FailingReportDispatcher : ITaskDispatcher
+        {
+            public readonly ITaskDispatcher Inner;
+            public readonly ManualResetEventSlim Reported = new ManualResetEventSlim();
+
+            public FailingReportDispatcher(ITaskDispatcher inner) { Inner = inner; }
+
+            public Guid RegisterAgent(Resource[] resources) { return Inner.RegisterAgent(resources); }
+            public void UnregisterAgent(Guid agentId) { Inner.UnregisterAgent(agentId); }
+            public IAsyncResult BeginGetTask(Guid agentId, AsyncCallback asyncCallback, object asyncState) { return Inner.BeginGetTask(agentId, asyncCallback, asyncState); }
+            public ITask EndGetTask(IAsyncResult asyncResult) { return Inner.EndGetTask(asyncResult); }
+            public void ReportRunningTasks(Guid agentId, Guid[] taskIds) { Inner.ReportRunningTasks(agentId, taskIds); }
+            public void EndReportTaskComplete(IAsyncResult asyncResult) { }
+
+            public IAsyncResult BeginReportTaskComplete(ITask task, Exception exception, AsyncCallback asyncCallback, object asyncState)
+            {
+                Reported.Set();
+                throw new CommunicationObjectFaultedException();
+            }
         }
 
         /// <summary>Test double for the SQL Server task store (SqlTaskDatabase).</summary>
