@@ -244,10 +244,12 @@ namespace WellaNor.Vrm.Agent.HyperV
         /// <param name="Value">The String array containing the data for the section</param>
         public static bool AppendToSection(string fileName, string section, string[] Value)
         {
-            // Unlike WriteSection, nothing is deleted first. What the API does with keys already
-            // in the section is up to the API.
+            // The API replaces the section contents, so the existing entries are read back and
+            // written out ahead of the new ones.
+            List<string> entries = new List<string>(ReadSection(fileName, section));
+            entries.AddRange(Value);
             string buffer;
-            buffer = string.Join("\r\n", Value) + "\0";
+            buffer = string.Join("\r\n", entries.ToArray()) + "\0";
             return WritePrivateProfileSection(section, buffer, fileName);
         }
         #endregion
