@@ -235,6 +235,26 @@ namespace WellaNor.Vrm.Agent.Common.Tests
             Assert.Throws<IncorrectNetworkNumberException>(() => CommonUtilities.GenerateGuestNics(workItem));
         }
 
+        [Fact]
+        public void PartitionScriptGivesADiskWithoutALetterNoAssignment()
+        {
+            var disks = new List<GuestDisk>
+            {
+                new GuestDisk { ID = 1, DiskSizeMB = 1024, Percent = 100, DriveLetter = DiskDriveLetter.NotSet },
+                new GuestDisk { ID = 2, DiskSizeMB = 1024, Percent = 100, DriveLetter = DiskDriveLetter.E },
+            };
+            string script;
+            Assert.True(DiskUtils.CreatePartitionScript(disks, false, string.Empty, false, false, out script));
+            try
+            {
+                Assert.Equal(new[] { "Assign Letter=E:" }, File.ReadAllLines(script).Where(l => l.StartsWith("Assign")));
+            }
+            finally
+            {
+                File.Delete(script);
+            }
+        }
+
         public class TestAgent : IVRMAgent
         {
             public TestAgent() { AgentId = "default"; }
