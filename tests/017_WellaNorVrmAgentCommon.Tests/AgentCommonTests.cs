@@ -255,6 +255,20 @@ namespace WellaNor.Vrm.Agent.Common.Tests
             }
         }
 
+        [Fact]
+        public void WorkItemCacheReadsAsEmptyBeforeAnythingIsWritten()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "h017-" + Guid.NewGuid() + ".bin");
+            try
+            {
+                Assert.Empty(new WorkitemSerializer().GetWorkitems(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         public class TestAgent : IVRMAgent
         {
             public TestAgent() { AgentId = "default"; }
