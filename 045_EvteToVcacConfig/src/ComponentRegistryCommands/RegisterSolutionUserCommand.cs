@@ -153,10 +153,18 @@ namespace EvteTo.VcacConfig.ComponentRegistryCommands
                                     certificate = new X509Certificate2(untrustedCertificateException.Certificate);
                                 }
 
-                                // The certificate is only displayed; nothing here adds it to the
-                                // trusted list, so the next attempt relies on trust established
-                                // elsewhere.
+                                // The user is asked whether to trust the displayed certificate;
+                                // if accepted, the hash is added to the trusted list, otherwise
+                                // the original exception is passed on.
                                 X509Certificate2UI.DisplayCertificate(certificate);
+                                Console.Write("Trust this certificate? (Y/N): ");
+                                string answer = Console.ReadLine();
+                                if (answer == null || !answer.Trim().StartsWith("Y", StringComparison.OrdinalIgnoreCase))
+                                {
+                                    throw;
+                                }
+
+                                registrationData.AddTrustedThumbprint(untrustedCertificateException.CertificateHash);
                                 lastApproved = untrustedCertificateException.CertificateHash;
                             }
                             else
