@@ -170,6 +170,18 @@ namespace WellaNor.Vrm.Agent.vSphere.Tests
         }
 
         [Fact]
+        public void LinkedCloneWorkItemWithSnapshotIdMinusOneClonesFromTheCurrentSnapshot()
+        {
+            inventory.AddSnapshot(Machine("tmpl-win"), 1, "base");
+
+            Run("CloneVM", "VirtualMachine.Admin.Name", "web06", "CloneFrom", "tmpl-win", "Clone_Type", "Linked",
+                "Clone_SnapshotId", "-1", "Clone_SnapshotName", "", "VirtualMachine.Storage.Name", "ds1", "VirtualMachine.Disk0.Size", "40");
+
+            var disk = ((VirtualHardware)Property(Machine("web06"), "config.hardware")).device.OfType<VirtualDisk>().Single();
+            Assert.NotNull(((VirtualDiskFlatVer2BackingInfo)disk.backing).parent);
+        }
+
+        [Fact]
         public void FlexCloneWorkItemClonesTheTemplatesDisksOnTheFiler()
         {
             var nfs = inventory.AddDatastore(inventory.FindByName("Datacenter", "DC1"), "nfs1", "NFS", 500 * GB, 0, esx1, esx2);
