@@ -70,6 +70,21 @@ namespace WellaNor.AmazonWSModel.Tests
         }
 
         [Fact]
+        public void AddingAVolumeWithAnInstanceLinksItToThatInstance()
+        {
+            var model = Amazon();
+            var zone = AddZone(model, "AK1", "us-east-1");
+            var instance = new Instance { AmazonInstanceId = "i-1", VirtualMachineId = Guid.NewGuid() };
+            model.AddToInstances(instance);
+            model.SetLink(instance, i => i.AvailabilityZone, zone);
+            Assert.True(model.AddElasticBlockStorageVolume(zone, instance, new ElasticBlockStorageVolume { AmazonEbsVolumeId = "vol-1" }));
+            model.SaveChanges();
+
+            var volume = Amazon().ElasticBlockStorageVolumes.Expand(v => v.Instance).ToList().Single();
+            Assert.Equal(instance.Id, volume.Instance.Id);
+        }
+
+        [Fact]
         public void ValidationDisablesIncompleteReservationsAndBlueprintsOnly()
         {
             var management = Management();
