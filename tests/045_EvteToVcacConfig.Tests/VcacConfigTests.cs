@@ -173,6 +173,13 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
     }
 
     [Fact]
+    public void GetServerCertificatesWithoutAFileSucceeds()
+    {
+        var output = Ok("GetServerCertificates", "-url", cafe.RegistryUri.ToString());
+        Assert.Contains(cafe.ApplianceCertificate.Subject, output);
+    }
+
+    [Fact]
     public void PluginsAreRegisteredWithTheirMetadata()
     {
         var file = Path.GetTempFileName();
