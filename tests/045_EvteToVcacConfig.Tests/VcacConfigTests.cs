@@ -173,6 +173,13 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
     }
 
     [Fact]
+    public void RegisterEndpointWithAnUnknownThumbprintFailsWithoutRegistering()
+    {
+        Assert.Equal(1, Run(out _, "RegisterEndpoint", "-ea", new Uri(cafe.RegistryUri, "vcac").ToString(), "-e", "ui", "-ect", "00FF"));
+        Assert.DoesNotContain(cafe.Appliance.Endpoints, e => (string)e["endPointType"]["typeId"] == "com.evteto.csp.raldavik.ui");
+    }
+
+    [Fact]
     public void GetServerCertificatesWithoutAFileSucceeds()
     {
         var output = Ok("GetServerCertificates", "-url", cafe.RegistryUri.ToString());
