@@ -169,6 +169,20 @@ namespace WellaNor.Web.SelfService.Tests
         }
 
         [Fact]
+        public void DeviceOfARequestVolumeMustBeUnique()
+        {
+            var browser = Portal.SignIn(Portal.Alice);
+            const string key = "?modelSessionKey=WellaNor_NewRequestStorageModel";
+            // the device chosen from a list (Amazon) and the drive letter typed in (vSphere)
+            foreach (var blueprint in new[] { "0000000a0003&", "0000000000b1&" })
+            {
+                browser.Get("/Request/NewRequest?templateId=00000000-0000-0000-0000-" + blueprint + "groupId=00000000-0000-0000-0000-0000000000d1&appServiceId=0");
+                Assert.Contains("/dev/sdf", browser.Post("/StorageVolume/AddStorageVolumeJson" + key, "Name=data&Size=8&Device=/dev/sdf").Body);
+                Assert.Contains("Device must be unique", browser.Post("/StorageVolume/ValidateStorageVolume" + key, "Name=logs&Size=8&Device=/dev/sdf").Body);
+            }
+        }
+
+        [Fact]
         public void AppServiceMachineMenuOffersAddComponentsAndTheyAreAdded()
         {
             var browser = Portal.SignIn(Portal.Alice);
