@@ -48,10 +48,13 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             {
                 var agentRepository = uow.GetRepository<Agent>();
 
-                // Whatever GetById returns is passed straight into the view model constructor;
-                // this method adds no check for an unknown id.
+                // An unknown id gives null, as the interface promises.
                 var agent = agentRepository.GetById(id);
-                
+                if (agent == null)
+                {
+                    return null;
+                }
+
                 var agentVM = new AgentViewModel(agent);
                 return agentVM;
             }
