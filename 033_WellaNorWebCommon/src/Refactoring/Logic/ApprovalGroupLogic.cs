@@ -53,6 +53,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var repository = uow.GetRepository<ProvisioningGroup>();
                 var managementModelContext = uow.GetContext<ManagementModelEntities>();
                 var item = repository.GetById(id);
+                if (item == null)
+                {
+                    return null;
+                }
+
                 // Properties are loaded so the view model can include them; GetAll does not load
                 // them.
                 managementModelContext.LoadProperty(item, grp => grp.ProvisioningGroupProperties);
