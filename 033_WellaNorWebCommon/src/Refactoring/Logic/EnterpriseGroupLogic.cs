@@ -55,6 +55,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (var unitOfWork = unitOfWorkFactory.CreateUnitOfWork())
             {
                 var group = unitOfWork.GetRepository<EnterpriseAdminGroup>().GetById(id);
+                if (group == null)
+                {
+                    return null;
+                }
+
                 // Hosts are loaded explicitly here because GetById does not expand them; the view
                 // model and host counts need them.
                 unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(group, grp => grp.Hosts);
