@@ -78,6 +78,21 @@ namespace WellaNor.Web.Common.Tests
         }
 
         [Fact]
+        public void UserWithoutRolesGetsTheDefaultProfile()
+        {
+            // The stand-in holds no identity tasks, so the user has no role of the portal.
+            var container = new UnityContainer();
+            container.RegisterType<IRepository<WellaNor.ProfileModel.Profile>, ProfileRepository>();
+            container.RegisterType<IRepository<WellaNor.ProfileModel.ProfileDefault>, ProfileDefaultRepository>();
+            container.RegisterType<IRepository<WellaNor.Repository.SecurityModel.IdentityTask>, IdentityTaskRepository>();
+            var service = new ProfileService(new UserSessionFactory(new BusinessSessionFactory(container)));
+
+            var profile = service.GetProfile(@"CORP\carol", "/", false, false);
+
+            Assert.Equal(new[] { "View", "Theme", "MachineDetails" }, profile.ProfileData.Select(d => d.Key).ToArray());
+        }
+
+        [Fact]
         public void PhysicalMachinesNeedTheirLicenceFeature()
         {
             // No licence can be verified here, so the physical feature is refused as a validation error.
