@@ -93,6 +93,24 @@ namespace WellaNor.Web.Common.Tests
         }
 
         [Fact]
+        public void ProfilePropertiesAreStoredWithTheProfileAndWhenAdded()
+        {
+            var container = new UnityContainer();
+            container.RegisterType<IRepository<GlobalProfile>, GlobalProfileRepository>();
+            var service = new GlobalProfileService(new UserSessionFactory(new BusinessSessionFactory(container)));
+            var profile = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "web-" + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            profile.GlobalProfileProperties.Add(new GlobalProfileProperty { Id = 1, PropertyName = "Owner", PropertyValue = "alice" });
+
+            service.CreateGlobalProfile(profile);
+            var stored = service.GetGlobalProfile(profile.GlobalProfileID);
+            stored.GlobalProfileProperties.Add(new GlobalProfileProperty { Id = 2, PropertyName = "Site", PropertyValue = "north" });
+            service.UpdateGlobalProfile(stored);
+
+            var names = service.GetGlobalProfile(profile.GlobalProfileID).GlobalProfileProperties.Select(p => p.PropertyName);
+            Assert.Equal(new[] { "Owner", "Site" }, names.OrderBy(n => n).ToArray());
+        }
+
+        [Fact]
         public void PhysicalMachinesNeedTheirLicenceFeature()
         {
             // No licence can be verified here, so the physical feature is refused as a validation error.
