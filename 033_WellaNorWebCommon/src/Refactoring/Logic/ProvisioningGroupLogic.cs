@@ -33,6 +33,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic {
 		public ProvisioningGroupViewModel GetById(object id) {
 			using (var unitOfWork = unitOfWorkFactory.CreateUnitOfWork()) {
 				var group = unitOfWork.GetRepository<ProvisioningGroup>().GetById(id);
+				if (group == null) return null;
 				unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(group, grp => grp.HostNamePrefix);
 				unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(group, grp => grp.ProvisioningGroupProperties);
 				return ConstructViewModel(unitOfWork.GetContext<SecurityModelContext>(), group);
