@@ -43,6 +43,18 @@ namespace WellaNor.VMPS.Model.Tests
         }
 
         [Fact]
+        public void NestedEmptyUnionMatchesNoRow()
+        {
+            var builder = new SqlCriteriaBuilder(new IntersectionCriterion(new Criterion[]
+            {
+                new PropertyComparisonCriterion("A", ComparisonCondition.Equals, 1),
+                new UnionCriterion(),
+            }));
+
+            Assert.Equal("([A] = @P0 AND 1=0)", builder.SqlCriteria);
+        }
+
+        [Fact]
         public void UnmappedNamesAreQuotedAsIdentifiersNotInlined()
         {
             var builder = new SqlCriteriaBuilder(
