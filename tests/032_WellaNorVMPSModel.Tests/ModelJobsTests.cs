@@ -105,5 +105,15 @@ namespace WellaNor.VMPS.Model.Tests
             Assert.Equal(RequestAuditType.Reject, request.AuditEntries.Single().AuditType);
             Assert.Equal(request.RequestID, request.LastAuditEntry.RequestID);
         }
+
+        [Fact]
+        public void UnsavedEntitiesOfOneTypeStayDistinct()
+        {
+            var first = new HostStorage { Name = "ds1" };
+            var second = new HostStorage { Name = "ds2" };
+
+            Assert.False(first.Equals(second));
+            Assert.Equal(2, new HashSet<HostStorage> { first, second }.Count);
+        }
     }
 }
