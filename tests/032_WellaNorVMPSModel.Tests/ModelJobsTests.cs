@@ -115,5 +115,17 @@ namespace WellaNor.VMPS.Model.Tests
             Assert.False(first.Equals(second));
             Assert.Equal(2, new HashSet<HostStorage> { first, second }.Count);
         }
+
+        [Fact]
+        public void StoragesWithoutUniqueIdAreAddedSeparately()
+        {
+            var host = new HostFull { ID = Guid.NewGuid() };
+
+            var first = host.AddHostStorageFromName("ds1", null);
+            var second = host.AddHostStorageFromName("ds2", null);
+
+            Assert.NotSame(first, second);
+            Assert.Equal("ds1", first.StoragePath);
+        }
     }
 }
