@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using WellaNor.Common.Enums;
 using WellaNor.Common.Tracking;
 using WellaNor.Common.Utils;
@@ -126,6 +127,23 @@ namespace WellaNor.VMPS.Model.Tests
 
             Assert.NotSame(first, second);
             Assert.Equal("ds1", first.StoragePath);
+        }
+
+        [Fact]
+        public void EnterpriseAdminGroupExReadsBackFromDataContract()
+        {
+            var group = new EnterpriseAdminGroupEx { Name = "admins" };
+            group.AddHostName("h1");
+            var serializer = new DataContractSerializer(typeof(EnterpriseAdminGroupEx));
+
+            using (var ms = new MemoryStream())
+            {
+                serializer.WriteObject(ms, group);
+                ms.Position = 0;
+                var copy = (EnterpriseAdminGroupEx)serializer.ReadObject(ms);
+
+                Assert.Equal(new[] { "h1" }, copy.HostNames);
+            }
         }
     }
 }
