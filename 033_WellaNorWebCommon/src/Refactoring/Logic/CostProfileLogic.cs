@@ -60,6 +60,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var context = uow.GetContext<ManagementModelEntities>();
 
                 var costProfile = costProfileRepository.GetById(id);
+                if (costProfile == null)
+                {
+                    return null;
+                }
                 // LoadProperty needs the context that tracks the entity, which is why the context
                 // comes from the same unit of work as the repository.
                 context.LoadProperty(costProfile, cp => cp.PhysicalMachines);
@@ -164,6 +168,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var context = uow.GetContext<ManagementModelEntities>();
 
                 var storageCostProfile = storageCostProfileRepository.GetById(id);
+                if (storageCostProfile == null)
+                {
+                    return null;
+                }
                 // Loads the profile's HostToStorages links on the context of this unit of work
                 // before the view model is built.
                 context.LoadProperty(storageCostProfile, cp => cp.HostToStorages);
