@@ -52,6 +52,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var context = uow.GetContext<ManagementModelEntities>();
 
                 var credential = credentialRepo.GetById(id);
+                if (credential == null)
+                {
+                    return null;
+                }
                 // Loads the credential's endpoints on the context of this unit of work before the
                 // view model is built.
                 context.LoadProperty(credential, cred => cred.ManagementEndpoints);
