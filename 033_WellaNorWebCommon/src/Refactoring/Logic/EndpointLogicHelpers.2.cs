@@ -26,8 +26,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
         internal static ManagementEndpoint GetById(IUnitOfWork unitOfWork, object id)
         {
             var endpoint = unitOfWork.GetRepository<ManagementEndpoint>().GetById(id);
-            // LoadProperty needs the endpoint to be tracked by this context; a null result from
-            // GetById would fail here.
+            if (endpoint == null)
+            {
+                return null;
+            }
+            // LoadProperty needs the endpoint to be tracked by this context.
             unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
                       .LoadProperty(endpoint, ep => ep.InterfaceTypeInfo);
             unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
