@@ -40,6 +40,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (var uow = unitOfWorkFactory.CreateUnitOfWork())
             {
                 var endpoint = EndpointLogicHelpers.GetById(uow, id);
+                if (endpoint == null)
+                {
+                    return null;
+                }
                 return new EndpointViewModel(endpoint);
             }
         }
