@@ -44,6 +44,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (IUnitOfWork unitOfWork = unitOfWorkFactory.CreateUnitOfWork())
             {
                 ManagementEndpoint managementEndpoint = EndpointLogicHelpers.GetById(unitOfWork, id);
+                if (managementEndpoint == null)
+                {
+                    return null;
+                }
                 // The controller link is not loaded by the lookup, so it is loaded explicitly
                 // before the view model reads rack, row and datacenter.
                 unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(managementEndpoint, ep => ep.PhysicalController);
