@@ -51,6 +51,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (IUnitOfWork unitOfWork = unitOfWorkFactory.CreateUnitOfWork())
             {
                 ManagementEndpoint managementEndpoint = EndpointLogicHelpers.GetById(unitOfWork, id);
+                if (managementEndpoint == null)
+                {
+                    return null;
+                }
 
                 return new AmazonEndpointViewModel(managementEndpoint);
             }
