@@ -61,6 +61,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 // below requires.
                 var policy = unitOfWork.GetRepository<WellaNor.ManagementModel.HostReservationPolicy>()
                     .GetById(id);
+                if (policy == null)
+                {
+                    return null;
+                }
 
                 // The two collections are loaded one by one, each with its own request, and must
                 // finish before the using block disposes the context.
@@ -70,7 +74,6 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
                     .LoadProperty(policy, pol => pol.VirtualMachineTemplates);
 
-                // Unlike the reservation lookups, this path never returns null itself.
                 return new ReservationPolicyViewModel(policy);
             }
         }
