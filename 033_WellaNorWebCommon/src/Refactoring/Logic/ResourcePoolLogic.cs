@@ -37,6 +37,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (var uow = _unitOfWorkFactory.CreateUnitOfWork())
             {
                 var pool = uow.GetRepository<ResourcePool>().GetById(id);
+                if (pool == null)
+                {
+                    return null;
+                }
                 // Host is loaded explicitly because GetById alone does not expand it, and the view
                 // model reads it.
                 uow.GetContext<ManagementModelEntities>().LoadProperty(pool, p => p.Host);
