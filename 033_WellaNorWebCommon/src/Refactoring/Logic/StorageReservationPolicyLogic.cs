@@ -62,6 +62,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 // can fill its collections.
                 var policy = unitOfWork.GetRepository<HostStorageReservationPolicy>()
                     .GetById(id);
+                if (policy == null)
+                {
+                    return null;
+                }
 
                 // Each LoadProperty call is a separate request, and both must finish before
                 // disposal ends the context.
@@ -71,8 +75,6 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
                     .LoadProperty(policy, pol => pol.HostReservationToStorages);
 
-                // This path never returns null itself; a missing policy is left to GetById and
-                // LoadProperty.
                 return new StorageReservationPolicyViewModel(policy);
             }
         }
