@@ -44,6 +44,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (var uow = unitOfWorkFactory.CreateUnitOfWork())
             {
                 var approvalPolicy = uow.GetRepository<ApprovalPolicy>().GetById(id);
+                if (approvalPolicy == null)
+                {
+                    return null;
+                }
+
                 var policyVm = new ApprovalPolicyViewModel(approvalPolicy);
                 
                 return policyVm;
