@@ -31,6 +31,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 			{
 				// The entity is built into a view model while its unit of work is still open.
 				var entity = unitOfWork.GetRepository<InterfaceType>().GetById( id );
+				if( entity == null )
+				{
+					return null;
+				}
+
 				return new InterfaceTypeViewModel( entity );
 			}
 		}
