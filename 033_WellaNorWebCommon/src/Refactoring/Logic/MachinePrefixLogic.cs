@@ -31,6 +31,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 			using( var unitOfWork = unitOfWorkFactory.CreateUnitOfWork() )
 			{
 				var entity = unitOfWork.GetRepository<HostNamePrefix>().GetById( id );
+				if( entity == null )
+				{
+					return null;
+				}
+
 				return new MachinePrefixViewModel( entity );
 			}
 		}
