@@ -31,6 +31,11 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 			{
 				// The view model is built before the unit of work is disposed.
 				var entity = unitOfWork.GetRepository<StaticIPv4NetworkProfile>().GetById( id );
+				if( entity == null )
+				{
+					return null;
+				}
+
 				return new NetworkProfileViewModel( entity );
 			}
 		}
