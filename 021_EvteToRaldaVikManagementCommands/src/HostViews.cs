@@ -79,8 +79,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HostViews
 		public string Thumbprint { get; set; }
 
 		/// <summary>
-		/// Delegates to Equals, so equality is case-insensitive and carries the same non-null
-		/// precondition.
+		/// Delegates to Equals, so equality is case-insensitive and accepts null fields.
 		/// </summary>
 		public static bool operator ==(ManagementEndpoint endpoint1, ManagementEndpoint endpoint2)
 		{
@@ -97,14 +96,13 @@ namespace EvteTo.RaldaVik.Management.Commands.HostViews
 
 		/// <summary>
 		/// Uses the same case-insensitive ordinal comparer as Equals, so endpoints that differ only
-		/// in letter case, such as "HOST" and "host", hash alike and match as dictionary keys. Both
-		/// Address and Thumbprint must be non-null here, or the comparer throws; a
-		/// default-constructed endpoint has both null.
+		/// in letter case, such as "HOST" and "host", hash alike and match as dictionary keys. A
+		/// null Address or Thumbprint, as on a default-constructed endpoint, hashes to zero.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return StringComparer.OrdinalIgnoreCase.GetHashCode(this.Address) ^
-				   StringComparer.OrdinalIgnoreCase.GetHashCode(this.Thumbprint);
+			return (this.Address == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Address)) ^
+				   (this.Thumbprint == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Thumbprint));
 		}
 
 		/// <summary>
@@ -122,14 +120,13 @@ namespace EvteTo.RaldaVik.Management.Commands.HostViews
 		}
 
 		/// <summary>
-		/// Both fields are compared ordinally, ignoring case. A null Address or Thumbprint on this
-		/// instance throws, while a null on the other endpoint against a non-null value here
-		/// returns false.
+		/// Both fields are compared ordinally, ignoring case. A null Address or Thumbprint on
+		/// either endpoint matches only a null in the same field.
 		/// </summary>
 		public bool Equals(ManagementEndpoint other)
 		{
-			return this.Address.Equals(other.Address, StringComparison.OrdinalIgnoreCase) &&
-				   this.Thumbprint.Equals(other.Thumbprint, StringComparison.OrdinalIgnoreCase);
+			return string.Equals(this.Address, other.Address, StringComparison.OrdinalIgnoreCase) &&
+				   string.Equals(this.Thumbprint, other.Thumbprint, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using WellaNor.Common.Enums;
 using WellaNor.Common.Tracking;
 using WellaNor.Common.Utils;
@@ -104,6 +105,45 @@ namespace WellaNor.VMPS.Model.Tests
 
             Assert.Equal(RequestAuditType.Reject, request.AuditEntries.Single().AuditType);
             Assert.Equal(request.RequestID, request.LastAuditEntry.RequestID);
+        }
+
+        [Fact]
+        public void UnsavedEntitiesOfOneTypeStayDistinct()
+        {
+            var first = new HostStorage { Name = "ds1" };
+            var second = new HostStorage { Name = "ds2" };
+
+            Assert.False(first.Equals(second));
+            Assert.Equal(2, new HashSet<HostStorage> { first, second }.Count);
+        }
+
+        [Fact]
+        public void StoragesWithoutUniqueIdAreAddedSeparately()
+        {
+            var host = new HostFull { ID = Guid.NewGuid() };
+
+            var first = host.AddHostStorageFromName("ds1", null);
+            var second = host.AddHostStorageFromName("ds2", null);
+
+            Assert.NotSame(first, second);
+            Assert.Equal("ds1", first.StoragePath);
+        }
+
+        [Fact]
+        public void EnterpriseAdminGroupExReadsBackFromDataContract()
+        {
+            var group = new EnterpriseAdminGroupEx { Name = "admins" };
+            group.AddHostName("h1");
+            var serializer = new DataContractSerializer(typeof(EnterpriseAdminGroupEx));
+
+            using (var ms = new MemoryStream())
+            {
+                serializer.WriteObject(ms, group);
+                ms.Position = 0;
+                var copy = (EnterpriseAdminGroupEx)serializer.ReadObject(ms);
+
+                Assert.Equal(new[] { "h1" }, copy.HostNames);
+            }
         }
     }
 }

@@ -230,15 +230,15 @@ namespace WellaNor.Repository.Activities
             return new ExecutePowerShell
             {
                 PSModules = new System.Activities.Expressions.ArgumentValue<IEnumerable<string>> { ArgumentName = "PSModules" },
-                Runspace = new InOutArgument<System.Management.Automation.Runspaces.Runspace>(context => this.Runspace.Get(context)),
+                Runspace = new InOutArgument<System.Management.Automation.Runspaces.Runspace>(new System.Activities.Expressions.ArgumentReference<System.Management.Automation.Runspaces.Runspace> { ArgumentName = "Runspace" }),
                 CommandText = new InArgument<string>(context => this.CommandText.Get(context)),
                 Arguments = new System.Activities.Expressions.ArgumentValue<IEnumerable<string>> { ArgumentName = "Arguments" },
                 Input = new System.Activities.Expressions.ArgumentValue<IEnumerable> { ArgumentName = "Input" },
                 Parameters = childParameters,
                 PowerShellVariables = childPowerShellVariables,
                 IsScript = this.IsScript,
-                PowerShellFinishedEvent = new InArgument<ManualResetEvent>(context => this.PowerShellFinished.Get(context)),
-                PipelineOutput = new OutArgument<Collection<System.Management.Automation.PSObject>>(context => this.Output.Get(context)),
+                PowerShellFinishedEvent = new System.Activities.Expressions.ArgumentValue<ManualResetEvent> { ArgumentName = "PowerShellFinished" },
+                PipelineOutput = new System.Activities.Expressions.ArgumentReference<Collection<System.Management.Automation.PSObject>>() { ArgumentName = "Output" },
                 Errors = new System.Activities.Expressions.ArgumentReference<Collection<ErrorRecord>>() { ArgumentName = "Errors" }
             };
         }

@@ -44,6 +44,10 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             using (IUnitOfWork unitOfWork = unitOfWorkFactory.CreateUnitOfWork())
             {
                 ManagementEndpoint managementEndpoint = EndpointLogicHelpers.GetById(unitOfWork, id);
+                if (managementEndpoint == null)
+                {
+                    return null;
+                }
                 // The controller link is not loaded by the lookup, so it is loaded explicitly
                 // before the view model reads rack, row and datacenter.
                 unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(managementEndpoint, ep => ep.PhysicalController);
@@ -90,6 +94,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 if (controller == null)
                 {
                     controller = new PhysicalController { PhysicalControllerID = Guid.NewGuid() };
+                    context.AddToPhysicalControllers(controller);
                 }
                 UpdatePhysicalController(item, controller);
                 context.SetLink(managementEndpoint, ep => ep.PhysicalController, controller);

@@ -26,13 +26,14 @@ namespace WellaNor.Web.Common.Refactoring.Logic {
 								.Where(pg => pg.GroupType == 0);
 				var securityContext = unitOfWork.GetContext<SecurityModelContext>();
 				// Expanding HostReservations causes some of the HostReservationStats to not be populated with data, so we do the ToList here to avoid that loss of data
-				return query.ToList().Select(group => ConstructViewModel(securityContext, group));
+				return query.ToList().Select(group => ConstructViewModel(securityContext, group)).ToList();
 			}
 		}
 
 		public ProvisioningGroupViewModel GetById(object id) {
 			using (var unitOfWork = unitOfWorkFactory.CreateUnitOfWork()) {
 				var group = unitOfWork.GetRepository<ProvisioningGroup>().GetById(id);
+				if (group == null) return null;
 				unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(group, grp => grp.HostNamePrefix);
 				unitOfWork.GetContext<ManagementModelEntities>().LoadProperty(group, grp => grp.ProvisioningGroupProperties);
 				return ConstructViewModel(unitOfWork.GetContext<SecurityModelContext>(), group);
