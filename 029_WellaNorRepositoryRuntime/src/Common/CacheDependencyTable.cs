@@ -172,62 +172,31 @@ namespace WellaNor.Repository.Runtime.Common
                     {
                         using (RepositoryModelEntities repositoryModelContext = new RepositoryModelEntities(this.repositoryConnectionString))
                         {
-                            CacheDependencyObject dependencyObject =
-                                this.dependencyObjects[dependencyName] as CacheDependencyObject;
+                            // A fresh query replaces the cached copy, so the saved row is
+                            // tracked by this context and not the detached one.
+                            CacheDependencyObject dependencyObject = repositoryModelContext.CacheDependencyObjects.FirstOrDefault(c => c.DependencyName == dependencyName);
 
-                            // With no local copy, the row is read from the database, or added if
-                            // missing, stamped now and saved, so other servers are told.
                             if (dependencyObject == null)
                             {
-                                dependencyObject = repositoryModelContext.CacheDependencyObjects.FirstOrDefault(c => c.DependencyName == dependencyName);
-
-                                if (dependencyObject == null)
+                                dependencyObject = new CacheDependencyObject
                                 {
-                                    dependencyObject = new CacheDependencyObject
-                                    {
-                                        DependencyName = dependencyName,
-                                        LastUpdateDate = DateTime.UtcNow
-                                    };
-
-                                    repositoryModelContext.AddToCacheDependencyObjects(dependencyObject);
-                                }
-                                else
-                                {
-                                    dependencyObject.LastUpdateDate = DateTime.UtcNow;
-                                }
-
-                                repositoryModelContext.SaveChanges(System.Data.Objects.SaveOptions.AcceptAllChangesAfterSave);
-                                repositoryModelContext.Detach(dependencyObject);
-                                this.dependencyObjects[dependencyName] = dependencyObject;
+                                    DependencyName = dependencyName,
+                                    LastUpdateDate = DateTime.UtcNow
+                                };
+                                
+                                repositoryModelContext.AddToCacheDependencyObjects(dependencyObject);
                             }
                             else
                             {
-                                // A fresh query replaces the cached copy, so the saved row is
-                                // tracked by this context and not the detached one.
-                                dependencyObject = repositoryModelContext.CacheDependencyObjects.FirstOrDefault(c => c.DependencyName == dependencyName);
-
-                                if (dependencyObject == null)
-                                {
-                                    dependencyObject = new CacheDependencyObject
-                                    {
-                                        DependencyName = dependencyName,
-                                        LastUpdateDate = DateTime.UtcNow
-                                    };
-                                    
-                                    repositoryModelContext.AddToCacheDependencyObjects(dependencyObject);
-                                }
-                                else
-                                {
-                                    repositoryModelContext.CacheDependencyObjects.Attach(dependencyObject);
-                                    dependencyObject.LastUpdateDate = DateTime.UtcNow;
-                                }
-                                
-                                repositoryModelContext.SaveChanges(System.Data.Objects.SaveOptions.AcceptAllChangesAfterSave);
-                                // The stored object is detached from the context that is
-                                // disposed at the end of the block.
-                                repositoryModelContext.Detach(dependencyObject);
-                                this.dependencyObjects[dependencyName] = dependencyObject;
+                                repositoryModelContext.CacheDependencyObjects.Attach(dependencyObject);
+                                dependencyObject.LastUpdateDate = DateTime.UtcNow;
                             }
+                            
+                            repositoryModelContext.SaveChanges(System.Data.Objects.SaveOptions.AcceptAllChangesAfterSave);
+                            // The stored object is detached from the context that is
+                            // disposed at the end of the block.
+                            repositoryModelContext.Detach(dependencyObject);
+                            this.dependencyObjects[dependencyName] = dependencyObject;
                         }
 
                         transactionScope.Complete();
