@@ -104,8 +104,8 @@ namespace EvteTo.Cafe
                         // wait until it has returned its task.
                         this.instance = this.loadCacheFn();
                         // The continuation runs whether the task succeeds, faults or is canceled,
-                        // so the age clock starts in every case.
-                        this.instance.ContinueWith(x => this.elapsed.Start());
+                        // so the age clock starts in every case while this task is still cached.
+                        this.instance.ContinueWith(x => { lock (this.sync) { if (this.instance == x) { this.elapsed.Start(); } } });
                     }
 
                     // Every caller gets the same task instance until the cache is cleared or the
