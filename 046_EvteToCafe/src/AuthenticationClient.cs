@@ -271,7 +271,13 @@ namespace EvteTo.Cafe
         /// <returns>Group if found, null otherwise.</returns>
         public async Task<Authz.Group> FindGroup(string tenant, string groupId)
         {
-            this.HttpClient.DefaultRequestHeaders.Add("Accept", "application/json");
+            lock (this.HttpClient.DefaultRequestHeaders)
+            {
+                if (!this.HttpClient.DefaultRequestHeaders.Accept.Any(a => a.MediaType == "application/json"))
+                {
+                    this.HttpClient.DefaultRequestHeaders.Add("Accept", "application/json");
+                }
+            }
             var uri = new Uri(string.Format(
                 CultureInfo.InvariantCulture,
                 "tenants/{0}/groups/{1}",
