@@ -154,7 +154,7 @@ namespace EvteTo.Cafe.Authorization
                 // loop below. The scope type is always CSP_SUBTENANT.
                 scope = new Scope()
                 {
-                    Id = scopeId,
+                    Id = scope != null ? scope.Id : scopeId,
                     Tenant = tenantId,
                     Name = scopeName, 
                     Description = scopeDescription,
@@ -1107,7 +1107,12 @@ namespace EvteTo.Cafe.Authorization
             var scopeRoles = GetPagedResource<Role>(Role.BaseUri).Result;
             // The match requires both the role name and a description equal to the scope name.
             var scopeRole = scopeRoles.Where(r => r.Name == roleName && r.Description == scopeName).FirstOrDefault();
-            // If no role matches, scopeRole is null and this line throws NullReferenceException.
+            // If no role matches, nothing is deleted and false is returned.
+            if (scopeRole == null)
+            {
+                return false;
+            }
+
             var deleteUri = new Uri(Role.BaseUri + scopeRole.Id, UriKind.Relative);
             return this.DeleteResource(deleteUri).Result;
         }
