@@ -366,7 +366,7 @@ namespace EvteTo.Cafe
                         // Result does not block because the task is completed. A null result or a
                         // client that reports it is no longer connected falls through to
                         // replacement, even before expiry.
-                        if (existingTask.Result != null && existingTask.Result.IsConnected)
+                        if (existingTask.Status == TaskStatus.RanToCompletion && existingTask.Result != null && existingTask.Result.IsConnected)
                         {
                             // it's finished, but it hasn't expired and it's still connected, it's usable
                             useTask = true;
@@ -484,9 +484,26 @@ namespace EvteTo.Cafe
                         this.defaultSecurityContext = null;
                     }
 
+                    lock (this.clientCache)
+                    {
+                        foreach (var cached in this.clientCache.Values)
+                        {
+                            cached.ClientTask.ContinueWith(task =>
+                            {
+                                if (task.Status == TaskStatus.RanToCompletion && task.Result != null)
+                                {
+                                    task.Result.DisableDispose = false;
+                                    task.Result.Dispose();
+                                }
+                            });
+                        }
+
+                        this.clientCache.Clear();
+                    }
+
                     foreach (var client in componentRegistryClients)
                     {
-                        client.Value.Dispose();
+                        client.Value.Result.Dispose();
                     }
 
                     componentRegistryClients.Clear();
