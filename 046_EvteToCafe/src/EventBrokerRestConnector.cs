@@ -98,10 +98,9 @@ namespace EvteTo.Cafe
                     var startMessage = string.Format(EvteToCafeStrings.EventBrokerStartProcessingEvents, pollingIterationId);
                     Logs.WriteTrace(startMessage);
                     // Only subscriptions that still have a handler are polled.
-                    Parallel.ForEach(subscriptionCallbackMap.Where(kv => kv.Value != null), async subCallback =>
-                    {
-                        await ProcessEventsForSubCallBack(subCallback, pollingIterationId);
-                    });
+                    await Task.WhenAll(subscriptionCallbackMap.Where(kv => kv.Value != null)
+                        .Select(subCallback => ProcessEventsForSubCallBack(subCallback, pollingIterationId))
+                        .ToList());
                     stopWatch.Stop();
                     var endMessage = string.Format(EvteToCafeStrings.EventBrokerStartedProcessingEvents, stopWatch.ElapsedMilliseconds, pollingIterationId);
                     Logs.WriteTrace(endMessage);
