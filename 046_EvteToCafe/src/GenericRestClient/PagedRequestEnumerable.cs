@@ -51,9 +51,9 @@ namespace EvteTo.Cafe.GenericRestClient
         public static Task<IEnumerable<T>> CreateAndPreload(Uri baseUri, PagedRequestEnumerator<T>.PerformRequest requestFn)
         {
             var enumerable = new PagedRequestEnumerable<T>(baseUri, requestFn, null);
-            // Start is called on the returned Task. This throws InvalidOperationException if
-            // WaitAllAsync returns a task that has already started, as async methods do.
-            enumerable.Enumerator.WaitAllAsync().Start();
+            // The Task returned by WaitAllAsync is already running, as async methods return it,
+            // so it is not started again here.
+            enumerable.Enumerator.WaitAllAsync();
             return Task.FromResult<IEnumerable<T>>(enumerable);
         }       
 
