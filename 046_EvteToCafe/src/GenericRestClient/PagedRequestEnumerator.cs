@@ -65,14 +65,14 @@ namespace EvteTo.Cafe.GenericRestClient
                 this.currentPosition++;
                 this.currentIndex++;
                 
-                // Once the index passes the page size, the finished page's task is dropped and
-                // disposed so only pages in use stay held. For example, with a page size of 20,
+                // Once the index passes the page size, the finished page's task is dropped (and
+                // disposed if completed) so only pages in use stay held. For example, with a page size of 20,
                 // the position 20 becomes page 1, index 0.
                 if (this.currentIndex >= this.PageSize)
                 {
                     var finishedPage = this.requests[this.currentPage];
                     this.requests[this.currentPage] = null;
-                    finishedPage.Dispose();
+                    if (finishedPage.IsCompleted) finishedPage.Dispose();
                     this.currentPage++;
                     this.currentIndex = 0;
                 }
