@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace EvteTo.Cafe
 {
@@ -80,7 +81,7 @@ namespace EvteTo.Cafe
             }
         }
 
-        public async void DeleteLocalPrincipal(string principalName)
+        public void DeleteLocalPrincipal(string principalName)
         {
             try
             {
@@ -89,9 +90,9 @@ namespace EvteTo.Cafe
                 // This sets the header on the shared default headers, so it applies to every later
                 // request made through this HttpClient.
                 this.HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("HZN", LoginOAuthToken);
-                var deleteTask = this.DeleteResource(url, GetOAuth2ClientsMediaType, CancellationToken.None);
+                var deleteTask = Task.Run(() => this.DeleteResource(url, GetOAuth2ClientsMediaType, CancellationToken.None));
 
-                bool success = await deleteTask;
+                bool success = deleteTask.GetAwaiter().GetResult();
                 if (!success)
                 {
                     throw new ApplicationException(this.DeleteExceptionMessage);
