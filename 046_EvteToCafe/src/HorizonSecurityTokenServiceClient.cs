@@ -113,7 +113,7 @@ namespace EvteTo.Cafe
             SecurityContext securityContext = null;
             var success = false;
             // Two attempts in total, so at most one 15 second pause; if both hit the warm-up error
-            // the loop ends and null is returned.
+            // the last failure is thrown as an AuthenticationException.
             var remainingAttempts = 2;
             string encodedClientIdAndSecret = Certificates.GetBase64ClientIdAndSecretFromCertificate(certificate);
             string route = string.Format(CultureInfo.InvariantCulture, "SAAS/t/{0}/auth/oauthtoken?grant_type=password", tenant);
@@ -143,7 +143,7 @@ namespace EvteTo.Cafe
                     // still warming up: wait and retry, any other failure ends the loop at once.
                     var isTokenServiceWarmingUp = (ex is HtmlResponseException && ex.Message.StartsWith("Unauthorized (401)", StringComparison.OrdinalIgnoreCase) && ex.Message.Contains("\"error_description\": \"Client is not found.\""));
                     remainingAttempts--;
-                    if (isTokenServiceWarmingUp)
+                    if (isTokenServiceWarmingUp && remainingAttempts > 0)
                     {
                         // Blocks the calling thread rather than awaiting a delay, so the caller's
                         // thread is held for the full pause.
