@@ -277,9 +277,9 @@ namespace EvteTo.Cafe
         /// <param name="cancellationToken">Token that can be used to cancel a long running operation</param>
         public async Task<bool> PostBinaryFile(string destinationFilePath, Stream fileData, CancellationToken cancellationToken)
         {
-            // The destination path goes into the query string unescaped, so characters such as
-            // '&', '#' or spaces change the request the server receives.
-            var uploadUri = new Uri(string.Format(CultureInfo.InvariantCulture, "config/cluster/upload?filePath={0}", destinationFilePath), UriKind.Relative);
+            // The destination path is escaped before it goes into the query string, so characters
+            // such as '&', '#' or spaces reach the server as part of the path.
+            var uploadUri = new Uri(string.Format(CultureInfo.InvariantCulture, "config/cluster/upload?filePath={0}", Uri.EscapeDataString(destinationFilePath)), UriKind.Relative);
             // The stream is sent as the request body; it is read from its current position, and
             // the caller keeps ownership of it.
             return await this.PostResourceStream<Stream>(uploadUri, fileData, cancellationToken, true).ConfigureAwait(false);
