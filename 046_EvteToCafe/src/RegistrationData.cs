@@ -233,26 +233,28 @@ namespace EvteTo.Cafe
 
         public void StoreRegistrationDataInFile(string fileName)
         {
-            // The file is truncated when opened, so an exception later in the block can leave it
-            // empty.
+            // Works on a copy so the in-memory map keeps the full PFX while the file gets only
+            // the name.
+            Dictionary<String, String> items = new Dictionary<String, String>(this.cafeData);
+
+            // Before writing out the current registration data, store and replace the solution user cert with just the name
+            if (SolutionUserCertificate != null)
+            {
+                items[SolutionUserCertPropertyName] = SolutionUserCertificate.Subject.Replace("CN=", string.Empty);
+
+                // Removes any certificate with the same name before storing, which keeps
+                // ReadRegistrationDataFromFile's first match on the current certificate.
+                Certificates.RemoveCertificates(SolutionUserCertificate.Subject.Replace("CN=", string.Empty));
+                Certificates.StoreCertificate(SolutionUserCertificate);
+            }
+
+            string content = SerializeUtils.SerializeEntity(items);
+
+            // The file is truncated when opened, so it is opened only after the store work and
+            // serialization have completed.
             using (StreamWriter writer = new StreamWriter(fileName))
             {
-                // Works on a copy so the in-memory map keeps the full PFX while the file gets only
-                // the name.
-                Dictionary<String, String> items = new Dictionary<String, String>(this.cafeData);
-
-                // Before writing out the current registration data, store and replace the solution user cert with just the name
-                if (SolutionUserCertificate != null)
-                {
-                    items[SolutionUserCertPropertyName] = SolutionUserCertificate.Subject.Replace("CN=", string.Empty);
-
-                    // Removes any certificate with the same name before storing, which keeps
-                    // ReadRegistrationDataFromFile's first match on the current certificate.
-                    Certificates.RemoveCertificates(SolutionUserCertificate.Subject.Replace("CN=", string.Empty));
-                    Certificates.StoreCertificate(SolutionUserCertificate);
-                }
-
-                writer.Write(SerializeUtils.SerializeEntity(items));
+                writer.Write(content);
             }
         }
 
