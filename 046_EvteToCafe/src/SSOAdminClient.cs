@@ -172,15 +172,17 @@ namespace EvteTo.Cafe
 
                 // GetResponse already throws a WebException for error statuses. The check below
                 // also rejects any other non-200 success code, such as 202.
-                var httpWebResponse = webRequest.GetResponse() as HttpWebResponse;
-                if (httpWebResponse.StatusCode != HttpStatusCode.OK)
+                using (var httpWebResponse = webRequest.GetResponse() as HttpWebResponse)
                 {
-                    Logs.WriteFormatted(System.Diagnostics.TraceEventType.Warning, LogCategory, "Soap response: {0} to POST {1}", httpWebResponse.StatusCode, this.SSOAdminUrl);
-                    throw new WebException("Bad Status code", null, WebExceptionStatus.UnknownError, httpWebResponse);
-                }
-                else
-                {
-                    Logs.WriteFormatted(System.Diagnostics.TraceEventType.Verbose, LogCategory, "Soap response: {0}", httpWebResponse.StatusCode);
+                    if (httpWebResponse.StatusCode != HttpStatusCode.OK)
+                    {
+                        Logs.WriteFormatted(System.Diagnostics.TraceEventType.Warning, LogCategory, "Soap response: {0} to POST {1}", httpWebResponse.StatusCode, this.SSOAdminUrl);
+                        throw new WebException("Bad Status code", null, WebExceptionStatus.UnknownError, httpWebResponse);
+                    }
+                    else
+                    {
+                        Logs.WriteFormatted(System.Diagnostics.TraceEventType.Verbose, LogCategory, "Soap response: {0}", httpWebResponse.StatusCode);
+                    }
                 }
             }
         }
