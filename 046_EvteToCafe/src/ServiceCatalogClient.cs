@@ -180,7 +180,7 @@ namespace EvteTo.Cafe {
       public async Task<bool> UpdateResourceAction(ResourceAction resourceAction) {
          var resourceActionUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "provider/resourceActions/{0}", resourceAction.Id), UriKind.Relative);
          var result = await PutResource(resourceActionUri, resourceAction);
-         return !result;
+         return result;
       }
 
       /// <summary>
