@@ -297,11 +297,15 @@ namespace EvteTo.Cafe
                 // Keep-alive is turned off so the connection is not pooled and reused under a
                 // different certificate validation callback.
                 stsRequest.KeepAlive = false;
-                // The callback is assigned after CreateIssueRequest has already opened the request
-                // stream. Whether validation sees it depends on when HttpWebRequest performs the
-                // TLS handshake.
+                // The callback is assigned before the request stream is opened, so validation
+                // applies to the TLS handshake.
                 stsRequest.ServerCertificateValidationCallback =
                     new RemoteCertificateValidationCallback(messageHandler.ServerCertificateValidation);
+
+                using (Stream webStream = stsRequest.GetRequestStream())
+                {
+                    webStream.Write(messageBody, 0, messageBody.Length);
+                }
 
                 HttpWebResponse stsResponse;
                 try
@@ -443,6 +447,11 @@ namespace EvteTo.Cafe
                 stsRequest.ServerCertificateValidationCallback =
                     new RemoteCertificateValidationCallback(messageHandler.ServerCertificateValidation);
 
+                using (Stream webStream = stsRequest.GetRequestStream())
+                {
+                    webStream.Write(messageBody, 0, messageBody.Length);
+                }
+
                 var stsResponse = (HttpWebResponse)stsRequest.GetResponse();
 
                 if (stsResponse.StatusCode == HttpStatusCode.OK)
@@ -535,13 +544,8 @@ namespace EvteTo.Cafe
             // double quotes.
             stsRequest.Headers.Add("SOAPAction", "http://docs.oasis-open.org/ws-sx/ws-trust/200512/RST/Issue");
 
-            // Writing the body here sends the request before the caller has attached its
-            // certificate validation callback.
-            using (Stream webStream = stsRequest.GetRequestStream())
-            {
-                webStream.Write(bodyData, 0, bodyData.Length);
-            }
-
+            // The body is written by the caller after it has attached its certificate
+            // validation callback.
             return stsRequest;
         }
 
