@@ -197,6 +197,12 @@ namespace EvteTo.Cafe.Stomp
                         // and then discarded by the loop below.
                         this.Disconnect();
                     }
+                    else if (this.transport.OnOpen != null)
+                    {
+                        // Not connected to STOMP, but the socket may be open. OnOpen is set by
+                        // Connect; before Connect there is no socket to close.
+                        this.transport.Close();
+                    }
 
                     // process the remaining commands in the queue
                     Action command;
