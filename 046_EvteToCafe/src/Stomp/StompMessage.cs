@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 
 namespace EvteTo.Cafe.Stomp
 {
@@ -34,9 +35,9 @@ namespace EvteTo.Cafe.Stomp
             this.Command = command;
             this.Body = body;
             this.headers = headers;
-            // This counts string characters, e.g. body "abc" gives "3", and overwrites any
+            // This counts UTF-8 bytes, e.g. body "abc" gives "3", and overwrites any
             // content-length in the supplied headers, including deserialized ones.
-            this["content-length"] = body.Length.ToString(CultureInfo.InvariantCulture);
+            this["content-length"] = Encoding.UTF8.GetByteCount(body).ToString(CultureInfo.InvariantCulture);
         }
 
         public Dictionary<string, string> Headers
