@@ -88,12 +88,24 @@ namespace EvteTo.Cafe.Stomp
 
         private static string UnEscapeHeader(string value)
         {
-            // inverse order is important
-            return value
-                .Replace("\\c", ":")
-                .Replace("\\n", "\n")
-                .Replace("\\r", "\r")
-                .Replace("\\\\", "\\");
+            // decode in a single pass so an escaped backslash never starts another escape
+            var result = new StringBuilder(value.Length);
+            for (var i = 0; i < value.Length; i++)
+            {
+                var ch = value[i];
+                if (ch == '\\' && i + 1 < value.Length)
+                {
+                    switch (value[i + 1])
+                    {
+                        case 'c': result.Append(':'); i++; continue;
+                        case 'n': result.Append('\n'); i++; continue;
+                        case 'r': result.Append('\r'); i++; continue;
+                        case '\\': result.Append('\\'); i++; continue;
+                    }
+                }
+                result.Append(ch);
+            }
+            return result.ToString();
         }
     }
 }
