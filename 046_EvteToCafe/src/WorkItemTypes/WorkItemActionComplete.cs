@@ -21,7 +21,7 @@ namespace EvteTo.Cafe.WorkItemTypes
         /// Gets the ID of the work item action used to complete the work item. If the user is simply adding comments to
         /// a work item without fully completing it, this value will be null.
         /// </summary>
-        [JsonProperty(PropertyName = "workItemActionId", Required = Required.DisallowNull)]
+        [JsonProperty(PropertyName = "workItemActionId", Required = Required.Default)]
         public string WorkItemActionId { get; set; }
 
         /// <summary>
