@@ -230,9 +230,8 @@ namespace EvteTo.Cafe.Client
             // three role updates.
             var roles = createdSubtenant.SubtenantRoles.ToList();
 
-            // These three calls are not awaited, so this method can return, and a using block
-            // around it can dispose the client, before the role updates finish; their order and
-            // completion are not guaranteed by this code.
+            // These three calls are synchronous and block until their role updates finish, so
+            // they end before this method returns and a using block around it disposes the client.
             authenticationClient.UpdatePrincipalToSubtenantRole(
                 tenantId,
                 subtenantId,
