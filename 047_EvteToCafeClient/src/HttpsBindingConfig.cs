@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -82,8 +83,16 @@ namespace EvteTo.Cafe.Client
             }
 
             var domain = addrs[0];
-            var hostentry = Dns.GetHostEntry(ipAddress);
-            var hostname = hostentry.HostName;
+            string hostname;
+            try
+            {
+                var hostentry = Dns.GetHostEntry(ipAddress);
+                hostname = hostentry.HostName;
+            }
+            catch (SocketException)
+            {
+                hostname = ipAddress;
+            }
 
             var certificates = Certificates.GetCertificates(ipAddress, CertStoreName, CertStoreLocation);
 
