@@ -460,7 +460,12 @@ namespace EvteTo.Cafe.Client
          }
 
          var builder = new UriBuilder(managementEndpointAddress);
+         bool usesDefaultPort = builder.Uri.IsDefaultPort;
          builder.Scheme = "https"; // always use https.
+         if (usesDefaultPort)
+         {
+            builder.Port = -1;
+         }
 
          return builder.Uri;
       }
