@@ -180,10 +180,10 @@ namespace EvteTo.Cafe.Client {
         public static async Task UpdateOrCreateCatalogResourceForMachine(this ServiceCatalogClient catalogClient, VirtualMachine machine) {
             var providerId = GetProviderId();
             // Blocks on .Result, so a failed lookup surfaces as an AggregateException, not an
-            // HttpResponseException. The returned resource is dereferenced without a null check,
-            // so a machine with no catalog resource throws NullReferenceException.
+            // HttpResponseException. A machine with no catalog resource passes a null request id,
+            // so the resource is created.
             var catalogResource = catalogClient.FindCatalogResource(providerId, machine.VirtualMachineID.ToString()).Result;
-            await catalogClient.UpdateOrCreateCatalogResourceForMachine(machine, providerId, catalogResource.CatalogItemRequestId);
+            await catalogClient.UpdateOrCreateCatalogResourceForMachine(machine, providerId, catalogResource == null ? null : catalogResource.CatalogItemRequestId);
         }
 
         /// <summary>
@@ -223,10 +223,10 @@ namespace EvteTo.Cafe.Client {
 
             foreach (var machine in modelClient.VirtualMachines.Where(m => m.IsManaged)) {
                 try {
-                    // This blocks on .Result inside the loop. A failed lookup arrives as an
-                    // AggregateException, which the HttpResponseException catch below does not
-                    // handle, so it ends the whole loop.
-                    var catalogResource = catalogClient.FindCatalogResource(providerId, machine.VirtualMachineID.ToString()).Result;
+                    // This awaits the lookup inside the loop. A failed lookup arrives as an
+                    // HttpResponseException, which the catch below logs before the loop moves on
+                    // to the next machine.
+                    var catalogResource = await catalogClient.FindCatalogResource(providerId, machine.VirtualMachineID.ToString());
                     // A machine with no catalog resource, or whose archive days already equal its
                     // expire days, is skipped, so running this again only updates resources that
                     // still differ.
