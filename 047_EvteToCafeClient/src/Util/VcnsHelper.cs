@@ -109,11 +109,13 @@ namespace EvteTo.Cafe.Client.Util
             var vcnsBlueprint =
                 this.vcnsContext.VCNSAppServiceTemplates.Expand(vbp => vbp.NetworkScope.Clusters)
                     .Expand(vbp => vbp.VCNSNetworkProfiles)
-                    .Expand(vbp => vbp.LoadBalancer.Backendpools)
+                    .Expand(vbp => vbp.LoadBalancer.Backendpools.First().VirtualIPs)
+                    .Expand(vbp => vbp.LoadBalancer.Backendpools.First().ServicePorts.First().HealthCheck)
                     .Expand(vbp => vbp.VCNSAppServiceComponentTemplates.First().SecurityGroups)
                     .Expand(vbp => vbp.VCNSAppServiceComponentTemplates.First().SecurityPolicies)
                     .Expand(vbp => vbp.VCNSAppServiceComponentTemplates.First().SecurityTags)
-                    .Expand(vbp => vbp.VCNSAppServiceComponentTemplates.First().Backendpool)
+                    .Expand(vbp => vbp.VCNSAppServiceComponentTemplates.First().Backendpool.First().VirtualIPs)
+                    .Expand(vbp => vbp.VCNSAppServiceComponentTemplates.First().Backendpool.First().ServicePorts.First().HealthCheck)
                     .Where(vbp => vbp.VirtualMachineTemplateId == blueprintId)
                     .FirstOrDefault();
 
