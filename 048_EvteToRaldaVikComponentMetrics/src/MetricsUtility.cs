@@ -52,7 +52,7 @@ namespace EvteTo.RaldaVik.Component.Metrics
          // report nothing when not ready.
          var drives = DriveInfo
             .GetDrives()
-            .Where(info => info.DriveType == DriveType.Fixed || info.DriveType == DriveType.Network)
+            .Where(info => (info.DriveType == DriveType.Fixed || info.DriveType == DriveType.Network) && info.IsReady)
             .Select(info => new DriveMeasure(info.Name, info.TotalSize, info.TotalFreeSpace))
             .ToList();
 
