@@ -644,6 +644,16 @@ namespace EvteTo.RaldaVik.ComponentHelper
                     {
                         // Quotes appear when the path contains spaces; Trim removes quote
                         // characters at both ends only.
+                        // A quoted path may be followed by parameters, so keep only the quoted part.
+                        if (imagePath.StartsWith("\"", StringComparison.Ordinal))
+                        {
+                            int closingQuote = imagePath.IndexOf('"', 1);
+                            if (closingQuote > 0)
+                            {
+                                imagePath = imagePath.Substring(1, closingQuote - 1);
+                            }
+                        }
+
                         imagePath = imagePath.Trim('"');
                         // DirectoryName is the folder holding the binary, such as
                         // "C:\Apps\Agents\Hv" for "C:\Apps\Agents\Hv\agent.exe". The file does not
