@@ -35,6 +35,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         public AdminWebAppInstallSettings(ComponentInfo component)
             : base(component)
         {
+            this.Servers = new List<InstallBasicServerSettings>();
             // The site name is taken from the component name.
             this.WebsiteName = component.Name;
             // Without an install directory the config file and bin paths stay null and no version
