@@ -54,13 +54,15 @@ namespace EvteTo.RaldaVik.Installation.Common
                 this.ValidationOutput.Add(CommonParameterValidations.VerifyDatabaseName(this.DatabaseName));
             }
 
-            // SqlUser and SqlUserPassword are required even when Windows authentication is on; any
-            // connection test below runs only if both pass.
+            // SqlUser and SqlUserPassword are required only when Windows authentication is off;
+            // in that case any connection test below runs only if both pass.
             ValidationResult VerifySqlUser = ParameterValidationHelper.VerifyRequiredParameter(this.GetMemberName(x => x.SqlUser), this.SqlUser);
-            this.ValidationOutput.Add(VerifySqlUser);
-
             ValidationResult VerifySqlUserPassword = ParameterValidationHelper.VerifyRequiredParameter(this.GetMemberName(x => x.SqlUserPassword), this.SqlUserPassword);
-            this.ValidationOutput.Add(VerifySqlUserPassword);
+            if (!this.UseWindowsAuthentication)
+            {
+                this.ValidationOutput.Add(VerifySqlUser);
+                this.ValidationOutput.Add(VerifySqlUserPassword);
+            }
 
             // Do database steps if all required parameters verified correctly.
             if (VerifySqlServer.IsSuccessful)
@@ -71,7 +73,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 this.ValidationOutput.Add(verifyHostCanBeResolved);
                 if (verifyHostCanBeResolved.IsSuccessful)
                 {
-                    if (VerifyDatabaseName.IsSuccessful && VerifySqlUser.IsSuccessful && VerifySqlUserPassword.IsSuccessful)
+                    if (VerifyDatabaseName.IsSuccessful && (this.UseWindowsAuthentication || (VerifySqlUser.IsSuccessful && VerifySqlUserPassword.IsSuccessful)))
                     {
                         // ConnectionString is set only when this branch is reached; derived
                         // classes test it for empty before running database checks.
