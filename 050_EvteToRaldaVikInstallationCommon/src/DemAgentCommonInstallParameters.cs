@@ -89,7 +89,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             this.ValidationOutput.Add(ParameterValidationHelper.VerifyRequiredParameter(this.GetMemberName(x => x.InstanceName), this.InstanceName));
             // Combines the installer folder with the instance name to bound the final path length;
             // this runs even when InstanceName failed the required check above.
-            this.ValidationOutput.Add(CommonParameterValidations.VerifyPathLength(Path.Combine(this.InstallerFolder, this.InstanceName), CommandConstants.PathMaxLength));
+            this.ValidationOutput.Add(CommonParameterValidations.VerifyPathLength(Path.Combine(this.InstallerFolder, this.InstanceName ?? string.Empty), CommandConstants.PathMaxLength));
 
             ValidationResult serviceUserResult = ParameterValidationHelper.VerifyRequiredParameter(this.GetMemberName(x => x.ServiceUser), this.ServiceUser);
             this.ValidationOutput.Add(serviceUserResult);
