@@ -157,6 +157,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
                         while (DateTime.Now < stopTimeout)
                         {
+                            this.managerServiceController.Refresh();
                             var currentState = this.managerServiceController.Status;
                             if (currentState == ServiceControllerStatus.StartPending ||
                                 currentState == ServiceControllerStatus.StopPending ||
