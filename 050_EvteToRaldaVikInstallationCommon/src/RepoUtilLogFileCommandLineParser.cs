@@ -230,7 +230,11 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             if (File.Exists(fileName))
             {
-                return File.ReadAllText(fileName);
+                using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var reader = new StreamReader(stream))
+                {
+                    return reader.ReadToEnd();
+                }
             }
 
             return null;
