@@ -70,6 +70,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // since Stop on a service in transition can fail.
                         while (DateTime.Now < startTime)
                         {
+                            serviceController.Refresh();
                             ServiceControllerStatus status = serviceController.Status;
                             if (status != ServiceControllerStatus.StartPending &&
                                     status != ServiceControllerStatus.StopPending &&
