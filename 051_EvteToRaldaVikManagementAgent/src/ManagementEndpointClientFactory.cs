@@ -75,7 +75,10 @@ namespace EvteTo.RaldaVik.Management.Agent
 
         public IManagementEndpointClient CreateManagementEndpointClient()
         {
-            return this.CreateNewManagementEndpointClient().Item2;
+            lock (this.objectLock)
+            {
+                return this.CreateNewManagementEndpointClient().Item2;
+            }
         }
 
         public void Reset()
@@ -104,7 +107,7 @@ namespace EvteTo.RaldaVik.Management.Agent
             {
                 // Reports about a client that has already been replaced are ignored, so several
                 // callers failing on the same client advance only one endpoint.
-                if (this.managementEndpointClient.Item2 == client)
+                if (this.managementEndpointClient != null && this.managementEndpointClient.Item2 == client)
                 {
                     this.managementEndpointClient = this.CreateNewManagementEndpointClient();
                 }
