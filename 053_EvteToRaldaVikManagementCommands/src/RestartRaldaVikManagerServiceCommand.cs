@@ -73,7 +73,8 @@ namespace EvteTo.RaldaVik.Management.Commands.CertificateManagement
             }
             catch (CommandLineInstallerException cle)
             {
-                commandResult.ExecutionOutput = cle.Message;
+                output.AppendLine(cle.Message);
+                commandResult.AddCommandError(CommandErrorCode.UnexpectedError, cle);
             }
             catch (Exception ex)
             {
