@@ -57,7 +57,8 @@ namespace EvteTo.RaldaVik.Management.Commands.Hotfix
             }
             catch (CommandLineInstallerException customEx)
             {
-                cResult.ExecutionOutput = customEx.Message;
+                output.AppendLine(customEx.Message);
+                cResult.AddCommandError(CommandErrorCode.ExecutionFailed, customEx);
             }
             catch (Exception e)
             {
@@ -112,7 +113,8 @@ namespace EvteTo.RaldaVik.Management.Commands.Hotfix
             }
             catch (CommandLineInstallerException customEx)
             {
-                cResult.ExecutionOutput = customEx.Message;
+                output.AppendLine(customEx.Message);
+                cResult.AddCommandError(CommandErrorCode.ExecutionFailed, customEx);
             }
             catch (Exception e)
             {
@@ -167,7 +169,8 @@ namespace EvteTo.RaldaVik.Management.Commands.Hotfix
             }
             catch (CommandLineInstallerException customEx)
             {
-                cResult.ExecutionOutput = customEx.Message;
+                output.AppendLine(customEx.Message);
+                cResult.AddCommandError(CommandErrorCode.ExecutionFailed, customEx);
             }
             catch (Exception e)
             {
