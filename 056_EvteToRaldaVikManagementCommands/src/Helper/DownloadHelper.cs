@@ -115,6 +115,8 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
                     catch
                     {
                     }
+
+                    throw;
                 }
             }
 
