@@ -144,6 +144,13 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
                         throw new InvalidDataException("Archive entry '" + entry.FullName + "' lies outside the destination folder.");
                     }
 
+                    // Directory entries have an empty name; only the folder is created for them.
+                    if (string.IsNullOrEmpty(entry.Name))
+                    {
+                        CreateDirectory(entryPath);
+                        continue;
+                    }
+
                     //create folder if does not exists
                     int index = entry.FullName.IndexOf(entry.Name);
                     // For "bin/a.dll" the name starts at 4, so "bin/" is created first; root
@@ -151,7 +158,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
                     if (index > 0)
                     {
                         string folderStructure = entry.FullName.Substring(0, index);
-                        CreateDirectory(destination + @"\" + folderStructure);
+                        CreateDirectory(destinationRoot + folderStructure);
                     }
 
                     // Existing files are overwritten.
