@@ -1,3 +1,4 @@
+using System;
 using System.Management.Automation;
 
 
@@ -17,12 +18,16 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
             // Each call gets a fresh runspace, so no state carries between commands.
             using (PowerShell PowerShellInstance = PowerShell.Create())
             {
-                // Null or empty commands are skipped; script errors land in the error stream, not
-                // thrown here.
+                // Null or empty commands are skipped; script errors in the error stream are
+                // raised as an exception here.
                 if (command != null && command.Length > 0)
                 {
                     PowerShellInstance.AddScript(command);
                     PowerShellInstance.Invoke();
+                    if (PowerShellInstance.Streams.Error.Count > 0)
+                    {
+                        throw new InvalidOperationException(string.Join(Environment.NewLine, PowerShellInstance.Streams.Error));
+                    }
                 }
             }
         }
