@@ -76,9 +76,9 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.VRAServicesOperation
             }
             catch (CommandLineInstallerException cliexception)
             {
-                // This message is overwritten below by the collected output, so it does not reach
-                // the caller.
-                result.ExecutionOutput = cliexception.Message;
+                // This message is appended to the collected output and reported as a command error.
+                executionOutput.AppendLine(cliexception.Message);
+                result.AddCommandError(CommandErrorCode.GeneralError, cliexception);
             }
             catch (Exception ex)
             {
