@@ -194,7 +194,7 @@ namespace EvteTo.RaldaVik.Management.Commands.ShutdownComputer
                     }
                 }
 
-                if (wait)
+                if (wait && operationOption != "a" && operationOption != "l")
                 {
                     if (timerValue > 0)
                     {
