@@ -45,7 +45,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             // These attributes are set on the old document before the replace and merge steps. The
             // serviceConfiguration element is not among the replaced paths, so the values survive
             // into the merged file. If that element is missing, this line throws.
-            oldConfigDoc.XPathSelectElement("configuration/serviceConfiguration").SetAttributeValue("trustAllCertificates", "true");
+            oldConfigDoc.XPathSelectElement("configuration/serviceConfiguration").SetAttributeValue("trustAllCertificates", "false");
             oldConfigDoc.XPathSelectElement("configuration/serviceConfiguration").SetAttributeValue("clonevmTimeout", "02:00:00");
             oldConfigDoc.XPathSelectElement("configuration/serviceConfiguration").SetAttributeValue("createvmTimeout", "02:10:00");
         
