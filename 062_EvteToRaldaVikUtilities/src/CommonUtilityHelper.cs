@@ -106,7 +106,7 @@ namespace EvteTo.RaldaVik.Utilities
         /// <summary>
         /// Template used for extracting the Java version from the java -version command output.
         /// </summary>
-        private const string JavaVersionRegexTemplate = @"version.*\d\.(?<version>\d+)\.\d_(?<update>\d+).*";
+        private const string JavaVersionRegexTemplate = @"version\D*(?:1\.(?<version>\d+)\.\d+_(?<update>\d+)|(?<version>\d+))";
 
         /// <summary>
         /// Regular expression group name for the Java version.
@@ -1330,12 +1330,16 @@ namespace EvteTo.RaldaVik.Utilities
             {
                 using (WebRequestHandler webRequestHandler = new WebRequestHandler())
                 {
-                    // Trust is decided only by matching the presented certificate's hash against
-                    // the thumbprint. Chain and name errors are ignored. Colons are stripped, so
-                    // "AB:CD:..." and "ABCD..." both match.
+                    // Trust is decided only by matching the hash of the presented certificate or
+                    // of a certificate in its chain against the thumbprint; a chain certificate
+                    // counts only when no signature in the chain is invalid. Other chain and name
+                    // errors are ignored. Colons are stripped, so "AB:CD:..." and "ABCD..." both match.
                     webRequestHandler.ServerCertificateValidationCallback += (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) =>
                     {
-                        return certificate.GetCertHashString().Equals(thumbprint.RemoveSubstrings(":"), StringComparison.OrdinalIgnoreCase);
+                        string expectedThumbprint = thumbprint.RemoveSubstrings(":");
+                        return certificate.GetCertHashString().Equals(expectedThumbprint, StringComparison.OrdinalIgnoreCase)
+                            || (chain != null && chain.ChainStatus.All(status => (status.Status & X509ChainStatusFlags.NotSignatureValid) == 0)
+                                && chain.ChainElements.Cast<X509ChainElement>().Any(element => element.Certificate.GetCertHashString().Equals(expectedThumbprint, StringComparison.OrdinalIgnoreCase)));
                     };
 
                     using (HttpClient httpClient = new HttpClient(webRequestHandler))
@@ -1882,7 +1886,8 @@ namespace EvteTo.RaldaVik.Utilities
 
             // The regex takes the second dotted number as the version and the digits after the
             // underscore as the update. Example: 'version "1.8.0_201"' gives version 8 and update
-            // 201. Output without an underscore, such as 'version "11.0.2"', does not match.
+            // 201. Output without an underscore, such as 'version "11.0.2"', gives version 11 and
+            // update 0.
             var javaVersionMatch = Regex.Match(javaVersionInformation, JavaVersionRegexTemplate);
             if (!javaVersionMatch.Success)
             {
@@ -1893,7 +1898,7 @@ namespace EvteTo.RaldaVik.Utilities
             string version = javaVersionMatch.Groups[VersionGroupName].Value;
             string update = javaVersionMatch.Groups[UpdateGroupName].Value;
             versionNumber = Int32.Parse(version, CultureInfo.InvariantCulture);
-            updateNumber = Int32.Parse(update, CultureInfo.InvariantCulture);
+            updateNumber = javaVersionMatch.Groups[UpdateGroupName].Success ? Int32.Parse(update, CultureInfo.InvariantCulture) : 0;
 
             return true;
         }
