@@ -315,9 +315,8 @@ namespace EvteTo.RaldaVik.Utilities
                     {
                         if (retry)
                         {
-                            // Thread.Sleep takes milliseconds, so the pause is timeoutSeconds
-                            // milliseconds; 180 means 0.18 s.
-                            Thread.Sleep(timeoutSeconds);
+                            // The pause before the retry lasts timeoutSeconds seconds.
+                            Thread.Sleep(TimeSpan.FromSeconds(timeoutSeconds));
 
                             executionOutput.AppendLine(Strings.ComponentRestartOperationRetryFailed.FormatString(operation, serviceName));
 
