@@ -42,8 +42,8 @@ namespace EvteTo.RaldaVik.Utilities
 			foreach (KeyValuePair<string, object> replacement in dictionary)
 			{
 				// The format string yields "{{Key}}" after escaping, so a property named Port
-				// replaces every "{{Port}}" in the template; a null value throws here.
-				template = template.Replace("{{{{{0}}}}}".FormatString(replacement.Key), replacement.Value.ToString());
+				// replaces every "{{Port}}" in the template; a null value becomes an empty string.
+				template = template.Replace("{{{{{0}}}}}".FormatString(replacement.Key), replacement.Value == null ? string.Empty : replacement.Value.ToString());
 			}
 
 			return template;
@@ -117,9 +117,14 @@ namespace EvteTo.RaldaVik.Utilities
 		/// <returns>The uri address.</returns>
 		public static Uri GetValidUri(string address)
 		{
-			// The constructor throws for input it cannot parse, so the port handling below is only
-			// reached for an address it already accepts.
-			Uri validUri = new Uri(address);
+			// An address that is not an absolute uri is taken as an https address, which still
+			// throws for input it cannot parse.
+			Uri validUri;
+			if (!Uri.TryCreate(address, UriKind.Absolute, out validUri))
+			{
+				validUri = new Uri(Uri.UriSchemeHttps + "://" + address);
+			}
+
 			bool isHttps = validUri.Scheme == Uri.UriSchemeHttps;
 			bool isHttp = validUri.Scheme == Uri.UriSchemeHttp;
 			string[] parts = address.RemoveSubstrings(Uri.UriSchemeHttps + "://", Uri.UriSchemeHttp + "://").Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
