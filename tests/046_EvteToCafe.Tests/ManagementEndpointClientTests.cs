@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -86,6 +87,19 @@ namespace EvteTo.Cafe.Tests
                 Assert.Equal(42001, error.Errors[0].Code);
                 Assert.StartsWith("Command is already running", error.Message);
                 Assert.Equal("http://help.example/42001", error.HelpLink);
+            }
+        }
+
+        [Fact]
+        public async Task UploadSendsTheWholeDestinationPath()
+        {
+            var handler = new RecordingHandler();
+            using (var client = new ManagementEndpointClient(new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1/") }))
+            using (var data = new MemoryStream(new byte[] { 1, 2, 3 }))
+            {
+                await client.PostBinaryFile("/storage/log/R&D #2+1.zip", data, CancellationToken.None);
+
+                Assert.Equal("?filePath=" + Uri.EscapeDataString("/storage/log/R&D #2+1.zip"), handler.RequestUri.Query);
             }
         }
 
@@ -202,6 +216,17 @@ namespace EvteTo.Cafe.Tests
 
                     context.Response.Close();
                 }
+            }
+        }
+
+        private sealed class RecordingHandler : HttpMessageHandler
+        {
+            public Uri RequestUri { get; private set; }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                this.RequestUri = request.RequestUri;
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK));
             }
         }
 
