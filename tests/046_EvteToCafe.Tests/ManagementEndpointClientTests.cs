@@ -103,7 +103,7 @@ namespace EvteTo.Cafe.Tests
             }
         }
 
-        private static X509Certificate2 CreateNodeCertificate()
+        internal static X509Certificate2 CreateNodeCertificate()
         {
             var random = new SecureRandom();
             var keyGenerator = new RsaKeyPairGenerator();

@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
@@ -8,7 +11,7 @@ using Xunit;
 
 namespace EvteTo.Cafe.Tests
 {
-    public class AdminClientTests
+    public class IdentityClientTests
     {
         [Fact]
         public void HorizonDeleteThatTheServiceRefusesThrowsToTheCaller()
@@ -71,6 +74,43 @@ namespace EvteTo.Cafe.Tests
             finally
             {
                 listener.Close();
+            }
+        }
+
+        [Fact]
+        public void BearerTokenComesOverTlsFromAServerThePredicateTrusts()
+        {
+            var certificate = ManagementEndpointClientTests.CreateNodeCertificate();
+            var listener = new TcpListener(IPAddress.Loopback, 18122);
+            listener.Start();
+            try
+            {
+                Task.Run(() =>
+                {
+                    using (var socket = listener.AcceptTcpClient())
+                    using (var tls = new SslStream(socket.GetStream()))
+                    {
+                        tls.AuthenticateAsServer(certificate);
+                        var reader = new StreamReader(tls, Encoding.UTF8);
+                        while (reader.ReadLine() != string.Empty)
+                        {
+                        }
+
+                        var body = Encoding.UTF8.GetBytes("<S:Envelope xmlns:S=\"http://schemas.xmlsoap.org/soap/envelope/\"><S:Body><saml2:Assertion xmlns:saml2=\"urn:oasis:names:tc:SAML:2.0:assertion\" ID=\"a1\"/></S:Body></S:Envelope>");
+                        var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                        tls.Write(head, 0, head.Length);
+                        tls.Write(body, 0, body.Length);
+                    }
+                });
+                var sts = new SSO2SecurityTokenServiceClient(new Endpoint { Uri = new Uri("https://127.0.0.1:18122/sts/STSService/") }, c => c.GetCertHashString() == certificate.GetCertHashString());
+
+                var context = sts.RequestBearerToken("tenant", "admin", "secret");
+
+                Assert.Contains("a1", context.Token);
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 
