@@ -40,14 +40,14 @@ namespace EvteTo.Cafe.Tests
         }
 
         [Fact]
-        public void SsoAdminCallsKeepGoingPastTheConnectionLimit()
+        public async Task SsoAdminCallsKeepGoingPastTheConnectionLimit()
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:18123/");
             listener.Start();
             try
             {
-                Task.Run(() =>
+                _ = Task.Run(() =>
                 {
                     while (listener.IsListening)
                     {
@@ -69,7 +69,8 @@ namespace EvteTo.Cafe.Tests
                     }
                 });
 
-                Assert.True(calls.Wait(TimeSpan.FromSeconds(20)));
+                Assert.Same(calls, await Task.WhenAny(calls, Task.Delay(TimeSpan.FromSeconds(20))));
+                await calls;
             }
             finally
             {
