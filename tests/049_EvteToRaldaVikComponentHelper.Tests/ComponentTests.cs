@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Microsoft.Win32;
 using EvteTo.RaldaVik.ComponentHelper;
 using Xunit;
 
@@ -58,5 +60,37 @@ public class ComponentTests
         Assert.Equal("BFEF7961-D090-401E-B123-10D426AAD99E", Utility.GetProductInstance("DemInstanceId01"));
         Assert.Equal("64945B12-84BB-40BB-9864-20C45A4F73D0", Utility.GetProductInstance("VrmAgentInstanceId25"));
         Assert.Null(Utility.GetProductInstance("VrmAgentInstanceId26"));
+    }
+
+    [Fact]
+    public void AgentWithParametersAfterItsQuotedImagePathIsFoundWithItsVersion()
+    {
+        var binary = typeof(Assert).Assembly.Location;
+        var name = "hv-" + Guid.NewGuid().ToString("N");
+        var agentKey = Utility.AgentRootRegKey + @"\" + name;
+        var serviceKey = Path.Combine(Utility.AgentServiceRegKey, "EvteTo vCloud Automation Center Agent - " + name);
+        using (var key = Registry.LocalMachine.CreateSubKey(agentKey))
+        {
+            key.SetValue("Type", "HyperV");
+            key.SetValue("Name", name);
+        }
+
+        using (var key = Registry.LocalMachine.CreateSubKey(serviceKey))
+        {
+            key.SetValue("ImagePath", "\"" + binary + "\" -service");
+        }
+
+        try
+        {
+            var agent = Utility.GetInstalledComponents(ComponentTypes.Agent).Single(c => c.Name == name);
+            Assert.Equal(Path.GetDirectoryName(binary), agent.InstallDirectory);
+            Assert.Equal(Utility.GetVersionFromFile(binary), agent.Version);
+            Assert.NotNull(agent.Version);
+        }
+        finally
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(agentKey);
+            Registry.LocalMachine.DeleteSubKeyTree(serviceKey);
+        }
     }
 }
