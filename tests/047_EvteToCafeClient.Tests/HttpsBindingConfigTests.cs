@@ -36,5 +36,12 @@ namespace EvteTo.Cafe.Client.Tests
                 }
             }
         }
+
+        [Fact]
+        public void HttpManagementEndpointAddressBecomesHttpsOnItsDefaultPort()
+        {
+            Assert.Equal(443, Registration.ConstructManagementEndpointUri("http://vra.example.test").Port);
+            Assert.Equal(5480, Registration.ConstructManagementEndpointUri("http://vra.example.test:5480").Port);
+        }
     }
 }
