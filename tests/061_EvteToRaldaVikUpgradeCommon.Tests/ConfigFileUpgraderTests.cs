@@ -30,7 +30,7 @@ public class ConfigFileUpgraderTests
         var service = doc.XPathSelectElement("configuration/serviceConfiguration");
         Assert.Equal("https://ms01/VMPS2Proxy", (string)service.Attribute("vrmUrl"));
         Assert.Equal("xen1", (string)service.Attribute("agentName"));
-        Assert.Equal("true", (string)service.Attribute("trustAllCertificates"));
+        Assert.Equal("false", (string)service.Attribute("trustAllCertificates"));
         Assert.NotNull(doc.XPathSelectElement("configuration/system.serviceModel/bindings/new"));
         Assert.NotNull(doc.XPathSelectElement("configuration/configProtectedData/new"));
         Assert.Null(doc.XPathSelectElement("configuration/applicationSettings"));
