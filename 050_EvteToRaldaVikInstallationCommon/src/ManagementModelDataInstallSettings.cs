@@ -19,8 +19,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         public ManagementModelDataInstallSettings(ComponentInfo component)
             : base(component)
         {
-            // The parameterless constructor is not chained, so LicenseKeys stays null on this
-            // path.
+            this.LicenseKeys = new List<string>();
             if (Version == null)
             {
                 throw new InvalidOperationException(CommonStrings.NeededInstallationFilesMissingMessage);
