@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using EvteTo.RaldaVik.Utilities;
 using Xunit;
 
@@ -48,6 +52,24 @@ public class HelperTests
         Assert.Equal("setup.exe /port=443 /user=svc", text);
         Assert.Equal("svc", SyntaxHelper.ParseDomainUser(@"corp\svc"));
         Assert.Equal("corp", SyntaxHelper.ParseDomainName(@"corp\svc"));
+    }
+
+    [Fact]
+    public void AnAddressWithoutSchemeIsTakenAsHttps()
+    {
+        Assert.Equal(new Uri("https://vra.corp/"), SyntaxHelper.GetValidUri("vra.corp"));
+    }
+
+    [Fact]
+    public void JavaVersionOutputWithoutUpdateNumberIsRead()
+    {
+        string java = Path.Combine(Path.GetTempPath(), "java-" + Guid.NewGuid().ToString("N"));
+        File.WriteAllText(java, "#!/bin/sh\necho 'openjdk version \"11.0.2\" 2019-01-15' >&2\n");
+        Process.Start("chmod", "+x " + java).WaitForExit();
+        var arguments = new object[] { java, 0, 0 };
+
+        Assert.True((bool)typeof(CommonUtilityHelper).GetMethod("TryExtractJavaVersion", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, arguments));
+        Assert.Equal(11, arguments[1]);
     }
 
     [Fact]
