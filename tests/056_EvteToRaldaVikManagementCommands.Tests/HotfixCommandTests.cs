@@ -145,6 +145,23 @@ public class HotfixCommandTests
         }
     }
 
+    [Fact]
+    public void ExtractToFolderTakesAnArchiveWithDirectoryEntries()
+    {
+        string folder = CreateFolder(), zip = Path.Combine(folder, "raldavik.patch");
+        using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+        {
+            archive.CreateEntry("bin/");
+            using (var writer = new StreamWriter(archive.CreateEntry("bin/a.dll").Open()))
+            {
+                writer.Write("patched");
+            }
+        }
+
+        EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper.FileHelper.ExtractToFolder(zip, Path.Combine(folder, "out"));
+        Assert.Equal("patched", File.ReadAllText(Path.Combine(folder, "out", "bin", "a.dll")));
+    }
+
     private static byte[] Zip(string entryName, string content)
     {
         using (var stream = new MemoryStream())
