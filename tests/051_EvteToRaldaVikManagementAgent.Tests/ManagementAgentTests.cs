@@ -148,6 +148,29 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
         }
 
         [Fact]
+        public void ReinitiateTrustThatCannotFindTheModelManagerWebIsReportedFailed()
+        {
+            const string WebKey = @"SOFTWARE\Wow6432Node\EvteTo, Inc.\EvteTo vCloud Automation Center Server\ModelManagerWeb";
+            using (var key = Registry.LocalMachine.CreateSubKey(WebKey))
+            {
+                key.SetValue("WebsiteName", "portal");
+            }
+
+            try
+            {
+                var report = agent.WaitForFinalReport(agent.Appliance.QueueCommand(agent.Id, "reinitiate-trust-with-appliance",
+                    new Dictionary<string, string> { ["TrustedThumbprints"] = "AB:CD" }));
+
+                Assert.Equal("FAILED", (string)report["cmdStatus"]);
+                Assert.Contains("The Model Manager Web installation folder was not found.", report["errors"].ToString());
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(WebKey);
+            }
+        }
+
+        [Fact]
         public void HotfixIsDownloadedFromTheTrustedApplianceAndExtracted()
         {
             agent.Appliance.InstallerFolder = agent.CreateFolder();
