@@ -56,11 +56,12 @@ namespace EvteTo.Cafe.Tests
         public void AClientWhoseEndpointWasNotYetRegisteredIsCreatedOnTheNextRequest()
         {
             var lookups = 0;
-            using (var server = new Server(18100, request => Interlocked.Increment(ref lookups) == 1
-                ? Tuple.Create(404, (string)null)
-                : Tuple.Create(200, "{\"url\":\"http://127.0.0.1:18100/authorization/\",\"endPointType\":{\"typeId\":\"authorization\"}}")))
+            using (var server = new ManagementEndpointClientTests.LoopbackServer())
             using (var factory = new ComponentRegistryClientFactory(new FactoryFactory(server.BaseAddress)))
             {
+                server.Respond = request => Interlocked.Increment(ref lookups) == 1
+                    ? Tuple.Create(404, (string)null)
+                    : Tuple.Create(200, "{\"url\":\"" + server.BaseAddress + "authorization/\",\"endPointType\":{\"typeId\":\"authorization\"}}");
                 Assert.ThrowsAny<Exception>(() => factory.CreateAsync<AuthorizationClient>(User).Wait());
 
                 Assert.NotNull(factory.CreateAsync<AuthorizationClient>(User).Result);
@@ -70,11 +71,11 @@ namespace EvteTo.Cafe.Tests
         [Fact]
         public void AScopeFoundByNameWithANewDescriptionKeepsItsIdAndAMissingScopeRoleIsNotDeleted()
         {
-            using (var server = new Server(18101, request =>
+            using (var server = new ManagementEndpointClientTests.LoopbackServer { Respond = request =>
                 request.HttpMethod != "GET" ? Tuple.Create(204, (string)null)
                 : request.Url.AbsolutePath.EndsWith("/scopes") ? Tuple.Create(200, "{\"content\":[{\"id\":\"scope-1\",\"name\":\"Admins\",\"description\":\"old\"}]}")
                 : request.Url.AbsolutePath.EndsWith("/roles/") ? Tuple.Create(200, "{\"content\":[]}")
-                : Tuple.Create(200, "{\"id\":\"role-1\",\"name\":\"Enterprise Administrator\"}")))
+                : Tuple.Create(200, "{\"id\":\"role-1\",\"name\":\"Enterprise Administrator\"}") })
             using (var factory = new ComponentRegistryClientFactory(new FactoryFactory(server.BaseAddress)))
             {
                 var endpoint = new ComponentRegistryTypes.Endpoint { Uri = new Uri(server.BaseAddress, "authorization/"), EndPointType = new ComponentRegistryTypes.EndpointType { TypeId = "authorization" } };
@@ -85,7 +86,7 @@ namespace EvteTo.Cafe.Tests
                     var scope = client.CreateOrUpdateScopeUsers("vsphere.local", "Admins", "VMPS", "Enterprise Administrator", new List<string> { "user-1" });
 
                     Assert.Equal("scope-1", scope.Id);
-                    Assert.Contains("PUT /authorization/tenants/vsphere.local/scopes/scope-1", server.Requests);
+                    Assert.Contains(server.Requests, r => r.Method + " " + r.Path == "PUT /authorization/tenants/vsphere.local/scopes/scope-1");
                     Assert.False(client.DeleteScopeRoleByName("Admins", "Enterprise Administrator"));
                 }
             }
@@ -153,55 +154,6 @@ namespace EvteTo.Cafe.Tests
             public ICafeServiceClientFactory ClientFactory => null;
 
             public TrustedCertificatePredicate TrustedCertificatePredicate => certificate => true;
-        }
-
-        /// <summary>Answers each request on a loopback port with Respond's status and JSON body, recording "METHOD path".</summary>
-        private sealed class Server : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-
-            public Server(int port, Func<HttpListenerRequest, Tuple<int, string>> respond)
-            {
-                this.BaseAddress = new Uri("http://127.0.0.1:" + port + "/");
-                this.listener.Prefixes.Add(this.BaseAddress.ToString());
-                this.listener.Start();
-                Task.Run(async () =>
-                {
-                    while (this.listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = await this.listener.GetContextAsync();
-                        }
-                        catch (Exception)
-                        {
-                            return;
-                        }
-
-                        this.Requests.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-                        var answer = respond(context.Request);
-                        context.Response.StatusCode = answer.Item1;
-                        if (answer.Item2 != null)
-                        {
-                            var bytes = Encoding.UTF8.GetBytes(answer.Item2);
-                            context.Response.ContentType = "application/json";
-                            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        }
-
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public Uri BaseAddress { get; private set; }
-
-            public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
-
-            public void Dispose()
-            {
-                this.listener.Close();
-            }
         }
     }
 }

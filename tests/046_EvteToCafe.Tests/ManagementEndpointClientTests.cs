@@ -133,7 +133,7 @@ namespace EvteTo.Cafe.Tests
         /// The management endpoint on a loopback port: asks for Basic credentials, records each
         /// authenticated request and answers it with Respond's status and JSON body.
         /// </summary>
-        private sealed class LoopbackServer : IDisposable
+        internal sealed class LoopbackServer : IDisposable
         {
             private HttpListener listener;
 
@@ -230,7 +230,7 @@ namespace EvteTo.Cafe.Tests
             }
         }
 
-        private sealed class RecordedRequest
+        internal sealed class RecordedRequest
         {
             public string Method { get; set; }
 
