@@ -54,7 +54,7 @@ namespace WellaNor.ManagementModel
             // ExecutionSelector picks how the request runs once it may proceed: 1 queues it at
             // once, 2 schedules it for ScheduleDatetime, and 3 first asks the machine owner; any
             // other value is logged as an error and cleaned up. A missing property counts as 1.
-            var executionType = operation.GetPropertyValue<byte>("ExecutionSelector", (byte)1);
+            var executionType = operation.GetPropertyValue<byte>("ExecutionSelector", 1);
 
             // Each pass handles one state and either moves the operation to a new state or starts
             // a workflow that later moves it. A state not listed here, such as Queued, Scheduled
@@ -867,7 +867,7 @@ namespace WellaNor.ManagementModel
             var workflowInstance = new WorkflowInstance
             {
                 CreatedDatetime = DateTime.UtcNow,
-                ExecutionState = (short)ExecutionState.Created,
+                ExecutionState = ExecutionState.Created,
                 TriggeringUser = operation.TriggeringUser.UserName,
                 WorkflowDefinition = workflowDefinition,
             };

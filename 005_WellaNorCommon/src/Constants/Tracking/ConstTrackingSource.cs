@@ -9,27 +9,27 @@ namespace WellaNor.Common.Constants.Tracking
     public static class ConstTrackingSource
     {
 
-        public const Int16 Unknown = (Int16)1;
+        public const Int16 Unknown = 1;
 
-        public const Int16 DEMWorker = (Int16)2;
+        public const Int16 DEMWorker = 2;
 
-        public const Int16 DEMOrchestrator = (Int16)3;
+        public const Int16 DEMOrchestrator = 3;
 
-        public const Int16 Repository = (Int16)4;
+        public const Int16 Repository = 4;
 
-        public const Int16 ManagerService = (Int16)5;
+        public const Int16 ManagerService = 5;
 
-        public const Int16 GUIAdministration = (Int16)6;
+        public const Int16 GUIAdministration = 6;
 
-        public const Int16 GUISelfService = (Int16)7;
+        public const Int16 GUISelfService = 7;
 
-        public const Int16 Agent = (Int16)8;
+        public const Int16 Agent = 8;
 
-        public const Int16 Cdk = (Int16)9;
+        public const Int16 Cdk = 9;
 
-        public const Int16 WebApi = (Int16)10;
+        public const Int16 WebApi = 10;
 
-        public const Int16 TestApplication = (Int16)99;
+        public const Int16 TestApplication = 99;
 
     }
 
