@@ -40,8 +40,7 @@ namespace WellaNor.Common
 
                 var typeToCreate = types.FirstOrDefault();
                 Tracking.Logs.WriteDebugFormatted("Creating instance of type {0}", typeToCreate.Name);
-                T instance = (T)Activator.CreateInstance(typeToCreate, args);
-                return instance;
+                return (T)Activator.CreateInstance(typeToCreate, args);
             }
             catch (ReflectionTypeLoadException reflectionException)
             {

@@ -125,9 +125,7 @@ namespace WellaNor.Common
             // export the certificate and convert it to bytes so we can dynamically load it.
             string pfx = enroll.CreatePFX(string.Empty, PFXExportOptions.PFXExportChainWithRoot, EncodingType.XCN_CRYPT_STRING_BASE64); // create and export the certificate with the public and private keys, we need this to authenticate using 2-way SSL
 
-            var ssoCert = new X509Certificate2(Convert.FromBase64String(pfx), string.Empty, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
-
-            return ssoCert;
+            return new X509Certificate2(Convert.FromBase64String(pfx), string.Empty, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
         }
 
         /// <summary>
@@ -513,9 +511,7 @@ namespace WellaNor.Common
 
                 byte[] bytearray = Encoding.UTF8.GetBytes(clientidandsecret);
 
-                string base64clientidandsecret = Convert.ToBase64String(bytearray);
-
-                return base64clientidandsecret;
+                return Convert.ToBase64String(bytearray);
             }
 
             return string.Empty;

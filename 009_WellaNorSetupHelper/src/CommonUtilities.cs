@@ -315,8 +315,7 @@ namespace WellaNor.Setup.Helper
             try
             {
                 string domain = GetDomainName(domainUser);
-                bool loggedOn = LogonUser(GetDomainUser(domainUser), string.IsNullOrEmpty(domain) ? "." : domain, password, Logon32LogonNetwork, Logon32ProviderDefault, out token);
-                return loggedOn;
+                return LogonUser(GetDomainUser(domainUser), string.IsNullOrEmpty(domain) ? "." : domain, password, Logon32LogonNetwork, Logon32ProviderDefault, out token);
             }
             catch (DllNotFoundException)
             {

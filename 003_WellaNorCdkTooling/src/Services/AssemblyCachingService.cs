@@ -229,8 +229,7 @@ namespace WellaNor.Cdk.Tooling.Services
 				// Distinct on the pair of type id and assembly name drops duplicate rows; the
 				// resulting name list can still repeat when several model types share one
 				// assembly.
-				var modelNames = models.ToList().Select(anon => new { anon.Id, anon.FullyQualifiedName }).Distinct().Select(anon => anon.FullyQualifiedName).ToList();
-				return modelNames;
+				return models.ToList().Select(anon => new { anon.Id, anon.FullyQualifiedName }).Distinct().Select(anon => anon.FullyQualifiedName).ToList();
 			}
 		}
 

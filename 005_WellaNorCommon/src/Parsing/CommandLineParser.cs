@@ -288,9 +288,7 @@ namespace WellaNor.Common.Parsing
             if (input != null)
             {
                 // Empty entries are kept: "a,,b" gives three items, one of them empty.
-                var listResults = input.Split(separator);
-
-                return listResults;
+                return input.Split(separator);
             }
 
             // Returns null, not an empty array, when the argument was not given.

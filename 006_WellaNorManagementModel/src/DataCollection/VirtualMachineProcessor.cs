@@ -719,10 +719,8 @@ namespace WellaNor.ManagementModel.DataCollection
     {
       // A copy is filtered so the machine's collection is not enumerated while it is changed
       // elsewhere.
-      var filteredList = virtualMachine.VirtualMachineProperties.ToList()
+      return virtualMachine.VirtualMachineProperties.ToList()
         .Where(vmp => propertyNameRegex.IsMatch(vmp.PropertyName)).ToList();
-
-      return filteredList;
     }
 
     /// <summary>
