@@ -110,9 +110,9 @@ namespace WellaNor.Setup.Logger
           {
             throw new VcacConfigurationException(ame.Message);
           }
-          catch (ArgumentException ame)
+          catch (ArgumentException ae)
           {
-            throw new VcacConfigurationException(ame.Message);
+            throw new VcacConfigurationException(ae.Message);
           }
         }
         finally

@@ -314,9 +314,9 @@ namespace WellaNor.Tools.Common
             var existingWorkflows = from ot in dataContext.OrchestratorTasks where ot.Name == workflowName select ot; ;
             if (existingWorkflows != null)
             {
-                foreach (OrchestratorTask scr in existingWorkflows)
+                foreach (OrchestratorTask orchestratorTask in existingWorkflows)
                 {
-                    dataContext.DeleteObject(scr);
+                    dataContext.DeleteObject(orchestratorTask);
                 }
 
                 // Every deletion queued in the loop is sent in this one SaveChanges call. Nothing
