@@ -366,8 +366,8 @@ namespace WellaNor.Tools.Common
                         // Every path closes the reader, because the same connection is used again
                         // below for the bulk copy.
                         dr = command.ExecuteReader();
-                        bool ws = dr.Read();
-                        if (ws == true)
+                        bool found = dr.Read();
+                        if (found == true)
                         {
                             id = (int)dr["Id"];
                         }
