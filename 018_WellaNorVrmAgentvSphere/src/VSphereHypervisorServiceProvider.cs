@@ -591,15 +591,13 @@ namespace WellaNor.Vrm.Agent.vSphere
             using (VSphereGetHypervisorRequest request = new VSphereGetHypervisorRequest(requestData, this.GetHypervisorData(), this.GetVsphereServer()))
             {
                 // Endpoint fields are read from the request's properties without calling Execute.
-                Endpoint endpointVideface = new Endpoint()
+                return new Endpoint()
                 {
                     ExternalReferenceId = request.InstanceUuid,
                     ProductName = request.ProductName,
                     Version = request.Version,
                     LicenseName = request.LicenseName
                 };
-
-                return endpointVideface;
             }
         }
 
