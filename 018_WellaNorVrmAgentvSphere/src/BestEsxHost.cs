@@ -45,8 +45,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 
       // Reversed subtraction puts more free memory first; for example 8000 MB against 2000 MB
       // gives -6000.
-      int memoryDiff = other.MemoryFreeSizeMB - MemoryFreeSizeMB;
-      return memoryDiff;
+      return other.MemoryFreeSizeMB - MemoryFreeSizeMB;
     }
   }
 }

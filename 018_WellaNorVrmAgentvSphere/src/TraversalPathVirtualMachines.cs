@@ -20,9 +20,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         {
             CreateTraversalSpecs();
 
-            var result = TraversalSpecs.ToArray();
-
-            return result;
+            return TraversalSpecs.ToArray();
         }
     }
 }

@@ -28,8 +28,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 
     public DynamicPropertyCollection Traverse(TraversalPath traversalPath, TraversalPattern traversalPattern) {
       var props = traversalPath.Traverse(traversalPattern, _folder, _propertyFetcher);
-      var dynamicProperyCollection = new DynamicPropertyCollection(props);
-      return dynamicProperyCollection;
+      return new DynamicPropertyCollection(props);
     }
 
     public Traverser(PropertyFetcher propertyFetcher, ManagedObjectReference folder) {

@@ -255,8 +255,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 	        VSphereHypervisorServiceProvider hypervisor = ((VSphereHypervisorServiceProvider)Hypervisor);
 	        action(hypervisor, machine);
 
-	        var response = CreateWorkItemResponse(workItem);
-	        return response;
+	        return CreateWorkItemResponse(workItem);
 	    }
 
         private void SetStorageSpaceForMoveVM(WorkItemResponse workItemResponse, PropertyBagHelper propertyBag)
@@ -312,9 +311,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 			string targetMachineName = propertyBag.GetPropertyValue("VirtualMachine.RenameVM.TargetName");
             hypervisor.RenameVM(machine, targetMachineName, targetDirectory);
             
-            var response = CreateWorkItemResponse(workItem);
-
-            return response;
+            return CreateWorkItemResponse(workItem);
         }
 
 		protected override WorkItemResponse CollectState(WorkItem workItem, PropertyBagHelper propertyBagHelper)

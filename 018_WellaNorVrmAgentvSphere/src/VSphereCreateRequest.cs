@@ -86,14 +86,12 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         private ManagedObjectReference GetEnvironmentBrowser()
         {
-            var environmentBrowserMoRef = GetManagedObjectReferenceProperty<ManagedObjectReference>(GetComputeResourceMoRef(), "environmentBrowser");
-            return environmentBrowserMoRef;
+            return GetManagedObjectReferenceProperty<ManagedObjectReference>(GetComputeResourceMoRef(), "environmentBrowser");
         }
 
         protected ConfigTarget GetConfigTarget()
         {
-            var configTarget = RetryRequestWrapper.Execute(() => VimService.QueryConfigTarget(GetEnvironmentBrowser(), GetHostMoRef()));
-            return configTarget;
+            return RetryRequestWrapper.Execute(() => VimService.QueryConfigTarget(GetEnvironmentBrowser(), GetHostMoRef()));
         }
 
         private VirtualDevice[] GetDefaultDevices()
@@ -113,8 +111,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             var configTarget = GetConfigTarget();
             var virtualMachineConfigSpec = CreateVirtualMachineConfigSpec(configTarget);
             
-            var task = ExecuteTask((vimService) => vimService.CreateVM_Task(folderMoRef, virtualMachineConfigSpec, resourcePoolMoRef, GetHostMoRef()));
-            return task;
+            return ExecuteTask((vimService) => vimService.CreateVM_Task(folderMoRef, virtualMachineConfigSpec, resourcePoolMoRef, GetHostMoRef()));
         }
 
         protected override void PostTask(object taskResult)

@@ -34,9 +34,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             }
 
             // Now that we have our controller type, id, and unit, we can create the final string
-            string id = string.Format("{0} ({1}:{2})", controllerType, controllerId, unitNumber);
-
-            return id;
+            return string.Format("{0} ({1}:{2})", controllerType, controllerId, unitNumber);
         }
 
         internal VirtualDiskMode VirtualDiskMode

@@ -36,8 +36,7 @@ namespace WellaNor.Vrm.Agent.vSphere
                 throw new System.NullReferenceException(message);
             }
 
-            var datacenterMoRef = WalkParentsUntilType(computeResourceMoRef, "Datacenter", null);
-            return datacenterMoRef;
+            return WalkParentsUntilType(computeResourceMoRef, "Datacenter", null);
         }
 
         /// <summary>

@@ -18,8 +18,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         {
             var editor = new VirtualDeviceEditorCdrom(RequestData.Machine, this);
             var deviceChangeSpecs = editor.GetDeviceConfigSpecs(hardware);
-            var configSpec = new VirtualMachineConfigSpec { deviceChange = deviceChangeSpecs.ToArray() };
-            return configSpec;
+            return new VirtualMachineConfigSpec { deviceChange = deviceChangeSpecs.ToArray() };
         }
 
         private void MountCD(ManagedObjectReference virtualMachineMoRef)

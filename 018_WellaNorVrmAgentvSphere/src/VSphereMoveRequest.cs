@@ -55,14 +55,12 @@ namespace WellaNor.Vrm.Agent.vSphere
 
     private ManagedObjectReference GetEnvironmentBrowser()
     {
-      var environmentBrowserMoRef = this.GetManagedObjectReferenceProperty<ManagedObjectReference>(GetComputeResourceMoRef(), "environmentBrowser");
-      return environmentBrowserMoRef;
+      return this.GetManagedObjectReferenceProperty<ManagedObjectReference>(GetComputeResourceMoRef(), "environmentBrowser");
     }
 
     protected ConfigTarget GetConfigTarget()
     {
-      var configTarget = RetryRequestWrapper.Execute<ConfigTarget>(() => VimService.QueryConfigTarget(GetEnvironmentBrowser(), GetHostMoRef()));
-      return configTarget;
+      return RetryRequestWrapper.Execute<ConfigTarget>(() => VimService.QueryConfigTarget(GetEnvironmentBrowser(), GetHostMoRef()));
     }
 
     private bool IsDatastoreMatch(string datastoreName)
@@ -116,9 +114,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         GetVirtualMachineRelocateSpec(virtualMachineMoRef),
         VirtualMachineMovePriority.defaultPriority,
         false));
-      var task = RetryRequestWrapper.Execute<ManagedObjectReference>(relocate);
-
-      return task;
+      return RetryRequestWrapper.Execute<ManagedObjectReference>(relocate);
     }
   }
 }

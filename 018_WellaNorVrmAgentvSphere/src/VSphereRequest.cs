@@ -99,8 +99,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         protected Traverser CreateTraverser(ManagedObjectReference folder)
         {
-            Traverser traverser = new Traverser(VSphereServer.PropertyFetcher, folder);
-            return traverser;
+            return new Traverser(VSphereServer.PropertyFetcher, folder);
         }
 
         protected Traverser CreateTraverser()
@@ -112,8 +111,7 @@ namespace WellaNor.Vrm.Agent.vSphere
         {
             Traverser traverser = CreateTraverser();
             TraversalPath path = new TraversalPathDataCenters();
-            DynamicPropertyCollection dpc = traverser.Traverse(path, "Datacenter", properties);
-            return dpc;
+            return traverser.Traverse(path, "Datacenter", properties);
         }
           
         /// <summary>
@@ -162,8 +160,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             Traverser traverser = CreateTraverser(moRef);
             // An empty traversal path reads the properties of moRef itself rather than its
             // descendants.
-            DynamicPropertyCollection dpc = traverser.Traverse(new TraversalPath(), moRef.type, propertyNames);
-            return dpc;
+            return traverser.Traverse(new TraversalPath(), moRef.type, propertyNames);
         }
 
         protected string GetInventoryPathOfManagedObjectReference(ManagedObjectReference moRef, string name = null)

@@ -262,8 +262,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         private ManagedObjectReference GetDefaultResourcePool(ManagedObjectReference computeResourceMoRef)
         {
-            var resourcePoolMobRef = GetManagedObjectReferenceProperty<ManagedObjectReference>(computeResourceMoRef, "resourcePool");
-            return resourcePoolMobRef;
+            return GetManagedObjectReferenceProperty<ManagedObjectReference>(computeResourceMoRef, "resourcePool");
         }
 
         protected ManagedObjectReference GetResourcePoolMoRef(ManagedObjectReference computeResourceMoRef)
@@ -326,9 +325,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             var dataStoreMoRef = GetDataStoreMoRefByName();
             var dataStoreBrowserMoRef = GetManagedObjectReferenceProperty<ManagedObjectReference>(dataStoreMoRef, "browser");
 
-            var taskManagedObjectReference = RetryRequestWrapper.Execute(() => VimService.SearchDatastoreSubFolders_Task(dataStoreBrowserMoRef, evtetoFormattedDataStoreName, GetBrowserSearchSpec(globPattern)));
-
-            return taskManagedObjectReference;
+            return RetryRequestWrapper.Execute(() => VimService.SearchDatastoreSubFolders_Task(dataStoreBrowserMoRef, evtetoFormattedDataStoreName, GetBrowserSearchSpec(globPattern)));
         }
 
         /// <summary>

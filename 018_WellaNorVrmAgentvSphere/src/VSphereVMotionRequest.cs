@@ -95,9 +95,7 @@ namespace WellaNor.Vrm.Agent.vSphere
           spec,
           VirtualMachineMovePriority.defaultPriority,
           false));
-        var task = RetryRequestWrapper.Execute<ManagedObjectReference>(relocate);
-
-        return task;
+        return RetryRequestWrapper.Execute<ManagedObjectReference>(relocate);
       }
     }
 
@@ -112,14 +110,12 @@ namespace WellaNor.Vrm.Agent.vSphere
     {
       // The host's parent is its compute resource, whose root resource pool receives the machine.
       var parent = GetManagedObjectReferenceProperty<ManagedObjectReference>(host, "parent");
-      var rp = GetManagedObjectReferenceProperty<ManagedObjectReference>(parent, "resourcePool");
-      return rp;
+      return GetManagedObjectReferenceProperty<ManagedObjectReference>(parent, "resourcePool");
     }
 
     protected ManagedObjectReference[] GetHostsFromCluster(ManagedObjectReference cluster)
     {
-      var h = GetManagedObjectReferenceProperty<ManagedObjectReference[]>(cluster, "host");
-      return h;
+      return GetManagedObjectReferenceProperty<ManagedObjectReference[]>(cluster, "host");
     }
 
     private void PrepareMachineForTargetCluster(ManagedObjectReference machineMoRef)

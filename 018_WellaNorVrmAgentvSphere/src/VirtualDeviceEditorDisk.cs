@@ -183,8 +183,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 				vmdkFile = vmdkFile + ".vmdk";
 			}
 		
-			var fileName = String.Format("{0}/{1}", Machine.Name, vmdkFile);
-			return fileName;
+			return String.Format("{0}/{1}", Machine.Name, vmdkFile);
 		}
 
 		private string GetFullyQualifiedDiskPath(VSphereDisk disk, int diskOffset)

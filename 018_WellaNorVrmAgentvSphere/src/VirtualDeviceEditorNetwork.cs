@@ -84,9 +84,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 			if (!String.IsNullOrEmpty(networkInterfaceCard.PortID))
 				portConnection.portKey = networkInterfaceCard.PortID;
 			
-			var backingInfo = new VirtualEthernetCardDistributedVirtualPortBackingInfo { port = portConnection };
-
-			return backingInfo;
+			return new VirtualEthernetCardDistributedVirtualPortBackingInfo { port = portConnection };
 		}
 
 		/// <summary>

@@ -30,17 +30,14 @@ namespace WellaNor.Vrm.Agent.vSphere
 				recursion = EventFilterSpecRecursionOption.self
 			};
 
-			var eventFilterSpec = new EventFilterSpec {entity = eventFilterSpecByEntity, type = EventList.ToArray()};
-			return eventFilterSpec;
+			return new EventFilterSpec {entity = eventFilterSpecByEntity, type = EventList.ToArray()};
 		}
 
 		public Event[] Query(VimService service, ManagedObjectReference eventManager)
 		{
 			// The query goes through the retry wrapper; the filter is rebuilt for each call from
 			// the current EventList.
-			var events = RetryRequestWrapper.Execute(() => service.QueryEvents(eventManager, CreateEventFilterSpec()));
-
-			return events;
+			return RetryRequestWrapper.Execute(() => service.QueryEvents(eventManager, CreateEventFilterSpec()));
 		}
 	}
 }

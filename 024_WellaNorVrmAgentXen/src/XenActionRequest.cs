@@ -43,8 +43,7 @@ namespace WellaNor.Vrm.Agent.Xen
         protected VM GetRecordByIdentity(string identity)
         {
             var virtualMachineRef = GetReferenceByIdentity(identity);
-            var virtualMachine = VM.get_record(Session, virtualMachineRef);
-            return virtualMachine;
+            return VM.get_record(Session, virtualMachineRef);
         }
 
         protected XenRef<VM> GetReferenceByIdentity()

@@ -139,8 +139,7 @@ namespace WellaNor.Vrm.Agent.Xen
 
             if (remotePathFound && remotePathEndIsFound)
             {
-                var nfsRemotePath = storagePool.Description.Substring(remotePathStartIndex, remotePathLength);
-                return nfsRemotePath;
+                return storagePool.Description.Substring(remotePathStartIndex, remotePathLength);
             }
 
             return null;

@@ -45,8 +45,7 @@ namespace WellaNor.Vrm.Agent.Xen
         /// </summary>
         private XenHypervisorData GetHypervisorData()
         {
-            var hypervisorData = new XenHypervisorData(username, password);
-            return hypervisorData;
+            return new XenHypervisorData(username, password);
         }
 
         #region Action Request Implementation
@@ -261,8 +260,7 @@ namespace WellaNor.Vrm.Agent.Xen
             if (!string.IsNullOrEmpty(poolIdentity))
                 return poolIdentity;
             var request = ExecuteXenGetHostsRequest(managementEndpoint, poolIdentity);
-            var hostIdentity = request.Hosts[0].Identity;
-            return hostIdentity;
+            return request.Hosts[0].Identity;
         }
 
         private XenGetHostsRequest ExecuteXenGetHostsRequest(ManagementEndpoint managementEndpoint,
@@ -325,8 +323,7 @@ namespace WellaNor.Vrm.Agent.Xen
                                      string isoImageName)
         {
             var storagePool = GetStoragePools(managementEndpoint).GetItemByName(isoStoragePoolName);
-            var isoIdentity = storagePool.Disks.GetItemByName(isoImageName).Identity;
-            return isoIdentity;
+            return storagePool.Disks.GetItemByName(isoImageName).Identity;
         }
 
         public ManagementObjectCollection<Network> GetNetworks(ManagementEndpoint managementEndpoint)
@@ -365,8 +362,7 @@ namespace WellaNor.Vrm.Agent.Xen
 
         public string GetStoragePoolIdentity(ManagementEndpoint managementEndpoint, string storagePoolName)
         {
-            var identity = GetStoragePools(managementEndpoint).GetItemByName(storagePoolName).Identity;
-            return identity;
+            return GetStoragePools(managementEndpoint).GetItemByName(storagePoolName).Identity;
         }
 
         public ManagementObjectCollection<XenVirtualMachine> GetMachines(ManagementEndpoint managementEndpoint)

@@ -54,8 +54,7 @@ namespace WellaNor.Vrm.Agent.Xen
 
         protected XenRef<VM> GetReferenceByIdentity(string identity)
         {
-            var virtualMachineRef = VM.get_by_uuid(Session, identity);
-            return virtualMachineRef;
+            return VM.get_by_uuid(Session, identity);
         }
 
         /// <summary>

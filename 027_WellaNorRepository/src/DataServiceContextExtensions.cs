@@ -168,9 +168,7 @@ namespace WellaNor.Repository
                         xmlDoc.Load(xmlReader);
 
                         // select the node by type of the result
-                        var responseObject = xmlDoc[requestUriValue, DataServicesNamespace].InnerXml;
-
-                        return responseObject;
+                        return xmlDoc[requestUriValue, DataServicesNamespace].InnerXml;
                     }
                 }
             }

@@ -39,9 +39,7 @@ namespace WellaNor.Vrm.Agent.Common.Configuration
 
             // The result is null when the section is not declared. If it is declared with another
             // handler type, the cast throws InvalidCastException.
-            var section = (TSection)appDomainConfiguration.GetSection(sectionName);
-
-            return section;
+            return (TSection)appDomainConfiguration.GetSection(sectionName);
         }
     }
 }

@@ -78,8 +78,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
             // Matches against the stored keys, which are mostly lowercase, so the pattern is
             // matched ignoring case. Duplicate keys cannot reach ToDictionary because the source
             // dictionary's keys are already unique.
-            var dict = _properties.Where(p => Regex.IsMatch(p.Key, regex, RegexOptions.IgnoreCase)).ToDictionary(p => p.Key, p => p.Value);
-            return dict;
+            return _properties.Where(p => Regex.IsMatch(p.Key, regex, RegexOptions.IgnoreCase)).ToDictionary(p => p.Key, p => p.Value);
         }
 
         /// <summary>
@@ -149,8 +148,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         public int GetPropertyIntOrDefault(string propertyName, int defaultValue)
         {
             var strVal = GetPropertyValue(propertyName);
-            var val = string.IsNullOrEmpty(strVal) ? defaultValue : Convert.ToInt32(strVal);
-            return val;
+            return string.IsNullOrEmpty(strVal) ? defaultValue : Convert.ToInt32(strVal);
 
         }
 
@@ -159,8 +157,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         /// </summary>
         public TimeSpan GetPropertyTimeSpanOrDefaultSeconds(string propertyName, int defaultValue)
         {
-            var val = TimeSpan.FromSeconds(GetPropertyIntOrDefault(propertyName, defaultValue));
-            return val;
+            return TimeSpan.FromSeconds(GetPropertyIntOrDefault(propertyName, defaultValue));
         }
 
         /// <summary>
@@ -177,8 +174,7 @@ namespace WellaNor.Vrm.Agent.Common.Utils
             }
 
             // Throws FormatException when the value is present but not in a TimeSpan format.
-            var val = TimeSpan.Parse(strVal);
-            return val;
+            return TimeSpan.Parse(strVal);
         }
 
         /// <summary>

@@ -198,8 +198,7 @@ namespace WellaNor.Vrm.Agent.vSphere.NetApp
                 return false;
             }
 
-            bool isLicensed = 0 == string.Compare(feature.GetChildContent(ELEMENT_IS_LICENSED), bool.TrueString, ignoreCase: true);
-            return isLicensed;
+            return 0 == string.Compare(feature.GetChildContent(ELEMENT_IS_LICENSED), bool.TrueString, ignoreCase: true);
         }
 
         /// <summary>

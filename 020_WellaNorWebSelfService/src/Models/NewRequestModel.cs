@@ -287,8 +287,7 @@ namespace WellaNor.Web.SelfService.Models
             {
                 if (AmazonMachineRequest != null && AmazonMachineRequest.SecurityGroups != null)
                 {
-                    int[] securityGroupIds = AmazonMachineRequest.SecurityGroups.Select(sg => sg.Id).ToArray();
-                    return securityGroupIds;
+                    return AmazonMachineRequest.SecurityGroups.Select(sg => sg.Id).ToArray();
                 }
 
                 // Returns an empty array, never null, so the view can bind it directly.

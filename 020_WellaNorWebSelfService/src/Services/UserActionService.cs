@@ -1740,8 +1740,7 @@ namespace WellaNor.Web.SelfService.Services
             string operationId = this.GetActionNameFromUserActionId(UserActionType.MachineOperation, userActionId);
             // This looks only at the machine's own blueprint, so an id from another blueprint
             // gives null.
-            MachineOperation operation = machine.VirtualMachineTemplate.MachineOperations.FirstOrDefault(o => string.Equals(operationId, o.Id.ToString(), StringComparison.OrdinalIgnoreCase));
-            return operation;
+            return machine.VirtualMachineTemplate.MachineOperations.FirstOrDefault(o => string.Equals(operationId, o.Id.ToString(), StringComparison.OrdinalIgnoreCase));
         }
 
         #endregion

@@ -40,8 +40,7 @@ namespace WellaNor.Common.ActiveDirectory
     private static string GetCurrentDomainAdCompatibleString()
     {
       string currentDomain = Domain.GetCurrentDomain().Name;
-      string currentDomainExpanded = "dc=" + currentDomain.Replace(".", ",dc=");
-      return currentDomainExpanded;
+      return "dc=" + currentDomain.Replace(".", ",dc=");
     }
 
     private static string EscapeLdapFilterValue(string value)

@@ -21,8 +21,7 @@ namespace WellaNor.Common.ActiveDirectory
 
     public static string GetComputerFilter(string machineName)
     {
-      string filter = string.Format("(&(objectcategory=computer)(objectclass=computer)(cn={0}))",EscapeLdapFilterValue(machineName));
-      return filter;
+      return string.Format("(&(objectcategory=computer)(objectclass=computer)(cn={0}))",EscapeLdapFilterValue(machineName));
     }
 
     private static string EscapeLdapFilterValue(string value)

@@ -37,8 +37,7 @@ namespace WellaNor.Common.Tasks
 				remoteTaskDispatchers.Add(remoteTaskDispatcher);
 			}
 
-			var taskDispatcher = new LoadBalancedTaskDispatcherClient(timerService, remoteTaskDispatchers.ToArray());
-			return taskDispatcher;
+			return new LoadBalancedTaskDispatcherClient(timerService, remoteTaskDispatchers.ToArray());
 		}
 
 		#region ITaskDispatcher Members

@@ -96,9 +96,7 @@ namespace WellaNor.Repository.Activities
             VisualBasicValue<TraceEventType> expr = new VisualBasicValue<TraceEventType>(
                  string.Format(culture, SeverityAdd, text));
 
-            InArgument<TraceEventType> arg = new InArgument<TraceEventType>(expr);
-
-            return arg;
+            return new InArgument<TraceEventType>(expr);
         }
         /// <summary>
         /// When implemented in a derived class, runs the activity’s execution logic.

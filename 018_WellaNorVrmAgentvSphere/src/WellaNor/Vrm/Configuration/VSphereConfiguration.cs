@@ -9,8 +9,7 @@ namespace WellaNor.Vrm.Configuration
     {
         public static VSphereSection GetVSphereSection(string configurationFilename)
         {
-            VSphereSection vSphereSection = CustomConfigurationSection.GetSection<VSphereSection>("WellaNor.Vrm.Agent.vSphere", configurationFilename);
-            return vSphereSection;
+            return CustomConfigurationSection.GetSection<VSphereSection>("WellaNor.Vrm.Agent.vSphere", configurationFilename);
         }
     }
 

@@ -12,8 +12,7 @@ namespace WellaNor.Vrm.Configuration
             // This name must match the section element in the configuration file, or no section is
             // found.
             const string sectionName = "WellaNor.Vrm.Agent.Xen";
-            var xenSection = CustomConfigurationSection.GetSection<XenSection>(sectionName, configurationFilename);
-            return xenSection;
+            return CustomConfigurationSection.GetSection<XenSection>(sectionName, configurationFilename);
         }
     }
 }
