@@ -537,7 +537,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             }
         }
 
-        public string GetIsoIdentity(ManagementEndpoint managementEndpoiYnt, string isoStoragePoolName, string isoImageName)
+        public string GetIsoIdentity(ManagementEndpoint managementEndpoint, string isoStoragePoolName, string isoImageName)
         {
             throw new NotSupportedException();
         }
