@@ -53,15 +53,13 @@ namespace WellaNor.Vrm.Agent.vSphere
     /// called, which subclasses may override to add specs.
     /// </summary>
     protected ObjectSpec CreateObjectSpec(ManagedObjectReference folder, SelectionSpec[] set = null) {
-      var objectSpec = new ObjectSpec
+      return new ObjectSpec
       {
         obj = folder,
         skip = IsSkipRootFolder(),
         skipSpecified = true,
         selectSet = set ?? CreateSelectSpec(),
       };
-
-      return objectSpec;
     }
 
     /// <summary>
@@ -69,15 +67,13 @@ namespace WellaNor.Vrm.Agent.vSphere
     /// true.
     /// </summary>
     static private PropertySpec CreatePropertySpec(string typeName, params string [] properties) {
-      var propertySpec = new PropertySpec
+      return new PropertySpec
       {
         all = (properties == null || properties.Count() == 0),
         pathSet = properties,
         type = typeName,
         allSpecified = true,
       };
-
-      return propertySpec;
     }
 
     /// <summary>

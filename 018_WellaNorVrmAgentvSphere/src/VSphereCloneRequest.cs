@@ -95,12 +95,11 @@ namespace WellaNor.Vrm.Agent.vSphere
         /// <returns></returns>
         protected VirtualMachineConsolePreferences CreateVirtualMachineConsolePreferences()
         {
-            var consolePreferences = new VirtualMachineConsolePreferences
+            return new VirtualMachineConsolePreferences
             {
                 enterFullScreenOnPowerOn = true, 
                 enterFullScreenOnPowerOnSpecified = true,
             };
-            return consolePreferences;
         }
 
         /// <summary>
@@ -109,12 +108,11 @@ namespace WellaNor.Vrm.Agent.vSphere
         /// <returns></returns>
         protected ToolsConfigInfo CreateToolsConfigInfo()
         {
-            var toolsConfigInfo = new ToolsConfigInfo
+            return new ToolsConfigInfo
             {
                 afterPowerOn = true, 
                 afterPowerOnSpecified = true
             };
-            return toolsConfigInfo;
         }
 
         /// <summary>
@@ -126,12 +124,11 @@ namespace WellaNor.Vrm.Agent.vSphere
             // only set a reservation if it is a non-zero value
             int reservationValue = RequestData.Machine.MemoryReservationBytes == 0 ? 0 : (int)(RequestData.Machine.MemoryReservationBytes / 1048576);
 
-            var resourceAllocationInfo = new ResourceAllocationInfo
+            return new ResourceAllocationInfo
             {
                 reservation = reservationValue,
                 reservationSpecified = true
             };
-            return resourceAllocationInfo;
         }
 
         private ManagedObjectReference GetEnvironmentBrowser()

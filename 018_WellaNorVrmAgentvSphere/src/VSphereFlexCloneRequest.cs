@@ -233,12 +233,10 @@ namespace WellaNor.Vrm.Agent.vSphere
             AddFlexCloneTemplateDisks(editor);
             AddNewDisks(editor);
 
-            var configSpec = new VirtualMachineConfigSpec()
+            return new VirtualMachineConfigSpec()
                 {
                     deviceChange = editor.VirtualDeviceConfigSpecs.ToArray(),
                 };
-
-            return configSpec;
         }
 
         private ManagedObjectReference CreateVirtualMachine()

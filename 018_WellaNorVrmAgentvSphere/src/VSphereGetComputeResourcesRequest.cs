@@ -30,11 +30,9 @@ namespace WellaNor.Vrm.Agent.vSphere
         {
             Traverser traverser = CreateTraverser(hostSytemMoRef);
 
-            DynamicPropertyCollection properties = traverser.Traverse(
+            return traverser.Traverse(
                 new TraversalPath(),
                 TraversalPattern.CreateHostTraversalPattern());
-
-            return properties;
         }
 
         /// <summary>

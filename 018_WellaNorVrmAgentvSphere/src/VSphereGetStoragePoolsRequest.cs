@@ -114,7 +114,7 @@ namespace WellaNor.Vrm.Agent.vSphere
          }
          // Identity is the cluster name, not its id, and LargestFreeSize is 0 because no single
          // datastore's free space is known here.
-         var storageCluster = new DatastoreCluster(name, null)
+         return new DatastoreCluster(name, null)
          {
             Identity = name,
             StoragePoolType = StoragePoolType.StorageCluster,
@@ -126,7 +126,6 @@ namespace WellaNor.Vrm.Agent.vSphere
             DefaultVmBehavior = defaultVmBehavior,
             VmDrsInfo = storageDrsvmConfig.Where(c => c.vm != null).ToDictionary(c => c.vm.Value)
          };
-         return storageCluster;
       }
 
       protected override void ExecuteImpl()

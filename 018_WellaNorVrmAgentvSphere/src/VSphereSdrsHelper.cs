@@ -94,15 +94,13 @@ namespace WellaNor.Vrm.Agent.vSphere
                 }
             }
 
-            var podSelectionSpec = new StorageDrsPodSelectionSpec
+            return new StorageDrsPodSelectionSpec
             {
                 storagePod = string.IsNullOrWhiteSpace(_vm.DatastoreClusterExternalReferenceId)
                                      ? null
                                      : new ManagedObjectReference { type = "StoragePod", Value = _vm.DatastoreClusterExternalReferenceId },
                 initialVmConfig = _podPlacements.ToArray()
             };
-
-            return podSelectionSpec;
         }
 
         public Object MakePlacement(StoragePlacementSpec placementSpec)

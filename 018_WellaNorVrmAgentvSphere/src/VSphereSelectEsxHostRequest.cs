@@ -351,13 +351,12 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         private HostDatastoreBrowserSearchSpec GetBrowserSearchSpec(string globPattern)
         {
-            var searchSpec = new HostDatastoreBrowserSearchSpec
+            return new HostDatastoreBrowserSearchSpec
                 {
                     matchPattern = new[] { globPattern },
                     searchCaseInsensitive = true,
                     searchCaseInsensitiveSpecified = true
                 };
-            return searchSpec;
         }
     }
 }

@@ -38,11 +38,10 @@ namespace WellaNor.Vrm.Agent.vSphere
         {
 
     
-            VirtualCdromIsoBackingInfo virtualCdromIsoBackingInfo = new VirtualCdromIsoBackingInfo
+            return new VirtualCdromIsoBackingInfo
                                                                          {
                                                                              fileName = cdrom.IsCdInserted ? FormFullyQualifiedIsoFileName() : string.Empty
                                                                          };
-            return virtualCdromIsoBackingInfo;
         }
 
         private VirtualCdrom CreateCdrom()
@@ -68,7 +67,7 @@ namespace WellaNor.Vrm.Agent.vSphere
                                                            startConnected = cd.IsCdInserted
                                                        };
 
-            VirtualCdrom virtualCdrom = new VirtualCdrom
+            return new VirtualCdrom
                                             {
                                                 backing = CreateVirtualCdromBacking(cd),
                                                 connectable = connectInfo,
@@ -78,19 +77,16 @@ namespace WellaNor.Vrm.Agent.vSphere
                                                 unitNumber = 0,
 												unitNumberSpecified = true
                                             };
-            return virtualCdrom;
         }
 
         public VirtualDeviceConfigSpec CreateVirtualDeviceConfigSpec()
         {
-            VirtualDeviceConfigSpec virtualDeviceConfigSpec = new VirtualDeviceConfigSpec
+            return new VirtualDeviceConfigSpec
                                                                   {
                                                                       device = CreateCdrom(),
                                                                       operation = VirtualDeviceConfigSpecOperation.add,
 												operationSpecified = true
                                                                   };
-
-            return virtualDeviceConfigSpec;
         }
     }
 }

@@ -43,11 +43,9 @@ namespace WellaNor.Vrm.Agent.vSphere
 
 		private VirtualCdromIsoBackingInfo CreateVirtualCdromBacking(CdRom cdrom)
 		{
-			var cdromBacking = new VirtualCdromIsoBackingInfo {
+			return new VirtualCdromIsoBackingInfo {
 				fileName = cdrom.IsCdInserted ? FormFullyQualifiedIsoFileName() : String.Empty
 			};
-
-			return cdromBacking;
 		}
 
 		private VirtualDeviceConfigSpec MountCD(CdRom cdrom, VirtualCdrom virtualCdrom)
@@ -78,13 +76,11 @@ namespace WellaNor.Vrm.Agent.vSphere
 				unitNumberSpecified = true
 			};
 				
-			var deviceConfigSpec = new VirtualDeviceConfigSpec {
+			return new VirtualDeviceConfigSpec {
 				device = cdromDevice,
 				operation = VirtualDeviceConfigSpecOperation.edit,
 				operationSpecified = true
 			};
-
-			return deviceConfigSpec;
 		}
 
 		private bool IsMountCD(List<VirtualCdrom> existingCdroms)

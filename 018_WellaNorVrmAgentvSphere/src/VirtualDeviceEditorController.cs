@@ -263,14 +263,12 @@ namespace WellaNor.Vrm.Agent.vSphere
         /// <returns>A virtual device configuration spec with an associated virtual device created via CreateVirtualDiskController.</returns>
         private VirtualDeviceConfigSpec CreateVirtualDiskControllerConfigSpec()
         {
-            VirtualDeviceConfigSpec result = new VirtualDeviceConfigSpec()
+            return new VirtualDeviceConfigSpec()
             {
                 device = CreateVirtualDiskController(),
                 operation = VirtualDeviceConfigSpecOperation.add,
                 operationSpecified = true
             };
-
-            return result;
         }
         #endregion
 

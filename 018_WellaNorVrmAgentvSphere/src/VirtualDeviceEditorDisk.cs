@@ -160,15 +160,13 @@ namespace WellaNor.Vrm.Agent.vSphere
 
 		private VirtualDeviceConfigSpec CreateVirtualDiskConfigSpec(VSphereDisk disk, VirtualDeviceDiskSlot diskSlot)
 		{
-			var deviceConfigSpec = new VirtualDeviceConfigSpec {
+			return new VirtualDeviceConfigSpec {
 				device = CreateVirtualDisk(disk, diskSlot),
 				fileOperation = VirtualDeviceConfigSpecFileOperation.create,
 				fileOperationSpecified = true,
 				operation = VirtualDeviceConfigSpecOperation.add,
 				operationSpecified = true,
 				};
-
-			return deviceConfigSpec;
 		}
 
 		private string GetRelativeDiskPath(VSphereDisk disk, int diskOffset)

@@ -13,13 +13,11 @@ namespace WellaNor.Vrm.Agent.vSphere
         /// </summary>
         public OptionValue BootFromCdromOnly()
         {
-            var optionValue = new OptionValue
+            return new OptionValue
                        {
                            key = "bios.bootDeviceClasses",
                            value = "allow:cd",
                        };
-
-            return optionValue;
         }
     }
 }

@@ -17,12 +17,10 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         public VirtualMachineFileInfo CreateVirtualMachineFileInfo()
         {
-            var virtualMachineFileInfo = new VirtualMachineFileInfo
+            return new VirtualMachineFileInfo
                                              {
                                                  vmPathName = VirtualMachineConfigSpecCreator.GetCanonicalDataStoreName(machine.DefaultDataStoreName),
                                              };
-
-            return virtualMachineFileInfo;
         }
     }
 }

@@ -673,19 +673,18 @@ namespace WellaNor.Vrm.Agent.Common.Utils
         public static WorkItemResponse BuildWorkitemResponse(WorkItem workitem)
         {
             // Starts as not succeeded with empty properties; callers set the outcome.
-            WorkItemResponse workitemResponse = new WorkItemResponse()
+            return new WorkItemResponse()
             {
                 Succeeded = false,
                 Properties = new Dictionary<string, string>(),
                 TaskType = workitem.TaskType,
                 WorkItemID = workitem.WorkItemID
             };
-            return workitemResponse;
         }
 
         public static WorkItemResponse BuildWorkitemResponse(System.Guid workitemID, string responseMessage, string taskType, bool success)
         {
-            WorkItemResponse workitemResponse = new WorkItemResponse()
+            return new WorkItemResponse()
             {
                 Succeeded = success,
                 Properties = new Dictionary<string, string>(),
@@ -693,7 +692,6 @@ namespace WellaNor.Vrm.Agent.Common.Utils
                 WorkItemID = workitemID,
                 Message = responseMessage
             };
-            return workitemResponse;
         }
     }
 }

@@ -1679,7 +1679,7 @@ namespace WellaNor.Web.SelfService.Services
             string uriTemplate = operation.UriTemplate;
 
             UrlHelper urlHelper = new UrlHelper(HttpContext.Current.Request.RequestContext);
-            UserAction userAction = new UserAction()
+            return new UserAction()
             {
                 UserActionId = actionId,
                 Text = operation.DefaultDisplayName,
@@ -1690,8 +1690,6 @@ namespace WellaNor.Web.SelfService.Services
                 ItemId = machine.VirtualMachineID,
                 GroupIndex = 2
             };
-
-            return userAction;
         }
 
         /// <summary>

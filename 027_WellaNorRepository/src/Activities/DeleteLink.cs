@@ -35,7 +35,7 @@ namespace WellaNor.Repository.Activities
             // wrapped in a TargetInvocationException.
             this.Implementation = () =>
             {
-                var tryCatch = new System.Activities.Statements.TryCatch
+                return new System.Activities.Statements.TryCatch
                 {
                     Try = new InvokeMethod
                     {
@@ -61,8 +61,6 @@ namespace WellaNor.Repository.Activities
                         }
                     }
                 };
-
-                return tryCatch;
             };
         }
     }

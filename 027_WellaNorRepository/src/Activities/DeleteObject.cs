@@ -31,7 +31,7 @@ namespace WellaNor.Repository.Activities
             // TargetInvocationException.
             this.Implementation = () =>
             {
-                var tryCatch = new System.Activities.Statements.TryCatch
+                return new System.Activities.Statements.TryCatch
                 {
                     Try = new InvokeMethod
                     {
@@ -57,8 +57,6 @@ namespace WellaNor.Repository.Activities
                         }
                     }
                 };
-
-                return tryCatch;
             };
         }
     }

@@ -33,7 +33,7 @@ namespace WellaNor.Repository.Activities
             // TargetInvocationException.
             this.Implementation = () =>
             {
-                var tryCatch = new System.Activities.Statements.TryCatch
+                return new System.Activities.Statements.TryCatch
                 {
                     Try = new InvokeMethod
                     {
@@ -59,8 +59,6 @@ namespace WellaNor.Repository.Activities
                         }
                     }
                 };
-
-                return tryCatch;
             };
         }
     }

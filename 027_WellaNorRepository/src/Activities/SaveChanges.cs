@@ -30,7 +30,7 @@ namespace WellaNor.Repository.Activities
             // wrapped in a TargetInvocationException.
             this.Implementation = () =>
             {
-                var tryCatch = new System.Activities.Statements.TryCatch
+                return new System.Activities.Statements.TryCatch
                 {
                     Try = new InvokeMethod
                     {
@@ -55,8 +55,6 @@ namespace WellaNor.Repository.Activities
                         }
                     }
                 };
-
-                return tryCatch;
             };
         }
     }

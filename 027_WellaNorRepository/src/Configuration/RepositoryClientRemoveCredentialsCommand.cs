@@ -18,7 +18,7 @@ namespace WellaNor.Repository.Configuration
             {
                 // The filename argument is optional; when it is omitted, the host's own
                 // configuration file is used.
-                var subCommand = new CommandLineSubCommand
+                return new CommandLineSubCommand
                 {
                     IndexName = "Repo-RemoveCredentials",
                     HelpMessage = AssemblyStrings.HelpRepositoryClientRemoveCredentials,
@@ -29,8 +29,6 @@ namespace WellaNor.Repository.Configuration
                     Arguments.Verbose()
                 }
                 };
-
-                return subCommand;
             }
         }
 

@@ -18,7 +18,7 @@ namespace WellaNor.Repository.Configuration
             {
                 // User and password are required arguments, while filename and domain are
                 // optional.
-                var subCommand = new CommandLineSubCommand
+                return new CommandLineSubCommand
                 {
                     IndexName = "Repo-SetCredentials",
                     HelpMessage = AssemblyStrings.HelpRepositoryClientSetCredentials,
@@ -32,8 +32,6 @@ namespace WellaNor.Repository.Configuration
                         Arguments.Verbose()
                     }
                 };
-
-                return subCommand;
             }
         }
 

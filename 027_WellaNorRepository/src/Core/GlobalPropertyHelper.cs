@@ -333,7 +333,7 @@ namespace WellaNor.Repository.Core
                                                              object propertyValue)
         {
             // Create the property object that we are going to save
-            var property = new GlobalPropertyItem
+            return new GlobalPropertyItem
                                                     {
                                                         DisplayName = displayName,
                                                         Name = propertyName,
@@ -343,7 +343,6 @@ namespace WellaNor.Repository.Core
                                                         IsHidden = isHidden,
                                                         IsReadOnly = isReadOnly
                                                     };
-            return property;
         }
 
         /// <summary>

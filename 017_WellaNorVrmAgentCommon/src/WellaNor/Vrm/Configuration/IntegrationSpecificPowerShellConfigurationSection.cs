@@ -16,10 +16,8 @@ namespace WellaNor.Vrm.Configuration
         {
             // The section name is fixed. A null or empty filename falls back to the app domain
             // configuration file, and a missing file throws.
-            var section = CustomConfigurationSection.GetSection<IntegrationSpecificPowerShellConfigurationSection>(
+            return CustomConfigurationSection.GetSection<IntegrationSpecificPowerShellConfigurationSection>(
                             "WellaNor.Vrm.Agent.IntegrationSpecificPowerShell", configurationFilename);
-
-            return section;
         }
 
         /// <summary>
