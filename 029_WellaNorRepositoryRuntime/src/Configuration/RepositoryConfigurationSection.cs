@@ -92,8 +92,7 @@ namespace WellaNor.Repository.Runtime.Configuration
             // A value that is not a whole number throws FormatException, and one outside the int
             // range throws OverflowException. Both are passed on to the caller rather than mapped
             // to -1.
-            int timeout = Convert.ToInt32(rcs.SqlCommandTimeout, CultureInfo.InvariantCulture);
-            return timeout;
+            return Convert.ToInt32(rcs.SqlCommandTimeout, CultureInfo.InvariantCulture);
         }
 
         public static string GetRepositoryConnectionString()

@@ -991,7 +991,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
 
         private static IdentityTask CreateIdentityTask(string sid, string applicationName, string scopeName, string roleAssignmentName, string taskDefinitionName, string taskData)
         {
-            IdentityTask identityTask = new IdentityTask()
+            return new IdentityTask()
                 {
                     Sid = sid,
                     ApplicationName = applicationName,
@@ -1000,8 +1000,6 @@ namespace WellaNor.Repository.Runtime.SecurityModel
                     TaskDefinitionName = taskDefinitionName,
                     TaskData = taskData,
                 };
-
-            return identityTask;
         }
 
         private static IList<IdentityTask> MapPermissionsIntoIdentityTasks(SecurityContextResult authoritiesContext, UserIdentity userIdentity)

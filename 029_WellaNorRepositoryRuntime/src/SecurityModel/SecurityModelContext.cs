@@ -354,8 +354,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
       public static UserIdentity ParseClaimsIdentityHeader(string claimsIdentityHeader)
       {
          ClaimsIdentity cid = DecodeClaimsIdentityHeader(claimsIdentityHeader);
-         var userIdentity = ParseIdentity(cid);
-         return userIdentity;
+         return ParseIdentity(cid);
       }
 
       /// <summary>
@@ -709,8 +708,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
            where T : class
        {
            var propertyName = ExpressionToPropertyName<T>(property);
-           var result = GetValue(source, propertyName);
-           return result;
+           return GetValue(source, propertyName);
        }
 
        [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
