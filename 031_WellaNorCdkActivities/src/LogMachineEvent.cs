@@ -97,8 +97,7 @@ namespace WellaNor.Cdk.Activities {
             // The culture only matters for formatting; the selected name is inserted as is, so an
             // unknown name produces an expression that fails when the workflow is compiled.
             VisualBasicValue<UserLogSeverity> basicExpression = new VisualBasicValue<UserLogSeverity> (string.Format(culture, TypeAdd, message));
-            System.Activities.InArgument<UserLogSeverity> vbValue = new System.Activities.InArgument<UserLogSeverity>(basicExpression);
-            return vbValue;
+            return new System.Activities.InArgument<UserLogSeverity>(basicExpression);
         }
 
         #endregion IValueConverter Members

@@ -107,9 +107,7 @@ namespace WellaNor.Cdk.Activities {
             // The selected name is wrapped in a new Visual Basic expression; an arbitrary string
             // here would only fail when the expression is compiled.
             VisualBasicValue<TraceEventType> messageBasicExpression = new VisualBasicValue<TraceEventType> ( string.Format ( culture, SeverityAdd, severity ) );
-            System.Activities.InArgument<TraceEventType> messageVBValue = new System.Activities.InArgument<TraceEventType>(messageBasicExpression);
-
-            return messageVBValue;
+            return new System.Activities.InArgument<TraceEventType>(messageBasicExpression);
         }
 
         #endregion IValueConverter Members
@@ -176,8 +174,7 @@ namespace WellaNor.Cdk.Activities {
             string category = (string)value;
             // The chosen category becomes a literal string argument, which Convert can read back
             // as Literal<string>.
-            System.Activities.InArgument<string> vbValue = new System.Activities.InArgument<string>(category);
-            return vbValue;
+            return new System.Activities.InArgument<string>(category);
         }
 
         #endregion IValueConverter Members

@@ -116,8 +116,7 @@ namespace WellaNor.Cdk.Activities
 			// The text is not checked against the enum names here; an unknown name only fails when
 			// the VB expression is compiled.
 			var v = new VisualBasicValue<WorkflowState>(string.Format(culture, SeverityAdd, expressionText));
-			var e = new InArgument<WorkflowState>(v);
-			return e;
+			return new InArgument<WorkflowState>(v);
 		}
 
 		/// <summary>
