@@ -51,11 +51,8 @@ namespace WellaNor.EvteToModel
         {
             // The returned list is a copy, so later changes to VirtualMachineProperties do not
             // show up in it.
-            List<VirtualMachineProperty> virtualMachineProperties =
-                virtualMachine.VirtualMachineProperties.ToList().Where(vmp => propertyNameRegex.IsMatch(vmp.PropertyName)).
+            return virtualMachine.VirtualMachineProperties.ToList().Where(vmp => propertyNameRegex.IsMatch(vmp.PropertyName)).
                     ToList();
-
-            return virtualMachineProperties;
         }
 
         /// <summary>
