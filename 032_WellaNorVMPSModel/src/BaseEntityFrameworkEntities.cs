@@ -172,8 +172,7 @@ namespace WellaNor.VMPS.Model
         {
             get
             {
-                NameValue current = this.Find(curr => string.Equals(curr.Name, nv.Name, StringComparison.InvariantCultureIgnoreCase));
-                return current;
+                return this.Find(curr => string.Equals(curr.Name, nv.Name, StringComparison.InvariantCultureIgnoreCase));
             }
             // A name match replaces the entry in place, which keeps list order. Otherwise the
             // value is appended.
