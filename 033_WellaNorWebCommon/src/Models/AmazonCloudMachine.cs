@@ -65,10 +65,9 @@ namespace WellaNor.Web.Common.Models
             {
                 // Returns a new list sorted by name on every call. A missing instance or a missing
                 // group list gives an empty list.
-                var securityGroups = AmazonInstance != null && AmazonInstance.SecurityGroups != null
+                return AmazonInstance != null && AmazonInstance.SecurityGroups != null
                     ? AmazonInstance.SecurityGroups.OrderBy(s => s.Name).ToList()
                     : new List<SecurityGroup>();
-                return securityGroups;
             }
         }
 

@@ -309,7 +309,7 @@ namespace WellaNor.Web.Common.Models
         /// <returns></returns>
         public CustomProperty ToCustomProperty()
         {
-            CustomProperty customProperty = new CustomProperty
+            return new CustomProperty
             {
                 IsEncrypted = this.IsEncrypted ?? false,
                 IsHidden = this.IsHidden,
@@ -317,8 +317,6 @@ namespace WellaNor.Web.Common.Models
                 PropertyName = this.PropertyName,
                 PropertyValue = this.PropertyValue
             };
-
-            return customProperty;
         }
 
         /// <summary>
@@ -366,15 +364,13 @@ namespace WellaNor.Web.Common.Models
         /// <returns>The physical machine property.</returns>
         public PhysicalMachineProperty ToPhysicalMachineProperty(PhysicalMachine physicalMachine)
         {
-            PhysicalMachineProperty machineProperty = new PhysicalMachineProperty
+            return new PhysicalMachineProperty
             {
                 Name = this.PropertyName,
                 PhysicalMachinePropertyID = Guid.NewGuid(),
                 Value = this.PropertyValue,
                 PhysicalMachine = physicalMachine
             };
-
-            return machineProperty;
         }
 
         /// <summary>

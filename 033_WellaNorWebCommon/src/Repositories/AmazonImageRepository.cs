@@ -19,9 +19,7 @@ namespace WellaNor.Web.Common.Repositories
 
 			// Expands each image's regions and their availability zones; First() only names the
 			// path inside the expression.
-			Models.IServerBackedCollection<Image> result = Models.ServerBackedCollectionFactory.Create(rsq).Expand(im => im.Regions.First().AvailabilityZones);
-
-			return result;
+			return Models.ServerBackedCollectionFactory.Create(rsq).Expand(im => im.Regions.First().AvailabilityZones);
 		}
 
 		public override Image GetById(object id)

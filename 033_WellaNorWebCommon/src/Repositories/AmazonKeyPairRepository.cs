@@ -16,10 +16,8 @@ namespace WellaNor.Web.Common.Repositories
 		{
 			RepositoryServiceQuery<KeyPair> rsq = Context.KeyPairs;
 
-			Models.IServerBackedCollection<KeyPair> result = Models.ServerBackedCollectionFactory.Create(rsq)
+			return Models.ServerBackedCollectionFactory.Create(rsq)
 				.Expand(k => k.Region);
-
-			return result;
 		}
 
 		public override KeyPair GetById(object id)

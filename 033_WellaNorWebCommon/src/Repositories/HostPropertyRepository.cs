@@ -16,10 +16,8 @@ namespace WellaNor.Web.Common.Repositories
 		{
 			RepositoryServiceQuery<HostProperty> rsq = Context.HostProperties;
 
-			Models.IServerBackedCollection<HostProperty> result = Models.ServerBackedCollectionFactory.Create(rsq)
+			return Models.ServerBackedCollectionFactory.Create(rsq)
 				.Expand(ep => ep.Host.HostReservations.First().ProvisioningGroup);
-
-			return result;
 		}
 
 		public override HostProperty GetById(object id)

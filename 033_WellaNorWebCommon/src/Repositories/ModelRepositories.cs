@@ -252,10 +252,9 @@ namespace WellaNor.Web.Common.Repositories {
 
 		public override AmazonCloudReservation GetById(object id) {
 			var guidId = id as Guid?;
-			var reservation = guidId == null ? null : GetAll().Expand<HostReservation>(hr => hr.Host).Expand<HostReservation>(hr => hr.HostReservationPolicy).Expand<HostReservation>(hr => hr.HostReservationProperties)
+			return guidId == null ? null : GetAll().Expand<HostReservation>(hr => hr.Host).Expand<HostReservation>(hr => hr.HostReservationPolicy).Expand<HostReservation>(hr => hr.HostReservationProperties)
 				.Expand<HostReservation>(hr => hr.Alert.AlertEmailAddresses).Expand<HostReservation>(hr => hr.Alert.AlertItems)
 				.Filter<HostReservation>(hr => hr.HostReservationID == guidId.Value).FirstOrDefault();
-			return reservation;
 		}
         public override void Add(AmazonCloudReservation item) { AddReservation(item); }
         public override void Update(AmazonCloudReservation item) { UpdateReservation(item); }

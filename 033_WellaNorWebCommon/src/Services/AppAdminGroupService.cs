@@ -116,7 +116,7 @@ namespace WellaNor.Web.Common.Services
             // Spaces in role names are not valid in resource keys, so they become underscores
             // before the lookup.
             var resourceKey = roleAssignment.Name.Replace(' ', '_');
-            var appAdminGroup = new AppAdminGroup
+            return new AppAdminGroup
             {
                 DisplayName = CommonLabels.ResourceManager.GetString(AppAdminGroupService.AddAdminGroupResourcePrefix + resourceKey),
                 RoleName = roleAssignment.Name,
@@ -124,8 +124,6 @@ namespace WellaNor.Web.Common.Services
                 IncludesEveryone = members.Contains(everyoneAccount.ToString()),
                 Members = members
             };
-
-            return appAdminGroup;
         }
 
         private void ValidateAppAdminGroup(AppAdminGroup appAdminGroup)

@@ -18,9 +18,7 @@ namespace WellaNor.Web.Common.Services
             var session = SessionFactory.CreateSession();
             var repository = session.GetRepository<AppAppearance>();
 
-            var appAppearance = repository.GetAll().FirstOrDefault();
-
-            return appAppearance;
+            return repository.GetAll().FirstOrDefault();
         }
 
 

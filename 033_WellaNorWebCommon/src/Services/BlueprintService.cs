@@ -87,9 +87,8 @@ namespace WellaNor.Web.Common.Services
 
             var calculator = new MachineCostCalculator(session.GetContext<ManagementModelEntities>(), group);
 
-            var blueprint = new Blueprint(virtualMachineTemplate, group, calculator,
+            return new Blueprint(virtualMachineTemplate, group, calculator,
                                           appServiceBlueprint);
-            return blueprint;
         }
 
         public virtual IEnumerable<VirtualMachine> GetExistingUserMachinesFromBlueprint(Blueprint blueprint,

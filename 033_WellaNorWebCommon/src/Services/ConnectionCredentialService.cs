@@ -48,8 +48,7 @@ namespace WellaNor.Web.Common.Services
                 return new ConnectionCredential { CredentialID = Guid.NewGuid() };
             }
             var session = SessionFactory.CreateSession();
-            var credential = session.GetRepository<ConnectionCredential>().GetById(credentialId);
-            return credential;
+            return session.GetRepository<ConnectionCredential>().GetById(credentialId);
         }
 
         public virtual void CreateConnectionCredential(ConnectionCredential credential)

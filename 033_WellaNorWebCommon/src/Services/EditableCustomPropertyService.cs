@@ -314,8 +314,7 @@ namespace WellaNor.Web.Common.Services
         /// <returns>An editable custom property, DateTime-type, that was dynamically created from definition specified.</returns>
         private static DateTimeEditableCustomProperty CreateDateTimeEditableCustomProperty(PropertyDefinition definition)
         {
-            DateTimeEditableCustomProperty property = new DateTimeEditableCustomProperty { MinValue = definition.MinValue().ToDateTime() };
-            return property;
+            return new DateTimeEditableCustomProperty { MinValue = definition.MinValue().ToDateTime() };
         }
 
         /// <summary>
@@ -492,8 +491,7 @@ namespace WellaNor.Web.Common.Services
                 {
                     // Control instances follow OrderIndex, with the property name breaking ties.
                     List<ControlInstance> controlInstances = layout.ControlInstances.OrderBy(ci => ci.OrderIndex).ThenBy(ci => ci.PropertyDefinition.PropertyName).ToList();
-                    List<PropertyDefinition> propertyDefinitions = controlInstances.Select(ci => ci.PropertyDefinition).ToList();
-                    return propertyDefinitions;
+                    return controlInstances.Select(ci => ci.PropertyDefinition).ToList();
                 }
                 else
                 {

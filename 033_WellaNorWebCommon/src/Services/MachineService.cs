@@ -123,8 +123,7 @@ namespace WellaNor.Web.Common.Services
         {
             var session = this.SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Virtual Machine" }));
 
-            var machines =
-                session.GetRepository<VirtualMachine>()
+            return session.GetRepository<VirtualMachine>()
                 .GetAll()
                 .Expand(vm => vm.PhysicalMachine.PhysicalController)
                 .Expand(vm => vm.VMPerformance)
@@ -136,8 +135,6 @@ namespace WellaNor.Web.Common.Services
                 .Expand(vm => vm.Components.First().VirtualMachine.VirtualMachineTemplate)
                 .Filter(vm => !vm.IsComponent)
                 .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false);
-
-            return machines;
         }
 
         /// <summary>
@@ -151,14 +148,13 @@ namespace WellaNor.Web.Common.Services
             // negative days give an empty result.
             var expirationTime = DateTime.Now.AddDays(daysUntilExpiration);
             var session = this.SessionFactory.CreateSession(new Tuple<Type, string[]>(typeof(ManagementModelEntities), new[] { "Manage Virtual Machine" }));
-            var machines = session.GetRepository<VirtualMachine>().GetAll()
+            return session.GetRepository<VirtualMachine>().GetAll()
                 .Expand(vm => vm.VirtualMachineTemplate)
                 .Expand(vm => vm.Components.First().AppServiceComponentTemplate)
                 .Expand(vm => vm.Components.First().VirtualMachine)
                 .Expand(vm => vm.Components.First().VirtualMachine.VirtualMachineTemplate)
                 .Expand(vm => vm.Components.First().AppServiceComponentTemplate)
                 .Filter(vm => (vm.IsManaged || vm.MachineType == (byte)MachineTypeT.Physical) && vm.IsTemplate == false && vm.Expires > DateTime.Now && vm.Expires <= expirationTime && !vm.IsComponent);
-            return machines;
         }
 
         public virtual bool CanUserManageVirtualMachines()
@@ -287,8 +283,7 @@ namespace WellaNor.Web.Common.Services
                 // Machines are grouped by the local calendar date. For example, two machines
                 // expiring at 09:00 and 17:00 on the same day give one entry with a count of 2.
                 // Without the role, null is returned instead of an empty map.
-                var machines = vms.GroupBy(vm => vm.Expires.Value.Date).ToDictionary(g => g.Key, g => g.Count());
-                return machines;
+                return vms.GroupBy(vm => vm.Expires.Value.Date).ToDictionary(g => g.Key, g => g.Count());
             }
 
             return null;
@@ -315,8 +310,7 @@ namespace WellaNor.Web.Common.Services
                             && vm.VirtualMachineExt.DestructionDate > DateTime.Now && vm.VirtualMachineExt.DestructionDate <= destructionTime)
                         .ToList();
                 // Destruction dates are grouped the same way, by calendar day.
-                var machines = vms.GroupBy(vm => vm.VirtualMachineExt.DestructionDate.Value.Date).ToDictionary(g => g.Key, g => g.Count());
-                return machines;
+                return vms.GroupBy(vm => vm.VirtualMachineExt.DestructionDate.Value.Date).ToDictionary(g => g.Key, g => g.Count());
             }
 
             return null;
@@ -331,9 +325,7 @@ namespace WellaNor.Web.Common.Services
         {
             var session = this.SessionFactory.CreateSession();
 
-            var machine = GetMachineById(machineId, session);
-
-            return machine;
+            return GetMachineById(machineId, session);
         }
 
         /// <summary>
@@ -567,9 +559,7 @@ namespace WellaNor.Web.Common.Services
             {
                 var machineReservation = machine.VirtualMachine.HostReservation;
                 var session = this.SessionFactory.CreateSession();
-                var networkNames = session.GetRepository<HostNicToReservation>().GetAll().Filter<HostNicToReservation>(hnr => hnr.HostReservationID == machineReservation.HostReservationID).Project(hnr => hnr.HostNic.HostNicName).ToList();
-
-                return networkNames;
+                return session.GetRepository<HostNicToReservation>().GetAll().Filter<HostNicToReservation>(hnr => hnr.HostReservationID == machineReservation.HostReservationID).Project(hnr => hnr.HostNic.HostNicName).ToList();
             }
 
             // Null, not an empty list, means the machine has no reservation.
@@ -772,11 +762,10 @@ namespace WellaNor.Web.Common.Services
             var availabilityZone = amazonMachine.AvailabilityZone;
             var instanceId = amazonMachine.AmazonInstance.Id;
 
-            var availableAddresses = availabilityZone.Region.ElasticIpAddresses
+            return availabilityZone.Region.ElasticIpAddresses
                                                             .Where(eip => eip.Scope == scope)
                                                             .Where(eip => eip.Status == "available" || (eip.Status == "in-use" && eip.Instance != null && eip.Instance.Id == instanceId))
                                                             .OrderBy(eip => eip.Address);
-            return availableAddresses;
         }
 
         /// <summary>
@@ -787,8 +776,7 @@ namespace WellaNor.Web.Common.Services
         public virtual ElasticLoadBalancer GetLoadBalancerById(int loadBalancerId)
         {
             var session = this.SessionFactory.CreateSession();
-            var loadBalancer = session.GetRepository<ElasticLoadBalancer>().GetById(loadBalancerId);
-            return loadBalancer;
+            return session.GetRepository<ElasticLoadBalancer>().GetById(loadBalancerId);
         }
 
         /// <summary>
@@ -799,8 +787,7 @@ namespace WellaNor.Web.Common.Services
         public virtual ElasticLoadBalancerInstanceState GetLoadBalancerInstanceStateForAmazonInstance(int instanceId)
         {
             var session = this.SessionFactory.CreateSession();
-            var lbInstanceState = session.GetRepository<ElasticLoadBalancerInstanceState>().GetAll().Filter(lbi => lbi.Instance.Id == instanceId).FirstOrDefault();
-            return lbInstanceState;
+            return session.GetRepository<ElasticLoadBalancerInstanceState>().GetAll().Filter(lbi => lbi.Instance.Id == instanceId).FirstOrDefault();
         }
 
         /// <summary>

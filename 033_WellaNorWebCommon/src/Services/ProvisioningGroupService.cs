@@ -44,11 +44,9 @@ namespace WellaNor.Web.Common.Services
             // Both expands follow HostReservations.First() only to name the navigation path, so
             // the host and its stats load with each reservation in the same request. The
             // reservations themselves are not filtered to the first one.
-            var query =
-                GetAllProvisioningGroups(isEnterpriseAdmin, tasks)
+            return GetAllProvisioningGroups(isEnterpriseAdmin, tasks)
                     .Expand<ProvisioningGroup>(pg => pg.HostReservations.First().Host)
                     .Expand<ProvisioningGroup>(pg => pg.HostReservations.First().HostReservationStats);
-            return query;
         }
 
         /// <summary>
@@ -69,8 +67,7 @@ namespace WellaNor.Web.Common.Services
                 // The query is built here and only runs when the caller enumerates it. A
                 // DataServiceQueryException raised at that point is outside this try block and is
                 // not converted.
-                var query =
-                    session
+                return session
                         .GetRepository<ProvisioningGroup>()
                         .GetAll()
                         .Filter(pg => pg.GroupType == (byte)ProvisioningGroupType.Group)  // Filter out Marketplace ProvisioningGroups.
@@ -81,7 +78,6 @@ namespace WellaNor.Web.Common.Services
                                 Group = pg,
                                 GroupManagers = loadGroupManagers ? GetProvisioningGroupUsers(pg.GroupName, "Group Administrator", session) : null
                             });
-                return query;
             }
             catch (System.Data.Services.Client.DataServiceQueryException e)
             {

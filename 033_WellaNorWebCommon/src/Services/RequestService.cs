@@ -500,12 +500,11 @@ namespace WellaNor.Web.Common.Services
                 // Subnets shared by several reservations appear once, with the first kept by Id,
                 // sorted by VPC id and then subnet id. The query is deferred and runs each time
                 // the result is enumerated.
-                var subnets = request.AmazonReservations.SelectMany(ahr => ahr.Subnets)
+                return request.AmazonReservations.SelectMany(ahr => ahr.Subnets)
                     .GroupBy(s => s.Id)
                     .Select(g => g.First())
                     .OrderBy(sn => sn.VirtualPrivateCloud.AmazonVpcId)
                     .ThenBy(sn => sn.AmazonSubnetId);
-                return subnets;
             }
             return null;
         }

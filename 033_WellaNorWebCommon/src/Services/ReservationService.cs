@@ -86,8 +86,7 @@ namespace WellaNor.Web.Common.Services
 		{
 			using (IBusinessSession session = SessionFactory.CreateSession())
 			{
-				IServerBackedCollection<BaseReservation> reservations = session.GetRepository<BaseReservation>().GetAll();
-				return reservations;
+				return session.GetRepository<BaseReservation>().GetAll();
 			}
 		}
 
@@ -112,8 +111,7 @@ namespace WellaNor.Web.Common.Services
 			{
 				using (IBusinessSession session = SessionFactory.CreateSession())
 				{
-					VirtualReservation virtualReservation = session.GetRepository<VirtualReservation>().GetById(reservationId);
-					return virtualReservation;
+					return session.GetRepository<VirtualReservation>().GetById(reservationId);
 				}
 			}
 		}
@@ -137,8 +135,7 @@ namespace WellaNor.Web.Common.Services
 			{
 				using (IBusinessSession session = SessionFactory.CreateSession())
 				{
-					PhysicalReservation physicalReservation = session.GetRepository<PhysicalReservation>().GetById(reservationId);
-					return physicalReservation;
+					return session.GetRepository<PhysicalReservation>().GetById(reservationId);
 				}
 			}
 		}
@@ -713,7 +710,7 @@ namespace WellaNor.Web.Common.Services
 		{
 			// The new host reservation is not saved here. It gets a fresh ID and a disabled alert
 			// so the caller can edit it before calling a Create method.
-			HostReservation hostReservation = new HostReservation()
+			return new HostReservation()
 			{
 				HostReservationID = Guid.NewGuid(),
 				Alert = new Alert()
@@ -725,7 +722,6 @@ namespace WellaNor.Web.Common.Services
 				},
 				MachineType = (byte)machineType
 			};
-			return hostReservation;
 		}
 
 		/// <summary>

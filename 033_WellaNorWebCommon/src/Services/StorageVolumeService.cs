@@ -282,8 +282,7 @@ namespace WellaNor.Web.Common.Services
         private static List<EditableCustomProperty> GetStorageProperties(IEnumerable<EditableCustomProperty> properties, int id)
         {
             var prefix = ReconfigurePropertyBag.FormDiskDeviceKey(string.Empty, id);
-            var diskProperties = properties.Where(p => p.PropertyName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)).ToList();
-            return diskProperties;
+            return properties.Where(p => p.PropertyName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)).ToList();
         }
 
         /// <summary>

@@ -163,8 +163,7 @@ namespace WellaNor.Web.Common.Services
         /// <param name="view">The view.</param>
         public virtual IEnumerable<SelectListItem> GetAvailableThemesForView(string view)
         {
-            var themes = AvailableThemes;
-            return themes;
+            return AvailableThemes;
         }
 
         /// <summary>

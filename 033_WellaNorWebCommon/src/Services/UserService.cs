@@ -61,8 +61,7 @@ namespace WellaNor.Web.Common.Services
             var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             // Translates the world SID to a local account name, so the result follows the language
             // of the machine's directory.
-            var account = sid.Translate(typeof(NTAccount)) as NTAccount;
-            return account;
+            return sid.Translate(typeof(NTAccount)) as NTAccount;
         }
 
         public virtual User GetByUserName(string userName)
@@ -71,8 +70,7 @@ namespace WellaNor.Web.Common.Services
             {
                 // The comparison is plain string equality, so a name that differs only in case or
                 // form from the stored one finds nothing; NormalizeUserName may help here.
-                var result = this.SessionFactory.CreateSession().GetRepository<User>().GetAll().Filter(u => u.UserName == userName).FirstOrDefault();
-                return result;
+                return this.SessionFactory.CreateSession().GetRepository<User>().GetAll().Filter(u => u.UserName == userName).FirstOrDefault();
             }
 
             return null;

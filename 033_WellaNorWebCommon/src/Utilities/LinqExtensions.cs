@@ -33,8 +33,7 @@ namespace WellaNor.Web.Common.Utilities
 
                 // Now build delegate of type Func<T, type> for dynamic property expression
                 var delegateType = typeof(Func<,>).MakeGenericType(typeof(T), type);
-                var propertyExpr = Expression.Lambda(delegateType, expr, arg);
-                return propertyExpr;
+                return Expression.Lambda(delegateType, expr, arg);
             }
 
             // A null path yields a null expression rather than an exception.
@@ -69,16 +68,14 @@ namespace WellaNor.Web.Common.Utilities
                     // Equals(bool) is declared on bool, so the property is converted to bool for the
                     // call target; the filter value is always a non-nullable constant.
                     var call = Expression.Call(Expression.Convert(expr, typeof(bool)), typeof(bool).GetMethod("Equals", new[] { typeof(bool) }), value);
-                    var where = Expression.Lambda<Func<T, bool>>(call, arg);
-                    return where;
+                    return Expression.Lambda<Func<T, bool>>(call, arg);
                 }
                 else if (type == typeof(byte?) || type == typeof(byte))
                 {
                     var filter = byte.Parse(filterValue, CultureInfo.CurrentCulture);
                     var value = Expression.Constant(filter, typeof(byte));
                     var call = Expression.Call(Expression.Convert(expr, typeof(byte)), typeof(byte).GetMethod("Equals", new[] { typeof(byte) }), value);
-                    var where = Expression.Lambda<Func<T, bool>>(call, arg);
-                    return where;
+                    return Expression.Lambda<Func<T, bool>>(call, arg);
                 }
                 else if (type == typeof(DateTime?) || type == typeof(DateTime))
                 {
@@ -99,8 +96,7 @@ namespace WellaNor.Web.Common.Utilities
                     // And is the non-short-circuit operator, so both comparisons always run; for
                     // two booleans the result matches AndAlso.
                     var and = Expression.And(greater, less);
-                    var where = Expression.Lambda<Func<T, bool>>(and, arg);
-                    return where;
+                    return Expression.Lambda<Func<T, bool>>(and, arg);
                 }
                 else
                 {
@@ -113,8 +109,7 @@ namespace WellaNor.Web.Common.Utilities
                     // the parameterless ToLower while the filter uses the current culture.
                     var value = Expression.Constant(filterValue.ToLower(CultureInfo.CurrentCulture), typeof(string));
                     var call = Expression.Call(toLowerCall, method, value);
-                    var where = Expression.Lambda<Func<T, bool>>(call, arg);
-                    return where;
+                    return Expression.Lambda<Func<T, bool>>(call, arg);
                 }
             }
 

@@ -367,9 +367,7 @@ namespace WellaNor.Web.Common.Utilities
         {
             var diskNumberProperty = string.Format(CultureInfo.CurrentCulture, "{0}{1}", diskPropertyPrefix, property);
 
-            VirtualMachineTemplateProperty prop = properties.Where(dp => dp.PropertyName.Equals(diskNumberProperty, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-
-            return prop;
+            return properties.Where(dp => dp.PropertyName.Equals(diskNumberProperty, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
         }
 
         private static string GetPropertyValue(IEnumerable<VirtualMachineTemplateProperty> properties, string name)

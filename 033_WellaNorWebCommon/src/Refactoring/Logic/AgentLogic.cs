@@ -55,8 +55,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                     return null;
                 }
 
-                var agentVM = new AgentViewModel(agent);
-                return agentVM;
+                return new AgentViewModel(agent);
             }
         }
 

@@ -49,9 +49,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                     return null;
                 }
 
-                var policyVm = new ApprovalPolicyViewModel(approvalPolicy);
-                
-                return policyVm;
+                return new ApprovalPolicyViewModel(approvalPolicy);
             }
         }
 

@@ -59,8 +59,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 // Loads the credential's endpoints on the context of this unit of work before the
                 // view model is built.
                 context.LoadProperty(credential, cred => cred.ManagementEndpoints);
-                var credentialVM = new CredentialViewModel(credential);
-                return credentialVM;
+                return new CredentialViewModel(credential);
             }
 
         }

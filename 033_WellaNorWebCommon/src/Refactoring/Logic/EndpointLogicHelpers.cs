@@ -17,10 +17,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
         internal static RepositoryServiceQuery<ManagementEndpoint> GetAll(IUnitOfWork unitOfWork)
         {
             var linq = unitOfWork.GetRepository<ManagementEndpoint>().GetQueryable();
-            var query =
-                linq.Expand(me => me.InterfaceTypeInfo)
+            return linq.Expand(me => me.InterfaceTypeInfo)
                     .Expand(me => me.Credential);
-            return query;
         }
 
         internal static ManagementEndpoint GetById(IUnitOfWork unitOfWork, object id)
@@ -124,7 +122,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
         internal static ManagementEndpoint Convert(EndpointInputModel item)
         {
             // copy to a new ManagementEndpoint to avoid lazy loading of an already loaded InterfaceType/ConnectionCrednetial, which causes problems
-            ManagementEndpoint ce = new ManagementEndpoint()
+            return new ManagementEndpoint()
             {
                 ManagementEndpointID = item.Id,
                 ManagementEndpointName = item.Name,
@@ -136,7 +134,6 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
                 Credential = !item.CredentialId.HasValue ? null : new ConnectionCredential() { CredentialID = item.CredentialId.Value },
             };
-            return ce;
         }
 
         internal static IList<ManagementEndpointProperty> ConvertProperties(EndpointInputModel item)
@@ -144,7 +141,7 @@ namespace WellaNor.Web.Common.Refactoring.Logic
             // Dehydrate runs first so the custom property values are in item.Properties before
             // they are copied into entities.
             CustomPropertyMapper.Dehydrate(item);
-            var properties = item.Properties.Select(prop => new ManagementEndpointProperty() 
+            return item.Properties.Select(prop => new ManagementEndpointProperty() 
             {   
                 Id = prop.Id,
                 ManagementEndpointPropertyID = prop.UniqueId,
@@ -153,7 +150,6 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 IsEncrypted = prop.IsEncrypted, 
                 IsRuntime = prop.IsRuntime 
             }).ToList();
-            return properties;
         }
     }
 }
