@@ -959,7 +959,7 @@ namespace WellaNor.EvteToModel
                 CreatedDatetime = System.DateTime.UtcNow,
                 StateOperationDefinition = def,
                 UniqueId = System.Guid.NewGuid(),
-                ScheduleDatetime = (System.DateTime?)request.Schedule,
+                ScheduleDatetime = request.Schedule,
                 SummaryText = summaryText
             };
 

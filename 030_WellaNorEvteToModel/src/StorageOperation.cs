@@ -295,7 +295,7 @@ namespace WellaNor.EvteToModel
                                                  Mode = volume.StoragePolicyMode,
                                                  PathName = volume.StoragePath,
                                                  Policy = volume.StoragePolicy,
-                                                 UsedCapacityInGB = (long)volume.CapacityInGB
+                                                 UsedCapacityInGB = volume.CapacityInGB
                                              });
             }
         }
