@@ -55,8 +55,8 @@ namespace WellaNor.Tools.PrereqChecker
         private const string IisResetRemediationScriptName = "IISResetRemediation.ps1";
         private const string RebootPendingRemediationScriptName = "RebootPendingRemediation.ps1";
         private const string Tls12RemediationScriptName = "Tls12Remediation.ps1";
-        private const string GaldaLorStrongCryptoRemediationScriptName = "GaldaLorStrongCryptoRemediation.ps1";
-        private const string GaldaLorDefaultTlsVersionScriptName = "GaldaLorDefaultTlsVersion.ps1";
+        private const string NetAppStrongCryptoRemediationScriptName = "NetAppStrongCryptoRemediation.ps1";
+        private const string NetAppDefaultTlsVersionScriptName = "NetAppDefaultTlsVersion.ps1";
 
         /// <summary>
         /// Progress is reported once per component, before that component's checks run. Any
@@ -507,8 +507,8 @@ namespace WellaNor.Tools.PrereqChecker
                 {"IisResetCheck", IisResetRemediationScriptName},
                 {"RebootPending", RebootPendingRemediationScriptName},
                 {"Tls12Check", Tls12RemediationScriptName},
-                {"GaldaLorStrongCryptCheck", GaldaLorStrongCryptoRemediationScriptName},
-                {"GaldaLorDefaultTlsVersionCheck", GaldaLorDefaultTlsVersionScriptName}
+                {"NetAppStrongCryptCheck", NetAppStrongCryptoRemediationScriptName},
+                {"NetAppDefaultTlsVersionCheck", NetAppDefaultTlsVersionScriptName}
             };
 
             return map;
