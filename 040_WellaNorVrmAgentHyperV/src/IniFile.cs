@@ -98,7 +98,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         {
             // When the key is missing, the default is returned. A value that is not a number is
             // parsed only as far as its leading digits.
-            return (int)GetPrivateProfileInt(section, key, @default, fileName);
+            return GetPrivateProfileInt(section, key, @default, fileName);
         }
         /// <summary>
         /// Read a string from the INI File 
