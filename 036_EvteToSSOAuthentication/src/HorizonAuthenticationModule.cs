@@ -91,12 +91,12 @@ namespace EvteTo.SSOAuthentication
             try
             {
                 EvteToJwtSecurityTokenHandler tokenHandler = new EvteToJwtSecurityTokenHandler();
-                var oauthmId = AuthorizationHeaderFactory.ReadOAuthTokenFromAuthHeader(AuthorizationHeader);
-                if (string.IsNullOrEmpty(oauthmId))
+                var oauthToken = AuthorizationHeaderFactory.ReadOAuthTokenFromAuthHeader(AuthorizationHeader);
+                if (string.IsNullOrEmpty(oauthToken))
                 {
                     return false;
                 }
-                var tenant = ResolveTenant(oauthmId, tokenHandler);
+                var tenant = ResolveTenant(oauthToken, tokenHandler);
                 var tokenValidationParameters = new TokenValidationParameters()
                 {
                     IssuerSigningKey = GetTenantPublicKey(tenant),
@@ -109,7 +109,7 @@ namespace EvteTo.SSOAuthentication
                 }
                 SecurityToken outToken;
                 var principal = tokenHandler.ValidateToken(
-                    oauthmId,
+                    oauthToken,
                     tokenValidationParameters,
                     out outToken);
                 if (principal == null || principal.Identity == null)
