@@ -64,19 +64,19 @@ namespace WellaNor.Vrm.Agent.HyperV
                 // If no volume matches, or volumeName is null, no storage pool is added at all.
                 if (String.Equals(volume.Name, volumeName, StringComparison.OrdinalIgnoreCase))
                 {
-                    var blah = new Disk(
+                    var volumeDisk = new Disk(
                         name: volume.Name,
                         description: volume.Description,
                         sizeInBytes: volume.Capacity,
                         diskMode: DiskMode.Persistent, // Default
                         bootableType: BootableType.MachineRoot);
 
-                    blah.Identity = volume.DeviceID;
-                    blah.ParentIdentity = volume.DeviceID;
+                    volumeDisk.Identity = volume.DeviceID;
+                    volumeDisk.ParentIdentity = volume.DeviceID;
 
-                    blah.Path = storagePoolPath;
+                    volumeDisk.Path = storagePoolPath;
 
-                    disk = blah;
+                    disk = volumeDisk;
 
                     var storagePoolInstance = new StoragePool(storagePoolName, volume.Description);
                     storagePoolInstance.Identity = disk.Identity;
@@ -119,16 +119,16 @@ namespace WellaNor.Vrm.Agent.HyperV
             string closestVolume = null;
             for (int pathComponentIndex = 0; pathComponentIndex < pathComponents.Count; pathComponentIndex++)
             {
-                var storageBlah = string.Join(Path.DirectorySeparatorChar.ToString(),
+                var pathPrefix = string.Join(Path.DirectorySeparatorChar.ToString(),
                                          pathComponents.ToArray(),
                                          0,
                                          pathComponentIndex + 1);
                 // Volume names end with a separator, so one is appended before each prefix is
                 // compared.
-                storageBlah = storageBlah + Path.DirectorySeparatorChar;
-                if (IsNameOfVolume(collection, storageBlah))
+                pathPrefix = pathPrefix + Path.DirectorySeparatorChar;
+                if (IsNameOfVolume(collection, pathPrefix))
                 {
-                    closestVolume = storageBlah;
+                    closestVolume = pathPrefix;
                 }
             }
             AddDiskToStoragePools(collection, volumeName: closestVolume, storagePoolName: "default", storagePoolPath: directory);
