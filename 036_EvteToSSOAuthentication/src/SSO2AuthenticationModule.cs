@@ -107,8 +107,7 @@ namespace EvteTo.SSOAuthentication
                 return null;
             }
             // tenant string starts after '/websso/SAML2/Metadata/'
-            var result = absolutePath.Substring(subTenant + "/websso/SAML2/Metadata".Length + 1);
-            return result;
+            return absolutePath.Substring(subTenant + "/websso/SAML2/Metadata".Length + 1);
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Any exception in signature validation should just result in access denied")]
