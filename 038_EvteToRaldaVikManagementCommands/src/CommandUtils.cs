@@ -203,11 +203,10 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
         /// <returns>The string for resource uri</returns>
         public static string GetDestinationFilePath(IExecutionContext context, CollectBundleParameters bundleParameters)
         {
-            string destinationFilePath = String.Join(
+            return String.Join(
                 "/",
                 bundleParameters.UploadPath.TrimEnd("/".ToCharArray()),
                 "{0}_{1}-RALDAVIK.zip".FormatString(CommonUtilityHelper.GetFQDNHostName(), context.Identifier));
-            return destinationFilePath;
         }
 
         private static async Task CreateLogBundleStream(IDictionary<string, ISet<string>> logBundleFilesToCollect, string filePath)
@@ -224,8 +223,7 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
         private static string GetTempFileName()
         {
             string fileName = Path.GetRandomFileName();
-            string tempFileName = Path.Combine(Path.GetTempPath(), fileName);
-            return tempFileName;
+            return Path.Combine(Path.GetTempPath(), fileName);
         }
 
         /// <summary>
