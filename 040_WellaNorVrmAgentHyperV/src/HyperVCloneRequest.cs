@@ -49,14 +49,13 @@ namespace WellaNor.Vrm.Agent.HyperV
         private HyperVDisk CreateDiskFromTemplate(Disk templateDisk, int offset)
         {
             string name = string.Format(@"{0}.disk{1}", RequestData.Machine.Name, offset);
-            HyperVDisk hyperVDisk = new HyperVDisk()
+            return new HyperVDisk()
                         {
                             Name = name,
                             ParentIdentity = RequestData.StoragePoolIdentityCache[templateDisk.StoragePoolName],
                             Path = GetDiskPath(RequestData.Machine, templateDisk.StoragePoolName, offset),
                             StoragePoolName = templateDisk.StoragePoolName
                         };
-            return hyperVDisk;
         }
 
         /// <summary>

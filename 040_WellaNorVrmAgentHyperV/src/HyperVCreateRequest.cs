@@ -105,8 +105,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         protected string GetDiskPath(HyperVVirtualMachine machine, string storagePoolName, int offset)
         {
             string vhdFile = string.Format("{0}.disk{1}.vhd", machine.Name, offset);
-            string path = Path.Combine(RequestData.StoragePoolIdentityCache.GetStoragePoolVhdDirectory(storagePoolName), vhdFile);
-            return path;
+            return Path.Combine(RequestData.StoragePoolIdentityCache.GetStoragePoolVhdDirectory(storagePoolName), vhdFile);
         }
 
         protected virtual void AttachDiskToVirtualMachine(WellaNor.Vrm.Agent.HyperV.ROOT.VIRTUALIZATION.ComputerSystem computerSystem, Disk disk, int offset, bool isThinProvision)

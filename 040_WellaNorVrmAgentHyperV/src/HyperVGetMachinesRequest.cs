@@ -68,14 +68,13 @@ namespace WellaNor.Vrm.Agent.HyperV
             // Expects at least 12 characters with no separators and throws
             // IndexOutOfRangeException on anything shorter. For example "00155D010203" becomes
             // "00:15:5D:01:02:03"; characters past the twelfth are dropped.
-            var formattedMacAddress = string.Format("{0}{1}:{2}{3}:{4}{5}:{6}{7}:{8}{9}:{10}{11}", unformattedMacAddress[0],
+            return string.Format("{0}{1}:{2}{3}:{4}{5}:{6}{7}:{8}{9}:{10}{11}", unformattedMacAddress[0],
                                                     unformattedMacAddress[1], unformattedMacAddress[2],
                                                     unformattedMacAddress[3], unformattedMacAddress[4],
                                                     unformattedMacAddress[5], unformattedMacAddress[6],
                                                     unformattedMacAddress[7], unformattedMacAddress[8],
                                                     unformattedMacAddress[9], unformattedMacAddress[10],
                                                     unformattedMacAddress[11]);
-            return formattedMacAddress;
         }
 
         /// <summary>

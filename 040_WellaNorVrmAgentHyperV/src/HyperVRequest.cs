@@ -178,8 +178,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         {
             string name = managementEndpoint.Endpoints[0];
             ManagementPath managementPath = new ManagementPath(FormManagementPath(name, WmiNamespaces.CommonInformationModel));
-            ManagementScope managementScope = new ManagementScope(managementPath, ManagementScope.Options);
-            return managementScope;
+            return new ManagementScope(managementPath, ManagementScope.Options);
         }
 
         protected HyperVRequest(TRequestData requestData, HyperVHypervisorData hypervisorData)

@@ -385,8 +385,7 @@ namespace WellaNor.Vrm.Agent.HyperV
             var enumerator = results.GetEnumerator();
             enumerator.MoveNext();
 
-            var result = new ComputerSystem((ManagementObject) enumerator.Current);
-            return result;
+            return new ComputerSystem((ManagementObject) enumerator.Current);
         }
 
         public ManagementObjectCollection QueryForVirtualMachines()

@@ -54,8 +54,7 @@ namespace WellaNor.Vrm.Agent.HyperV
 
         private ManagementObject CreateImageManagementService()
         {
-            var result = CreateWmiObjectByName(WmiClasses.ImageManagementService);
-            return result;
+            return CreateWmiObjectByName(WmiClasses.ImageManagementService);
         }
 
         #region Virtual hard disk support
@@ -67,12 +66,11 @@ namespace WellaNor.Vrm.Agent.HyperV
         {
             var sizeInBytes = disk.SizeInBytes;
        
-            var arguments = new Dictionary<string, object>
+            return new Dictionary<string, object>
                                 {
                                     { "Path", disk.Path },
                                     { "MaxInternalSize", sizeInBytes }
                                 };
-            return arguments;
         }
 
         /// <summary>
@@ -91,15 +89,13 @@ namespace WellaNor.Vrm.Agent.HyperV
         private ManagementBaseObject CreateFixedVirtualHardDisk(ComputerSystem computerSystem, Disk disk)
         {
             var arguments = GetVirtualHardDiskArguments(computerSystem, disk);
-            var result = ExecuteWmiCallAndWaitForCompletion(ImageManagementService, "CreateFixedVirtualHardDisk", arguments);
-            return result;
+            return ExecuteWmiCallAndWaitForCompletion(ImageManagementService, "CreateFixedVirtualHardDisk", arguments);
         }
 
         private ManagementBaseObject CreateDynamicVirtualHardDisk(ComputerSystem computerSystem, Disk disk)
         {
             var arguments = GetVirtualHardDiskArguments(computerSystem, disk);
-            var result = ExecuteWmiCallAndWaitForCompletion(ImageManagementService, "CreateDynamicVirtualHardDisk", arguments);
-            return result;
+            return ExecuteWmiCallAndWaitForCompletion(ImageManagementService, "CreateDynamicVirtualHardDisk", arguments);
         }
 
         /// <summary>
@@ -114,8 +110,7 @@ namespace WellaNor.Vrm.Agent.HyperV
                                 };
             using (var result = ExecuteWmiCallAndWaitForCompletion(ImageManagementService, "GetVirtualHardDiskInfo", arguments))
             {
-                var hardDiskInfo = new WmiVirtualHardDiskInfo((string)result["Info"]);
-                return hardDiskInfo;
+                return new WmiVirtualHardDiskInfo((string)result["Info"]);
             }
         }
 
@@ -131,8 +126,7 @@ namespace WellaNor.Vrm.Agent.HyperV
                                 };
             using (ExecuteWmiCallAndWaitForCompletion(ImageManagementService, "Mount", arguments))
             {
-                var driveName = GetPathOfMountedVhdFile(vhdPath);
-                return driveName;
+                return GetPathOfMountedVhdFile(vhdPath);
             }
         }
 

@@ -20,8 +20,7 @@ namespace WellaNor.Vrm.Agent.HyperV
         public static string VirtualMachineQueryById(string identity)
         {
             var escapedIdentity = identity == null ? null : identity.Replace("\\", "\\\\").Replace("'", "\\'");
-            string currentname = String.Format("SELECT * FROM {0} WHERE __SERVER != Name AND Name='{1}'", WmiClasses.ComputerSystem, escapedIdentity);
-            return currentname;
+            return String.Format("SELECT * FROM {0} WHERE __SERVER != Name AND Name='{1}'", WmiClasses.ComputerSystem, escapedIdentity);
         }
 
         /// <summary>

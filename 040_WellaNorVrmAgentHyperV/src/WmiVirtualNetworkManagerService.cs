@@ -41,8 +41,7 @@ namespace WellaNor.Vrm.Agent.HyperV
 
         private ManagementObject CreateVirtualSwitchmManagementService()
         {
-            var result = CreateWmiObjectByName(WmiClasses.VirtualSwitchManagementService);
-            return result;
+            return CreateWmiObjectByName(WmiClasses.VirtualSwitchManagementService);
         }
 
         public SwitchPort CreateSwitchPort(VirtualSwitch virtualSwitch, string  name, string friendlyName, string scopeOfResidence)

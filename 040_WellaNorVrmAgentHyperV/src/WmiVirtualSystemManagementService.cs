@@ -60,8 +60,7 @@ namespace WellaNor.Vrm.Agent.HyperV
                 using (ManagementObject globalSettings = settingsManagementClass.CreateInstance())
                 {
                     globalSettings["ElementName"] = machine.Name;
-                    string globalSettingText = globalSettings.GetText(TextFormat.WmiDtd20);
-                    return globalSettingText;
+                    return globalSettings.GetText(TextFormat.WmiDtd20);
                 }
             }
         }
@@ -81,8 +80,7 @@ namespace WellaNor.Vrm.Agent.HyperV
               "SystemSettingData",
               systemSettingData);
 
-            var computerSystem = new ComputerSystem(definedSystem);
-            return computerSystem;
+            return new ComputerSystem(definedSystem);
         }
 
         public void DestroyVirtualSystem(ComputerSystem computerSystem)

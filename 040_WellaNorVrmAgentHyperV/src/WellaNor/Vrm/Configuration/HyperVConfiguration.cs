@@ -13,8 +13,7 @@ namespace WellaNor.Vrm.Configuration
         {
             // The section name must match the element name of the Hyper-V agent section in the
             // configuration file.
-            HyperVSection hyperVSection = CustomConfigurationSection.GetSection<HyperVSection>("WellaNor.Vrm.Agent.HyperV", configurationFilename);
-            return hyperVSection;
+            return CustomConfigurationSection.GetSection<HyperVSection>("WellaNor.Vrm.Agent.HyperV", configurationFilename);
         }
     }
 
