@@ -285,12 +285,11 @@ namespace WellaNor.ManagementModel.Common.CustomProperties
             // The index comes first in the name, before the template id, so for index 2, template
             // 17 and property "Memory" the result is "ASCT-2-17.Memory". Every part is formatted
             // with the invariant culture so the key is the same on every machine.
-            string propertyName = string.Format(CultureInfo.InvariantCulture,
+            return string.Format(CultureInfo.InvariantCulture,
                                                 AppServiceComponentIndexedCustomPropertyNameFormatString,
                                                 index.ToString(CultureInfo.InvariantCulture),
                                                 appServiceComponentTemplateId.ToString(CultureInfo.InvariantCulture),
                                                 customPropertyName);
-            return propertyName;
         }
 
 
