@@ -184,8 +184,7 @@ namespace WellaNor.Tools.PrereqChecker
             objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
             var firewall = (INetFwMgr)Activator.CreateInstance(objectType);
             // Only the current firewall profile is read.
-            bool isFirewallOn = firewall.LocalPolicy.CurrentProfile.FirewallEnabled;
-            return isFirewallOn;
+            return firewall.LocalPolicy.CurrentProfile.FirewallEnabled;
         }
 
         /// <summary>
