@@ -11,14 +11,13 @@ namespace EvteTo.VcacConfig.ServiceCatalogCommands
         {
             get
             {
-                var registerCatalogTypesCommand = new CommandLineSubCommand
+                return new CommandLineSubCommand
                 {
                     IndexName = "RegisterCatalogTypes",
                     HelpMessage = ConfigStrings.CmdRegisterRegisterCatalogTypesHelpMessage,
                     ExecuteCommand = Execute,
                     CommandLineArguments = { Arguments.Verbose() }
                 };
-                return registerCatalogTypesCommand;
             }
         }
 

@@ -10,7 +10,7 @@ namespace EvteTo.VcacConfig.UpgradeCommands
         {
             get
             {
-                var upgradeAdministratorsCommand = new CommandLineSubCommand
+                return new CommandLineSubCommand
                 {
                     IndexName = "UpgradeAdministrators",
                     HelpMessage = ConfigStrings.UpgradeAdministratorsCommandHelpMessage,
@@ -20,7 +20,6 @@ namespace EvteTo.VcacConfig.UpgradeCommands
                     },
                     ExecuteCommand = Execute
                 };
-                return upgradeAdministratorsCommand;
             }
         }
 
