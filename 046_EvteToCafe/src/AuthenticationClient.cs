@@ -289,8 +289,7 @@ namespace EvteTo.Cafe
             {
                 // GetResourceOrDefault already covers a plain missing resource. The catch below
                 // also turns a service error carrying the GroupNotFound code into null.
-                var genericService = await this.GetResourceOrDefault<Authz.Group>(uri).ConfigureAwait(false);
-                return genericService;
+                return await this.GetResourceOrDefault<Authz.Group>(uri).ConfigureAwait(false);
             }
             catch (JsonResponseException ex)
             {
@@ -573,8 +572,7 @@ namespace EvteTo.Cafe
                 UriKind.Relative);
 
             // Returns the "or default" result, so a missing tenant does not throw here.
-            var tabu = GetPagedResourceOrDefault<Authz.Subtenant>(uri);
-            return tabu;
+            return GetPagedResourceOrDefault<Authz.Subtenant>(uri);
         }
 
         /// <summary>
@@ -824,8 +822,7 @@ namespace EvteTo.Cafe
                 await GetResourceOrDefault<EvteTo.Cafe.GenericRestClient.GenericServiceResponse<Authz.PrincipalData>>(uri).ConfigureAwait(false);
 
             // A missing subtenant yields an empty sequence instead of null.
-            var principals = principalsResponse == null ? Enumerable.Empty<Authz.PrincipalData>() : principalsResponse.Content;
-            return principals;
+            return principalsResponse == null ? Enumerable.Empty<Authz.PrincipalData>() : principalsResponse.Content;
         }
 
         /// <summary>

@@ -127,8 +127,7 @@ namespace EvteTo.Cafe
             // This blocks on the task's Result, so the calling thread waits for the DELETE to
             // finish. Any failure surfaces as an AggregateException rather than as the original
             // exception.
-            var result = sendTask.Result;
-            return result;
+            return sendTask.Result;
         }
 
         /// <summary>

@@ -119,8 +119,7 @@ namespace EvteTo.Cafe
             Uri result = await CreateResource(uri, request).ConfigureAwait(false);
             var resultParts = result.Segments;
             var guidPart = Enumerable.Last<string>(resultParts);
-            var guid = new Guid(guidPart);
-            return guid;
+            return new Guid(guidPart);
         }
 
         /// <summary>
@@ -208,8 +207,7 @@ namespace EvteTo.Cafe
             }
 
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "services/{0}", serviceInfo.Id), UriKind.Relative);
-            var link = await CreateResource(uri, serviceInfo).ConfigureAwait(false);
-            return link;
+            return await CreateResource(uri, serviceInfo).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -220,8 +218,7 @@ namespace EvteTo.Cafe
         public async Task<bool> DeleteService(Guid serviceId)
         {
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "services/{0}", serviceId), UriKind.Relative);
-            var success = await DeleteResource(uri).ConfigureAwait(false);
-            return success;
+            return await DeleteResource(uri).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -309,8 +306,7 @@ namespace EvteTo.Cafe
                 endpoint.SslTrusts.Add(Convert.ToBase64String(cert.GetRawCertData()));
             }
 
-            var success = await UpdateOrCreateResource(uri, endpoint).ConfigureAwait(false);
-            return success;
+            return await UpdateOrCreateResource(uri, endpoint).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -322,8 +318,7 @@ namespace EvteTo.Cafe
         public async Task<bool> DeleteEndpoint(Guid endpointUuid)
         {
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "endpoints/{0}", endpointUuid), UriKind.Relative);
-            var success = await DeleteResource(uri).ConfigureAwait(false);
-            return success;
+            return await DeleteResource(uri).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -341,8 +336,7 @@ namespace EvteTo.Cafe
                     serviceId,
                     endpointTypeId),
                 UriKind.Relative);
-            var success = await DeleteResource(uri).ConfigureAwait(false);
-            return success;
+            return await DeleteResource(uri).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -408,8 +402,7 @@ namespace EvteTo.Cafe
         public async Task<IEnumerable<ServiceStatus>> ListAllServiceStatusesForServicesWithStatusEndpoints()
         {
             var uri = new Uri("services/status", UriKind.Relative);
-            var serviceStatuses = await GetPagedResource<ServiceStatus>(uri, null).ConfigureAwait(false);
-            return serviceStatuses;
+            return await GetPagedResource<ServiceStatus>(uri, null).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -420,8 +413,7 @@ namespace EvteTo.Cafe
         public async Task<IEnumerable<ServiceStatus>> FindAllCurrentServiceStatusesForServicesWithStatusEndpoints()
         {
             var uri = new Uri("services/status/current", UriKind.Relative);
-            var serviceStatuses = await GetPagedResource<ServiceStatus>(uri, null).ConfigureAwait(false);
-            return serviceStatuses;
+            return await GetPagedResource<ServiceStatus>(uri, null).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -221,8 +221,7 @@ namespace EvteTo.Cafe
         {
             // Get the Component Registry client
             var context = await this.GetSolutionContext().ConfigureAwait(false);
-            var client = await this.GetClientAsync(context).ConfigureAwait(false);
-            return client;
+            return await this.GetClientAsync(context).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -237,8 +236,7 @@ namespace EvteTo.Cafe
             ComponentRegistryClient client = await this.GetClientAsync(user).ConfigureAwait(false);
 
             // Get and return the endpoint with the specified type id.
-            Endpoint endpoint = await client.FindDefaultEndpointForEndpointType(endpointTypeId).ConfigureAwait(false);
-            return endpoint;
+            return await client.FindDefaultEndpointForEndpointType(endpointTypeId).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -252,8 +250,7 @@ namespace EvteTo.Cafe
             SecurityContext context = await this.GetSolutionContext().ConfigureAwait(false);
 
             // Get and return the endpoint.
-            Endpoint endpoint = await this.GetEndpointAsync(context, endpointTypeId).ConfigureAwait(false);
-            return endpoint;
+            return await this.GetEndpointAsync(context, endpointTypeId).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -277,8 +274,7 @@ namespace EvteTo.Cafe
         /// <returns>The client.</returns>
         public async Task<T> CreateAsync<T>() where T : ICafeServiceClient
         {
-            T created = await this.CreateAsync<T>(CreateOptions.None).ConfigureAwait(false);
-            return created;
+            return await this.CreateAsync<T>(CreateOptions.None).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -293,8 +289,7 @@ namespace EvteTo.Cafe
             SecurityContext user = await this.GetSolutionContext().ConfigureAwait(false);
 
             // Get and return the client.
-            T created = await this.CreateAsync<T>(user, opts).ConfigureAwait(false);
-            return created;
+            return await this.CreateAsync<T>(user, opts).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -306,8 +301,7 @@ namespace EvteTo.Cafe
         /// <returns>A task that on completion wraps the client.</returns>
         public async Task<T> CreateAsync<T>(SecurityContext user) where T : ICafeServiceClient
         {
-            T created = await this.CreateAsync<T>(user, CreateOptions.None).ConfigureAwait(false);
-            return created;
+            return await this.CreateAsync<T>(user, CreateOptions.None).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -40,8 +40,7 @@ namespace EvteTo.Cafe
             // trailing slash on BaseUri keeps "deploymentresources/" as the last path segment
             // rather than letting it be replaced.
             var uri = new Uri(BaseUri, UriKind.Relative);
-            DeploymentResource response = await this.PostResource<DeploymentResourceRequest, DeploymentResource>(uri, item);
-            return response;
+            return await this.PostResource<DeploymentResourceRequest, DeploymentResource>(uri, item);
         }
 
         /// <summary>
@@ -56,8 +55,7 @@ namespace EvteTo.Cafe
             // be URI-safe; a null or empty tenantId yields plain "deploymentresources/", the same
             // target as the single-argument overload.
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "{0}{1}", BaseUri, tenantId), UriKind.Relative);
-            DeploymentResource response = await this.PostResource<DeploymentResourceRequest, DeploymentResource>(uri, item);
-            return response;
+            return await this.PostResource<DeploymentResourceRequest, DeploymentResource>(uri, item);
         }
 
         /// <summary>
@@ -70,8 +68,7 @@ namespace EvteTo.Cafe
             // Guid.ToString() gives the default hyphenated "D" form, e.g.
             // "deploymentresources/0f8fad5b-d9cb-469f-a165-70867728950e".
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "{0}{1}", BaseUri, deploymentId.ToString()), UriKind.Relative);
-            DeploymentResource response = await this.GetResource<DeploymentResource>(uri);
-            return response;
+            return await this.GetResource<DeploymentResource>(uri);
         }
 
         /// <summary>
@@ -86,8 +83,7 @@ namespace EvteTo.Cafe
             // service returns the enriched properties; per the summary, this previews instead of
             // registering.
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "{0}{1}?dryRun=true", BaseUri, tenantId), UriKind.Relative);
-            DeploymentResource response = await this.PostResource<DeploymentResourceRequest, DeploymentResource>(uri, item);
-            return response;
+            return await this.PostResource<DeploymentResourceRequest, DeploymentResource>(uri, item);
         }
 
         /// <summary>

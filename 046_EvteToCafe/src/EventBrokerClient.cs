@@ -210,8 +210,7 @@ namespace EvteTo.Cafe
             var createResourceUri = await RestClient.CreateResource(topicsUri, eventTopic).ConfigureAwait(false);
 
             // The topic id is returned as raw segment text, with no GUID parsing.
-            var eventTopicId = createResourceUri.Segments.Last();
-            return eventTopicId;
+            return createResourceUri.Segments.Last();
         }
 
         /// <summary>

@@ -37,8 +37,7 @@ namespace EvteTo.Cafe
       public async System.Threading.Tasks.Task<PropertyDefinition> GetPropertyDefinition(string propertyId)
       {
          var resource = new System.Uri(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", BaseUri, propertyId), System.UriKind.Relative);
-         var result = await this.GetResource<PropertyDefinition>(resource);
-         return result;
+         return await this.GetResource<PropertyDefinition>(resource);
       }
    }
 }

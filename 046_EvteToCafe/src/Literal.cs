@@ -80,7 +80,7 @@ namespace EvteTo.Cafe
         /// </param>
         /// <returns>New literal</returns>
         public static Literal BuildMultiple(string key, string type) {
-            var literal = new Literal() { 
+            return new Literal() { 
                 Key = key, 
                 Value = new LiteralValue() { 
                     PropertyType = "multiple",
@@ -88,7 +88,6 @@ namespace EvteTo.Cafe
                     Items = new List<LiteralValue>()
                 } 
             };
-            return literal;
         }
     }
 }

@@ -68,8 +68,7 @@ namespace EvteTo.Cafe {
             // ConfigureAwait(false) lets the continuation run without the caller's synchronization
             // context, so a caller that blocks on this task from a UI or ASP.NET thread does not
             // deadlock. The same applies to every await in this class.
-            SecurityGroup created = await this.PostResourceAcceptCreated<SecurityGroup, SecurityGroup>(resource, securityGroupObject).ConfigureAwait(false);
-            return created;
+            return await this.PostResourceAcceptCreated<SecurityGroup, SecurityGroup>(resource, securityGroupObject).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -90,8 +89,7 @@ namespace EvteTo.Cafe {
             // formatted as an empty string, which yields "security-groups/" rather than an
             // exception from this line.
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-groups/{0}", securityGroupId), UriKind.Relative);
-            SecurityGroup found = await this.GetResourceOrDefault<SecurityGroup>(resource).ConfigureAwait(false);
-            return found;
+            return await this.GetResourceOrDefault<SecurityGroup>(resource).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -120,8 +118,7 @@ namespace EvteTo.Cafe {
             // Groups are listed through GetPagedResource rather than a single GET, so the result
             // is collected from the service's paged listing.
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-groups"), UriKind.Relative);
-            IEnumerable<SecurityGroup> securityGroups = await this.GetPagedResource<SecurityGroup>(resource).ConfigureAwait(false);
-            return securityGroups;
+            return await this.GetPagedResource<SecurityGroup>(resource).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -154,8 +151,7 @@ namespace EvteTo.Cafe {
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-groups/{0}", securityGroupId), UriKind.Relative);
             // The caller gets the outcome of the delete as a bool from DeleteResource, so nothing
             // is returned beyond that flag.
-            bool deleteSucceeded = await this.DeleteResource(resource).ConfigureAwait(false);
-            return deleteSucceeded;
+            return await this.DeleteResource(resource).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -194,8 +190,7 @@ namespace EvteTo.Cafe {
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-groups/{0}/machines", securityGroupId), UriKind.Relative);
             // The whole vmMoRefs collection is sent as the body of one request, so all machines
             // are assigned together in a single call rather than one request per machine.
-            bool updateSucceeded = await this.UpdateOrCreateResource(resource, vmMoRefs).ConfigureAwait(false);
-            return updateSucceeded;
+            return await this.UpdateOrCreateResource(resource, vmMoRefs).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -214,8 +209,7 @@ namespace EvteTo.Cafe {
             // The tag ID is inserted unescaped, so it must not contain reserved URI characters. A
             // null ID addresses "security-tags/".
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-tags/{0}", securityTagId), UriKind.Relative);
-            SecurityTag found = await this.GetResourceOrDefault<SecurityTag>(resource).ConfigureAwait(false);
-            return found;
+            return await this.GetResourceOrDefault<SecurityTag>(resource).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -243,8 +237,7 @@ namespace EvteTo.Cafe {
         public async Task<IEnumerable<SecurityTag>> ListSecurityTags() {
             // Tags are listed through the paged helper in the same way as security groups.
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-tags"), UriKind.Relative);
-            IEnumerable<SecurityTag> securityTags = await this.GetPagedResource<SecurityTag>(resource).ConfigureAwait(false);
-            return securityTags;
+            return await this.GetPagedResource<SecurityTag>(resource).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -282,8 +275,7 @@ namespace EvteTo.Cafe {
             Uri resource = new Uri(string.Format(CultureInfo.InvariantCulture, "security-tags/applyToMachine/{0}", machineId), UriKind.Relative);
             // All tag IDs are sent together in one request body, so a single call applies every
             // tag in the collection.
-            bool updateSucceeded = await this.UpdateOrCreateResource(resource, tagIds).ConfigureAwait(false);
-            return updateSucceeded;
+            return await this.UpdateOrCreateResource(resource, tagIds).ConfigureAwait(false);
         }
     }
 }

@@ -29,8 +29,7 @@ namespace EvteTo.Cafe
         {
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "plugins"), UriKind.Relative);
             // The result is passed through unchanged from the base helper.
-            var isCreated = await UpdateOrCreateResource(uri, pluginObject);
-            return isCreated;
+            return await UpdateOrCreateResource(uri, pluginObject);
         }
 
         public async Task<Plugin> GetPlugin(string pluginId)
@@ -69,8 +68,7 @@ namespace EvteTo.Cafe
             // The path uses ExtensionId, so a null extensionObject throws here before any request
             // is made.
             var uri = new Uri(string.Format(CultureInfo.InvariantCulture, "plugins/extensions/{0}", extensionObject.ExtensionId), UriKind.Relative);
-            var isCreated = await UpdateOrCreateResource(uri, extensionObject);
-            return isCreated;
+            return await UpdateOrCreateResource(uri, extensionObject);
         }
     }
 }

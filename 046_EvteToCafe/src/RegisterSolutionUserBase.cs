@@ -16,8 +16,7 @@ namespace EvteTo.Cafe
       {
          // About five years: 5 × 365 plus one leap day, 1826 days.
          var certificateValidityPeriod = TimeSpan.FromDays(1826);
-         var result = Certificates.CreateSelfSignedCertificate(solutionUserName, certificateValidityPeriod);
-         return result;
+         return Certificates.CreateSelfSignedCertificate(solutionUserName, certificateValidityPeriod);
       }
 
       public void StoreSolutionUserData(

@@ -152,8 +152,7 @@ namespace EvteTo.Cafe
             byte[] rawData = System.Convert.FromBase64String(certRawData);
             // No password is used; the key is persisted in the machine store and stays exportable
             // so ConvertCertificateToCertString can export it again as PFX.
-            X509Certificate2 cert = new X509Certificate2(rawData, string.Empty, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
-            return cert;
+            return new X509Certificate2(rawData, string.Empty, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
         }
 
         //--------------------------------------------------

@@ -73,8 +73,7 @@ namespace EvteTo.Cafe
       public async Task<long> ReservationCount()
       {
          var resource = new Uri(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", BaseUri, "count"), System.UriKind.Relative);
-         var count = await this.GetResource<long>(resource);
-         return count;
+         return await this.GetResource<long>(resource);
       }
 
       /// <summary>

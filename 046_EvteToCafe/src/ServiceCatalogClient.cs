@@ -65,8 +65,7 @@ namespace EvteTo.Cafe {
          // The path id comes from serviceInfo.Id. A null Id produces "services/", which addresses
          // the collection.
          var resourceUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "services/{0}", serviceInfo.Id), UriKind.Relative);
-         var result = await PutResource(resourceUri, serviceInfo);
-         return result;
+         return await PutResource(resourceUri, serviceInfo);
       }
 
       /// <summary>
@@ -79,8 +78,7 @@ namespace EvteTo.Cafe {
          var serviceUri = new Uri("services", UriKind.Relative);
          // GetPagedResource is used here, while most list calls use GetPagedResourceOrDefault, so
          // the two may behave differently when the server finds nothing.
-         var result = await GetPagedResource<CatalogService>(serviceUri);
-         return result;
+         return await GetPagedResource<CatalogService>(serviceUri);
       }
 
       /// <summary>
@@ -108,8 +106,7 @@ namespace EvteTo.Cafe {
 
          // A service is created only when no name matched. Two callers running at the same time
          // can both miss the name and create duplicates.
-         Guid serviceId = await CreateCatalogService(tenantId, subtenantId, serviceName, serviceDescription);
-         return serviceId;
+         return await CreateCatalogService(tenantId, subtenantId, serviceName, serviceDescription);
       }
 
       /// <summary>
@@ -122,8 +119,7 @@ namespace EvteTo.Cafe {
          Uri itemUri = new Uri(string.Format(CultureInfo.InvariantCulture, "services/{0}", serviceId.ToString()), UriKind.Relative);
          // The OrDefault variant is used so a missing service can be reported without throwing.
          // Callers should check the result for null.
-         var result = await GetResourceOrDefault<CatalogService>(itemUri);
-         return result;
+         return await GetResourceOrDefault<CatalogService>(itemUri);
       }
       #endregion
 
@@ -137,8 +133,7 @@ namespace EvteTo.Cafe {
       [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
       public async Task<IEnumerable<ResourceAction>> ListAllResourceActions() {
          var resourceActionUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/resourceActions"), UriKind.Relative);
-         var result = await GetPagedResource<ResourceAction>(resourceActionUri);
-         return result;
+         return await GetPagedResource<ResourceAction>(resourceActionUri);
       }
 
       /// <summary>
@@ -167,8 +162,7 @@ namespace EvteTo.Cafe {
          // PUT to the id-specific path creates the action or replaces it, depending on whether it
          // already exists.
          var resourceActionUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "provider/resourceActions/{0}", id), UriKind.Relative);
-         var result = await PutResource(resourceActionUri, resourceAction);
-         return result;
+         return await PutResource(resourceActionUri, resourceAction);
       }
 
       /// <summary>
@@ -179,8 +173,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<bool> UpdateResourceAction(ResourceAction resourceAction) {
          var resourceActionUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "provider/resourceActions/{0}", resourceAction.Id), UriKind.Relative);
-         var result = await PutResource(resourceActionUri, resourceAction);
-         return result;
+         return await PutResource(resourceActionUri, resourceAction);
       }
 
       /// <summary>
@@ -190,8 +183,7 @@ namespace EvteTo.Cafe {
       /// <returns></returns>
       public async Task<ResourceAction> FindResourceAction(string resourceActionId) {
          var resourceActionUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/resourceActions/{0}", resourceActionId), UriKind.Relative);
-         var result = await GetResourceOrDefault<ResourceAction>(resourceActionUri);
-         return result;
+         return await GetResourceOrDefault<ResourceAction>(resourceActionUri);
       }
 
       #endregion
@@ -278,8 +270,7 @@ namespace EvteTo.Cafe {
       public async Task<bool> UpdateOrCreateResourceType(CatalogResourceType resourceType) {
          // The path id and the body id both come from resourceType.Id, so they always agree.
          var resourceUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "provider/resourceTypes/{0}", resourceType.Id), UriKind.Relative);
-         var result = await PutResource(resourceUri, resourceType);
-         return result;
+         return await PutResource(resourceUri, resourceType);
       }
 
       /// <summary>
@@ -289,8 +280,7 @@ namespace EvteTo.Cafe {
       /// <returns></returns>
       public async Task<CatalogResourceType> FindResourceType(string resourceTypeId) {
          var resourceTypeUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/resourceTypes/{0}", resourceTypeId), UriKind.Relative);
-         var result = await GetResourceOrDefault<CatalogResourceType>(resourceTypeUri);
-         return result;
+         return await GetResourceOrDefault<CatalogResourceType>(resourceTypeUri);
       }
 
       /// <summary>
@@ -300,8 +290,7 @@ namespace EvteTo.Cafe {
       /// <returns></returns>
       public async Task<bool> DeleteResourceType(string resourceTypeId) {
          var resourceTypeUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/resourceTypes/{0}", resourceTypeId), UriKind.Relative);
-         var result = await DeleteResource(resourceTypeUri);
-         return result;
+         return await DeleteResource(resourceTypeUri);
       }
 
       #endregion
@@ -346,8 +335,7 @@ namespace EvteTo.Cafe {
          // The path id is taken from catalogItemType.Id, so the id inside the body decides which
          // type is written.
          var catalogItemTypeUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "provider/catalogItemTypes/{0}", catalogItemType.Id), UriKind.Relative);
-         var result = await PutResource(catalogItemTypeUri, catalogItemType);
-         return result;
+         return await PutResource(catalogItemTypeUri, catalogItemType);
       }
 
       /// <summary>
@@ -358,8 +346,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<CatalogItemType> FindCatalogItemType(string catalogItemTypeId) {
          var catalogItemTypeUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/catalogItemTypes/{0}", catalogItemTypeId), UriKind.Relative);
-         var result = await GetResourceOrDefault<CatalogItemType>(catalogItemTypeUri);
-         return result;
+         return await GetResourceOrDefault<CatalogItemType>(catalogItemTypeUri);
       }
 
       /// <summary>
@@ -370,8 +357,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<bool> DeleteCatalogItemType(string catalogItemTypeId) {
          var catalogItemTypeUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/catalogItemTypes/{0}", catalogItemTypeId), UriKind.Relative);
-         var result = await DeleteResource(catalogItemTypeUri);
-         return result;
+         return await DeleteResource(catalogItemTypeUri);
       }
 
       #endregion
@@ -440,8 +426,7 @@ namespace EvteTo.Cafe {
          // A null serviceId clears ServiceRef, which detaches the item from its service. The
          // modified admin item is then written back as a whole.
          catalogItem.ServiceRef = serviceId.HasValue ? new ServiceRef() { Id = serviceId.Value.ToString() } : null;
-         var result = await PutResource(catalogUri, catalogItem);
-         return result;
+         return await PutResource(catalogUri, catalogItem);
       }
 
       /// <summary>
@@ -455,8 +440,7 @@ namespace EvteTo.Cafe {
          // providerId refers to a different item.
          var catalogItemUri = new Uri(String.Format(System.Globalization.CultureInfo.InvariantCulture, "provider/providers/{0}/catalogItems/{1}", providerId, item.Id), UriKind.Relative);
 
-         var result = await PutResource(catalogItemUri, item);
-         return result;
+         return await PutResource(catalogItemUri, item);
       }
 
       /// <summary>
@@ -468,8 +452,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<CatalogItem> FindCatalogItem(Guid providerId, string bindingId) {
          var catalogItemUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/providers/{0}/catalogItems/{1}", providerId, bindingId), UriKind.Relative);
-         var result = await GetResourceOrDefault<CatalogItem>(catalogItemUri);
-         return result;
+         return await GetResourceOrDefault<CatalogItem>(catalogItemUri);
       }
 
       /// <summary>
@@ -480,8 +463,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<AdminCatalogItem> FindAdminCatalogItem(string id) {
          var adminCatalogItemUri = new Uri(String.Format(CultureInfo.InvariantCulture, "catalogItems/{0}", id), UriKind.Relative);
-         var result = await GetResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
-         return result;
+         return await GetResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
       }
 
       /// <summary>
@@ -500,8 +482,7 @@ namespace EvteTo.Cafe {
          // constructor is left to handle any characters that are not allowed in a URI.
          var itemFilter = string.Format(CultureInfo.InvariantCulture, "$filter=providerBinding/bindingId eq '{0}'", escapedBindingId);
          var adminCatalogItemUri = new Uri(string.Format(CultureInfo.InvariantCulture, "catalogItems?{0}", itemFilter), UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
-         return result;
+         return await GetPagedResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
       }
 
 
@@ -527,8 +508,7 @@ namespace EvteTo.Cafe {
       [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
       public async Task<IEnumerable<AdminCatalogItem>> ListAllCatalogItems() {
          var adminCatalogItemUri = new Uri(String.Format(CultureInfo.InvariantCulture, "catalogItems"), UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
-         return result;
+         return await GetPagedResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
       }
 
       /// <summary>
@@ -539,8 +519,7 @@ namespace EvteTo.Cafe {
       [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
       public async Task<IEnumerable<ConsumerResource>> ListAllCatalogResources() {
          var consumerResourceUri = new Uri(String.Format(CultureInfo.InvariantCulture, "consumer/resources"), UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<ConsumerResource>(consumerResourceUri);
-         return result;
+         return await GetPagedResourceOrDefault<ConsumerResource>(consumerResourceUri);
       }
 
       /// <summary>
@@ -553,8 +532,7 @@ namespace EvteTo.Cafe {
       public async Task<IEnumerable<AdminCatalogItem>> ListAllServiceCatalogItems(Guid serviceId) {
          // serviceId is formatted in the default Guid form, with hyphens and no braces.
          var adminCatalogItemUri = new Uri(String.Format(CultureInfo.InvariantCulture, "services/{0}/catalogItems", serviceId), UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
-         return result;
+         return await GetPagedResourceOrDefault<AdminCatalogItem>(adminCatalogItemUri);
       }
 
       /// <summary>
@@ -566,8 +544,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<bool> DeleteCatalogItem(Guid providerId, string bindingId) {
          var catalogItemUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/providers/{0}/catalogItems/{1}", providerId, bindingId), UriKind.Relative);
-         var result = await DeleteResource(catalogItemUri);
-         return result;
+         return await DeleteResource(catalogItemUri);
       }
 
       #endregion 
@@ -622,8 +599,7 @@ namespace EvteTo.Cafe {
       public async Task<bool> UpdateOrCreateCatalogResource(Guid providerId, CatalogResource item) {
          var catalogResourceUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/providers/{0}/resources/{1} ", providerId, item.Id), UriKind.Relative);
 
-         var result = await PutResource(catalogResourceUri, item);
-         return result;
+         return await PutResource(catalogResourceUri, item);
       }
 
       /// <summary>
@@ -637,8 +613,7 @@ namespace EvteTo.Cafe {
          // This is the provider view of a resource. FindConsumerResource reads the consumer view
          // under a different path.
          var catalogResourceUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/providers/{0}/resources/{1}", providerId, bindingId), UriKind.Relative);
-         var result = await GetResourceOrDefault<CatalogResource>(catalogResourceUri);
-         return result;
+         return await GetResourceOrDefault<CatalogResource>(catalogResourceUri);
       }
 
       /// <summary>
@@ -651,8 +626,7 @@ namespace EvteTo.Cafe {
       public async Task<CatalogResource> FindCatalogResourceRootResource(Guid providerId, string bindingId) {
          // The root is resolved by the server from the resource identified by the binding id.
          var catalogRootResourceUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/providers/{0}/resources/{1}/root", providerId, bindingId), UriKind.Relative);
-         var result = await GetResourceOrDefault<CatalogResource>(catalogRootResourceUri);
-         return result;
+         return await GetResourceOrDefault<CatalogResource>(catalogRootResourceUri);
       }
 
       /// <summary>
@@ -662,8 +636,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<ConsumerResource> FindConsumerResource(string id) {
          var consumerResourceUri = new Uri(String.Format(CultureInfo.InvariantCulture, "consumer/resources/{0}", id), UriKind.Relative);
-         var result = await GetResourceOrDefault<ConsumerResource>(consumerResourceUri);
-         return result;
+         return await GetResourceOrDefault<ConsumerResource>(consumerResourceUri);
       }
 
 
@@ -676,8 +649,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<bool> DeleteCatalogResource(Guid providerId, string bindingId) {
          var catalogResourceUri = new Uri(String.Format(CultureInfo.InvariantCulture, "provider/providers/{0}/resources/{1} ", providerId, bindingId), UriKind.Relative);
-         var result = await DeleteResource(catalogResourceUri);
-         return result;
+         return await DeleteResource(catalogResourceUri);
       }
 
       /// <summary>
@@ -745,8 +717,7 @@ namespace EvteTo.Cafe {
 
          // Completion goes through UpdateOrCreateResource rather than PutResource, unlike the
          // other writes to provider paths in this class.
-         var success = await UpdateOrCreateResource(requestUri, requestCompletion);
-         return success;
+         return await UpdateOrCreateResource(requestUri, requestCompletion);
       }
 
       #endregion
@@ -762,8 +733,7 @@ namespace EvteTo.Cafe {
       public async Task<IEnumerable<Entitlement>> ListAllEntitlements() {
          // The trailing slash here matches the path that CreateEntitlement uses.
          var entitlementsUri = new Uri("entitlements/", UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<Entitlement>(entitlementsUri);
-         return result;
+         return await GetPagedResourceOrDefault<Entitlement>(entitlementsUri);
       }
 
       /// <summary>
@@ -779,8 +749,7 @@ namespace EvteTo.Cafe {
          var escapedName = entitlementName.Replace("'", "''");
          var entitlementFilter = string.Format(CultureInfo.InvariantCulture, "$filter=name eq '{0}'", Uri.EscapeDataString(escapedName));
          var entitlementUri = new Uri(string.Format(CultureInfo.InvariantCulture, "entitlements?{0}", entitlementFilter), UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<Entitlement>(entitlementUri);
-         return result;
+         return await GetPagedResourceOrDefault<Entitlement>(entitlementUri);
       }
 
       /// <summary>
@@ -791,8 +760,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<Entitlement> FindEntitlement(string entitlementId) {
          var entitlementUri = new Uri(String.Format(CultureInfo.InvariantCulture, "entitlements/{0}", entitlementId), UriKind.Relative);
-         var result = await GetResourceOrDefault<Entitlement>(entitlementUri);
-         return result;
+         return await GetResourceOrDefault<Entitlement>(entitlementUri);
       }
 
       /// <summary>
@@ -805,8 +773,7 @@ namespace EvteTo.Cafe {
          // The new entitlement is sent to the collection path. Its id, if any, is not placed in
          // the URI.
          var entitlementUri = new Uri("entitlements/", UriKind.Relative);
-         var result = await UpdateOrCreateResource(entitlementUri, entitlement);
-         return result;
+         return await UpdateOrCreateResource(entitlementUri, entitlement);
       }
 
       /// <summary>
@@ -819,8 +786,7 @@ namespace EvteTo.Cafe {
          // An update is addressed by entitlement.Id. A null Id would target the collection path
          // instead.
          var entitlementUri = new Uri(String.Format(CultureInfo.InvariantCulture, "entitlements/{0}", entitlement.Id), UriKind.Relative);
-         var result = await PutResource(entitlementUri, entitlement);
-         return result;
+         return await PutResource(entitlementUri, entitlement);
       }
 
       /// <summary>
@@ -831,8 +797,7 @@ namespace EvteTo.Cafe {
       /// <exception cref="CafeRequestException"></exception>
       public async Task<bool> DeleteEntitlement(string entitlementId) {
          var entitlementUri = new Uri(String.Format(CultureInfo.InvariantCulture, "entitlements/{0}", entitlementId), UriKind.Relative);
-         var result = await DeleteResource(entitlementUri);
-         return result;
+         return await DeleteResource(entitlementUri);
       }
 
       #endregion
@@ -845,8 +810,7 @@ namespace EvteTo.Cafe {
       [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures")]
       public async Task<IEnumerable<ResourceOperation>> ListAllResourceOperations() {
          var resourceOperationsUri = new Uri("resourceOperations/", UriKind.Relative);
-         var result = await GetPagedResourceOrDefault<ResourceOperation>(resourceOperationsUri);
-         return result;
+         return await GetPagedResourceOrDefault<ResourceOperation>(resourceOperationsUri);
       }
 
       /// <summary>

@@ -157,8 +157,7 @@ namespace EvteTo.Cafe
             var tokenRequest = new XmlDocument();
             tokenRequest.LoadXml(messageBody);
 
-            var signedTokenRequest = SignXmlRequest(tokenRequest, key);
-            return signedTokenRequest;
+            return SignXmlRequest(tokenRequest, key);
         }
 
         /// <summary>
@@ -220,8 +219,7 @@ namespace EvteTo.Cafe
             var tokenRequest = new XmlDocument();
             tokenRequest.LoadXml(messageBody);
 
-            var signedTokenRequest = SignXmlRequest(tokenRequest, key);
-            return signedTokenRequest;
+            return SignXmlRequest(tokenRequest, key);
         }
 
         /// <summary>

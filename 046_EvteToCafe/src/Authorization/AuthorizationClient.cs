@@ -349,8 +349,7 @@ namespace EvteTo.Cafe.Authorization
         {
             var url = new Uri("tenants/" + tenantId + "/authorities/permissions", UriKind.Relative);
             // These authority queries send the principal list in a PUT body and block on .Result.
-            var result = PutResource<IList<PrincipalRef>, AuthoritiesContext>(url, principalRefs).Result;
-            return result;
+            return PutResource<IList<PrincipalRef>, AuthoritiesContext>(url, principalRefs).Result;
         }
 
         /// <summary>
@@ -362,8 +361,7 @@ namespace EvteTo.Cafe.Authorization
         public AuthoritiesContext GetPrincipalsAuthoritiesRoles(string tenantId, IList<PrincipalRef> principalRefs)
         {
             var url = new Uri("tenants/" + tenantId + "/authorities/roles", UriKind.Relative);
-            var result = PutResource<IList<PrincipalRef>, AuthoritiesContext>(url, principalRefs).Result;
-            return result;
+            return PutResource<IList<PrincipalRef>, AuthoritiesContext>(url, principalRefs).Result;
         }
 
         /// <summary>
@@ -375,8 +373,7 @@ namespace EvteTo.Cafe.Authorization
         public AuthoritiesExtended GetPrincipalsAuthoritiesExtended(string tenantId, IList<PrincipalRef> principalRefs)
         {
             var url = new Uri("tenants/" + tenantId + "/authorities/extended", UriKind.Relative);
-            var result = PutResource<IList<PrincipalRef>, AuthoritiesExtended>(url, principalRefs).Result;
-            return result;
+            return PutResource<IList<PrincipalRef>, AuthoritiesExtended>(url, principalRefs).Result;
         }
 
         /// <summary>
@@ -388,8 +385,7 @@ namespace EvteTo.Cafe.Authorization
         public AuthoritiesExtended GetPrincipalsAuthoritiesExtendedPermissions(string tenantId, IList<PrincipalRef> principalRefs)
         {
             var url = new Uri("tenants/" + tenantId + "/authorities/extended/permissions", UriKind.Relative);
-            var result = PutResource<IList<PrincipalRef>, AuthoritiesExtended>(url, principalRefs).Result;
-            return result;
+            return PutResource<IList<PrincipalRef>, AuthoritiesExtended>(url, principalRefs).Result;
         }
 
         /// <summary>
@@ -401,8 +397,7 @@ namespace EvteTo.Cafe.Authorization
         public AuthoritiesExtended GetPrincipalsAuthoritiesExtendedRoles(string tenantId, IList<PrincipalRef> principalRefs)
         {
             Uri url = new Uri("tenants/" + tenantId + "/authorities/extended/roles", UriKind.Relative);
-            var result = PutResource<IList<PrincipalRef>, AuthoritiesExtended>(url, principalRefs).Result;
-            return result;
+            return PutResource<IList<PrincipalRef>, AuthoritiesExtended>(url, principalRefs).Result;
         }
 
         /// <summary>
@@ -436,8 +431,7 @@ namespace EvteTo.Cafe.Authorization
         public PrincipalExtension FindPrincipalExtension(string tenantId, string principalId)
         {
             Uri principalUri = PrincipalExtension.FormPrincipalUri(tenantId, principalId);
-            PrincipalExtension principal = this.GetResourceOrDefault<PrincipalExtension>(principalUri).Result;
-            return principal;
+            return this.GetResourceOrDefault<PrincipalExtension>(principalUri).Result;
         }
 
         /// <summary>
@@ -501,8 +495,7 @@ namespace EvteTo.Cafe.Authorization
             var scopeRoleUri = new Uri(Role.BaseUri + "?$filter=type eq 'scope'", UriKind.Relative);
             // The Where runs lazily on the already fetched list, so the filter is applied on each
             // enumeration.
-            var result = this.GetPagedResource<Role>(scopeRoleUri).Result.Where(sr => sr.RoleType == "ScopeRole");
-            return result;
+            return this.GetPagedResource<Role>(scopeRoleUri).Result.Where(sr => sr.RoleType == "ScopeRole");
         }
 
         /// <summary>
@@ -526,8 +519,7 @@ namespace EvteTo.Cafe.Authorization
             var systemTenantRoleUri = new Uri(Role.BaseUri + "?" + uriQueryParams.ToString(), UriKind.Relative);
             // The server filter is repeated on the client, keeping only roles whose RoleType is
             // SystemRole or TenantRole.
-            var result = this.GetPagedResource<Role>(systemTenantRoleUri).Result.Where(sr => sr.RoleType == "SystemRole" || sr.RoleType == "TenantRole");
-            return result;
+            return this.GetPagedResource<Role>(systemTenantRoleUri).Result.Where(sr => sr.RoleType == "SystemRole" || sr.RoleType == "TenantRole");
         }
 
         /// <summary>
@@ -557,8 +549,7 @@ namespace EvteTo.Cafe.Authorization
 
             // The scope id is added as a separate query parameter next to the type filter.
             var scopeRoleUri = new Uri(Role.BaseUri + "?$filter=type eq 'scope'&scopeId=" + scope.Id, UriKind.Relative);
-            var result = this.GetPagedResource<Role>(scopeRoleUri).Result;
-            return result;
+            return this.GetPagedResource<Role>(scopeRoleUri).Result;
         }
 
         /// <summary>
@@ -745,8 +736,7 @@ namespace EvteTo.Cafe.Authorization
             // The global assignment runs first and its result is ignored, so it can succeed even
             // when the scoped assignment below returns null.
             CreateRolePrincipalByName(tenantId, principalId, roleName);
-            var scope = CreateScopeRolePrincipalByName(tenantId, principalId, scopeName, roleName);
-            return scope;
+            return CreateScopeRolePrincipalByName(tenantId, principalId, scopeName, roleName);
         }
 
         /// <summary>
@@ -976,8 +966,7 @@ namespace EvteTo.Cafe.Authorization
         public RoleExtension FindRoleExtensionByName(string roleExtensionName)
         {
             var roleExtensionId = Role.FormRoleIdByName(roleExtensionName);
-            var roleExtension = GetResourceById<RoleExtension>(RoleExtension.BaseUri, roleExtensionId).Result;
-            return roleExtension;
+            return GetResourceById<RoleExtension>(RoleExtension.BaseUri, roleExtensionId).Result;
         }
 
         /// <summary>

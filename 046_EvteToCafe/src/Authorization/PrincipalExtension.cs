@@ -58,8 +58,7 @@ namespace EvteTo.Cafe.Authorization
         /// </summary>
         public static Uri FormBaseUri(string tenantId)
         {
-            Uri retUri = new Uri("tenants/" + tenantId + "/principals/", UriKind.Relative);
-            return retUri;
+            return new Uri("tenants/" + tenantId + "/principals/", UriKind.Relative);
         }
 
 
@@ -69,8 +68,7 @@ namespace EvteTo.Cafe.Authorization
         /// </summary>
         public static Uri FormPrincipalUri(string tenantId, string principalId)
         {
-            Uri retUri = new Uri(FormBaseUri(tenantId) + PrincipalEncode(principalId), UriKind.Relative);
-            return retUri;
+            return new Uri(FormBaseUri(tenantId) + PrincipalEncode(principalId), UriKind.Relative);
         }
 
         /// <summary>

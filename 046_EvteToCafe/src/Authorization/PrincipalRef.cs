@@ -73,8 +73,7 @@ namespace EvteTo.Cafe.Authorization
                 }
             }
 
-            var principalRef = new PrincipalRef {Domain = domain, Name = name };
-            return principalRef;
+            return new PrincipalRef {Domain = domain, Name = name };
         }
 
         /// <summary>

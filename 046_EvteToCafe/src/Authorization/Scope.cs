@@ -55,15 +55,13 @@ namespace EvteTo.Cafe.Authorization
 
         public static Uri FormBaseUri(string tenantId)
         {
-            Uri retUri = new Uri("tenants/" + tenantId + "/scopes/", UriKind.Relative);
-            return retUri;
+            return new Uri("tenants/" + tenantId + "/scopes/", UriKind.Relative);
         }
 
         public static Uri FormScopeUri(string tenantId, string scopeId)
         {
             // The scope id is appended unencoded, unlike principal ids.
-            Uri retUri = new Uri(FormBaseUri(tenantId) + scopeId, UriKind.Relative);
-            return retUri;
+            return new Uri(FormBaseUri(tenantId) + scopeId, UriKind.Relative);
         }
 
         /// <summary>
