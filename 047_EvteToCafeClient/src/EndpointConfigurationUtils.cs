@@ -60,9 +60,8 @@ namespace EvteTo.Cafe.Client
         {
             // Blocks until the endpoint is fetched; with showSecureFields false the secure values
             // are left to the service to withhold.
-            var persistedEndpoint = Task.Run(() => ClientFactory.CreateAsync<EndpointConfigurationClient>().ContinueWith(r => r.Result.GetEndpoint(endpointId, showSecureFields))
+            return Task.Run(() => ClientFactory.CreateAsync<EndpointConfigurationClient>().ContinueWith(r => r.Result.GetEndpoint(endpointId, showSecureFields))
                 .Unwrap()).Result;
-            return persistedEndpoint;
         }
 
         /// <summary>

@@ -67,8 +67,7 @@ namespace EvteTo.Cafe.Client {
         public static string GetResourceTypeIdForMachineType(this ServiceCatalogClient catalogClient, string machineType) {
             // The format is applied with the invariant culture so the id does not vary with the
             // machine's locale.
-            string resourceTypeId = string.Format(CultureInfo.InvariantCulture, CafeClientStrings.ServiceCatalogResourceType, machineType);
-            return resourceTypeId;
+            return string.Format(CultureInfo.InvariantCulture, CafeClientStrings.ServiceCatalogResourceType, machineType);
         }
 
         /// <summary>

@@ -472,11 +472,10 @@ namespace EvteTo.Cafe.Client.Setup
         public static IEnumerable<Tuple<Int32, String>> FindPropertyDefinitionsToDelete()
         {
             var managementContext = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-            var result = managementContext.PropertyDefinitions.Where(pd => pd.FullDescription == isMigratedPropertyName)
+            return managementContext.PropertyDefinitions.Where(pd => pd.FullDescription == isMigratedPropertyName)
                                    .Select(pd => new { pd.Id, pd.PropertyName })
                                    .ToList()
                                    .Select(pd => new Tuple<Int32, String>(pd.Id, pd.PropertyName));
-            return result;
         }
 
 
