@@ -14,7 +14,7 @@ using Xunit;
 
 namespace EvteTo.Cafe.Tests
 {
-    public class CafeClientMendTests
+    public class CafeClientTests
     {
         private static readonly SecurityContext User = new SecurityContext("vsphere.local", "token", AuthorizationType.OAuth2);
 
