@@ -11,7 +11,7 @@ namespace WellaNor.Setup.Helper.Tests
 {
     public class SetupHelperTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "h009-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "setup-helper-" + Guid.NewGuid().ToString("N"));
 
         public SetupHelperTests()
         {

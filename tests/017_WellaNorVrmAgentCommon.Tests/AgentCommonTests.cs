@@ -157,7 +157,7 @@ namespace WellaNor.Vrm.Agent.Common.Tests
         [Fact]
         public void WorkItemCacheSurvivesInFileAcrossInstances()
         {
-            var file = Path.Combine(Path.GetTempPath(), "h017-" + Guid.NewGuid(), "cache.bin");
+            var file = Path.Combine(Path.GetTempPath(), "agent-common-" + Guid.NewGuid(), "cache.bin");
             try
             {
                 var first = NewWorkItem(new Dictionary<string, string> { { "a", "1" } });
@@ -258,7 +258,7 @@ namespace WellaNor.Vrm.Agent.Common.Tests
         [Fact]
         public void WorkItemCacheReadsAsEmptyBeforeAnythingIsWritten()
         {
-            var file = Path.Combine(Path.GetTempPath(), "h017-" + Guid.NewGuid() + ".bin");
+            var file = Path.Combine(Path.GetTempPath(), "agent-common-" + Guid.NewGuid() + ".bin");
             try
             {
                 Assert.Empty(new WorkitemSerializer().GetWorkitems(file));
@@ -294,7 +294,7 @@ namespace WellaNor.Vrm.Agent.Common.Tests
         [Fact]
         public void ServiceSectionIsReadFromTheAgentConfigFile()
         {
-            var file = Path.Combine(Path.GetTempPath(), "h017-" + Guid.NewGuid() + ".config");
+            var file = Path.Combine(Path.GetTempPath(), "agent-common-" + Guid.NewGuid() + ".config");
             File.WriteAllText(file,
                 "<?xml version=\"1.0\"?><configuration><configSections>" +
                 "<section name=\"serviceConfiguration\" type=\"" + typeof(ServiceConfigurationSection).AssemblyQualifiedName + "\"/>" +

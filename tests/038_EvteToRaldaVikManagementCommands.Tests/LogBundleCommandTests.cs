@@ -16,7 +16,7 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling.Tests
         [Fact]
         public void LogBundleZipsTheLogsOfTheInstalledComponents()
         {
-            var root = Path.Combine(Path.GetTempPath(), "h058-" + Guid.NewGuid().ToString("N"));
+            var root = Path.Combine(Path.GetTempPath(), "log-bundle-" + Guid.NewGuid().ToString("N"));
             var installDir = Directory.CreateDirectory(Path.Combine(root, "Agent")).FullName;
             File.WriteAllText(Path.Combine(installDir, "agent.log"), "agent log line");
             File.WriteAllText(Path.Combine(installDir, "agent.dll"), "not collected");

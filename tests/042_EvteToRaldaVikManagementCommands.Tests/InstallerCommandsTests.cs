@@ -61,7 +61,7 @@ public class InstallerCommandsTests
     public void InstallCertificateAddsThePemCertificateWithItsPrivateKeyToTheStoreAndRefusesAnotherKey()
     {
         // Mono keeps the CurrentUser stores under the config home: use a fresh one.
-        string home = Path.Combine(Path.GetTempPath(), "h042-" + Guid.NewGuid().ToString("N"));
+        string home = Path.Combine(Path.GetTempPath(), "installer-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
         var (pem, key, thumbprint) = SelfSignedPem();
         var (_, otherKey, _) = SelfSignedPem();
@@ -123,7 +123,7 @@ public class InstallerCommandsTests
         keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new SecureRandom(), 2048));
         var pair = keys.GenerateKeyPair();
         var generator = new X509V3CertificateGenerator();
-        var name = new X509Name("CN=h042-test");
+        var name = new X509Name("CN=installer-test");
         generator.SetSerialNumber(BigInteger.ValueOf(DateTime.UtcNow.Ticks));
         generator.SetIssuerDN(name);
         generator.SetSubjectDN(name);

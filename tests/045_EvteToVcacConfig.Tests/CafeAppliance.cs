@@ -22,12 +22,12 @@ public sealed class CafeAppliance : IDisposable
 {
     public const string Tenant = "vsphere.local";
     public const string Admin = "administrator";
-    public const string Password = "h045-Pa55";
+    public const string Password = "vcac-Pa55";
 
     public CafeAppliance()
     {
         existingSolutionUsers = SolutionUserCertificates(StoreName.My).Concat(SolutionUserCertificates(StoreName.TrustedPeople)).Select(c => c.Thumbprint).ToList();
-        ApplianceCertificate = Certificates.CreateSelfSignedCertificate("h045-appliance-" + Guid.NewGuid(), TimeSpan.FromDays(1));
+        ApplianceCertificate = Certificates.CreateSelfSignedCertificate("vcac-appliance-" + Guid.NewGuid(), TimeSpan.FromDays(1));
         Certificates.RemoveCertificate(ApplianceCertificate, StoreName.My, StoreLocation.LocalMachine);
 
         // Mono never calls the clients' own handler callbacks, so the stand-in's certificate is trusted process-wide.
@@ -65,7 +65,7 @@ public sealed class CafeAppliance : IDisposable
     /// <summary>Runs RegisterSolutionUser into a new registration file and reads it back; null password: the right one.</summary>
     public RegistrationData RegisterSolutionUser(string password)
     {
-        var file = Path.Combine(Path.GetTempPath(), "h045-" + Guid.NewGuid() + ".xml");
+        var file = Path.Combine(Path.GetTempPath(), "vcac-" + Guid.NewGuid() + ".xml");
         try
         {
             int code = VcacConfigTests.Run(out var output, "RegisterSolutionUser", "-url", RegistryUri.ToString(), "-t", Tenant, "-cu", Admin, "-cp", password ?? Password, "-f", file);

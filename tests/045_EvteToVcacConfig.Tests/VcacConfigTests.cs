@@ -160,7 +160,7 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         Ok("RemoveEndpoint", "-e", "ui");
         Assert.DoesNotContain(cafe.Appliance.Endpoints, e => (string)e["endPointType"]["typeId"] == "com.evteto.csp.raldavik.ui");
 
-        var file = Path.Combine(Path.GetTempPath(), "h045-" + Guid.NewGuid() + ".xml");
+        var file = Path.Combine(Path.GetTempPath(), "vcac-" + Guid.NewGuid() + ".xml");
         try
         {
             Ok("GetServerCertificates", "-url", cafe.RegistryUri.ToString(), "-f", file);
@@ -241,7 +241,7 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         Ok("DeleteOldServices");
         Assert.Equal(cafe.Registration.ComponentRegistryId.ToString(), (string)Assert.Single(cafe.Appliance.Services)["id"]);
 
-        var clients = Path.Combine(Path.GetTempPath(), "h045-" + Guid.NewGuid() + ".xml");
+        var clients = Path.Combine(Path.GetTempPath(), "vcac-" + Guid.NewGuid() + ".xml");
         // -updc: a client certificate an earlier run left in the store is replaced, not reused.
         Ok("RegisterSolutionClients", "-url", cafe.RegistryUri.ToString(), "-t", CafeAppliance.Tenant, "-cu", CafeAppliance.Admin, "-cp", CafeAppliance.Password, "-f", clients, "-updc");
         File.Delete(clients);
@@ -271,8 +271,8 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
     public void UpgradesCallTheProxyProviderForWhatIsNotMigratedYet()
     {
         var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-        var migrated = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "h045-migrated" };
-        var pending = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "h045-pending" };
+        var migrated = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "vcac-migrated" };
+        var pending = new GlobalProfile { GlobalProfileID = Guid.NewGuid(), ProfileName = "vcac-pending" };
         management.AddToGlobalProfiles(migrated);
         management.AddToGlobalProfiles(pending);
         var marker = new GlobalProfileProperty { PropertyName = "Evteto.Blueprint.Migrated", PropertyValue = string.Empty };
@@ -301,7 +301,7 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
     public void SynchronizeDatabasesCreatesEachGroupsSubtenantOnce()
     {
         var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-        var groups = new[] { "h045-dev", "h045-test" }.Select(n => new MM.ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = n, TenantID = CafeAppliance.Tenant, GroupType = 0 }).ToList();
+        var groups = new[] { "vcac-dev", "vcac-test" }.Select(n => new MM.ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = n, TenantID = CafeAppliance.Tenant, GroupType = 0 }).ToList();
         groups.ForEach(management.AddToProvisioningGroups);
         management.SaveChanges();
 
@@ -315,14 +315,14 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
     public void MachineBlueprintsAreUpgradedAndMachinesFixedFromTheBlueprintDocuments()
     {
         var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-        var template = new MM.VirtualMachineTemplate { VirtualMachineTemplateID = Guid.NewGuid(), VirtualMachineTemplateName = "h045-web", TenantID = CafeAppliance.Tenant };
-        var group = new MM.ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = "h045-fix", TenantID = CafeAppliance.Tenant };
-        var reservation = new MM.HostReservation { HostReservationID = Guid.NewGuid(), HostReservationName = "h045-fix" };
+        var template = new MM.VirtualMachineTemplate { VirtualMachineTemplateID = Guid.NewGuid(), VirtualMachineTemplateName = "vcac-web", TenantID = CafeAppliance.Tenant };
+        var group = new MM.ProvisioningGroup { GroupID = Guid.NewGuid(), GroupName = "vcac-fix", TenantID = CafeAppliance.Tenant };
+        var reservation = new MM.HostReservation { HostReservationID = Guid.NewGuid(), HostReservationName = "vcac-fix" };
         management.AddToVirtualMachineTemplates(template);
         management.AddToProvisioningGroups(group);
         management.AddToHostReservations(reservation);
         management.SetLink(reservation, "ProvisioningGroup", group);
-        var machines = Enumerable.Range(0, 4).Select(i => new MM.VirtualMachine { VirtualMachineID = Guid.NewGuid(), VirtualMachineName = "h045-vm" + i, IsManaged = true }).ToList();
+        var machines = Enumerable.Range(0, 4).Select(i => new MM.VirtualMachine { VirtualMachineID = Guid.NewGuid(), VirtualMachineName = "vcac-vm" + i, IsManaged = true }).ToList();
         foreach (var machine in machines)
         {
             management.AddToVirtualMachines(machine);
@@ -362,7 +362,7 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         Ok("FixVirtualMachines");
         // The upgraded machines outlive their deleted blueprint, named by the upgrade; the others take their documents' names.
         var named = machines.Select(machine => management.VirtualMachines.Where(m => m.VirtualMachineID == machine.VirtualMachineID).ToList().Single());
-        Assert.Equal(new[] { ("h045-web", "Machine"), ("h045-web", "Machine"), ("doc-h045-vm2", "db"), ("doc-h045-vm3", "db") }, named.Select(m => (m.BlueprintName, m.ComponentName)));
+        Assert.Equal(new[] { ("vcac-web", "Machine"), ("vcac-web", "Machine"), ("doc-vcac-vm2", "db"), ("doc-vcac-vm3", "db") }, named.Select(m => (m.BlueprintName, m.ComponentName)));
         // The child names its parent; the parent, which the child names, has none.
         var parents = ModelContextFactory.CreateModelContext<ManagementModelEntities>().VirtualMachines.Expand(m => m.ParentVirtualMachine).ToList();
         Assert.Equal(machines[0].VirtualMachineID, parents.Single(m => m.VirtualMachineID == machines[1].VirtualMachineID).ParentVirtualMachine.VirtualMachineID);
@@ -373,7 +373,7 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
     public void PropertyDefinitionsAreMigratedToThePropertiesServiceAndRemoved()
     {
         var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
-        foreach (var (id, name) in new[] { (1, "h045.Owner"), (2, "h045.CostCenter") })
+        foreach (var (id, name) in new[] { (1, "vcac.Owner"), (2, "vcac.CostCenter") })
         {
             management.AddToPropertyDefinitions(new MM.PropertyDefinition { Id = id, PropertyName = name });
             cafe.Appliance.AddPropertyDefinition(new JObject { ["id"] = name, ["tenantId"] = CafeAppliance.Tenant });

@@ -63,7 +63,7 @@ public class InstallerTests
             Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
         }
 
-        string folder = Path.Combine(Path.GetTempPath(), "h050-" + Guid.NewGuid().ToString("N"));
+        string folder = Path.Combine(Path.GetTempPath(), "installation-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         return folder;
     }

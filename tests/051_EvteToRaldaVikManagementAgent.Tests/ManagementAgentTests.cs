@@ -244,7 +244,7 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
         public sealed class RunningAgent : IDisposable
         {
             private const string InstallKey = @"SOFTWARE\Wow6432Node\EvteTo, Inc.\EvteTo vCloud Automation Center Management Agent";
-            private readonly string registry = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "h051-registry-" + Guid.NewGuid().ToString("N"));
+            private readonly string registry = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "agent-registry-" + Guid.NewGuid().ToString("N"));
             private readonly X509Certificate2 agentCertificate;
             private readonly X509Certificate2 applianceCertificate;
             private readonly ManagementAgent managementAgent;

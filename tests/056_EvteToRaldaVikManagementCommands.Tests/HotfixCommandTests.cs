@@ -33,7 +33,7 @@ public class HotfixCommandTests
 
     private static string CreateFolder()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "h056-" + Guid.NewGuid().ToString("N"));
+        string folder = Path.Combine(Path.GetTempPath(), "hotfix-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         return folder;
     }
