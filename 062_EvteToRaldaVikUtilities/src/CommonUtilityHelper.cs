@@ -1003,11 +1003,11 @@ namespace EvteTo.RaldaVik.Utilities
         /// <param name="configurationFile">Configuration file.</param>
         public static bool? GetManagerServiceFailoverModeConfigSetting(string configurationFile)
         {
-            string falloverModeEduallyValueString = CommonUtilityHelper.GetConfigurationSettingValue(configurationFile, "FailoverModeEnabled");
+            string failoverModeEnabledValueString = CommonUtilityHelper.GetConfigurationSettingValue(configurationFile, "FailoverModeEnabled");
 
             // A missing or empty setting means failover was never configured and is reported as
             // null rather than false.
-            if (string.IsNullOrEmpty(falloverModeEduallyValueString))
+            if (string.IsNullOrEmpty(failoverModeEnabledValueString))
             {
                 return null;
             }
@@ -1015,13 +1015,13 @@ namespace EvteTo.RaldaVik.Utilities
             bool failoverModeEnabledValue;
             // bool.TryParse ignores case, so "TRUE", "true" and "True" all parse. Any other
             // non-empty value throws instead of defaulting.
-            if (bool.TryParse(falloverModeEduallyValueString.ToUpperInvariant(), out failoverModeEnabledValue))
+            if (bool.TryParse(failoverModeEnabledValueString.ToUpperInvariant(), out failoverModeEnabledValue))
             {
                 return failoverModeEnabledValue;
             }
 
             throw new InvalidOperationException(
-                    Strings.InvalidConfigValueMessage.FormatString(falloverModeEduallyValueString, "FailoverModeEnabled", configurationFile));
+                    Strings.InvalidConfigValueMessage.FormatString(failoverModeEnabledValueString, "FailoverModeEnabled", configurationFile));
         }
 
         /// <summary>
