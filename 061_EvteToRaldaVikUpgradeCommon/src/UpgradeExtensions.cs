@@ -191,7 +191,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             var setupFilePath = InstallationHelper.DownloadInstaller(parameters, CommandConstants.WapiSetupFileName, null, null);
             var result = InstallationHelper.RunCommandLineInstaller(wapi.InstallDirectory, Path.GetDirectoryName(setupFilePath), Path.Combine(Embed.GetInstallLogsFullPath(null), "Wapi-Setup.log"),
                 "All", "Wapi Custom Setup", "vCAC-WAPI-Custom-Setup.Template.txt", "vCAC-WAPI-Custom-Setup.Comment.txt", CommonStrings.ErrorInstallingWapi,
-                (Dictionary<string, object>)SyntaxHelper.Dictionary(new { logPath = Embed.GetInstallLogsFullPath(null), logFileName = "Wapi-Setup.log" }), notifyUserEvent, notifyDebuggerEvent, notifyInstallationFailedEvent);
+                SyntaxHelper.Dictionary(new { logPath = Embed.GetInstallLogsFullPath(null), logFileName = "Wapi-Setup.log" }), notifyUserEvent, notifyDebuggerEvent, notifyInstallationFailedEvent);
 
             // The installer reports failure through its result, and that result is turned into an
             // upgrade failure here.

@@ -89,7 +89,7 @@ namespace EvteTo.RaldaVik.Utilities
 				// Reported progress uses raw gravity but the total uses weighted gravity; for
 				// example gravity 10 of a total of 40 gives 25. A total of zero divides to
 				// infinity or NaN before the cast.
-				return (int)Math.Ceiling((double)progress / Total * 100);
+				return (int)Math.Ceiling(progress / Total * 100);
 			}
 		}
 
