@@ -74,8 +74,8 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                           .Select(
                               a =>
                               {
-                                  a.UserName = ((DemAgentCommonInstallParameters)this.Parameters).ServiceUser;
-                                  a.Password = ((DemAgentCommonInstallParameters)this.Parameters).ServiceUserPassword;
+                                  a.UserName = this.Parameters.ServiceUser;
+                                  a.Password = this.Parameters.ServiceUserPassword;
                                   a.LoadConfigurationSettings();
                                   return a;
                               })
@@ -87,7 +87,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
         {
             // With optional parameters, all agents are uninstalled first and later reinstalled one
             // by one in UpgradeComponent; without them each agent is upgraded in place.
-            if (((WorkerUpgradeParameters)this.Parameters).OptionalParametersProvided)
+            if (this.Parameters.OptionalParametersProvided)
             {
                 this.UninstallComponents();
             }
@@ -100,7 +100,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
         {
             // This branch must match the one in UpgradeComponents: InstallAgent assumes the agent
             // was already removed by UninstallComponents.
-            if (((WorkerUpgradeParameters)this.Parameters).OptionalParametersProvided)
+            if (this.Parameters.OptionalParametersProvided)
             {
                 this.InstallAgent(component);
             }
@@ -397,7 +397,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                     // An uninstall failure leaves agents removed but not reinstalled, so the abort
                     // message says the failure came after uninstall; the exception is rethrown
                     // either way.
-                    if (((WorkerUpgradeParameters)this.Parameters).OptionalParametersProvided)
+                    if (this.Parameters.OptionalParametersProvided)
                     {
                         this.AbortUpgrade(CommonStrings.WorkerComponentUpgradeFailedAfterUninstall.FormatString(this.Prefix, e.Message), e, false);
                     }

@@ -78,9 +78,9 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
             if (modelManagerWeb != null)
             {
-                string installPath = Path.Combine(((ComponentInfo)modelManagerWeb).InstallDirectory, "web.config");
+                string installPath = Path.Combine(modelManagerWeb.InstallDirectory, "web.config");
 
-                if (((ComponentInfo)modelManagerWeb).Version.Major == 6)
+                if (modelManagerWeb.Version.Major == 6)
                 {
                     dbconnString = Get6xDatabaseConnectionString(installPath);
                 }
@@ -93,8 +93,8 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             if (!string.IsNullOrEmpty(dbconnString))
             {
                 // Reached only when a connection string was read, which requires modelManagerWeb
-                // to be non-null, so the cast here is on a real object.
-                installDirectory = Path.Combine(Utility.GetRootInstallPath(((ComponentInfo)modelManagerWeb).InstallDirectory), CommandConstants.CustomInstallFeatureDatabase);
+                // to be non-null, so modelManagerWeb is a real object here.
+                installDirectory = Path.Combine(Utility.GetRootInstallPath(modelManagerWeb.InstallDirectory), CommandConstants.CustomInstallFeatureDatabase);
                 return dbconnString;
             }
 
@@ -112,13 +112,13 @@ namespace EvteTo.RaldaVik.Upgrade.Common
 
             if (managerService != null)
             {
-                var configFile = ExtensionMethods.FormatString("{0}.bak-{1}", managerService.ConfigurationFile, ((ComponentInfo)managerService).Version.ToString());
+                var configFile = ExtensionMethods.FormatString("{0}.bak-{1}", managerService.ConfigurationFile, managerService.Version.ToString());
                 var dbconnData = ConfigurationFileSettingsHelper.GetNodeAttributeValue(configFile, "configuration/connectionStrings/add", "connectionString");
 
                 if (!string.IsNullOrEmpty(dbconnData))
                 {
                     dbconnString = dbconnData;
-                    installDirectory = ((ComponentInfo)managerService).InstallDirectory;
+                    installDirectory = managerService.InstallDirectory;
                 }
             }
 
@@ -138,10 +138,10 @@ namespace EvteTo.RaldaVik.Upgrade.Common
             if (database != null)
             {
                 connectionStringBuilder.InitialCatalog = database.Catalog;
-                connectionStringBuilder.DataSource = ((InstallBasicServerSettings)database).Server;
+                connectionStringBuilder.DataSource = database.Server;
                 connectionStringBuilder.Encrypt = database.UseEncryption;
-                connectionStringBuilder.UserID = ((InstallBasicServerSettings)database).UserName;
-                connectionStringBuilder.Password = ((InstallBasicServerSettings)database).Password;
+                connectionStringBuilder.UserID = database.UserName;
+                connectionStringBuilder.Password = database.Password;
                 connectionStringBuilder.IntegratedSecurity = database.WindowsAuthentication;
 
                 // A builder that has had properties assigned is not expected to give an empty
@@ -149,7 +149,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
                 if (!string.IsNullOrEmpty(connectionStringBuilder.ConnectionString))
                 {
                     dbconnString = connectionStringBuilder.ConnectionString;
-                    installDirectory = ((ComponentInfo)database).InstallDirectory;
+                    installDirectory = database.InstallDirectory;
                 }
             }
 
@@ -205,7 +205,7 @@ namespace EvteTo.RaldaVik.Upgrade.Common
         {
             // Old settings are read from the "<config>.bak-<version>" backup, because the
             // installer has just replaced the live file.
-            var config = ConfigurationFileSettingsHelper.GetConfigurationFromFile(string.Format(CultureInfo.InvariantCulture, "{0}.bak-{1}", wapi.ConfigurationFile, ((ComponentInfo)wapi).Version.ToString()));
+            var config = ConfigurationFileSettingsHelper.GetConfigurationFromFile(string.Format(CultureInfo.InvariantCulture, "{0}.bak-{1}", wapi.ConfigurationFile, wapi.Version.ToString()));
             var logFilePath = GetLogFilePathFromConfigFile<RollingFlatFileTraceListenerData>(config, wapi.LogFileListenerName);
             if (!string.IsNullOrEmpty(logFilePath))
             {
@@ -224,9 +224,9 @@ namespace EvteTo.RaldaVik.Upgrade.Common
         private static void UpdateRegistry(this WapiInstallSettings wapi)
         {
             // 1 marks the component as configured.
-            InstallationHelper.ChangeRegistryValue<int>(RegistryHive.LocalMachine, ((ComponentInfo)wapi).RegistryKey, "ConfiguredStatus", 1, RegistryValueKind.DWord);
-            InstallationHelper.ChangeRegistryValue<string>(RegistryHive.LocalMachine, ((ComponentInfo)wapi).RegistryKey, "WebsiteName", wapi.WebsiteName, RegistryValueKind.String);
-            InstallationHelper.ChangeRegistryValue<int>(RegistryHive.LocalMachine, ((ComponentInfo)wapi).RegistryKey, "HttpsPort", wapi.Port, RegistryValueKind.String);
+            InstallationHelper.ChangeRegistryValue<int>(RegistryHive.LocalMachine, wapi.RegistryKey, "ConfiguredStatus", 1, RegistryValueKind.DWord);
+            InstallationHelper.ChangeRegistryValue<string>(RegistryHive.LocalMachine, wapi.RegistryKey, "WebsiteName", wapi.WebsiteName, RegistryValueKind.String);
+            InstallationHelper.ChangeRegistryValue<int>(RegistryHive.LocalMachine, wapi.RegistryKey, "HttpsPort", wapi.Port, RegistryValueKind.String);
         }
 
         /// <summary>
