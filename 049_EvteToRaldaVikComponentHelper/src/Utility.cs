@@ -302,8 +302,7 @@ namespace EvteTo.RaldaVik.ComponentHelper
         {
             // The management agent maps to a single key, so there is at most one entry. The result
             // is null when it is absent or not yet configured.
-            ComponentInfo managementAgentComponent = GetInstalledComponents(ComponentTypes.ManagementAgent).FirstOrDefault();
-            return managementAgentComponent;
+            return GetInstalledComponents(ComponentTypes.ManagementAgent).FirstOrDefault();
         }
 
         /// <summary>

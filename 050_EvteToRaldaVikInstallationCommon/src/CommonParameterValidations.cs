@@ -29,8 +29,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             // A null path throws here, and a length exactly equal to the limit is allowed.
             if (path.Length > length)
             {
-                var result = new ValidationResult(ValidationStatusCode.PathTooLong, CommonStrings.PathTooLongMessage.FormatString(path, length));
-                return result;
+                return new ValidationResult(ValidationStatusCode.PathTooLong, CommonStrings.PathTooLongMessage.FormatString(path, length));
             }
 
             return ValidationResult.Success;

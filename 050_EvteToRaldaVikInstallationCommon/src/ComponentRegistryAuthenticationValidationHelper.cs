@@ -78,8 +78,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 // The client is disposed once the single admin-rights check completes.
                 using (ComponentRegistryClient sdk = new ComponentRegistryClient(registrationData.ComponentRegistryUrl, context, acceptCertificate))
                 {
-                    var hasAdminRights = await sdk.CheckUserHasAdminRights();
-                    return hasAdminRights;
+                    return await sdk.CheckUserHasAdminRights();
                 }
             }
             else

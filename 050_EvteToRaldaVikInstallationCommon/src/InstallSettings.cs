@@ -163,14 +163,12 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             JObject jsonObject = JObject.Parse(json);
             // Parsing first makes malformed JSON fail in JObject.Parse before conversion.
-            InstallSettings installSettings = JsonConvert.DeserializeObject<InstallSettings>(jsonObject.ToString());
-            return installSettings;
+            return JsonConvert.DeserializeObject<InstallSettings>(jsonObject.ToString());
         }
 
         public string Serialize()
         {
-            string json = JsonConvert.SerializeObject(this);
-            return json;
+            return JsonConvert.SerializeObject(this);
         }
     }
 }

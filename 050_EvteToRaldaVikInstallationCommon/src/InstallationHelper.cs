@@ -339,8 +339,7 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             // The relative path under the install folder locates the tool that performs the
             // catalog registration.
-            var result = await CafeRegistrationAsync(Path.Combine(installDestinationFolder, @"Server\Model Manager Data\Cafe"), @"RegisterCatalogTypes -v");
-            return result;
+            return await CafeRegistrationAsync(Path.Combine(installDestinationFolder, @"Server\Model Manager Data\Cafe"), @"RegisterCatalogTypes -v");
         }
 
         public static bool IsComponentDeployed(string componentRegistryKey)

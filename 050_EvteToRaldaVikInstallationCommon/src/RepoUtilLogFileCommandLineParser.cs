@@ -216,8 +216,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             int xamlTokenIndex = tokens.FindIndex(isFileToken);
             if (xamlTokenIndex != -1)
             {
-                string xamlfilename = tokens[xamlTokenIndex].Replace("\"", string.Empty);
-                return xamlfilename;
+                return tokens[xamlTokenIndex].Replace("\"", string.Empty);
             }
 
             return null;

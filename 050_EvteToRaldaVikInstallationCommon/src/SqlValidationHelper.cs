@@ -157,8 +157,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -190,8 +189,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -226,8 +224,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -265,8 +262,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -354,8 +350,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 

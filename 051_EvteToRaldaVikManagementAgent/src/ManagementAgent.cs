@@ -212,8 +212,7 @@ namespace EvteTo.RaldaVik.Management.Agent
         /// </summary>
         private bool IsRunning()
         {
-            var isRunning = tasks.Any(t => !t.IsCompleted);
-            return isRunning;
+            return tasks.Any(t => !t.IsCompleted);
         }
 
         private void CheckConfiguration()

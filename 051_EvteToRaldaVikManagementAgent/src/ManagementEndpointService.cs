@@ -88,8 +88,7 @@ namespace EvteTo.RaldaVik.Management.Agent
                 // Environment data is collected on every ping, so each ping also pays for sampling
                 // the machine's metrics.
                 var environmentInfo = this.CollectEnvironmentInfo();
-                var pingResult = await this.Client.PingAsync(nodeId, environmentInfo, cancellationToken).ConfigureAwait(false);
-                return pingResult;
+                return await this.Client.PingAsync(nodeId, environmentInfo, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception)
             {

@@ -138,8 +138,7 @@ namespace EvteTo.RaldaVik.Management.Agent.Configuration
         /// </returns>
         protected override ConfigurationElement CreateNewElement()
         {
-            var element = new ManagementEndpointConfigurationElement();
-            return element;
+            return new ManagementEndpointConfigurationElement();
         }
 
         /// <summary>

@@ -20,8 +20,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
             // Uses JavaScriptSerializer, whose date and dictionary formats differ from other JSON
             // libraries.
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            string jsonString = serializer.Serialize(jsonObject);
-            return jsonString;
+            return serializer.Serialize(jsonObject);
         }
 
         /// <summary>
@@ -35,8 +34,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
         {
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             // Throws on malformed JSON; a null input throws ArgumentNullException.
-            T jsonResponse = serializer.Deserialize<T>(jsonString);
-            return jsonResponse;
+            return serializer.Deserialize<T>(jsonString);
         }
     }
 }

@@ -13,8 +13,7 @@ namespace EvteTo.RaldaVik.Management.Commands.HotfixInstall.Helper
         /// <returns>ServiceController for each windows service registered</returns>
         public static ServiceController[] ListAllServices()
         {
-            ServiceController[] allServices = ServiceController.GetServices();
-            return allServices;
+            return ServiceController.GetServices();
         }
 
         /// <summary>
