@@ -50,13 +50,11 @@ namespace EvteTo.RaldaVik.Component.Metrics
       {
          // Only fixed and network drives are kept; removable and optical drives would throw or
          // report nothing when not ready.
-         var drives = DriveInfo
+         return DriveInfo
             .GetDrives()
             .Where(info => (info.DriveType == DriveType.Fixed || info.DriveType == DriveType.Network) && info.IsReady)
             .Select(info => new DriveMeasure(info.Name, info.TotalSize, info.TotalFreeSpace))
             .ToList();
-
-         return drives;
       }
 
       public static MemoryMeasure CalculateMachineMemoryMeasure()
@@ -269,11 +267,9 @@ namespace EvteTo.RaldaVik.Component.Metrics
       {
          // Blocks the caller for the interval; the returned collection is the same instance passed
          // in.
-         var result = Task
+         return Task
             .Run(() => Task.Delay(interval))
             .ContinueWith(t => components).Result;
-
-         return result;
       }
 
       [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]

@@ -138,10 +138,8 @@ namespace EvteTo.RaldaVik.Installation.Common
             // Uses the no-entropy CurrentUser overload, so this only reverses values made by
             // Protect(string) under the same Windows account.
             byte[] base64encodedDataAsUnprotected = Unprotect(base64encodedData);
-            string returnValue = Encoding.UTF8.GetString(base64encodedDataAsUnprotected);
-                // Encoding.Unicode causes issues when processing the string.
-
-            return returnValue;
+            // Encoding.Unicode causes issues when processing the string.
+            return Encoding.UTF8.GetString(base64encodedDataAsUnprotected);
         }
     }
 }

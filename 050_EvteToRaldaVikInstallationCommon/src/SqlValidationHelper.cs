@@ -95,9 +95,8 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.FailedToTestDatabaseConnection,
+                return new ValidationResult(ValidationStatusCode.FailedToTestDatabaseConnection,
                     CommonStrings.DatabaseConnectionFailedMessage.FormatString(ex.Message), ex.ToString());
-                return validationResult;
             }
         }
 
@@ -119,9 +118,8 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.FailedToTestTcpDatabaseConnection,
+                return new ValidationResult(ValidationStatusCode.FailedToTestTcpDatabaseConnection,
                     CommonStrings.DatabaseTcpConnectionFailedMessage.FormatString(ex.Message), ex.ToString());
-                return validationResult;
             }
         }
 
@@ -149,9 +147,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                             return ValidationResult.Success;
                         }
 
-                        var invalidDatabaseValidation = new ValidationResult(ValidationStatusCode.DatabaseDoesNotExist,
+                        return new ValidationResult(ValidationStatusCode.DatabaseDoesNotExist,
                                                                                 CommonStrings.SelectedDatabaseDoesNotExistMessage.FormatString(databaseName));
-                        return invalidDatabaseValidation;
                     }
                 }
             }
@@ -177,9 +174,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // ConvertFromDBValue produced from a NULL result.
                         if (isSysAdminRole == 0)
                         {
-                            var sysAdminRoleValidationException = new ValidationResult(ValidationStatusCode.DatabaseUserNotSystemAdministrator,
+                            return new ValidationResult(ValidationStatusCode.DatabaseUserNotSystemAdministrator,
                                 CommonStrings.DatabaseUserNotSystemAdministratorMemberMessage);
-                            return sysAdminRoleValidationException;
                         }
 
                         return ValidationResult.Success;
@@ -216,9 +212,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                             return ValidationResult.Success;
                         }
 
-                        var validationResult = new ValidationResult(ValidationStatusCode.DatabaseSnapshotIsolationOff,
+                        return new ValidationResult(ValidationStatusCode.DatabaseSnapshotIsolationOff,
                                                                                CommonStrings.DatabaseSnapshotIsolationOffMessage);
-                        return validationResult;
                     }
                 }
             }
@@ -250,9 +245,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // login the connection string authenticates as.
                         if (isDbOwner == 0)
                         {
-                            var dbOwnerValidationException = new ValidationResult(ValidationStatusCode.SqlUserNotDbOwner,
+                            return new ValidationResult(ValidationStatusCode.SqlUserNotDbOwner,
                                 CommonStrings.ServiceUserIsNotDatabaseOwner.FormatString(userName, databaseName));
-                            return dbOwnerValidationException;
                         }
 
                         return ValidationResult.Success;
@@ -362,9 +356,8 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             if (InstallationHelper.IsModelManagerDataDeployed(connectionString))
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.ModelManagerDataDeployedInDatabase,
+                return new ValidationResult(ValidationStatusCode.ModelManagerDataDeployedInDatabase,
                                                             CommonStrings.DatabaseContainsModelManagerData.FormatString(databaseName));
-                return validationResult;
             }
 
             return ValidationResult.Success;

@@ -531,7 +531,7 @@ namespace EvteTo.RaldaVik.Management.Agent
             MeasuredComponentInfo managementAgentComponent = computedComponents.FirstOrDefault(component => component.ComponentType == ComponentTypes.ManagementAgent);
             string managementAgentVersion = managementAgentComponent != null && managementAgentComponent.Version != null ? managementAgentComponent.Version.ToString() : NotAvailable;
 
-            var environmentInfo = new EnvironmentInfo(
+            return new EnvironmentInfo(
                 managementAgentVersion,
                 computedComponentsData,
                 computedMemoryData,
@@ -540,8 +540,6 @@ namespace EvteTo.RaldaVik.Management.Agent
                 computedLatencyInfo,
                 fullHostName,
                 this.settings.PollingInterval);
-
-            return environmentInfo;
         }
         #endregion
     }

@@ -33,9 +33,8 @@ namespace EvteTo.RaldaVik.Utilities
 			// passes.
 			if (parameterValue == null || (!allowEmptyValue && parameterValue.Length == 0))
 			{
-				ValidationResult resultFail = new ValidationResult(ValidationStatusCode.RequiredParameterMissing,
+				return new ValidationResult(ValidationStatusCode.RequiredParameterMissing,
 					Strings.RequiredParameterMissing.FormatString(parameterKey));
-				return resultFail;
 			}
 
 			return ValidationResult.Success;
@@ -60,9 +59,8 @@ namespace EvteTo.RaldaVik.Utilities
 			}
 			catch (ArgumentNullException e)
 			{
-				ValidationResult resultNull = new ValidationResult(
+				return new ValidationResult(
 					ValidationStatusCode.InvalidParameterFormat, e.Message, e.ToString());
-				return resultNull;
 			}
 			catch (ArgumentException e)
 			{
@@ -72,15 +70,13 @@ namespace EvteTo.RaldaVik.Utilities
 				string message = parameterKey != null
 					? Strings.InvalidArgumentEnumValue.FormatString(enumValue, parameterKey, possibleValues)
 					: Strings.InvalidEnumValue.FormatString(enumValue, enumType, possibleValues);
-				ValidationResult resultArgument = new ValidationResult(
+				return new ValidationResult(
 					ValidationStatusCode.InvalidParameterFormat, message, e.ToString());
-				return resultArgument;
 			}
 			catch (OverflowException e)
 			{
-				ValidationResult resultOverflow = new ValidationResult(
+				return new ValidationResult(
 					ValidationStatusCode.InvalidParameterFormat, e.Message, e.ToString());
-				return resultOverflow;
 			}
 		}
 
