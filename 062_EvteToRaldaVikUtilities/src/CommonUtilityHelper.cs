@@ -1089,7 +1089,7 @@ namespace EvteTo.RaldaVik.Utilities
                 RestartOption.Restart,
                 "EvteTo vCloud Automation Center Service",
                 executionOutput,
-                180,
+                Constants.DefaultServiceStartStopTimeoutSeconds,
                 true);
 
             executionOutput.AppendLine(Strings.ManagerServiceFailoverModeEnabled);
@@ -1129,7 +1129,7 @@ namespace EvteTo.RaldaVik.Utilities
                     RestartOption.Restart,
                     "EvteTo vCloud Automation Center Service",
                     executionOutput,
-                    180,
+                    Constants.DefaultServiceStartStopTimeoutSeconds,
                     true);
             }
             else
@@ -1140,7 +1140,7 @@ namespace EvteTo.RaldaVik.Utilities
                     RestartOption.Stop,
                     "EvteTo vCloud Automation Center Service",
                     executionOutput,
-                    180,
+                    Constants.DefaultServiceStartStopTimeoutSeconds,
                     true);
             }
 

@@ -416,7 +416,7 @@ namespace EvteTo.RaldaVik.Utilities
                         // This waits even when the service was already running or start-pending.
                         // The wait is 3 * 60 = 180 s, and WaitForStatus throws a TimeoutException
                         // when it expires.
-                        service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(3 * 60));
+                        service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(Constants.DefaultServiceStartStopTimeoutSeconds));
                     }
                 }
             }
@@ -472,7 +472,7 @@ namespace EvteTo.RaldaVik.Utilities
                         service.Stop();
                     }
 
-                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(3 * 60));
+                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(Constants.DefaultServiceStartStopTimeoutSeconds));
                 }
             }
         }
@@ -558,7 +558,7 @@ namespace EvteTo.RaldaVik.Utilities
                     }
 
                     // This waits for the SCM to notice the process has ended; the wait is 180 s.
-                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(3 * 60));
+                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(Constants.DefaultServiceStartStopTimeoutSeconds));
                 }
             }
         }
