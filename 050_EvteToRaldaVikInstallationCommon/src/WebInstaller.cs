@@ -253,7 +253,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
                         // The wait comes after every failed try, so the last try can happen up to
                         // 30 seconds after the timeout window closes.
-                        System.Threading.Thread.Sleep((int)TimeSpan.FromSeconds(30).TotalMilliseconds);
+                        System.Threading.Thread.Sleep(CommandConstants.WapiHealthCheckDelay);
                     }
                     while (DateTime.Now.Subtract(startTime).TotalMilliseconds <= CommandConstants.WapiHealthCheckTimeout.TotalMilliseconds);
                 }
