@@ -55,7 +55,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 parameters.HttpsPort);
             // The order of these values must match the order the q type expects when it builds the
             // dictionary; extra keys for some agent types are added below.
-            var dict = new q<string, string, string, string, string,
+            var dict = new AgentTemplateValues<string, string, string, string, string,
                     string, string, string, string, string>(
                             installerFolder,
                             installationPath,

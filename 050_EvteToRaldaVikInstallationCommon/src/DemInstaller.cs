@@ -71,7 +71,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                 parameters.HttpsPort);
             // The order of these values must match the order the p type expects when it builds the
             // template dictionary.
-            var dict = new p<string, string, string, string, string,
+            var dict = new DemTemplateValues<string, string, string, string, string,
                     string, string, string, string, string,
                     string, string, string, string, string>(
                             installerFolder,

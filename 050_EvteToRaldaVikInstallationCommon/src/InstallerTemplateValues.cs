@@ -9,9 +9,9 @@ namespace EvteTo.RaldaVik.Installation.Common
     /// DemInstaller passes them. Each property name is the placeholder the value fills.
     /// </summary>
     [SuppressMessage("Microsoft.Naming", "CA1709:IdentifiersShouldBeCasedCorrectly")]
-    internal sealed class p<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15>
+    internal sealed class DemTemplateValues<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15>
     {
-        public p(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15)
+        public DemTemplateValues(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15)
         {
             this.INSTALL_FOLDER = value1;
             this.InstallFolder = value2;
@@ -71,9 +71,9 @@ namespace EvteTo.RaldaVik.Installation.Common
     /// AgentInstaller passes them. Each property name is the placeholder the value fills.
     /// </summary>
     [SuppressMessage("Microsoft.Naming", "CA1709:IdentifiersShouldBeCasedCorrectly")]
-    internal sealed class q<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>
+    internal sealed class AgentTemplateValues<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>
     {
-        public q(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10)
+        public AgentTemplateValues(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10)
         {
             this.INSTALL_FOLDER = value1;
             this.AGENT_INSTALLPATH = value2;
@@ -120,9 +120,9 @@ namespace EvteTo.RaldaVik.Installation.Common
     /// fills.
     /// </summary>
     [SuppressMessage("Microsoft.Naming", "CA1709:IdentifiersShouldBeCasedCorrectly")]
-    internal sealed class u<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16, T17, T18, T19, T20, T21, T22, T23>
+    internal sealed class ManagerServiceTemplateValues<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16, T17, T18, T19, T20, T21, T22, T23>
     {
-        public u(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15, T16 value16, T17 value17, T18 value18, T19 value19, T20 value20, T21 value21, T22 value22, T23 value23)
+        public ManagerServiceTemplateValues(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15, T16 value16, T17 value17, T18 value18, T19 value19, T20 value20, T21 value21, T22 value22, T23 value23)
         {
             this.VCAC_FEATURES_CLI_CUSTOM_INSTALLDIR = value1;
             this.VCAC_SERVER_WEBSITE_SECURITY_PASSPHRASE = value2;

@@ -79,7 +79,7 @@ namespace EvteTo.RaldaVik.Installation.Common
 
             // The order of these values must match the order the u type expects; the two bool
             // values near the end depend on both failover mode and startup type.
-            var dict = new u<string, string, string, string, string,
+            var dict = new ManagerServiceTemplateValues<string, string, string, string, string,
                     string, string, string, string, string,
                     string, string, bool, string, string,
                     string, string, string, bool, bool,

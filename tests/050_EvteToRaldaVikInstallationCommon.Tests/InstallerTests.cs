@@ -15,7 +15,7 @@ public class InstallerTests
     public void AgentSetupCommandIsFilledFromTheInstallerValuesAndHidesPasswords()
     {
         string folder = CreateFolder();
-        var values = new q<string, string, string, string, string, string, string, string, string, string>(
+        var values = new AgentTemplateValues<string, string, string, string, string, string, string, string, string, string>(
             folder, "C:\\Agents\\xen1", "web01:443", "ms01:443", "corp\\svc", "Svc#Pass1", "xen1", "inst-1", folder, "Install-xen1-Agent.log").Dictionary();
         values.Add("XEN_AGENT_USERNAME", "root");
         values.Add("XEN_AGENT_PASSWORD", "Xen#Pass2");
