@@ -537,7 +537,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             }
         }
 
-        public string GetIsoIdentity(ManagementEndpoint managementEndpoiYnt, string isoStoragePoolName, string isoImageName)
+        public string GetIsoIdentity(ManagementEndpoint managementEndpoint, string isoStoragePoolName, string isoImageName)
         {
             throw new NotSupportedException();
         }
@@ -591,15 +591,13 @@ namespace WellaNor.Vrm.Agent.vSphere
             using (VSphereGetHypervisorRequest request = new VSphereGetHypervisorRequest(requestData, this.GetHypervisorData(), this.GetVsphereServer()))
             {
                 // Endpoint fields are read from the request's properties without calling Execute.
-                Endpoint endpointVideface = new Endpoint()
+                return new Endpoint()
                 {
                     ExternalReferenceId = request.InstanceUuid,
                     ProductName = request.ProductName,
                     Version = request.Version,
                     LicenseName = request.LicenseName
                 };
-
-                return endpointVideface;
             }
         }
 

@@ -262,8 +262,7 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         private ManagedObjectReference GetDefaultResourcePool(ManagedObjectReference computeResourceMoRef)
         {
-            var resourcePoolMobRef = GetManagedObjectReferenceProperty<ManagedObjectReference>(computeResourceMoRef, "resourcePool");
-            return resourcePoolMobRef;
+            return GetManagedObjectReferenceProperty<ManagedObjectReference>(computeResourceMoRef, "resourcePool");
         }
 
         protected ManagedObjectReference GetResourcePoolMoRef(ManagedObjectReference computeResourceMoRef)
@@ -326,9 +325,7 @@ namespace WellaNor.Vrm.Agent.vSphere
             var dataStoreMoRef = GetDataStoreMoRefByName();
             var dataStoreBrowserMoRef = GetManagedObjectReferenceProperty<ManagedObjectReference>(dataStoreMoRef, "browser");
 
-            var taskManagedObjectReference = RetryRequestWrapper.Execute(() => VimService.SearchDatastoreSubFolders_Task(dataStoreBrowserMoRef, evtetoFormattedDataStoreName, GetBrowserSearchSpec(globPattern)));
-
-            return taskManagedObjectReference;
+            return RetryRequestWrapper.Execute(() => VimService.SearchDatastoreSubFolders_Task(dataStoreBrowserMoRef, evtetoFormattedDataStoreName, GetBrowserSearchSpec(globPattern)));
         }
 
         /// <summary>
@@ -354,13 +351,12 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         private HostDatastoreBrowserSearchSpec GetBrowserSearchSpec(string globPattern)
         {
-            var searchSpec = new HostDatastoreBrowserSearchSpec
+            return new HostDatastoreBrowserSearchSpec
                 {
                     matchPattern = new[] { globPattern },
                     searchCaseInsensitive = true,
                     searchCaseInsensitiveSpecified = true
                 };
-            return searchSpec;
         }
     }
 }

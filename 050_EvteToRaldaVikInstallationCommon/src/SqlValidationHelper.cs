@@ -95,9 +95,8 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.FailedToTestDatabaseConnection,
+                return new ValidationResult(ValidationStatusCode.FailedToTestDatabaseConnection,
                     CommonStrings.DatabaseConnectionFailedMessage.FormatString(ex.Message), ex.ToString());
-                return validationResult;
             }
         }
 
@@ -119,9 +118,8 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.FailedToTestTcpDatabaseConnection,
+                return new ValidationResult(ValidationStatusCode.FailedToTestTcpDatabaseConnection,
                     CommonStrings.DatabaseTcpConnectionFailedMessage.FormatString(ex.Message), ex.ToString());
-                return validationResult;
             }
         }
 
@@ -149,16 +147,14 @@ namespace EvteTo.RaldaVik.Installation.Common
                             return ValidationResult.Success;
                         }
 
-                        var invalidDatabaseValidation = new ValidationResult(ValidationStatusCode.DatabaseDoesNotExist,
+                        return new ValidationResult(ValidationStatusCode.DatabaseDoesNotExist,
                                                                                 CommonStrings.SelectedDatabaseDoesNotExistMessage.FormatString(databaseName));
-                        return invalidDatabaseValidation;
                     }
                 }
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -178,9 +174,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // ConvertFromDBValue produced from a NULL result.
                         if (isSysAdminRole == 0)
                         {
-                            var sysAdminRoleValidationException = new ValidationResult(ValidationStatusCode.DatabaseUserNotSystemAdministrator,
+                            return new ValidationResult(ValidationStatusCode.DatabaseUserNotSystemAdministrator,
                                 CommonStrings.DatabaseUserNotSystemAdministratorMemberMessage);
-                            return sysAdminRoleValidationException;
                         }
 
                         return ValidationResult.Success;
@@ -190,8 +185,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -218,16 +212,14 @@ namespace EvteTo.RaldaVik.Installation.Common
                             return ValidationResult.Success;
                         }
 
-                        var validationResult = new ValidationResult(ValidationStatusCode.DatabaseSnapshotIsolationOff,
+                        return new ValidationResult(ValidationStatusCode.DatabaseSnapshotIsolationOff,
                                                                                CommonStrings.DatabaseSnapshotIsolationOffMessage);
-                        return validationResult;
                     }
                 }
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -253,9 +245,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // login the connection string authenticates as.
                         if (isDbOwner == 0)
                         {
-                            var dbOwnerValidationException = new ValidationResult(ValidationStatusCode.SqlUserNotDbOwner,
+                            return new ValidationResult(ValidationStatusCode.SqlUserNotDbOwner,
                                 CommonStrings.ServiceUserIsNotDatabaseOwner.FormatString(userName, databaseName));
-                            return dbOwnerValidationException;
                         }
 
                         return ValidationResult.Success;
@@ -265,8 +256,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -354,8 +344,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             }
             catch (SqlException ex)
             {
-                var validationException = new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
-                return validationException;
+                return new ValidationResult(ValidationStatusCode.SqlServerError, ex.Message, ex.ToString());
             }
         }
 
@@ -367,9 +356,8 @@ namespace EvteTo.RaldaVik.Installation.Common
         {
             if (InstallationHelper.IsModelManagerDataDeployed(connectionString))
             {
-                var validationResult = new ValidationResult(ValidationStatusCode.ModelManagerDataDeployedInDatabase,
+                return new ValidationResult(ValidationStatusCode.ModelManagerDataDeployedInDatabase,
                                                             CommonStrings.DatabaseContainsModelManagerData.FormatString(databaseName));
-                return validationResult;
             }
 
             return ValidationResult.Success;

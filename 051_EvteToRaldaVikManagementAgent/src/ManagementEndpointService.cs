@@ -88,8 +88,7 @@ namespace EvteTo.RaldaVik.Management.Agent
                 // Environment data is collected on every ping, so each ping also pays for sampling
                 // the machine's metrics.
                 var environmentInfo = this.CollectEnvironmentInfo();
-                var pingResult = await this.Client.PingAsync(nodeId, environmentInfo, cancellationToken).ConfigureAwait(false);
-                return pingResult;
+                return await this.Client.PingAsync(nodeId, environmentInfo, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception)
             {
@@ -532,7 +531,7 @@ namespace EvteTo.RaldaVik.Management.Agent
             MeasuredComponentInfo managementAgentComponent = computedComponents.FirstOrDefault(component => component.ComponentType == ComponentTypes.ManagementAgent);
             string managementAgentVersion = managementAgentComponent != null && managementAgentComponent.Version != null ? managementAgentComponent.Version.ToString() : NotAvailable;
 
-            var environmentInfo = new EnvironmentInfo(
+            return new EnvironmentInfo(
                 managementAgentVersion,
                 computedComponentsData,
                 computedMemoryData,
@@ -541,8 +540,6 @@ namespace EvteTo.RaldaVik.Management.Agent
                 computedLatencyInfo,
                 fullHostName,
                 this.settings.PollingInterval);
-
-            return environmentInfo;
         }
         #endregion
     }

@@ -1679,7 +1679,7 @@ namespace WellaNor.Web.SelfService.Services
             string uriTemplate = operation.UriTemplate;
 
             UrlHelper urlHelper = new UrlHelper(HttpContext.Current.Request.RequestContext);
-            UserAction userAction = new UserAction()
+            return new UserAction()
             {
                 UserActionId = actionId,
                 Text = operation.DefaultDisplayName,
@@ -1690,8 +1690,6 @@ namespace WellaNor.Web.SelfService.Services
                 ItemId = machine.VirtualMachineID,
                 GroupIndex = 2
             };
-
-            return userAction;
         }
 
         /// <summary>
@@ -1740,8 +1738,7 @@ namespace WellaNor.Web.SelfService.Services
             string operationId = this.GetActionNameFromUserActionId(UserActionType.MachineOperation, userActionId);
             // This looks only at the machine's own blueprint, so an id from another blueprint
             // gives null.
-            MachineOperation operation = machine.VirtualMachineTemplate.MachineOperations.FirstOrDefault(o => string.Equals(operationId, o.Id.ToString(), StringComparison.OrdinalIgnoreCase));
-            return operation;
+            return machine.VirtualMachineTemplate.MachineOperations.FirstOrDefault(o => string.Equals(operationId, o.Id.ToString(), StringComparison.OrdinalIgnoreCase));
         }
 
         #endregion

@@ -1,154 +1,155 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
+using System.Collections.Generic;
 using WellaNor.ManagementModel;
-using WellaNor.Repository;
-using WellaNor.Web.Common.Refactoring.Models;
 using WellaNor.Web.Common.Refactoring.Repositories;
+using WellaNor.Web.Common.Refactoring.Models;
+using WellaNor.Repository;
 
 namespace WellaNor.Web.Common.Refactoring.Logic
 {
-    /// <summary>
-    /// Shared helpers for management endpoints that work on a unit of work the caller owns; none of
-    /// them commits.
-    /// </summary>
-    public static class EndpointLogicHelpers
+    internal static class EndpointLogicHelpers
     {
-
-        public static RepositoryServiceQuery<ManagementEndpoint> GetAll(IUnitOfWork uow)
+        /// <summary>
+        /// Returns a deferred query with interface type and credential expanded, so callers can
+        /// filter or page before it runs.
+        /// </summary>
+        internal static RepositoryServiceQuery<ManagementEndpoint> GetAll(IUnitOfWork unitOfWork)
         {
-            var endpointRepo = uow.GetRepository<ManagementEndpoint>();
-
-            // Every navigation the endpoint view model may use is expanded, including the nested
-            // TaskProperty and PropertyType under each property and the Agent under AgentAssembly,
-            // so one request returns it all.
-            var endpointQuery = endpointRepo
-                .GetQueryable()
-                .Expand(me => me.ManagementEndpointProperties)
-                .Expand(me => me.ManagementEndpointProperties.Select(mep => mep.TaskProperty))
-                .Expand(me => me.ManagementEndpointProperties.Select(mep => mep.TaskProperty).Select(tp=>tp.PropertyType))
-                .Expand(me => me.HostEndpointType)
-                .Expand(me => me.Credential)
-                .Expand(me => me.AgentAssembly)
-                .Expand(me => me.AgentAssembly.Agent)
-                .Expand(me => me.HostType)
-                .Expand(me => me.BackupProfile)
-                .Expand(me => me.UpgradePolicy)
-                .Expand(me => me.ApprovalPolicy)
-                .Expand(me => me.CostProfile)
-                .Expand(me => me.ManagementEndpointLogEntries);
-
-            return endpointQuery;
+            var linq = unitOfWork.GetRepository<ManagementEndpoint>().GetQueryable();
+            return linq.Expand(me => me.InterfaceTypeInfo)
+                    .Expand(me => me.Credential);
         }
 
-        /// <summary>
-        /// Loads each navigation one at a time on the context of this unit of work.
-        /// </summary>
-        public static ManagementEndpoint GetById(IUnitOfWork uow, object id)
+        internal static ManagementEndpoint GetById(IUnitOfWork unitOfWork, object id)
         {
-            var endpointRepo = uow.GetRepository<ManagementEndpoint>();
-            var context = uow.GetContext<ManagementModelEntities>();
-
-            var endpoint = endpointRepo.GetById(id);
-            context.LoadProperty(endpoint, me => me.ManagementEndpointProperties);
-            context.LoadProperty(endpoint, me => me.HostEndpointType);
-            context.LoadProperty(endpoint, me => me.Credential);
-            context.LoadProperty(endpoint, me => me.AgentAssembly);
-            // This runs after AgentAssembly is loaded because it reads endpoint.AgentAssembly; it
-            // depends on that property not being null.
-            context.LoadProperty(endpoint.AgentAssembly, aa => aa.Agent);
-            context.LoadProperty(endpoint, me => me.HostType);
-            context.LoadProperty(endpoint, me => me.BackupProfile);
-            context.LoadProperty(endpoint, me => me.UpgradePolicy);
-            context.LoadProperty(endpoint, me => me.ApprovalPolicy);
-            context.LoadProperty(endpoint, me => me.CostProfile);
-            context.LoadProperty(endpoint, me => me.ManagementEndpointLogEntries);
+            var endpoint = unitOfWork.GetRepository<ManagementEndpoint>().GetById(id);
+            if (endpoint == null)
+            {
+                return null;
+            }
+            // LoadProperty needs the endpoint to be tracked by this context.
+            unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
+                      .LoadProperty(endpoint, ep => ep.InterfaceTypeInfo);
+            unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
+                      .LoadProperty(endpoint, ep => ep.Credential);
+            unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>()
+                      .LoadProperty(endpoint, ep => ep.ManagementEndpointProperties);
             return endpoint;
         }
 
-        /// <summary>
-        /// Before saving, assigns a new id when the given one is empty and attaches the entities
-        /// named by the foreign key ids.
-        /// </summary>
-        public static void Create(IUnitOfWork uow, 
-                                  ManagementEndpoint endpoint, 
-                                  IList<ManagementEndpointProperty> properties)
+        internal static void Create(IUnitOfWork unitOfWork, ManagementEndpoint endpoint, IList<ManagementEndpointProperty> properties)
         {
-            var repo = uow.GetRepository<ManagementEndpoint>();
-            endpoint.ManagementEndpointID = endpoint.ManagementEndpointID == default(Guid)
-                                                ? Guid.NewGuid()
-                                                : endpoint.ManagementEndpointID;
+            unitOfWork.GetRepository<ManagementEndpoint>().Create(endpoint);
+            var context = unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>();
+            var interfaceType = endpoint.InterfaceTypeInfo;
+            // this is to set relationship between 'existing' InterfaceType and 'new' added ManagementEndpoint
+            if (interfaceType != null)
+            {
+                // The interface type is only a stub carrying its id, so it is attached as an
+                // existing entity rather than added, which would insert a new row.
+                context.AttachIfNeeded("InterfaceTypes", interfaceType);
+                context.SetLink(endpoint, ep => ep.InterfaceTypeInfo, interfaceType);
+            }
 
-            // The related entities are fetched through the same unit of work, so the endpoint is
-            // linked to entities tracked by the context that will commit.
-            endpoint.AgentAssembly = uow.GetRepository<AgentAssembly>().GetById(endpoint.AgentAssemblyID);
-            endpoint.Credential = uow.GetRepository<ConnectionCredential>().GetById(endpoint.CredentialID);
-            endpoint.HostEndpointType = uow.GetRepository<HostEndpointType>().GetById(endpoint.HostEndpointTypeID);
-            // The endpoint's property collection is the list passed in.
-            endpoint.ManagementEndpointProperties = properties;
+            var credential = endpoint.Credential;
+            // this is to set relationship between 'existing' ConnectionCredential and 'new' added ManagementEndpoint
+            if (credential != null)
+            {
+                context.AttachIfNeeded("ConnectionCredentials", credential);
+                context.SetLink(endpoint, ep => ep.Credential, credential);
+            }
 
-            repo.Create(endpoint);
+            foreach (var property in properties)
+            {
+                // Each property is added as a new entity and linked back to the endpoint so the
+                // context sends the foreign key with the insert.
+                context.AddToManagementEndpointProperties(property);
+                context.SetLink(property, prop => prop.ManagementEndpoint, endpoint);
+            }
+        }
+
+        internal static void Update(IUnitOfWork unitOfWork, ManagementEndpoint endpoint, IList<ManagementEndpointProperty> properties)
+        {
+            unitOfWork.GetRepository<ManagementEndpoint>().Update(endpoint);
+            var context = unitOfWork.GetContext<WellaNor.ManagementModel.ManagementModelEntities>();
+            var interfaceType = endpoint.InterfaceTypeInfo;
+            // this is to set relationship between 'existing' InterfaceType and 'modified' ManagementEndpoint
+            if (interfaceType != null)
+            {
+                context.AttachIfNeeded("InterfaceTypes", interfaceType);
+            }
+            // SetLink runs even when the interface type is null, so a cleared selection on the
+            // form removes the stored link; Create only links when a value is present.
+            context.SetLink(endpoint, ep => ep.InterfaceTypeInfo, interfaceType);
+
+            var credential = endpoint.Credential;
+            // this is to set relationship between 'existing' ConnectionCredential and 'modified' ManagementEndpoint
+            if (credential != null)
+            {
+                context.AttachIfNeeded("ConnectionCredentials", credential);
+            }
+            // As with the interface type, a null credential clears the existing link on update.
+            context.SetLink(endpoint, ep => ep.Credential, credential);
+
+            // Loading the stored property collection first lets the loop below delete every
+            // existing property row; without it the tracked collection may be empty and old
+            // properties would stay next to the new ones.
+            context.LoadProperty(endpoint, e => e.ManagementEndpointProperties);
+
+            // Update replaces the whole property set: every stored property is deleted and the
+            // submitted list is added, so an empty list leaves the endpoint with no properties.
+            foreach (var property in endpoint.ManagementEndpointProperties)
+            {
+                context.DeleteObject(property);
+            }
+            foreach (var property in properties)
+            {
+                context.AddToManagementEndpointProperties(property);
+                context.SetLink(property, prop => prop.ManagementEndpoint, endpoint);
+            }
+        }
+
+        internal static void Delete(IUnitOfWork unitOfWork, ManagementEndpoint endpoint)
+        {
+            unitOfWork.GetRepository<ManagementEndpoint>().Delete(endpoint);
         }
 
         /// <summary>
-        /// Same linking as Create but keeps the given id; an empty id is not replaced here.
+        /// Interface type and credential are built only from their ids; an empty InterfaceTypeId or
+        /// missing CredentialId leaves the reference null.
         /// </summary>
-        public static void Update(IUnitOfWork uow, 
-                                  ManagementEndpoint endpoint, 
-                                  IList<ManagementEndpointProperty > properties)
+        internal static ManagementEndpoint Convert(EndpointInputModel item)
         {
-            var repo = uow.GetRepository<ManagementEndpoint>();
-            endpoint.AgentAssembly = uow.GetRepository<AgentAssembly>().GetById(endpoint.AgentAssemblyID);
-            endpoint.Credential = uow.GetRepository<ConnectionCredential>().GetById(endpoint.CredentialID);
-            endpoint.HostEndpointType = uow.GetRepository<HostEndpointType>().GetById(endpoint.HostEndpointTypeID);
-            endpoint.ManagementEndpointProperties = properties;
+            // copy to a new ManagementEndpoint to avoid lazy loading of an already loaded InterfaceType/ConnectionCrednetial, which causes problems
+            return new ManagementEndpoint()
+            {
+                ManagementEndpointID = item.Id,
+                ManagementEndpointName = item.Name,
+                ManagementEndpointDescription = item.Description,
+                ManagementUri = item.Address,
 
-            repo.Update(endpoint);
+                InterfaceType = item.InterfaceTypeId,
+                InterfaceTypeInfo = !string.IsNullOrEmpty(item.InterfaceTypeId) ? new InterfaceType { InterfaceTypeId = item.InterfaceTypeId } : null,
+
+                Credential = !item.CredentialId.HasValue ? null : new ConnectionCredential() { CredentialID = item.CredentialId.Value },
+            };
         }
 
-        public static void Delete(IUnitOfWork uow, ManagementEndpoint item)
+        internal static IList<ManagementEndpointProperty> ConvertProperties(EndpointInputModel item)
         {
-            var endpointRepo = uow.GetRepository<ManagementEndpoint>();
-            endpointRepo.Delete(item);
-        }
-
-        /// <summary>
-        /// Copies the scalar fields and foreign key ids only; navigation entities are attached
-        /// later by Create or Update.
-        /// </summary>
-        public static ManagementEndpoint Convert(EndpointInputModel item)
-        {
-            
-            return new ManagementEndpoint
-                       {
-                           ManagementEndpointID = item.Id,
-                           MachineName = item.Name,
-                           HostName = item.HostName,
-                           MachineDescription = item.Description,
-                           AgentAssemblyID = item.AgentAssemblyId,
-                           CredentialID = item.CredentialId,
-                           HostTypeID = item.HostTypeId,
-                           HostEndpointTypeID = item.HostEndpointTypeId,
-                           IsPublicFacing = item.IsPublicFacing,
-                           CostProfileID = item.CostProfileId,
-                           UpgradePolicyID = item.UpgradePolicyId,
-                           BackupProfileID = item.BackupProfileId,
-                           ApprovalPolicyID = item.ApprovalPolicyId,
-                           EnableTaskProgress = item.EnableTaskProgress
-                       };
-        }
-
-        /// <summary>
-        /// Keeps only PropertyID and Value for each input property; item.Properties must not be
-        /// null, because Select is called on it directly.
-        /// </summary>
-        public static IList<ManagementEndpointProperty> ConvertProperties(EndpointInputModel item)
-        {
-            return item.Properties.Select(prop => new ManagementEndpointProperty
-                                                {
-                                                    PropertyID = prop.PropertyID,
-                                                    Value = prop.Value
-                                                }).ToList();
+            // Dehydrate runs first so the custom property values are in item.Properties before
+            // they are copied into entities.
+            CustomPropertyMapper.Dehydrate(item);
+            return item.Properties.Select(prop => new ManagementEndpointProperty() 
+            {   
+                Id = prop.Id,
+                ManagementEndpointPropertyID = prop.UniqueId,
+                Name = prop.Name, 
+                Value = prop.Value, 
+                IsEncrypted = prop.IsEncrypted, 
+                IsRuntime = prop.IsRuntime 
+            }).ToList();
         }
     }
 }
