@@ -11,9 +11,9 @@ namespace WellaNor.Cdk.Tooling {
         /// Field order and types follow the native process information layout under sequential
         /// layout; reordering breaks marshaling.
         /// </summary>
-        public IntPtr Pprocess;
+        public IntPtr Process;
         public IntPtr Thread;
-        public uint RrocessId;
+        public uint ProcessId;
         public uint ThreadId;
     }
 
@@ -55,7 +55,7 @@ namespace WellaNor.Cdk.Tooling {
         [MarshalAs(UnmanagedType.LPWStr)]
         public string Reserved;
         [MarshalAs(UnmanagedType.LPWStr)]
-        public string Ddesktop;
+        public string Desktop;
         [MarshalAs(UnmanagedType.LPWStr)]
         public string Title;
         public uint X;

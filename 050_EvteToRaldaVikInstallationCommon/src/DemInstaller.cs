@@ -62,7 +62,7 @@ namespace EvteTo.RaldaVik.Installation.Common
             string demName = parameters.DemName;
             // The DEM name cleaned of invalid file-name characters is passed as its own value,
             // while the raw name is passed as well and also used in the log file name.
-            string demFriendlyigName = FileOperationsHelper.CleanFileName(parameters.DemName);
+            string demFriendlyName = FileOperationsHelper.CleanFileName(parameters.DemName);
             string demDescription = parameters.DemDescription;
             string demRole = parameters.DemRole;
             string instanceName = parameters.InstanceName;
@@ -82,7 +82,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             serviceUserName,
                             serviceUserPassword,
                             demName,
-                            demFriendlyigName,
+                            demFriendlyName,
                             demDescription,
                             demRole,
                             instanceName,
