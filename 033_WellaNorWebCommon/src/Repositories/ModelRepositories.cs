@@ -147,7 +147,7 @@ namespace WellaNor.Web.Common.Repositories {
                 // For an update, the stored properties are loaded from the service. Each stored
                 // one found in the incoming list by Id is overwritten and the rest are deleted.
                 // For a new reservation nothing is loaded, so every incoming property is added.
-                var existingProperties = isNew ? null : ((IEnumerable)Context.LoadProperty(reservation, r => r.HostReservationProperties)).Cast<HostReservationProperty>().ToList();
+                var existingProperties = isNew ? null : Context.LoadProperty(reservation, r => r.HostReservationProperties).Cast<HostReservationProperty>().ToList();
                 if(existingProperties != null) {
                     existingProperties.ForEach(p => {
                         var pr = updatedProperties.FirstOrDefault(n => n.Id == p.Id);
@@ -192,7 +192,7 @@ namespace WellaNor.Web.Common.Repositories {
                     // Items and emails follow the same rule as properties: matched by Id are
                     // updated, stored but absent are deleted, unmatched incoming are inserted with
                     // Id reset to 0.
-                    var existingItems = isNew ? null : ((IEnumerable)Context.LoadProperty(alert, a => a.AlertItems)).Cast<AlertItem>().ToList();
+                    var existingItems = isNew ? null : Context.LoadProperty(alert, a => a.AlertItems).Cast<AlertItem>().ToList();
                     if(existingItems != null) {
                         existingItems.ForEach(item => {
                             var ai = updatedItems.FirstOrDefault(n => n.Id == item.Id);
@@ -212,7 +212,7 @@ namespace WellaNor.Web.Common.Repositories {
                         }
                     });
                     var updatedEmails = alert.AlertEmailAddresses.ToList();
-                    var existingEmails = isNew ? null : ((IEnumerable)Context.LoadProperty(alert, a => a.AlertEmailAddresses)).Cast<AlertEmailAddress>().ToList();
+                    var existingEmails = isNew ? null : Context.LoadProperty(alert, a => a.AlertEmailAddresses).Cast<AlertEmailAddress>().ToList();
                     if(existingEmails != null) {
                         existingEmails.ForEach(email => {
                             var ai = updatedEmails.FirstOrDefault(n => n.Id == email.Id);
