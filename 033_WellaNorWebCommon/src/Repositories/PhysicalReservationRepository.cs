@@ -75,7 +75,7 @@ namespace WellaNor.Web.Common.Repositories
                 var updatedMachines = reservation.VirtualMachines.ToList();
 
                 // Only load the existing virtual machines if the reservation already existed
-                var existingMachines = isNew ? null : ((RepositoryServiceContext)Context).LoadProperty(reservation, r => r.VirtualMachines).Cast<VirtualMachine>().ToList();
+                var existingMachines = isNew ? null : Context.LoadProperty(reservation, r => r.VirtualMachines).Cast<VirtualMachine>().ToList();
 
                 if (existingMachines != null)
                     existingMachines.ForEach(em =>
@@ -96,7 +96,7 @@ namespace WellaNor.Web.Common.Repositories
                     if (existingMachine == null)
                     {
                         // This machine is new - add the link                            
-                        ((RepositoryServiceContext) Context).AttachIfNeeded("VirtualMachines", um);
+                        Context.AttachIfNeeded("VirtualMachines", um);
                         UpdateLink(um, m => m.HostReservation, reservation, "HostReservations", true);
                     }
                 });
