@@ -223,7 +223,7 @@ namespace EvteTo.RaldaVik.Management.Agent.Tests
             {
                 using (var key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\ComputerName\" + name))
                 {
-                    key.SetValue("ComputerName", "H051");
+                    key.SetValue("ComputerName", "AGENTHOST");
                 }
             }
 
