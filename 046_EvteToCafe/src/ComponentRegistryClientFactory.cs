@@ -411,7 +411,9 @@ namespace EvteTo.Cafe
                 // key.
                 this.clientCache[key] = value;
 
-                return result;
+                // The caller's task follows the cached one, as for a cached client above, so a caller
+                // that sees this creation fail and asks again finds the failed entry and starts anew.
+                return Then<ICafeServiceClient, T>(value.ClientTask, task => (T)task);
             }
         }
 
