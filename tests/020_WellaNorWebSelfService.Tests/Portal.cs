@@ -9,6 +9,9 @@ using System.Web;
 using System.Web.Hosting;
 using WellaNor.Repository.StandIn;
 
+// Mono 6.8 on arm64 crashes now and then when test classes run side by side (a SIGSEGV in mono_metadata_type_hash).
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WellaNor.Web.SelfService.Tests
 {
     /// <summary>

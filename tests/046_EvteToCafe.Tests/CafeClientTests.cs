@@ -12,6 +12,9 @@ using EvteTo.Cafe;
 using EvteTo.Cafe.Authorization;
 using Xunit;
 
+// Mono 6.8 on arm64 crashes now and then when these test classes run side by side (a SIGSEGV in mono_metadata_type_hash).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace EvteTo.Cafe.Tests
 {
     public class CafeClientTests
