@@ -142,8 +142,8 @@ namespace WellaNor.Common.WorkItems
         public System.Collections.Generic.IDictionary<string, bool> PropertiesEncrypted
         {
             get { return parameterEncrypted; }
-            // Copied case-insensitively like Properties; ParameterIsEncrypted does not read this
-            // dictionary.
+            // Copied case-insensitively like Properties; ParameterIsEncrypted reads this
+            // dictionary first.
             set { parameterEncrypted = new Dictionary<string, bool>(value, StringComparer.InvariantCultureIgnoreCase); }
         }
 
@@ -156,9 +156,14 @@ namespace WellaNor.Common.WorkItems
         {
             bool encrypted;
 
-            // Encryption is read from a sibling parameter named "<name>.isencrypted", for example
-            // "password.isencrypted" = "True". A missing flag or one that is not a bool counts as
-            // not encrypted.
+            if (parameterEncrypted.TryGetValue(parameterName, out encrypted))
+            {
+                return encrypted;
+            }
+
+            // Without an entry there, encryption is read from a sibling parameter named
+            // "<name>.isencrypted", for example "password.isencrypted" = "True". A missing flag or
+            // one that is not a bool counts as not encrypted.
             if (parameters.ContainsKey(parameterName + ".isencrypted") &&
                 bool.TryParse(parameters[parameterName + ".isencrypted"], out encrypted))
             {
