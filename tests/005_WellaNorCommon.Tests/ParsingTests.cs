@@ -55,5 +55,15 @@ namespace WellaNor.Common.Tests
             Assert.Null(address);
             Assert.True(Utils.Ipv4Address.TryParse("10.0.0.1", out address));
         }
+
+        [Fact]
+        public void Ipv4RangeHoldsBothEndsAndIsEmptyWhenBeginIsAboveEnd()
+        {
+            Assert.Equal(new[] { "10.0.0.255", "10.0.1.0" },
+                System.Linq.Enumerable.Select(Utils.Ipv4Address.GetIPAddresses("10.0.0.255", "10.0.1.0"), a => a.ToString()));
+            Assert.Single(Utils.Ipv4Address.GetIPAddresses("10.0.0.1", "10.0.0.1"));
+            // Counting on from a begin above the end would wrap past 255.255.255.255.
+            Assert.Empty(Utils.Ipv4Address.GetIPAddresses("255.255.255.254", "0.0.0.1"));
+        }
     }
 }

@@ -343,9 +343,10 @@ namespace WellaNor.Common.Utils
 
             Ipv4Address current = new Ipv4Address(beginAddress);        
             Ipv4Address end = new Ipv4Address(endAddress);
-            // Equality by value ends the loop. The end address is added after the loop, so the
-            // list always includes both ends and has one item when they are equal.
-            while(!current.Equals(end))
+            // The loop stops on reaching the end address. The end address is added after the loop,
+            // so the list includes both ends and has one item when they are equal; a begin address
+            // above the end gives an empty list.
+            while(current < end)
             {
                 addresses.Add(current);
                 // Each step creates a new instance, so every item in the list is a separate
@@ -353,7 +354,8 @@ namespace WellaNor.Common.Utils
                 current = current.AddOne();
             }
 
-            addresses.Add(current);
+            if (current.Equals(end))
+                addresses.Add(current);
             
             return addresses;
         }
