@@ -276,11 +276,11 @@ namespace EvteTo.Cafe {
             client.OnSocketDisconnect = async () => await this.OnDisconnect().ConfigureAwait(false);
 
             var authorizationHeader = this.eventBrokerClient.GenerateAuthorizationHeader(uri);
-            client.Connect(authorizationHeader);
 
-            // Set after Connect returns; OnStompConnect reads it under the lock to skip
-            // resubscribing on the first connect.
+            // Set before Connect, which may deliver CONNECTED before it returns; OnStompConnect
+            // reads it under the lock to skip resubscribing on the first connect.
             this.firstConnect = true;
+            client.Connect(authorizationHeader);
 
             return client;
         }
