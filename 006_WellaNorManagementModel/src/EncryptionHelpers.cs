@@ -22,14 +22,14 @@ namespace WellaNor.ManagementModel
         private static readonly byte[] iv = new byte[16];
 
         /// <summary>
-        /// Encrypts the specified string.
+        /// Encrypts the specified string, a plain value, even if it ends in '='.
         /// </summary>
         /// <param name="value">The string to encrypt.</param>
         /// <returns>The encrypted string.</returns>
         [DebuggerHidden]
         public static string Encrypt(string value)
         {
-            return Encrypt(value, false);
+            return Encrypt(value, true);
         }
 
         /// <summary>
