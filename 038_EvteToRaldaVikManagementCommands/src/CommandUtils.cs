@@ -7,10 +7,12 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
+    using System.Runtime.Remoting.Metadata.W3cXsd2001;
     using System.Security.Cryptography.X509Certificates;
     using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
+    using System.Xml.Linq;
     using Microsoft.Win32;
     using EvteTo.Cafe;
     using EvteTo.Cafe.Client;
@@ -110,16 +112,22 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling
         }
 
         /// <summary>
-        /// A function to produce a VA client with the certificate validation disabled
+        /// A function to produce a VA client that trusts a valid certificate or one whose thumbprint
+        /// the agent's configuration gives for its management endpoints
         /// </summary>
         /// <param name="hostName">The host name to create the client for</param>
-        /// <returns>Management client without certificate validation</returns>
+        /// <returns>Management client with certificate validation</returns>
         public static ManagementEndpointClient GenerateManagementEndpointClient(string hostName)
         {
             var ManagementEndpoint = BuildVirtualApplianceManagementInterfaceUri(hostName);
             var endpointId = CommonUtilityHelper.RetrieveManagementAgentConfigurationSetting("id");
             var securityContext = new ManagementEndpointSecurityContext(endpointId, Registration.GetManagementEndpointCertificate(endpointId));
-            TrustedCertificatePredicate trustedCertificatePredicate = (X509Certificate certificate) => true;
+            string agentInstallPath;
+            CommonUtilityHelper.GetRegistryValue(RegistryHive.LocalMachine, string.Empty, EvteTo.RaldaVik.ComponentHelper.Utility.ManagementAgentRootRegKey, "InstallRootPath", RegistryValueKind.String, out agentInstallPath);
+            var trustedHashes = XDocument.Load(Path.Combine(agentInstallPath, "EvteTo.RaldaVik.Management.Agent.exe.Config")).Root.Element("agentConfiguration").Descendants()
+                .Select(endpoint => (string)endpoint.Attribute("thumbprint")).Where(thumbprint => !string.IsNullOrEmpty(thumbprint))
+                .Select(thumbprint => SoapHexBinary.Parse(thumbprint).Value).ToList();
+            TrustedCertificatePredicate trustedCertificatePredicate = (X509Certificate certificate) => WellaNor.Common.Certificates.CertificateMatchesHashList(certificate, trustedHashes);
             return new ManagementEndpointClient(ManagementEndpoint, securityContext, trustedCertificatePredicate);
         }
 

@@ -3,8 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Security;
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using System.Xml.Linq;
+using EvteTo.Cafe;
 using EvteTo.RaldaVik.Management.Commands.AddInViews;
 using Microsoft.Win32;
+using WellaNor.Common;
+using WellaNor.Common.Client;
 using Xunit;
 
 namespace EvteTo.RaldaVik.Management.Commands.LogBundling.Tests
@@ -48,6 +56,49 @@ namespace EvteTo.RaldaVik.Management.Commands.LogBundling.Tests
                 {
                     Assert.Contains("'Application'", reader.ReadToEnd());
                 }
+            }
+        }
+
+        /// <summary>
+        /// The log bundle upload client trusts the appliance certificate whose thumbprint the agent's
+        /// configuration gives, and not another self-signed one.
+        /// </summary>
+        [Fact]
+        public void UploadClientTrustsOnlyTheConfiguredApplianceCertificate()
+        {
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "log-upload-" + Guid.NewGuid().ToString("N"))).FullName;
+            var id = Guid.NewGuid().ToString();
+            var appliance = Certificates.CreateSelfSignedCertificate("Appliance " + id, TimeSpan.FromDays(1));
+            var other = Certificates.CreateSelfSignedCertificate("Other " + id, TimeSpan.FromDays(1));
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
+            try
+            {
+                using (var key = Registry.LocalMachine.CreateSubKey(AgentKey))
+                {
+                    key.SetValue("InstallRootPath", root);
+                }
+
+                new XDocument(new XElement("configuration", new XElement("agentConfiguration", new XAttribute("id", id),
+                    new XElement("managementEndpoints", new XElement("endpoint", new XAttribute("address", "https://va.example.com:5480/"), new XAttribute("thumbprint", appliance.Thumbprint))))))
+                    .Save(Path.Combine(root, "EvteTo.RaldaVik.Management.Agent.exe.Config"));
+
+                using (var client = CommandUtils.GenerateManagementEndpointClient("va.example.com"))
+                {
+                    // Mono's WebRequestHandler does not call its per-handler check, so the client's check is called here.
+                    var httpClient = ((IManagementEndpointClient)client).HttpClient;
+                    var handler = (ServerAuthenticationMessageHandler)typeof(HttpMessageInvoker)
+                        .GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Single(f => f.FieldType == typeof(HttpMessageHandler)).GetValue(httpClient);
+                    var errors = SslPolicyErrors.RemoteCertificateChainErrors | SslPolicyErrors.RemoteCertificateNameMismatch;
+
+                    Assert.True(handler.ServerCertificateValidation(null, appliance, null, errors));
+                    Assert.Throws<UntrustedCertificateException>(() => handler.ServerCertificateValidation(null, other, null, errors));
+                }
+            }
+            finally
+            {
+                Certificates.RemoveCertificate(appliance, StoreName.My, StoreLocation.LocalMachine);
+                Certificates.RemoveCertificate(other, StoreName.My, StoreLocation.LocalMachine);
+                Certificates.RemoveCertificates("EvteTo Management Agent " + id, StoreName.My, StoreLocation.LocalMachine);
             }
         }
 
