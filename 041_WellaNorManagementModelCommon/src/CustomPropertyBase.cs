@@ -216,10 +216,10 @@ namespace WellaNor.ManagementModel.Common
                 return defaultValue;
             }
 
-            // Matches on the CLR type name. Names like "SHORT", "LONG" and "INT8" are never CLR
-            // type names, so only Byte, Int16, Int32 and Int64 reach those cases. Types without a
-            // case fall back to XML.
-            switch (typeof(TValue).Name.ToUpper(CultureInfo.InvariantCulture))
+            // Matches on the CLR type name, of the underlying type for a nullable one. Names like
+            // "SHORT", "LONG" and "INT8" are never CLR type names, so only Byte, Int16, Int32 and
+            // Int64 reach those cases. Types without a case fall back to XML.
+            switch ((Nullable.GetUnderlyingType(typeof(TValue)) ?? typeof(TValue)).Name.ToUpper(CultureInfo.InvariantCulture))
             {
                 case "STRING":
                     return (TValue)(object)propVal;

@@ -53,6 +53,7 @@ namespace WellaNor.ManagementModel.Common.Tests
                 owner.AddProperty(context, "When", when);
                 owner.AddProperty(context, "Flag", false);
                 owner.AddProperty(context, "Id", id);
+                owner.AddProperty(context, "Count", (int?)5);
 
                 owner.SetPropertyValue(context, "Flag", true);
                 Assert.Equal("04/03/2020 05:06:07.890", owner.GetPropertyValue("When"));
@@ -60,6 +61,9 @@ namespace WellaNor.ManagementModel.Common.Tests
                 Assert.Equal("True", owner.GetPropertyValue("Flag"));
                 Assert.True(owner.GetPropertyValue<bool>("Flag"));
                 Assert.Equal(id, owner.GetPropertyValue<Guid>("Id"));
+                // A nullable type reads the text its value type was stored as.
+                Assert.Equal(5, owner.GetPropertyValue<int?>("Count"));
+                Assert.Equal(when, owner.GetPropertyValue<DateTime?>("When"));
 
                 // An empty value is stored as null and reads back as the default.
                 owner.SetPropertyValue(context, "Id", string.Empty);
