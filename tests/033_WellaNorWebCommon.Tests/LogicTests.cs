@@ -24,5 +24,20 @@ namespace WellaNor.Web.Common.Tests
 
             Assert.Equal(new[] { "log 0", "log 3" }, collection.ToDataSourceResult(request).Data.Cast<string>().ToArray());
         }
+
+        [Fact]
+        public void LinkedCloneBlueprintProvisionsAtMostTwentyMachines()
+        {
+            Func<string, int?> maximum = value =>
+            {
+                var template = new VirtualMachineTemplate();
+                template.VirtualMachineTemplateProperties.Add(new VirtualMachineTemplateProperty { PropertyName = "__Clone_Type", PropertyValue = "Linked" });
+                template.VirtualMachineTemplateProperties.Add(new VirtualMachineTemplateProperty { PropertyName = "MaximumProvisionedMachines", PropertyValue = value });
+                return new Blueprint(template, new ProvisioningGroup()).MaximumProvisionedMachines;
+            };
+
+            Assert.Equal(20, maximum("50"));
+            Assert.Equal(5, maximum("5"));
+        }
     }
 }

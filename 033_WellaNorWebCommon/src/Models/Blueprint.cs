@@ -321,26 +321,21 @@ namespace WellaNor.Web.Common.Models
 				if (groupProp != null)
 				{
 					int val = 0;
-					// A present but unparsable value gives null, and then the linked-clone cap is
-					// not applied.
+					// A present but unparsable value gives null, as a missing property does.
 					if (int.TryParse(groupProp.PropertyValue, out val))
 					{	
 						maximumMachines = val;
 					}
 				}
-				else
+
+				// Linked-clone limit
+				EditableCustomProperty cloneTypeProp = FindProperty("__Clone_Type");
+				// Linked clones are capped at 20: an explicit MaximumProvisionedMachines value
+				// above 20 gives 20, and no value gives 20.
+				if (cloneTypeProp != null && cloneTypeProp.PropertyValue == "Linked")
 				{
-					// Linked-clone limit
-					EditableCustomProperty cloneTypeProp = FindProperty("__Clone_Type");
-					// Linked clones are capped at 20 only when no MaximumProvisionedMachines
-					// property exists. An explicit property value, even one above 20, wins.
-					// Because maximumMachines is still null here, the Min branch never runs and
-					// the result is always 20.
-					if (cloneTypeProp != null && cloneTypeProp.PropertyValue == "Linked")
-					{
-						int hardLCLimit = 20;
-						maximumMachines = maximumMachines.HasValue ? Math.Min(hardLCLimit, maximumMachines.Value) : hardLCLimit;
-					}
+					int hardLCLimit = 20;
+					maximumMachines = maximumMachines.HasValue ? Math.Min(hardLCLimit, maximumMachines.Value) : hardLCLimit;
 				}
 
 				return maximumMachines;
