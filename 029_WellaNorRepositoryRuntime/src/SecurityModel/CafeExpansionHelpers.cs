@@ -81,13 +81,13 @@ namespace WellaNor.Repository.Runtime.SecurityModel
 
         /// <summary>
         /// Walks one expand path recursively: the first segment is loaded onto the sender, then the
-        /// remaining segments are applied to what was loaded. With an empty path the sender is
-        /// returned untouched.
+        /// remaining segments are applied to what was loaded. With an empty path, or a null sender
+        /// such as a missing role definition, the sender is returned untouched.
         /// </summary>
         private static object ExpandSegment(AuthorizationClient store, object sender, IEnumerable<ExpandSegment> segment, string tenantId)
         {
             ExpandSegment expandSegment = segment.FirstOrDefault();
-            if (expandSegment != null)
+            if (expandSegment != null && sender != null)
             {
                 IEnumerable<ExpandSegment> remainingExpandSegments = segment.Skip(1);
 
@@ -112,7 +112,7 @@ namespace WellaNor.Repository.Runtime.SecurityModel
 
                         // Recursing with the loaded value lets a path such as
                         // Scopes/RoleAssignments/Identities reach every level. A null result
-                        // returns at once only when no segments remain.
+                        // comes back as it is.
                         expandedItem = ExpandSegment(store, expandedItem, remainingExpandSegments, tenantId);
                         propertyInfo.SetValue(item, expandedItem, null);
                     }
