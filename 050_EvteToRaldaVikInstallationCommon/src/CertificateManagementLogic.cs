@@ -46,10 +46,10 @@ namespace EvteTo.RaldaVik.Installation.Common
                         var sbConfigString = new StringBuilder("UpdateServerCertificates");
 
                         // data base and server, ALWAYS PROVIDED 
-                        sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -d \"{0}\"", sqlConn.InitialCatalog));
+                        sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -d \"{0}\"", EscapeArgument(sqlConn.InitialCatalog)));
                         // Database and server are always passed; encryption and SQL credentials
                         // are added only when the connection string calls for them.
-                        sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -s \"{0}\"", sqlConn.DataSource));
+                        sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -s \"{0}\"", EscapeArgument(sqlConn.DataSource)));
 
                         // enable ssl if given as true
                         if (sqlConn.Encrypt)
@@ -60,11 +60,11 @@ namespace EvteTo.RaldaVik.Installation.Common
                         // add sql user and password if given in connection string
                         if (!sqlConn.IntegratedSecurity)
                         {
-                            sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -su \"{0}\"", sqlConn.UserID));
-                            // The password is put in the command line in plain text, quoted with
-                            // no escaping, so a quote in the user name or password would break the
-                            // argument.
-                            sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -sp \"{0}\"", sqlConn.Password));
+                            sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -su \"{0}\"", EscapeArgument(sqlConn.UserID)));
+                            // The password is put in the command line in plain text (Vcac-Config
+                            // takes it only as -sp), escaped so that a quote or a trailing backslash
+                            // in the user name or password stays inside its argument.
+                            sbConfigString.Append(string.Format(CultureInfo.InvariantCulture, " -sp \"{0}\"", EscapeArgument(sqlConn.Password)));
                         }
 
                         // model manager web thumbprints
@@ -245,6 +245,36 @@ namespace EvteTo.RaldaVik.Installation.Common
             // If the connectionString attribute is missing, Attribute returns null and reading
             // Value throws a NullReferenceException.
             return connectionStringElement.Attribute("connectionString").Value;
+        }
+
+        /// <summary>
+        /// Escapes a value for a double-quoted argument by the Windows command-line rules: a quote
+        /// and the backslashes before it, or before the closing quote, are escaped.
+        /// </summary>
+        private static string EscapeArgument(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+
+            StringBuilder builder = new StringBuilder();
+            int backslashes = 0;
+            foreach (char ch in value)
+            {
+                if (ch == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+
+                builder.Append('\\', ch == '"' ? (backslashes * 2) + 1 : backslashes);
+                backslashes = 0;
+                builder.Append(ch);
+            }
+
+            builder.Append('\\', backslashes * 2);
+            return builder.ToString();
         }
     }
 }
