@@ -203,7 +203,7 @@ namespace CDK.UnifiedInstaller.RepoCustomAction
             if (match.Success)
             {
                 string[] digits = match.Value.Split('.');
-                return Convert.ToInt32(digits[0]) * 10000000 + Convert.ToInt32(digits[1]) * 1000000 + Convert.ToInt32(digits[2]) * 1000 + Convert.ToInt32(digits[3]);
+                return Convert.ToInt64(digits[0]) * 1000000000000000 + Convert.ToInt64(digits[1]) * 10000000000 + Convert.ToInt64(digits[2]) * 100000 + Convert.ToInt64(digits[3]);
             }
 
             throw new Exception("Failed to convert version string to long");

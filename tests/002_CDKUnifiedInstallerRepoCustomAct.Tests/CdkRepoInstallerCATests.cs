@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using CDK.UnifiedInstaller.RepoCustomAction;
 using Microsoft.Deployment.WindowsInstaller;
 using Xunit;
@@ -57,5 +58,18 @@ public class CdkRepoInstallerCATests
         Assert.Equal("1", data["CDK_ACTIVITIES_DLL_EXISTS"]);
         Assert.Equal("5.1.0.12", data["CDK_ACTIVITIES_DLL_VERSION"]);
         Assert.Equal("0", data["RENCI_SSHNET_DLL_EXISTS"]);
+    }
+
+    [Theory]
+    [InlineData("6.0.0.0", "5.10.0.0")]
+    [InlineData("6.0.0.0", "5.12.0.0")]
+    [InlineData("5.2.0.0", "5.1.1000.0")]
+    [InlineData("5.1.1.0", "5.1.0.1000")]
+    public void UpgradeCheckRanksANewerVersionAboveAnOlderOne(string newer, string older)
+    {
+        // RunCdkRepoUtilCommand skips the upgrade when the installer's version does not rank above the repository's.
+        var convert = typeof(CdkRepoInstallerCA).GetMethod("ConvertVersionStringToLong", BindingFlags.NonPublic | BindingFlags.Static);
+
+        Assert.True((long)convert.Invoke(null, new object[] { newer }) > (long)convert.Invoke(null, new object[] { older }));
     }
 }
