@@ -238,11 +238,11 @@ namespace WellaNor.Tools.PrereqChecker
                 {
                     string portNumber = null;
                     CommonUtilityHelper.GetLocalRegistryValue<string>(ApplianceWebsiteRegistryKey, "HttpsPort", RegistryValueKind.String, out portNumber);
-                    parameters.HttpsPort = string.IsNullOrEmpty(portNumber) ? "80" : portNumber;
+                    parameters.HttpsPort = string.IsNullOrEmpty(portNumber) ? "443" : portNumber;
                 }
                 else
                 {
-                    parameters.HttpsPort = "80";
+                    parameters.HttpsPort = "443";
                 }
             }
         }

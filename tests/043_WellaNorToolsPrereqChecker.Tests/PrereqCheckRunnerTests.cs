@@ -23,6 +23,9 @@ public class PrereqCheckRunnerTests
         Assert.Contains(installers, result[ComponentTypes.ProxyAgent]);
         Assert.Equal("Present", installers.Result);
         Assert.Contains("Check MemoryRequirement (Minimum Memory Requirement) completed: OK - Requirement met", log.Select(line => line.Trim()));
+        // Left empty by the caller, the site and its HTTPS port take their defaults.
+        Assert.Equal("Default Web Site", parameters.WebsiteName);
+        Assert.Equal("443", parameters.HttpsPort);
 
         string json = PreReqCheckerHelper.SerializePrereqCheckerResult(result);
         Assert.Contains("\"RuleName\":\"DemAgentInstaller\"", json);
