@@ -195,12 +195,12 @@ namespace WellaNor.Cdk.Activities
 
                         _properties[name] = value;
                     }
+                }
 
-                    //take the properties and flatten them into our name/value pairs
-                    foreach (string key in _properties.Keys)
-                    {
-                        args.Add(string.Format(CultureInfo.InvariantCulture, "{0}=\"{1}\"", key, _properties[key]));
-                    }
+                //take the properties and flatten them into our name/value pairs
+                foreach (string key in _properties.Keys)
+                {
+                    args.Add(string.Format(CultureInfo.InvariantCulture, "{0}=\"{1}\"", key, _properties[key]));
                 }
 
                 OutputArguments.Set(context, args);
