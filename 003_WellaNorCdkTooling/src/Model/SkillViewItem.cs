@@ -18,6 +18,12 @@ namespace WellaNor.Cdk.Tooling.Model
 		private string name;
 		private Skill skill;
 		private WorkflowViewItemCollection workflows = new WorkflowViewItemCollection();
+		/// <summary>
+		/// Set while a skill view builds its DEM and workflow views; a skill view built inside
+		/// those takes only the skill's own fields, so links back to the skill end there.
+		/// </summary>
+		[ThreadStatic]
+		private static bool buildingLinkedViews;
 
 		public SkillViewItem()
 		{
@@ -35,22 +41,34 @@ namespace WellaNor.Cdk.Tooling.Model
 			id = skill.Id;
 			// Assigned to the field, so loading raises no change notification for the name.
 			name = skill.Name;
-			if (skill.DEMs != null)
+			if (!buildingLinkedViews)
 			{
-				foreach (var dem in skill.DEMs)
+				buildingLinkedViews = true;
+				try
 				{
-					// Each DEM view builds views of its own skills, so a stored graph that links
-					// back to this skill keeps building new views while those links continue.
-					dems.Add(new DEMViewItem(dem));
+					if (skill.DEMs != null)
+					{
+						foreach (var dem in skill.DEMs)
+						{
+							// Each DEM view builds views of its own skills; those leave their DEM
+							// and workflow lists empty, so a DEM that links back to this skill
+							// ends there.
+							dems.Add(new DEMViewItem(dem));
+						}
+					}
+					if (skill.WorkflowDefinitions != null)
+					{
+						foreach (var workflow in skill.WorkflowDefinitions)
+						{
+							workflows.Add(new WorkflowViewItem(workflow));
+						}
+						
+					}
 				}
-			}
-			if (skill.WorkflowDefinitions != null)
-			{
-				foreach (var workflow in skill.WorkflowDefinitions)
+				finally
 				{
-					workflows.Add(new WorkflowViewItem(workflow));
+					buildingLinkedViews = false;
 				}
-				
 			}
 			// Filling the lists marked the item dirty; the loaded state counts as clean.
 			SetClean();

@@ -47,8 +47,9 @@ namespace WellaNor.Cdk.Tooling.Model
 			{
 				foreach (var skill in workflow.Skills)
 				{
-					// Each skill view builds views of its DEMs and workflows in turn, so a loop in
-					// the stored links repeats here.
+					// Each skill view builds views of its DEMs and workflows in turn, unless it is
+					// itself built inside a skill view's lists, so a loop in the stored links ends
+					// there.
 					skills.Add(new SkillViewItem(skill));
 				}
 			}
