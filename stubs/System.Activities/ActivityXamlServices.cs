@@ -10,7 +10,9 @@ namespace System.Activities.XamlIntegration
     {
         public static Activity Load(TextReader textReader)
         {
-            using (var reader = new XamlXmlReader(textReader))
+            // Types are looked up in this assembly only: Mono's schema context over all loaded
+            // assemblies throws once WindowsBase is loaded (both it and System.Xaml map System.Windows.Markup).
+            using (var reader = new XamlXmlReader(textReader, new XamlSchemaContext(new[] { typeof(Activity).Assembly })))
             {
                 while (reader.Read()) { }
             }
