@@ -274,13 +274,13 @@ namespace EvteTo.RaldaVik.Installation.Common
                 process.Start();
                 if (wait)
                 {
+                    // Output is read on a task while the child runs, so a child that fills the
+                    // redirected output buffer cannot stall.
+                    Task<string> output = redirectStandardOutput ? process.StandardOutput.ReadToEndAsync() : null;
                     process.WaitForExit();
                     if (notifyDebuggerEvent != null)
                     {
-                        // Output is read only after exit; a child that fills the redirected output
-                        // buffer before exiting can stall, so this suits programs with small
-                        // output.
-                        notifyDebuggerEvent(process.StandardOutput.ReadToEnd());
+                        notifyDebuggerEvent(output.Result);
                     }
                 }
                 return process;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using EvteTo.RaldaVik.Installation.Common;
 using Xunit;
 
@@ -53,6 +54,17 @@ public class InstallerTests
         Assert.True(installer.Config("ConfigToolProperties.vCAC-Server-Database-ConfigTool.xml", typeof(CommandLineInstallerBaseClass).Assembly));
         Assert.Contains(folder + "\\ConfigToolProperties.vCAC-Server-Database-ConfigTool.xml", CommandLineInstallerBaseClass.BatchHistory.ToString());
         Assert.Empty(Directory.GetFiles(folder, "*.xml"));
+    }
+
+    [Fact]
+    public void ExecuteProgramWithWaitReturnsTheOutputOfAChildThatWritesMoreThanThePipeHolds()
+    {
+        string output = null;
+        var run = Task.Run(() => InstallationHelper.ExecuteProgram("/bin/sh", "-c \"yes x | head -c 200000\"", message => output = message, wait: true));
+
+        Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "ExecuteProgram did not return");
+        Assert.NotNull(run.Result);
+        Assert.Equal(200000, output.Length);
     }
 
     private static string CreateFolder()
