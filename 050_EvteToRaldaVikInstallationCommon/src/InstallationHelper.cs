@@ -270,8 +270,10 @@ namespace EvteTo.RaldaVik.Installation.Common
                                     };
                 var process = new Process { StartInfo = startInfo };
                 // Without wait the caller owns the returned process and must dispose of it and
-                // read its streams.
+                // read its standard output. The error stream is drained here, so a child writing
+                // much to it cannot stall.
                 process.Start();
+                process.BeginErrorReadLine();
                 if (wait)
                 {
                     // Output is read on a task while the child runs, so a child that fills the

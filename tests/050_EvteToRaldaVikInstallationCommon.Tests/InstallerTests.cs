@@ -67,6 +67,15 @@ public class InstallerTests
         Assert.Equal(200000, output.Length);
     }
 
+    [Fact]
+    public void ExecuteProgramWithWaitReturnsWhenTheChildWritesMuchToItsErrorStream()
+    {
+        var run = Task.Run(() => InstallationHelper.ExecuteProgram("/bin/sh", "-c \"yes x | head -c 200000 1>&2; echo done\"", null, wait: true));
+
+        Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "ExecuteProgram did not return");
+        Assert.Equal(0, run.Result.ExitCode);
+    }
+
     private static string CreateFolder()
     {
         // Windows always defines TEMP; the installers read it for TEMP_FOLDER.
