@@ -432,9 +432,10 @@ namespace EvteTo.RaldaVik.Installation.Common
         public static string NormalizePath(string path)
         {
             // Environment variables are expanded first; Uri then turns a file or UNC URL into a
-            // local path, and trailing separators are removed, so "C:\Temp\" becomes "C:\Temp". A
-            // relative path fails in the Uri constructor.
-            return Path.GetFullPath(new Uri(Environment.ExpandEnvironmentVariables(path)).LocalPath)
+            // local path, a relative path is taken from the current folder, and trailing
+            // separators are removed, so "C:\Temp\" becomes "C:\Temp".
+            string expandedPath = Environment.ExpandEnvironmentVariables(path);
+            return Path.GetFullPath(Uri.TryCreate(expandedPath, UriKind.Absolute, out Uri uri) ? uri.LocalPath : expandedPath)
                        .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
         }
 

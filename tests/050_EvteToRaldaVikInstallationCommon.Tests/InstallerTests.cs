@@ -76,6 +76,12 @@ public class InstallerTests
         Assert.Equal(0, run.Result.ExitCode);
     }
 
+    [Fact]
+    public void NormalizePathTurnsARelativePathIntoAFullPath()
+    {
+        Assert.Equal(Path.Combine(Environment.CurrentDirectory, "Website"), InstallationHelper.NormalizePath("Website"));
+    }
+
     private static string CreateFolder()
     {
         // Windows always defines TEMP; the installers read it for TEMP_FOLDER.
