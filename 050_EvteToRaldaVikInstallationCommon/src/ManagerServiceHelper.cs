@@ -181,7 +181,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                             throw new CommandLineInstallerException(CommonStrings.ManagerServiceOperationTimeout.FormatString(ServiceControllerStatus.Stopped.ToString(), StartStopWaitTimeout));
                         }
                     }
-                    else
+                    else if (operation == RestartOption.Stop)
                     {
                         // Service not started
                         return;

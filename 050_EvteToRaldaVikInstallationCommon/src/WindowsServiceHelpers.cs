@@ -61,8 +61,8 @@ namespace EvteTo.RaldaVik.Installation.Common
                 // When only a stop is asked for and the service is not active, nothing is done.
                 if (operation == RestartOption.Stop || operation == RestartOption.Restart)
                 {
-                    // An inactive service makes the method return early, which skips the start
-                    // step even for Restart.
+                    // An inactive service needs no stop: a Stop request returns early, while a
+                    // Restart goes on to the start step.
                     if (IsActive())
                     {
                         startTime = DateTime.Now.AddSeconds(StartStopWaitTimeout);
@@ -98,7 +98,7 @@ namespace EvteTo.RaldaVik.Installation.Common
                                     StartStopWaitTimeout));
                         }
                     }
-                    else
+                    else if (operation == RestartOption.Stop)
                     {
                         return;
                     }
