@@ -221,7 +221,7 @@ namespace WellaNor.Setup.Helper
                 if (childNode == null)
                 {
                     configMessage = string.Format(CultureInfo.CurrentCulture, ConfigurationHelperResource.ResourceManager.GetString("ConfigurationToolApplicationConfigurationNodePathNotFoundTemplate"), parentNodePath, nodeWithAttributeNameValue);
-                    return true;
+                    return false;
                 }
 
                 // Set its Value property 

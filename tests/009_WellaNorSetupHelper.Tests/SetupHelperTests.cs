@@ -57,7 +57,11 @@ namespace WellaNor.Setup.Helper.Tests
             Write("web.config", new XElement("configuration",
                 new XElement("appSettings", new XElement("add", new XAttribute("key", "repositoryAddress"), new XAttribute("value", "https://localhost/repository/"))),
                 new XElement("loggingConfiguration", new XElement("listeners",
+                    new XElement("add", new XAttribute("name", "Debug Log File"), new XAttribute("fileName", "old.log")),
                     new XElement("add", new XAttribute("name", "Error Log File"), new XAttribute("fileName", "old.log")),
+                    new XElement("add", new XAttribute("name", "Warning Log File"), new XAttribute("fileName", "old.log")),
+                    new XElement("add", new XAttribute("name", "Info Log File"), new XAttribute("fileName", "old.log")),
+                    new XElement("add", new XAttribute("name", "Trace Log File"), new XAttribute("fileName", "old.log")),
                     new XElement("add", new XAttribute("name", "All Log File"), new XAttribute("fileName", "old.log"))))));
             string message;
 
@@ -67,6 +71,19 @@ namespace WellaNor.Setup.Helper.Tests
             Assert.Equal("https://mmhost:8443/repository/", (string)config.Element("appSettings").Element("add").Attribute("value"));
             Assert.Equal("false", (string)config.Element("system.net").Element("settings").Element("servicePointManager").Attribute("checkCertificateName"));
             Assert.All(config.Element("loggingConfiguration").Element("listeners").Elements(), listener => Assert.StartsWith(logs, (string)listener.Attribute("fileName")));
+        }
+
+        [Fact]
+        public void PortalWebConfigWithoutADebugListenerIsNotReportedAsUpdated()
+        {
+            Write("web.config", new XElement("configuration",
+                new XElement("appSettings", new XElement("add", new XAttribute("key", "repositoryAddress"), new XAttribute("value", "https://localhost/repository/"))),
+                new XElement("loggingConfiguration", new XElement("listeners",
+                    new XElement("add", new XAttribute("name", "All Log File"), new XAttribute("fileName", "old.log"))))));
+            string message;
+
+            Assert.False(InternetInformationServiceHelpers.ConfigureSelfServicePortalConfigFile(folder, Path.Combine(folder, "Logs"), "web.config", "mmhost:8443", false, out message, new VcacLogger(folder, "test.log"), null));
+            Assert.Contains("Debug Log File", message);
         }
 
         [Fact]
