@@ -2012,9 +2012,12 @@ namespace SelfServiceConfig
                             this.configHelper.PushMessage(deployStatusLabel);
                         }
 
-                        selfServiceWizard.BtnBack.Enabled = false;
-                        selfServiceWizard.CancelEnabled = true;
-                        selfServiceWizard.BtnNext.Enabled = false;
+                        this.Invoke(new Action(() =>
+                        {
+                            selfServiceWizard.BtnBack.Enabled = false;
+                            selfServiceWizard.CancelEnabled = true;
+                            selfServiceWizard.BtnNext.Enabled = false;
+                        }));
                         throw new VcacConfigurationException(deployStatusLabel);
                     }
 
@@ -2027,9 +2030,12 @@ namespace SelfServiceConfig
                             this.configHelper.PushMessage(deployStatusLabel);
                         }
 
-                        this.selfServiceWizard.BtnBack.Enabled = false;
-                        this.selfServiceWizard.CancelEnabled = true;
-                        this.selfServiceWizard.BtnNext.Enabled = false;
+                        this.Invoke(new Action(() =>
+                        {
+                            this.selfServiceWizard.BtnBack.Enabled = false;
+                            this.selfServiceWizard.CancelEnabled = true;
+                            this.selfServiceWizard.BtnNext.Enabled = false;
+                        }));
                         throw new VcacConfigurationException(deployStatusLabel);
                     }
                 }
@@ -2047,9 +2053,12 @@ namespace SelfServiceConfig
                     else
                     {
                         worker.ReportProgress(0, new ConfigurationLabel { ConfigMessage = SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationWizardFailedText"), ConfigLabel = this.configuredFeatureSelfServiceStatusLabel });
-                        this.selfServiceWizard.BtnBack.Enabled = false;
-                        this.selfServiceWizard.CancelEnabled = true;
-                        this.selfServiceWizard.BtnNext.Enabled = false;
+                        this.Invoke(new Action(() =>
+                        {
+                            this.selfServiceWizard.BtnBack.Enabled = false;
+                            this.selfServiceWizard.CancelEnabled = true;
+                            this.selfServiceWizard.BtnNext.Enabled = false;
+                        }));
                         // deployStatusLabel still holds the message from
                         // ConfigureSelfServiceWebsite here. RunSqlRepoUtilCommand reports its own
                         // failures through configHelper and the logger, not through this variable.
@@ -2059,9 +2068,12 @@ namespace SelfServiceConfig
                 else
                 {
                     worker.ReportProgress(0, new ConfigurationLabel { ConfigMessage = SelfServiceConfigResource.ResourceManager.GetString("ConfigurationToolApplicationWizardFailedText"), ConfigLabel = this.configuredFeatureSelfServiceStatusLabel });
-                    this.selfServiceWizard.BtnBack.Enabled = false;
-                    this.selfServiceWizard.CancelEnabled = true;
-                    this.selfServiceWizard.BtnNext.Enabled = false;
+                    this.Invoke(new Action(() =>
+                    {
+                        this.selfServiceWizard.BtnBack.Enabled = false;
+                        this.selfServiceWizard.CancelEnabled = true;
+                        this.selfServiceWizard.BtnNext.Enabled = false;
+                    }));
                     throw new VcacConfigurationException(deployStatusLabel);
                 }
             }
