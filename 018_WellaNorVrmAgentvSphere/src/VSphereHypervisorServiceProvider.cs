@@ -306,9 +306,10 @@ namespace WellaNor.Vrm.Agent.vSphere
 
         public void Shutdown(VSphereVirtualMachine machine)
         {
-            // Only works through the section constructor; the timeout is parsed as a TimeSpan on
-            // each call and a bad value throws FormatException.
-            VSphereShutdownRequestData requestData = new VSphereShutdownRequestData(machine, TimeSpan.Parse(section.ShutdownTimeout));
+            // Without a section (the repository-service constructor) the section's default of five
+            // minutes is used; the timeout is parsed as a TimeSpan on each call and a bad value
+            // throws FormatException.
+            VSphereShutdownRequestData requestData = new VSphereShutdownRequestData(machine, section != null ? TimeSpan.Parse(section.ShutdownTimeout) : TimeSpan.FromMinutes(5));
             using (VSphereShutdownRequest request = new VSphereShutdownRequest(requestData, this.GetHypervisorData(), this.GetVsphereServer()))
             {
                 request.Execute();

@@ -281,6 +281,20 @@ namespace WellaNor.Vrm.Agent.vSphere.Tests
         }
 
         [Fact]
+        public void ShutdownWorkItemOnAnAgentBuiltWithTheRepositoryServiceShutsTheGuestDown()
+        {
+            var uuid = AddMachine("app04");
+            var properties = new[] { "VirtualMachine.Admin.Name", "app04", "VirtualMachine.Admin.UUID", uuid };
+            Run("PowerOn", properties);
+            var serviceAgent = new VSphereAgentService(null, new RepositoryServiceProvider(), "vc1", true, new Dictionary<string, string>());
+
+            var response = serviceAgent.ProcessWorkitem(NewWorkItem("Shutdown", properties));
+
+            Assert.True(response.Succeeded, response.Message);
+            Assert.Equal(VirtualMachinePowerState.poweredOff, Property(Machine("app04"), "runtime.powerState"));
+        }
+
+        [Fact]
         public void ReconfigureWorkItemChangesMemoryAndAddsADisk()
         {
             var uuid = AddMachine("app02");
