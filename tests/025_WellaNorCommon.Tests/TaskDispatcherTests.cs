@@ -142,6 +142,27 @@ namespace WellaNor.Common.Tests
             }
         }
 
+        [Fact]
+        public void LoadBalancedClientStaysDisposedWhenAFetchFailsAfterDispose()
+        {
+            var remote = new PendingFetchDispatcher();
+            var client = new LoadBalancedTaskDispatcherClient(TimerService.Default, remote);
+            var agentId = client.RegisterAgent(new Resource[0]);
+            ITaskDispatcherClient connected = null;
+            var waiting = client.BeginWaitForConnection(null, null);
+            Assert.True(System.Threading.Tasks.Task.Run(() => client.EndWaitForConnection(waiting, out connected, out _))
+                .Wait(TimeSpan.FromSeconds(30)), "no connection was made");
+            Assert.Same(remote, connected);
+            var fetching = client.BeginGetTask(agentId, null, null);
+            Assert.True(remote.Asked.Wait(TimeSpan.FromSeconds(30)), "the fetch did not reach the dispatcher");
+
+            client.Dispose();
+            remote.Fail.Set();
+            client.EndGetTask(fetching);
+
+            Assert.Throws<ObjectDisposedException>(() => client.RegisterAgent(new Resource[0]));
+        }
+
         private static TaskDispatcher NewDispatcher(out BlockingCollection<TaskCompletedEventArgs> reports)
         {
             var dispatcher = new TaskDispatcher(new InMemoryTaskDatabase(), new InMemoryResourceManager())
@@ -204,6 +225,36 @@ namespace WellaNor.Common.Tests
             {
                 Reported.Set();
                 throw new CommunicationObjectFaultedException();
+            }
+        }
+
+        /// <summary>A remote dispatcher that registers at once and fails a fetch once told to.</summary>
+        private class PendingFetchDispatcher : ITaskDispatcherClient
+        {
+            public readonly ManualResetEventSlim Asked = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Fail = new ManualResetEventSlim();
+
+            public Guid RegisterAgent(Resource[] resources) { return Guid.NewGuid(); }
+            public IAsyncResult BeginRegisterAgent(Resource[] resources, AsyncCallback asyncCallback, object asyncState) { return AsyncResult.CompleteSynchronously(asyncCallback, asyncState); }
+            public Guid EndRegisterAgent(IAsyncResult asyncResult) { return Guid.NewGuid(); }
+            public void UnregisterAgent(Guid agentId) { }
+            public ITask EndGetTask(IAsyncResult asyncResult) { return ((System.Threading.Tasks.Task<ITask>)asyncResult).Result; }
+            public void ReportRunningTasks(Guid agentId, Guid[] taskIds) { }
+            public IAsyncResult BeginReportRunningTasks(Guid agentId, Guid[] taskIds, AsyncCallback asyncCallback, object asyncState) { return AsyncResult.CompleteSynchronously(asyncCallback, asyncState); }
+            public void EndReportRunningTasks(IAsyncResult asyncResult) { }
+            public IAsyncResult BeginReportTaskComplete(ITask task, Exception exception, AsyncCallback asyncCallback, object asyncState) { return AsyncResult.CompleteSynchronously(asyncCallback, asyncState); }
+            public void EndReportTaskComplete(IAsyncResult asyncResult) { }
+
+            public IAsyncResult BeginGetTask(Guid agentId, AsyncCallback asyncCallback, object asyncState)
+            {
+                Asked.Set();
+                var fetch = System.Threading.Tasks.Task.Factory.StartNew<ITask>(state =>
+                {
+                    Fail.Wait();
+                    throw new CommunicationException("connection lost");
+                }, asyncState);
+                fetch.ContinueWith(t => asyncCallback(t));
+                return fetch;
             }
         }
 

@@ -285,8 +285,8 @@ namespace WellaNor.Common.Tasks
 				_remoteAgentId = Guid.Empty;
 
 				// Return early so that repeated errors while already disconnected do not start a
-				// second reconnect loop.
-				if (CurrentState is DisconnectedState) return;
+				// second reconnect loop, and so that a disposed client stays disposed.
+				if (CurrentState is DisconnectedState || CurrentState is DisposedState) return;
 
 				CurrentState = new DisconnectedState(this);
 				// Entering DisconnectedState starts one background loop that keeps trying to
