@@ -89,7 +89,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 ////create Approval group SG and Role Assignment  
                 var securityContext = uow.GetContext<WellaNor.Repository.SecurityModel.SecurityModelContext>();
                 // The scope is named after the group, and Delete and the approver and delegate
-                // lookups find it by that name, so a group name must stay unique and unchanged.
+                // lookups find it by that name, so a group name must stay unique and Update moves the
+                // scope to a new name.
                 var approvalScope = securityContext.CreateScope(authzProviderName, scopeName);
                 var approvalRoleAssignment = securityContext.CreateRoleAssignment(authzProviderName, approvalScope, role);
                 // The new role assignment is passed by object here, while Update finds the
@@ -109,6 +110,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
         public void Update(ApprovalGroupInputModel item)
         {
+            // The scope carries the stored name, read before the update renames the group.
+            var oldName = this.GetById(item.Id).Name;
             using (var uow = this.unitOfWorkFactory.CreateUnitOfWork(new Tuple<Type, string[]>[] { }))
             {
                 ////update the backend node
@@ -132,11 +135,16 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
                 var role = "Approver";
                 var authzProviderName = "VMPS";
-                // Update looks up the approver role by the submitted name, so renaming a group
-                // does not rename its scope and the lookup goes to the new name.
+                // A renamed group's scope is deleted under the old name, as Delete does; the
+                // approver and delegate synchronization below creates it under the new name.
                 var scopeName = item.Name;
 
                 var securityContext = uow.GetContext<WellaNor.Repository.SecurityModel.SecurityModelContext>();
+                if (oldName != scopeName)
+                {
+                    securityContext.DeleteScope(authzProviderName, oldName);
+                }
+
                 securityContext.SynchronizeUsersInRoleAssignment(authzProviderName, scopeName, role, item.Approvers);
 
                 UpdateRoleDelegates(securityContext, item);
