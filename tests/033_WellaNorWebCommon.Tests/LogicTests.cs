@@ -78,6 +78,26 @@ namespace WellaNor.Web.Common.Tests
         }
 
         [Fact]
+        public void RenamedEnterpriseGroupKeepsItsAdministratorsInScopesOfTheNewName()
+        {
+            GC.KeepAlive(Security.Value);
+            var container = new UnityContainer();
+            container.RegisterType<IRepository<EnterpriseAdminGroup>, EnterpriseGroupRepository>();
+            var logic = new EnterpriseGroupLogic(new UserUnitOfWorkFactory(container));
+            var oldName = "eg-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var group = new EnterpriseGroupInputModel { Id = Guid.NewGuid(), Name = oldName, Description = "", Administrators = new List<string> { @"CORP\alice" } };
+            logic.Create(group);
+
+            group.Name = oldName + "-renamed";
+            group.Administrators = new List<string> { @"CORP\bob" };
+            logic.Update(group);
+
+            Assert.Equal(new[] { @"CORP\bob" }, logic.GetById(group.Id).Administrators);
+            Assert.Equal(5, ScopesNamed(group.Name).Length);
+            Assert.Empty(ScopesNamed(oldName));
+        }
+
+        [Fact]
         public void RenamedApprovalGroupKeepsItsApproversInTheScopeOfTheNewName()
         {
             GC.KeepAlive(Security.Value);

@@ -13,8 +13,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 {
     /// <summary>
     /// Each group has a VMPS scope named after the group's AdminName, and group administrators are
-    /// read from that scope's "Enterprise Administrator" assignment, so renaming a group leaves its
-    /// scopes behind.
+    /// read from that scope's "Enterprise Administrator" assignment, so renaming a group moves its
+    /// scopes to the new name.
     /// </summary>
     public class EnterpriseGroupLogic : IBaseLogic<EnterpriseGroupViewModel, EnterpriseGroupInputModel>
     {
@@ -112,6 +112,8 @@ namespace WellaNor.Web.Common.Refactoring.Logic
 
         public void Update(EnterpriseGroupInputModel item)
         {
+            // The scopes carry the stored name, read before the update renames the group.
+            var oldName = this.GetById(item.Id).Name;
             using (var unitOfWork = unitOfWorkFactory.CreateUnitOfWork())
             {
                 // Update enterprise group
@@ -128,6 +130,17 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var normalizedAdmins = GroupLogicHelpers.NormalizeMembers(item.Administrators);
 
                 var name = group.AdminName;
+                // A renamed group's scopes are deleted under the old name, as Delete does; the
+                // synchronization below creates them under the new name.
+                if (oldName != name)
+                {
+                    context.DeleteScope("VMPS", oldName);
+                    context.DeleteScope("UcsModel", oldName);
+                    context.DeleteScope("Amazon", oldName);
+                    context.DeleteScope("ScvmmModel", oldName);
+                    context.DeleteScope("VCloudModel", oldName);
+                }
+
                 // Synchronize role assignments and administrators
                 context.SynchronizeUsersInRoleAssignment("VMPS", name, "Enterprise Administrator", normalizedAdmins);
                 context.SynchronizeUsersInRoleAssignment("UcsModel", name, "Manage Blueprint", normalizedAdmins);
