@@ -26,10 +26,11 @@ namespace WellaNor.VMPS.Model {
         private readonly int width;
 
         /// <summary>
-        /// The image is saved in its own RawFormat.
+        /// The image is saved in its own RawFormat, or as PNG when it was made in memory (MemoryBmp
+        /// has no encoder).
         /// </summary>
         public ImageData(Image image)
-            : this(image, image.RawFormat)
+            : this(image, image.RawFormat.Guid == ImageFormat.MemoryBmp.Guid ? ImageFormat.Png : image.RawFormat)
         {
         }
 

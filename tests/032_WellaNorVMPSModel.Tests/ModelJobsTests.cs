@@ -81,6 +81,23 @@ namespace WellaNor.VMPS.Model.Tests
         }
 
         [Fact]
+        public void ImageDataOfABitmapDrawnInMemoryIsStoredAsPng()
+        {
+            ImageData data;
+            using (var bitmap = new Bitmap(3, 2))
+            {
+                data = new ImageData(bitmap);
+            }
+
+            Assert.Equal("image/png", data.ContentType);
+            using (Image image = data.ToImage())
+            {
+                Assert.Equal(ImageFormat.Png, image.RawFormat);
+                Assert.Equal(new Size(3, 2), image.Size);
+            }
+        }
+
+        [Fact]
         public void EmailProfileUnscramblesStoredPassword()
         {
             var profile = new EmailProfile
