@@ -136,12 +136,14 @@ namespace WellaNor.Web.Common.Refactoring.Logic
                 var role = "Approver";
                 var authzProviderName = "VMPS";
                 // A renamed group's scope is deleted under the old name, as Delete does; the
-                // approver and delegate synchronization below creates it under the new name.
+                // approver and delegate synchronization below creates it under the new name, with
+                // the old scope's delegates when none are given.
                 var scopeName = item.Name;
 
                 var securityContext = uow.GetContext<WellaNor.Repository.SecurityModel.SecurityModelContext>();
                 if (oldName != scopeName)
                 {
+                    item.RoleDelegates = item.RoleDelegates ?? GetRoleDelegates(securityContext, oldName);
                     securityContext.DeleteScope(authzProviderName, oldName);
                 }
 
