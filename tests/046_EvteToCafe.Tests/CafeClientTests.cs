@@ -35,6 +35,20 @@ namespace EvteTo.Cafe.Tests
         }
 
         [Fact]
+        public void APagedListingEnumeratedTwiceGivesAllItemsBothTimes()
+        {
+            var pages = new PagesHandler();
+            pages.SecondPage.SetResult(true);
+            using (var client = new JsonRestClient(new HttpClient(pages) { BaseAddress = new Uri("http://127.0.0.1/") }))
+            {
+                var items = client.GetPagedResource<int>(new Uri("items", UriKind.Relative), 2).Result;
+
+                Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, items.ToList());
+                Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, items.ToList());
+            }
+        }
+
+        [Fact]
         public void AFailedLoadWhoseLateContinuationRunsDuringTheNextLoadDoesNotAgeThatLoad()
         {
             var loads = new[] { new TaskCompletionSource<int>(), new TaskCompletionSource<int>() };

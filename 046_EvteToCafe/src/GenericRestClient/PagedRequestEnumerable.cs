@@ -16,17 +16,20 @@ namespace EvteTo.Cafe.GenericRestClient
     class PagedRequestEnumerable<T> : IEnumerable<T>
     {
         /// <summary>
-        /// One enumerator is created and kept for the life of this object. Every GetEnumerator call
-        /// returns that same instance, so only one pass through the pages is possible and separate
-        /// loops share its position.
+        /// One enumerator is created here and handed to the first GetEnumerator call; every later
+        /// call gets a new enumerator, so each loop makes its own pass through the pages.
         /// </summary>
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "Enumerator is disposed by this class")]
         public PagedRequestEnumerable(Uri baseUri, PagedRequestEnumerator<T>.PerformRequest requestFn, int? pageSize)
         {
             this.Enumerator = new PagedRequestEnumerator<T>(baseUri, requestFn, pageSize);
+            this.newEnumerator = () => new PagedRequestEnumerator<T>(baseUri, requestFn, pageSize);
         }
 
         public PagedRequestEnumerator<T> Enumerator { get; private set; }
+
+        private readonly Func<PagedRequestEnumerator<T>> newEnumerator;
+        private bool enumeratorTaken;
 
         /**
          * Factory method that does not preload the pages.
@@ -61,12 +64,18 @@ namespace EvteTo.Cafe.GenericRestClient
 
         IEnumerator<T> IEnumerable<T>.GetEnumerator()
         {
+            if (this.enumeratorTaken)
+            {
+                return this.newEnumerator();
+            }
+
+            this.enumeratorTaken = true;
             return this.Enumerator;
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return this.Enumerator;
+            return ((IEnumerable<T>)this).GetEnumerator();
         }
 
         #endregion
