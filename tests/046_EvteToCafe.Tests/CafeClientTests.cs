@@ -109,6 +109,23 @@ namespace EvteTo.Cafe.Tests
             }
         }
 
+        [Fact]
+        public void DeletingAPermissionOfARoleThatDoesNotExistReturnsFalse()
+        {
+            using (var server = new ManagementEndpointClientTests.LoopbackServer { Respond = request => Tuple.Create(404, (string)null) })
+            using (var factory = new ComponentRegistryClientFactory(new FactoryFactory(server.BaseAddress)))
+            {
+                var endpoint = new ComponentRegistryTypes.Endpoint { Uri = new Uri(server.BaseAddress, "authorization/"), EndPointType = new ComponentRegistryTypes.EndpointType { TypeId = "authorization" } };
+                using (var client = new AuthorizationClient(factory, endpoint, User))
+                {
+                    client.Initialize(endpoint);
+
+                    Assert.False(client.DeleteRolePermission("Missing Role", "Missing Permission"));
+                    Assert.False(client.DeleteRoleExtensionPermission("Missing Role", "Missing Permission"));
+                }
+            }
+        }
+
         /// <summary>Pages of two numbers, six in all; the second page answers only once released.</summary>
         private sealed class PagesHandler : HttpMessageHandler
         {

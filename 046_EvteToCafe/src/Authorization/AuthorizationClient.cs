@@ -1130,8 +1130,12 @@ namespace EvteTo.Cafe.Authorization
             var role = this.GetResourceById<Role>(Role.BaseUri, roleId).Result;
             string permissionId = Permission.FormPermissionIdByName(permissionName);
             var permission = this.GetResourceById<Permission>(Permission.BaseUri, permissionId).Result;
-            // The role and permission must both exist. A missing one leads to a
-            // NullReferenceException here.
+            // The role and permission must both exist, or false is returned with nothing deleted.
+            if (role == null || permission == null)
+            {
+                return false;
+            }
+
             var url = new Uri(role.AssignedPermissionUri + permission.Id, UriKind.Relative);
             return this.DeleteResource(url).Result;
         }
@@ -1160,6 +1164,11 @@ namespace EvteTo.Cafe.Authorization
             string permissionId = Permission.FormPermissionIdByName(permissionName);
             var permission = this.GetResourceById<Permission>(Permission.BaseUri, permissionId).Result;
             // The role extension and permission must both exist, as with DeleteRolePermission.
+            if (roleExtension == null || permission == null)
+            {
+                return false;
+            }
+
             var url = new Uri(roleExtension.AssignedPermissionUri + permission.Id, UriKind.Relative);
             return this.DeleteResource(url).Result;
         }
