@@ -439,7 +439,6 @@ namespace EvteTo.Cafe.Client
                 catch (TaskCanceledException)
                 {
                     logMessage(string.Format(CultureInfo.InvariantCulture, CafeClientStrings.ReservationPolicySyncTimeout));
-                    result = true;
                 }
                 catch (Exception ex)
                 {
