@@ -597,7 +597,6 @@ namespace EvteTo.Cafe.Client
                     {
                         // create group.
                         group = ConvertSubtenantToGroup(subtenant, tenant, context);
-                        context.AddToProvisioningGroups(group);
                         AttachCustomProperties(subtenant, context, group);
                         // Saved once per subtenant, so a failure on a later subtenant leaves the
                         // groups already created in place.
@@ -729,8 +728,9 @@ namespace EvteTo.Cafe.Client
             };
 
             // ExtractPrefix also sets the prefix link on the context, so the group must already be
-            // tracked through AddToProvisioningGroups before the link is saved. The caller adds it
-            // right after this returns.
+            // tracked through AddToProvisioningGroups when the link is set. It is added here, before
+            // that call.
+            context.AddToProvisioningGroups(group);
             group.HostNamePrefix = ExtractPrefix(context, group, extensionData);
             return group;
         }

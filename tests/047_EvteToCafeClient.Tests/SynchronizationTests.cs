@@ -42,5 +42,25 @@ namespace EvteTo.Cafe.Client.Tests
                 silent.Stop();
             }
         }
+
+        [Fact]
+        public void ASubtenantWhoseMachinePrefixExistsBecomesAGroupWithThatPrefix()
+        {
+            var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+            var prefix = new HostNamePrefix { HostnamePrefixID = Guid.NewGuid(), MachinePrefix = "vcac-", NextMachineNo = 1 };
+            management.AddToHostNamePrefixes(prefix);
+            management.SaveChanges();
+            var subtenant = new Subtenant { Id = Guid.NewGuid(), Name = "vcac-prefixed", ExtensionData = new LiteralMap(new List<Literal> { Literal.Build("raldavik-machine-prefix", prefix.HostnamePrefixID.ToString()) }) };
+            using (var authentication = CafeClientAbstractFactory.ClientFactory.Create<AuthenticationClient>())
+            {
+                authentication.CreateSubtenant(CafeAppliance.Tenant, subtenant).Wait();
+            }
+
+            var messages = new List<string>();
+            Assert.True(Synchronization.SynchronizeProvisioningGroup(messages.Add, oppositeDirection: false, continueOnError: true, verbose: true), string.Join(Environment.NewLine, messages));
+
+            var group = ModelContextFactory.CreateModelContext<ManagementModelEntities>().ProvisioningGroups.Expand(g => g.HostNamePrefix).Where(g => g.GroupID == subtenant.Id.Value).ToList();
+            Assert.Equal(prefix.HostnamePrefixID, Assert.Single(group).HostNamePrefix.HostnamePrefixID);
+        }
     }
 }
