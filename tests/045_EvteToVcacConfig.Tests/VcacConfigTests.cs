@@ -7,6 +7,8 @@ using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
+using EvteTo.Cafe;
+using EvteTo.Cafe.AuthenticationTypes;
 using EvteTo.VcacConfig;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Generators;
@@ -309,6 +311,46 @@ public class VcacConfigTests : IClassFixture<CafeAppliance>
         Ok("SynchronizeDatabases", "-dst", "ProvisioningGroup");
         var created = cafe.Appliance.Requests.Where(r => r.Method == "POST" && r.PathAndQuery.EndsWith("/subtenants")).ToList();
         Assert.All(groups, g => Assert.Single(created, r => r.Body.Contains(g.GroupID.ToString())));
+    }
+
+    [Fact]
+    public void SynchronizeDatabasesMakesASubtenantWithAKnownMachinePrefixAGroupWithThatPrefix()
+    {
+        var management = ModelContextFactory.CreateModelContext<ManagementModelEntities>();
+        var prefix = new MM.HostNamePrefix { HostnamePrefixID = Guid.NewGuid(), MachinePrefix = "vcac-", NextMachineNo = 1 };
+        management.AddToHostNamePrefixes(prefix);
+        management.SaveChanges();
+        var subtenant = new Subtenant { Id = Guid.NewGuid(), Name = "vcac-prefixed", ExtensionData = new LiteralMap(new List<Literal> { Literal.Build("raldavik-machine-prefix", prefix.HostnamePrefixID.ToString()) }) };
+        using (var authentication = CafeClientAbstractFactory.ClientFactory.Create<AuthenticationClient>())
+        {
+            authentication.CreateSubtenant(CafeAppliance.Tenant, subtenant).Wait();
+        }
+
+        Ok("SynchronizeDatabases", "-dst", "ProvisioningGroup");
+        var groups = ModelContextFactory.CreateModelContext<ManagementModelEntities>().ProvisioningGroups.Expand(g => g.HostNamePrefix).Where(g => g.GroupID == subtenant.Id.Value).ToList();
+        Assert.Equal(prefix.HostnamePrefixID, Assert.Single(groups).HostNamePrefix.HostnamePrefixID);
+    }
+
+    [Fact]
+    public void SynchronizeDatabasesFailsWhenTheReservationPolicySyncTimesOut()
+    {
+        // A reservation service that takes the connection and never answers.
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        var registry = CafeClientAbstractFactory.ClientFactory.GetSolutionClientAsync().Result;
+        const string reservationService = "com.evteto.vcac.core.cafe.reservation.api";
+        registry.UpdateOrCreateEndpointForService(cafe.Registration.ComponentRegistryId, reservationService,
+            new Uri("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/reservation-service/api/"), "REST", null, null).Wait();
+        try
+        {
+            Assert.Equal(1, Run(out var output, "SynchronizeDatabases", "-dst", "ReservationPolicy", "-dstm", "1"));
+            Assert.Contains("Reservation policy sync timed out.", output);
+        }
+        finally
+        {
+            registry.DeleteEndpoint(cafe.Registration.ComponentRegistryId, reservationService).Wait();
+            silent.Stop();
+        }
     }
 
     [Fact]
